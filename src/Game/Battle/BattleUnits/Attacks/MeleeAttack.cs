@@ -1,0 +1,9 @@
+using System;
+
+namespace Game.Battle.BattleUnits.Attacks
+{
+    [Serializable]
+    public class MeleeAttack : BaseAttack
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UI.Dialogs;
+using UnityEngine;
+
+namespace Game.GameEvents.WorldEvents
+{
+    /// <summary>
+    /// Empty component; it adds no behaviour of its own.
+    /// </summary>
+    public class WorldModifierEvent : MonoBehaviour
+    {
+    }
+}

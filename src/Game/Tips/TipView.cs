@@ -1,0 +1,43 @@
+using System;
+using Game.UI.Menu;
+using Game.Utils.Extensions;
+using TMPro;
+using Debug = DDebug.Debug;
+
+namespace Game.Tips
+{
+    public class TipView : BaseView<TipView>
+    {
+        public TextMeshProUGUI title;
+        public TextMeshProUGUI message;
+
+        private TipData _tipData;
+        private Action _onCloseAction;
+        
+        /// <summary>
+        /// The close callback and tip data are kept so Close and DontShowAgain act on the tip
+        /// currently shown.
+        /// </summary>
+        public void Show(TipData tipData, Action onClose = null)
+        {
+            _onCloseAction = onClose;
+            _tipData = tipData;
+            title.text = tipData.title.Translate();
+            message.text = tipData.message.Translate();
+
+            Open();
+        }
+
+        public void DontShowAgain()
+        {
+            MonoBehaviourSingleton<TipsManager>.Instance.DontShowAgain(_tipData);
+        }
+
+        public override void Close()
+        {
+            // The callback runs before the base close.
+            _onCloseAction?.Invoke();
+            base.Close();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Game.World.Buildings.ManaRegenBuildings
+{
+    /// <summary>
+    /// Data holder for mana regen buildings; it adds nothing to BuildingData.
+    /// </summary>
+    public class ManaRegenBuildingData : BuildingData
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Game.World.Buildings.SkillPointsBuildings
+{
+    /// <summary>
+    /// Data holder for skill point buildings; it adds nothing to BuildingData.
+    /// </summary>
+    public class SkillPointsBuildingData : BuildingData
+    {
+    }
+}

@@ -1,0 +1,60 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Utils {
+    public static class ObjectFinder {
+        /// <summary>
+        /// Returns scene roots plus all their descendants, including inactive ones, since
+        /// FindObjectsOfTypeAll also sees disabled objects.
+        /// </summary>
+        public static List<GameObject> FindAllObjectsInScene() {
+            Scene activeScene = SceneManager.GetActiveScene();
+            GameObject[] rootObjects = activeScene.GetRootGameObjects();
+            GameObject[] total = Resources.FindObjectsOfTypeAll<GameObject>();
+            // FindObjectsOfTypeAll also returns prefab assets. Keeping only objects whose root is
+            // a root of the active scene drops those, and excluding the roots avoids listing them
+            // twice.
+            var others = total
+                .Where(t => t.transform.root)
+                .Where(t => rootObjects.Any(t1 => t.transform.root == t1.transform && t != t1));
+            List<GameObject> list = rootObjects.ToList();
+            list.AddRange(others);
+            return list;
+        }
+
+        /// <summary>
+        /// Only the first T on each object is returned.
+        /// </summary>
+        public static List<T> FindObjectInScene<T>() where T : MonoBehaviour {
+            var list = FindAllObjectsInScene()
+                .Select(x => x.GetComponent<T>())
+                .Where(x => x != null)
+                .ToList();
+            return list;
+        }
+        
+        public static List<T> FindObjectInSceneImplements<T>() {
+            var list = FindAllObjectsInScene()
+                .Select(x => x.GetComponent<T>())
+                .Where(x => x != null)
+                .ToList();
+            return list;
+        }
+        
+        public static List<T> FindObjectInScene<T>(Vector3 position, float distance) where T : MonoBehaviour {
+            var list = FindAllObjectsInScene()
+                .Where(x => Vector2.Distance(position, x.transform.position) <= distance)
+                .Select(x => x.GetComponent<T>())
+                .Where(x => x != null)
+                .ToList();
+            return list;
+        }
+        
+        public static GameObject FindObjectInScene(string name) {
+            var gameObject = FindAllObjectsInScene().FirstOrDefault(x => x.name == name);
+            return gameObject;
+        }
+    }
+}
