@@ -27,7 +27,7 @@ public class RewardView : MonoBehaviour
     public bool IsSelected => isSelected;
     public BaseReward Reward => reward;
 
-    public void Init(BaseReward baseReward, bool selectable, Func<bool, RewardView, bool> onSelect)
+    public void Init(BaseReward baseReward, bool selectable = false, Func<bool, RewardView, bool> onSelect = null)
     {
         OnSelect = onSelect;
         reward = baseReward;

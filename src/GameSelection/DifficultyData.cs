@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Game.Data.Music;
 using Game.World.Items.Resources;
 using Game.World.Modifiers.Player;
 using SI;

@@ -12,7 +12,7 @@ using Game.World.Players.Units.BattleUnits.Heroes;
 using Prefabs.Spells.Scripts;
 using MEC;
 using UnityEngine;
-using Logger = DDebug.Logger;
+using GameObjectStatistics = Game.World.GameObjectStatistics;
 
 namespace SI
 {

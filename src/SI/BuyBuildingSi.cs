@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.World.Buildings.Castles;
 using UnityEngine;
-using Logger = DDebug.Logger;
 
 namespace SI
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using Game.Actions;
 using Game.World;
-using Game.World.BaseClasses;
 using Game.World.Buildings;
 using Game.World.Buildings.Castles;
 using Game.World.Buildings.CreatureBarracksBuildings;
@@ -20,17 +18,10 @@ using Game.World.Indicators;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Players.Units.UnitSkills;
-using Game.World.Resources;
-using GameMenus;
-using GameMenus.Indicators;
-using GameMenus.MainMenus.GameMenus.InGameMenus.MainMenus;
-using GameMenus.PlayerNamesPanels;
 using MEC;
 using Newtonsoft.Json;
 using Pathfinding;
-using PlayerInfoPanels;
 using SI.SIScriptedActions;
-using UnitySampleAssets.CrossPlatformInput;
 using Utils;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DDebug;
 using Game.Battle.BattleUnits;
 using Game.Battle.UI;
 using Game.HexGrids;

@@ -4,7 +4,6 @@ using System.Linq;
 using Game.Battle;
 using Game.HexGrids;
 using Game.World.GameManagers;
-using Game.World.MapGeneration;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

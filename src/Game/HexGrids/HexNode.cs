@@ -239,7 +239,7 @@ namespace Game.HexGrids
             // is passed.
             if (Input.GetMouseButtonDown(1))
             {
-                ToolTipManager.Instance.ShowCreatureOnMap(transform.position, battleUnit as Creature);
+                ToolTipManager.Instance.ShowCreatureOnMap(transform.position, battleUnit as Creature, true, 0);
             }
             else if (!_toolTipShown && 
                 battleUnit != null &&

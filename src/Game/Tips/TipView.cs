@@ -1,8 +1,7 @@
 using System;
-using Game.UI.Menu;
-using Game.Utils.Extensions;
+using UI.Menu;
+using Utils.Extensions;
 using TMPro;
-using Debug = DDebug.Debug;
 
 namespace Game.Tips
 {

@@ -1,4 +1,3 @@
-using Game.World.Buildings.Armies;
 using Game.World.GameManagers;
 using Game.World.Players;
 using System;

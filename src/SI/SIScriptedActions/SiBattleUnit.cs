@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Game.World.Input.HandleKeyDown.Switches.Selections.UnitSelections;
-using Game.World.Interactable;
 using Game.World.Players.Units;
 using MEC;
 using UnityEngine;

@@ -1,11 +1,6 @@
 using System.Collections.Generic;
-using Game.Saves.Fractions;
-using Game.World.Input.HandleKeyDown.Switches.Selections.UnitSelections;
-using Game.World.Interactable;
-using Game.World.Interactable.Clickables;
 using Game.World.Items;
 using Game.World.Items.Resources;
-using Game.World.Map.Tiles;
 using Game.World.Players;
 using Game.World.Players.Units;
 using MEC;

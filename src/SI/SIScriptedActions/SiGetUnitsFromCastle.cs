@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using Game.World.Buildings.Castles;
-using Game.World.Input.HandleKeyDown.Switches.Selections.UnitSelections;
-using Game.World.Interactable;
 using MEC;
-using Save.Generic;
 using UnityEngine;
 
 namespace SI.SIScriptedActions

@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using Game.Actions;
-using Game.Data.Music;
-using Game.World.Map;
 using Game.World.Players.Units;
 using MEC;
 using Music;
-using Save.Generic;
 using TMPro;
 using UnityEngine;
 

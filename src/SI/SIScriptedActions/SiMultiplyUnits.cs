@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Doozy.Engine.Attributes;
 using Game.Actions;
-using Game.World.Players.Units.BattleUnits.Armies;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using UnityEngine;
 

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using Game.World.Buildings;
-using Game.World.Input.HandleKeyDown.Switches.Selections.UnitSelections;
-using Game.World.Interactable;
 using Game.World.Players.Units;
 using MEC;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.World.Abilities;
 using Game.World.Items;
 using Game.World.Items.Resources;
 using Game.World.Players.Units;

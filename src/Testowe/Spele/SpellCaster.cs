@@ -10,6 +10,7 @@ using Game.World.Players.Units.BattleUnits.Heroes;
 using Prefabs.Spells.Scripts;
 using Spells;
 using UnityEngine;
+using SpellBook = Spells.SpellBook;
 
 namespace Testowe.Spele;
 

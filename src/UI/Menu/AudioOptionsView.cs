@@ -1,5 +1,4 @@
 using DradariaSettings;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;

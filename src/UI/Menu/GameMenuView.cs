@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using DradariaSettings;
-using DG.Tweening;
 using Game;
 using Game.Battle;
 using Game.World.GameManagers;

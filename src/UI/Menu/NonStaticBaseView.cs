@@ -1,4 +1,3 @@
-using TmpExplorer;
 using UnityEngine;
 
 namespace UI.Menu {

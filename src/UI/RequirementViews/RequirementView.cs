@@ -1,4 +1,3 @@
-using Requirements;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

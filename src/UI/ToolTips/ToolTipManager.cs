@@ -62,7 +62,7 @@ namespace UI.ToolTips
         /// <summary>
         /// all=false hides only the top tooltip. all=true hides every stacked one.
         /// </summary>
-        public void Hide(bool all)
+        public void Hide(bool all = false)
         {
             if (!_currentToolTips.Any())
             {
@@ -145,7 +145,7 @@ namespace UI.ToolTips
             SetTooltip(toolTip);
         }
 
-        public void ShowCreature(Vector3 position, Creature content, bool isBattleWorld, float height)
+        public void ShowCreature(Vector3 position, Creature content, bool isBattleWorld, float height = 0)
         {
             ToolTip toolTip = _toolTips[ToolTipType.Creature];
 
@@ -201,7 +201,7 @@ namespace UI.ToolTips
             SetTooltip(toolTip);
         }
 
-        public void ShowDamageIndicator(Vector3 position, Creature content, bool isBattleWorld, float height)
+        public void ShowDamageIndicator(Vector3 position, Creature content, bool isBattleWorld, float height = 0)
         {
             // This type may be absent from the list, so a missing entry is ignored. Unlike the
             // creature overloads, the battle camera is not checked here.
@@ -255,7 +255,7 @@ namespace UI.ToolTips
             SetTooltip(toolTip);
         }
 
-        public void ShowBuildingInCastle(Vector3 position, CastleBuilding content, float height)
+        public void ShowBuildingInCastle(Vector3 position, CastleBuilding content, float height = 0)
         {
             ToolTip toolTip = _toolTips[ToolTipType.BuildingInCastle];
             toolTip.Show(position, content, height);

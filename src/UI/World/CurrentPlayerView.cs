@@ -1,5 +1,4 @@
 using Game.World.GameManagers;
-using UI.TurnTutorials;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

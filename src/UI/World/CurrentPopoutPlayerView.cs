@@ -2,7 +2,6 @@ using System.Linq;
 using Game;
 using Game.World.GameManagers;
 using Game.World.Players;
-using UI.TurnTutorials;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

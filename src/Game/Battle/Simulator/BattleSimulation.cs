@@ -1,17 +1,11 @@
 using BattleSimulationUnit = Game.Battle.Simulator.BattleSimulationUnit;
-using DG.Tweening;
 using Game.HexGrids;
-using Game.Utils;
 using Game.World.Players.Units;
 using MEC;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UI;
-using UI.Overlay.ArmySlots;
-using UI.Overlay.CastleMenu;
-using UI.Overlay.CastleMenu.Slots;
-using UI.Overlay.CastleMenu.Slots.Standard;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;

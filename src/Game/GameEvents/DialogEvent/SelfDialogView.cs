@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game.World.GameManagers;
+using Game.World.Players;
 using Game.World.Players.Units;
 using MEC;
 using TMPro;

@@ -1,4 +1,3 @@
-using UI.Dialogs;
 using UnityEngine;
 
 namespace Game.GameEvents.WorldEvents

@@ -1,4 +1,4 @@
-using Game.Utils;
+using Utils;
 using UnityEngine;
 
 namespace Game.World.GameManagers

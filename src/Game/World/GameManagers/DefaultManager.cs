@@ -1,4 +1,4 @@
-using Game.Utils;
+using Utils;
 using UnityEngine;
 
 namespace Game.World.GameManagers
@@ -38,7 +38,7 @@ namespace Game.World.GameManagers
         /// </summary>
         private void OnEnable()
         {
-            Game.Music.GameAudioMixer.Instance.SetCurrent(_instanceAudioMixer);
+            Music.GameAudioMixer.Instance.SetCurrent(_instanceAudioMixer);
             DefaultCamera.gameObject.SetActive(true);
             Camera.SetupCurrent(DefaultCamera);
             GameManager.Instance.CurrentCamera = DefaultCamera;

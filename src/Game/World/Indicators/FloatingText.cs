@@ -1,4 +1,4 @@
-using Game.Utils.Extensions;
+using Utils.Extensions;
 using UnityEngine;
 
 namespace Game.World.Indicators

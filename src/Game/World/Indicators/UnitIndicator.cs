@@ -1,4 +1,3 @@
-using Game.Campaign;
 using Game.World.GameManagers;
 using Game.World.Players.Units;
 using UnityEngine;

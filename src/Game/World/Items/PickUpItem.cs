@@ -1,5 +1,4 @@
 using System;
-using DG.Tweening;
 using Game.Pathfinding;
 using Game.World.Indicators;
 using Game.World.Players.Units;

@@ -5,7 +5,6 @@ namespace SaveSystem.SaveItems.Buildings
     using System.Linq;
     using Game.World.Buildings.CreatureBarracksBuildings;
     using Game.World.Players.Units;
-    using Sirenix.OdinInspector;
     using UnityEngine;
 
 

@@ -6,7 +6,6 @@ namespace SaveSystem.SaveItems.Buildings
     using Game.World.Buildings.LevelBuildings;
     using Game.World.Buildings.SkillPointsBuildings;
     using Game.World.Players.Units;
-    using Sirenix.OdinInspector;
     using UnityEngine;
 
     /// <summary>

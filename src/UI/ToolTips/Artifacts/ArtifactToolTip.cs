@@ -5,7 +5,6 @@ using Game.World.Items.Artifacts;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils.Extensions;
-using Debug = DDebug.Debug;
 
 namespace UI.ToolTips.Artifacts
 {

@@ -3,7 +3,6 @@ using Game.Battle.BattleUnits.Attacks;
 using Game.Battle.BattleUnits.Modifiers;
 using Game.World.GameObjectStatistics;
 using Game.World.Players.Units.BattleUnits.Heroes;
-using Sirenix.OdinInspector;
 using UnityEngine;
 using Statistics = Game.World.GameObjectStatistics.Statistics;
 

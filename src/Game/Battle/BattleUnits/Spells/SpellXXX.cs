@@ -1,7 +1,6 @@
 using Game.World.Players.Units.BattleUnits.Heroes;
 using UnityEngine;
 using Game.HexGrids;
-using Game.Utilities;
 using Game.Battle.BattleUnits.Modifiers;
 
 namespace Game.Battle.BattleUnits.Spells

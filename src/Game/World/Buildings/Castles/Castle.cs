@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.GameManagers;
-using Game.World.Items.BuildingNames;
 using Game.World.Players;
 using UnityEngine;
 

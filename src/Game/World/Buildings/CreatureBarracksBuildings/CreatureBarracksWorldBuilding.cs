@@ -1,6 +1,5 @@
 using System.Linq;
 using Game.World.GameManagers;
-using Game.World.GameManagers.WorldManagerObjects.WorldObjects;
 using Game.World.Items.Resources;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;

@@ -1,6 +1,5 @@
 using System;
-using Game.Campaign;
-using Game.Utils.Extensions;
+using Utils.Extensions;
 using Game.World.GameManagers;
 using Game.World.Players;
 using Game.World.Players.Units;

@@ -1,7 +1,5 @@
 using Game.World.GameManagers;
-using Game.World.PathFinder;
 using UnityEngine;
-using UnityEngine.Assertions;
 using UnityEngine.EventSystems;
 
 namespace Game.World.Players.Units

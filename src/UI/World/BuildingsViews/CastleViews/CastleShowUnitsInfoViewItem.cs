@@ -1,7 +1,6 @@
 using System;
 using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
-using Game.World.Map;
 using TMPro;
 using UI.Menu;
 using UnityEngine;

@@ -1,27 +1,18 @@
 using Game;
 using Game.World.Buildings.Castles;
-using Game.World.Map;
 using Music;
 using UI.Menu;
 using UI.ToolTips;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.RecruitUnitsViews;
 using UI.World.BuildingsViews.CastleViews.Units;
-using UI.World.BuildingsViews.CreatureBanks;
-using UI.World.GameManagers;
 using UI.World.PlayerUnits.UnitUI.Info.Creatures;
-using UI.World.PlayerUnits.UnitUI.Info.Heroes.Battle;
 using UnityEngine;
 using Game.Tips;
 using Game.World.GameManagers;
 using Game.World.Players;
-using UI.World.PlayerUnits.UnitUI.Info.HeroPanel;
-using UI.World.PlayerUnits.UnitUI.Inventory;
 using UI.World.BuildingsViews.CastleViews.Overview;
-using UI.World.MonoBehaviorsViews.Archives.UnitComposition;
 using Utils;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews;
-using UI.World.BuildingsViews.Resources;
-using UI.World.BuildingsViews.Outposts;
 
 namespace UI.World.BuildingsViews.CastleViews
 {

@@ -1,10 +1,8 @@
 using TMPro;
 using UnityEngine;
-using UI.World.GameManagers;
 using Game.World.GameManagers;
 using Game.World.Players;
 using System.Collections.Generic;
-using Game.World.Map;
 using Game.World.Buildings.Castles;
 
 namespace UI.World.BuildingsViews.CastleViews

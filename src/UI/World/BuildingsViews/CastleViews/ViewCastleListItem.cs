@@ -1,4 +1,4 @@
-using UnityEngine;using Game.World.Map;using System.Collections;using System.Collections.Generic;
+using UnityEngine;using System.Collections;using System.Collections.Generic;
 using UnityEngine.UI;
 using TMPro;using Utils.Extensions;using Game.World.Buildings.Castles;
 namespace UI.World.BuildingsViews.CastleViews
@@ -61,7 +61,7 @@ namespace UI.World.BuildingsViews.CastleViews
 
         public void OpenCastle()
         {
-            castle.Open();
+            castle.Open(null);
         }
         public void FocusCastle()
         {

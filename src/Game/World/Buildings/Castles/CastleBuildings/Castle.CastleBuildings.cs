@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Game.Utils;
 using Game.World.Items.Resources;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
@@ -23,7 +22,7 @@ namespace Game.World.Buildings.Castles.CastleBuildings
         /// may be null when the castle has none.
         /// </summary>
         private ExtraCreatureGrowCastleBuilding ExtraCreatureGrowCastleBuilding =>
-            castle.GetBuildingByType<ExtraCreatureGrowCastleBuilding>(CastleBuildingType.Modifier);
+            castle.GetBuildingByType<ExtraCreatureGrowCastleBuilding>();
 
         public CreatureData GetCreatureData()
         {

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
-using Game.Utils.Extensions;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
-using Game.World.Requirements;
 using UnityEngine;
 using UnityEngine.Serialization;
 

@@ -1,5 +1,4 @@
-using Game.Utils.Extensions;
-using Game.World.Requirements;
+using Utils.Extensions;
 
 namespace Game.World.Buildings.Castles.CastleBuildings
 {

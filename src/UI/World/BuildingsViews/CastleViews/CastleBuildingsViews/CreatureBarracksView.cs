@@ -4,7 +4,6 @@ using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Items.Resources;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using TMPro;
-using UI.World.Items;
 using UI.World.Items.Resources;
 using UI.World.PlayerUnits.UnitUI.Info.Statistics;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using Game.World.Players.Units;
 using UI.World.PlayerUnits.UnitUI.Info.Creatures;
-using UI.World.PlayerUnits.UnitUI.Info.Heroes.Battle;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System.Linq;
 using Game.World.Players.Units;
 using UI.World.PlayerUnits.UnitUI.Info.Creatures;
-using UI.World.PlayerUnits.UnitUI.Info.Heroes.Battle;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using DDebug;
 using Game.Battle;
 using Game.Battle.BattleUnits;
-using Game.Battle.BattleUnits.Attacks.Data;
 using Game.Battle.BattleUnits.BattleUnitEvents;
 using Game.Battle.BattleUnits.Data;
 using Game.Battle.BattleUnits.Modifiers;

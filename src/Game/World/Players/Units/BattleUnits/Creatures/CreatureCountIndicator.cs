@@ -1,5 +1,4 @@
 using System.Linq;
-using DDebug;
 using Game.Battle.BattleUnits.Modifiers;
 using Game.Tips;
 using Game.World.GameObjectStatistics;

@@ -1,5 +1,4 @@
 using System;
-using DDebug;
 using Game.Battle.BattleUnits;
 using Game.Battle.BattleUnits.Data;
 using Game.Battle.BattleUnits.Modifiers;

@@ -3,7 +3,6 @@ using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Items.Resources;
 using UI.World.Items.Resources;
-using UI.World.Players;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;

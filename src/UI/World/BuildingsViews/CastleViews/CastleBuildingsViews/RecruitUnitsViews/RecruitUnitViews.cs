@@ -4,7 +4,6 @@ using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Items.Resources;
 using UI.Menu;
 using UI.World.Items.Resources;
-using UI.World.Players;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
@@ -32,7 +31,7 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.RecruitUnitsV
         private void InstanceOnCastleViewOpen(Castle castle)
         {
             _castle = castle;
-            var creatureBarracksBuilding = castle.GetBuildingsByType<CreatureBarracksBuilding>(BuildingType.CreatureBarracks);
+            var creatureBarracksBuilding = castle.GetBuildingsByType<CreatureBarracksBuilding>(0);
             for (int i = 0; i < recruitUnitViews.Count; i++)
             {
                 // This assumes the castle has at least as many barracks as there are rows;

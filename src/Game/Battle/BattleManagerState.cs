@@ -1,0 +1,11 @@
+namespace Game.Battle
+{
+    /// <summary>
+    /// Whether a battle is running or has ended.
+    /// </summary>
+    public enum BattleManagerState
+    {
+        Battle,
+        EndBattle,
+    }
+}

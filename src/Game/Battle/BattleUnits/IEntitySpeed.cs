@@ -1,0 +1,9 @@
+namespace Game.Battle.BattleUnits
+{
+    /// <summary>
+    /// Marks an entity that moves at a speed; no members are used.
+    /// </summary>
+    public interface IEntitySpeed
+    {
+    }
+}

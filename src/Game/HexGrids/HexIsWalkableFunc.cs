@@ -1,0 +1,10 @@
+using Game.Battle.BattleUnits;
+
+namespace Game.HexGrids
+{
+    /// <summary>
+    /// Whether the battle unit may enter a hex; isEndNode is true for the hex a path ends on.
+    /// </summary>
+    public delegate bool HexIsWalkableFunc(HexCoordinates hexCoordinates, BattleUnit battleUnit,
+        bool isEndNode);
+}

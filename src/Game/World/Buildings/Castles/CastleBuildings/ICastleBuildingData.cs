@@ -1,0 +1,9 @@
+namespace Game.World.Buildings.Castles.CastleBuildings
+{
+    /// <summary>
+    /// Marks castle building data; no members are used.
+    /// </summary>
+    public interface ICastleBuildingData
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace Game.World.Items.Artifacts
+{
+    /// <summary>
+    /// Rarity of an artifact; it sets the tooltip colour.
+    /// </summary>
+    public enum Rarity
+    {
+        Common,
+        Rare,
+        Epic,
+        Legendary,
+    }
+}

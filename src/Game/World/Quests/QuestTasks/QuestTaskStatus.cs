@@ -1,0 +1,13 @@
+namespace Game.World.Quests.QuestTasks
+{
+    /// <summary>
+    /// State of one quest task.
+    /// </summary>
+    public enum QuestTaskStatus
+    {
+        Locked,
+        Active,
+        Completed,
+        Failed,
+    }
+}

@@ -1,0 +1,11 @@
+namespace TauntMessages
+{
+    /// <summary>
+    /// Battle moment a taunt message is shown at.
+    /// </summary>
+    public enum TauntMessageEvent
+    {
+        Attack,
+        Defend,
+    }
+}

@@ -1,0 +1,204 @@
+// Stand-in for UnityEngine.Physics2D (Unity engine): overlap and ray queries over the enabled 2D colliders, and trigger messages.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Queries look at every enabled Collider2D on an active GameObject whose layer bit is in the
+    /// mask (triggers included, as Unity's default). Once a frame (after Update) the trigger pairs
+    /// are found: two overlapping colliders, at least one a trigger and at least one on a simulated
+    /// Rigidbody2D, not on the same body. New pairs get OnTriggerEnter2D, vanished ones
+    /// OnTriggerExit2D, sent to the MonoBehaviours of both GameObjects.
+    /// </summary>
+    public static class Physics2D
+    {
+        public const int DefaultRaycastLayers = ~(1 << 2);
+        public const int AllLayers = ~0;
+
+        private static bool _hooked;
+        private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
+        private static readonly Dictionary<(Type, string), MethodInfo> Methods = new Dictionary<(Type, string), MethodInfo>();
+
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
+        {
+            return OverlapPointAll(point, layerMask).FirstOrDefault();
+        }
+
+        public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers)
+        {
+            return Query(layerMask).Where(c => c.GetShape().Contains(point)).ToArray();
+        }
+
+        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+        {
+            return OverlapCircleAll(point, radius, layerMask).FirstOrDefault();
+        }
+
+        public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
+        {
+            Shape2D circle = Shape2D.Circle(point, radius);
+            return Query(layerMask).Where(c => c.GetShape().Overlaps(circle)).ToArray();
+        }
+
+        /// <summary>The nearest hit; a zero direction tests the origin point only.</summary>
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            return RaycastAll(origin, direction, distance, layerMask).FirstOrDefault();
+        }
+
+        /// <summary>Hits ordered by distance; a collider containing the origin is hit at distance 0.</summary>
+        public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            Vector2 d = direction.normalized;
+            var hits = new List<RaycastHit2D>();
+            foreach (Collider2D c in Query(layerMask))
+            {
+                Shape2D shape = c.GetShape();
+                float t = 0f;
+                if (d == Vector2.zero ? shape.Contains(origin) : shape.Ray(origin, d, distance, out t))
+                {
+                    hits.Add(new RaycastHit2D { collider = c, point = origin + d * t, distance = t });
+                }
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+
+        /// <summary>The nearest collider whose shape, at its transform's z, the 3D ray passes through.</summary>
+        public static RaycastHit2D GetRayIntersection(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            return GetRayIntersectionAll(ray, distance, layerMask).FirstOrDefault();
+        }
+
+        public static RaycastHit2D[] GetRayIntersectionAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+        {
+            var hits = new List<RaycastHit2D>();
+            Vector3 o = ray.origin;
+            Vector3 d = ray.direction;
+            if (Mathf.Abs(d.z) < 1e-6f)
+            {
+                return hits.ToArray();
+            }
+            foreach (Collider2D c in Query(layerMask))
+            {
+                float t = (c.transform.position.z - o.z) / d.z;
+                Vector3 p = o + d * t;
+                if (t >= 0f && t <= distance && c.GetShape().Contains(new Vector2(p.x, p.y)))
+                {
+                    hits.Add(new RaycastHit2D { collider = c, point = new Vector2(p.x, p.y), distance = t });
+                }
+            }
+            return hits.OrderBy(h => h.distance).ToArray();
+        }
+
+        /// <summary>Enabled colliders on active GameObjects, leaving out those on a body that is not simulated.</summary>
+        internal static List<Collider2D> ActiveColliders()
+        {
+            var result = new List<Collider2D>();
+            foreach (Collider2D c in Object.FindObjectsOfType<Collider2D>())
+            {
+                if (c.enabled && c.gameObject.activeInHierarchy)
+                {
+                    Rigidbody2D body = c.attachedRigidbody;
+                    if (body == null || body.simulated)
+                    {
+                        result.Add(c);
+                    }
+                }
+            }
+            return result;
+        }
+
+        private static IEnumerable<Collider2D> Query(int layerMask)
+        {
+            return ActiveColliders().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0);
+        }
+
+        /// <summary>Called by every new collider so the trigger step runs once colliders exist.</summary>
+        internal static void EnsureHooked()
+        {
+            if (_hooked)
+            {
+                return;
+            }
+            _hooked = true;
+            EngineLoop.Updated += StepTriggers;
+            EngineLoop.Resetting += () => _contacts.Clear();
+        }
+
+        private static void StepTriggers()
+        {
+            List<Collider2D> all = ActiveColliders();
+            var now = new HashSet<(Collider2D, Collider2D)>();
+            foreach (Collider2D a in all)
+            {
+                Rigidbody2D bodyA = a.attachedRigidbody;
+                if (bodyA == null)
+                {
+                    continue;
+                }
+                Shape2D shapeA = a.GetShape();
+                foreach (Collider2D b in all)
+                {
+                    if ((a.isTrigger || b.isTrigger) && b.attachedRigidbody != bodyA && shapeA.Overlaps(b.GetShape()))
+                    {
+                        now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
+                    }
+                }
+            }
+            HashSet<(Collider2D, Collider2D)> before = _contacts;
+            _contacts = now;
+            foreach (var pair in now.Where(p => !before.Contains(p)).ToList())
+            {
+                Send(pair.Item1, "OnTriggerEnter2D", pair.Item2);
+                Send(pair.Item2, "OnTriggerEnter2D", pair.Item1);
+            }
+            foreach (var pair in before.Where(p => !now.Contains(p)).ToList())
+            {
+                Send(pair.Item1, "OnTriggerExit2D", pair.Item2);
+                Send(pair.Item2, "OnTriggerExit2D", pair.Item1);
+            }
+        }
+
+        /// <summary>Calls the named one-argument method on every live MonoBehaviour of the receiver's GameObject.</summary>
+        private static void Send(Collider2D receiver, string message, Collider2D other)
+        {
+            if (receiver == null)
+            {
+                return;
+            }
+            foreach (MonoBehaviour behaviour in receiver.GetComponents<MonoBehaviour>())
+            {
+                MethodInfo method = Find(behaviour.GetType(), message);
+                if (behaviour == null || method == null)
+                {
+                    continue;
+                }
+                try
+                {
+                    method.Invoke(behaviour, new object[] { other });
+                }
+                catch (TargetInvocationException e)
+                {
+                    Messages.Log(e.InnerException ?? e);
+                }
+            }
+        }
+
+        private static MethodInfo Find(Type type, string name)
+        {
+            if (!Methods.TryGetValue((type, name), out MethodInfo found))
+            {
+                for (Type t = type; t != null && found == null; t = t.BaseType)
+                {
+                    found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
+                        null, new[] { typeof(Collider2D) }, null);
+                }
+                Methods[(type, name)] = found;
+            }
+            return found;
+        }
+    }
+}

@@ -1,0 +1,106 @@
+// Stand-in for UnityEngine.Animator, RuntimeAnimatorController, AnimatorOverrideController, Motion and AnimationClip (Unity engine): parameters and clips held; nothing animates.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Base of animation assets.
+    /// </summary>
+    public class Motion : Object
+    {
+    }
+
+    /// <summary>
+    /// An animation; only its length (seconds) matters here.
+    /// </summary>
+    public class AnimationClip : Motion
+    {
+        public float length { get; set; }
+    }
+
+    /// <summary>
+    /// An animator controller: the clips it uses.
+    /// </summary>
+    public class RuntimeAnimatorController : Object
+    {
+        private AnimationClip[] _animationClips = new AnimationClip[0];
+
+        public virtual AnimationClip[] animationClips
+        {
+            get => _animationClips;
+            set => _animationClips = value ?? new AnimationClip[0];
+        }
+    }
+
+    /// <summary>
+    /// A controller that swaps clips of another one by name; an unset name gives the original clip.
+    /// </summary>
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        private readonly Dictionary<string, AnimationClip> _overrides = new Dictionary<string, AnimationClip>();
+
+        public AnimatorOverrideController(RuntimeAnimatorController controller)
+        {
+            runtimeAnimatorController = controller;
+        }
+
+        [SerializeField] private RuntimeAnimatorController _runtimeAnimatorController;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get => _runtimeAnimatorController; set => _runtimeAnimatorController = value; }
+
+        public AnimationClip this[string name]
+        {
+            get => _overrides.TryGetValue(name, out AnimationClip clip) ? clip : OriginalClip(name);
+            set => _overrides[name] = value;
+        }
+
+        /// <summary>The original's clips with the overrides put in their places.</summary>
+        public override AnimationClip[] animationClips
+        {
+            get => runtimeAnimatorController == null
+                ? _overrides.Values.ToArray()
+                : runtimeAnimatorController.animationClips.Select(x => x != null && _overrides.TryGetValue(x.name, out AnimationClip clip) ? clip : x).ToArray();
+            set => base.animationClips = value;
+        }
+
+        private AnimationClip OriginalClip(string name)
+        {
+            return runtimeAnimatorController == null ? null : runtimeAnimatorController.animationClips.FirstOrDefault(x => x != null && x.name == name);
+        }
+    }
+
+    /// <summary>
+    /// Holds the animator parameters (bools, floats, triggers) by hash; triggers read as bools.
+    /// </summary>
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
+        private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
+
+        [SerializeField] private RuntimeAnimatorController _runtimeAnimatorController;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get => _runtimeAnimatorController; set => _runtimeAnimatorController = value; }
+        public float speed { get; set; } = 1f;
+
+        /// <summary>A stable hash of a parameter or state name (FNV-1a).</summary>
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint hash = 2166136261;
+                foreach (char c in name)
+                {
+                    hash = (hash ^ c) * 16777619;
+                }
+                return (int)hash;
+            }
+        }
+
+        public void SetBool(int id, bool value) => _bools[id] = value;
+        public bool GetBool(int id) => _bools.TryGetValue(id, out bool value) && value;
+        public void SetFloat(int id, float value) => _floats[id] = value;
+        public float GetFloat(int id) => _floats.TryGetValue(id, out float value) ? value : 0f;
+        public void SetTrigger(int id) => _bools[id] = true;
+    }
+}
