@@ -18,7 +18,7 @@ namespace Host
     public static class Program
     {
         /// <summary>Frames one day may take before the run counts as stalled.</summary>
-        public const int FramesPerDayCap = 20000;
+        public const int FramesPerDayCap = 5000;
 
         public static int Main(string[] args)
         {
@@ -29,7 +29,7 @@ namespace Host
                 return 64;
             }
 
-            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "dradaria-host");
+            Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "hexgame-host");
             Directory.CreateDirectory(Application.persistentDataPath);
             return Run(days, Console.WriteLine) ? 0 : 1;
         }
@@ -72,11 +72,14 @@ namespace Host
             return true;
         }
 
-        /// <summary>The date, then per player its resources, heroes (map position, army size) and castles.</summary>
+        /// <summary>
+        /// Days passed and the new date, then per player its resources, heroes (map position, army
+        /// size) and castles.
+        /// </summary>
         public static string DayLine()
         {
             TurnManager turns = TurnManager.Instance;
-            string line = $"Day {turns.day}, week {turns.week}, month {turns.month}";
+            string line = $"After day {turns.turn - 1}: day {turns.day}, week {turns.week}, month {turns.month}";
             foreach (Player player in GameManager.Instance.players.Where(x => x != null))
             {
                 string resources = string.Join(", ", player.ResourceInventory.resourceValues

@@ -6,13 +6,13 @@ using FoW;
 using Game;
 using Game.Actions;
 using Game.Battle;
+using Game.Battle.BattleUnits.Calculations;
 using Game.Battle.Simulator;
 using Game.Battle.UI;
 using Game.Biomes;
 using Game.HexGrids;
 using Game.Tips;
 using Game.World;
-using Game.World.Buildings;
 using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Buildings.ResourceBuildings;
@@ -31,7 +31,6 @@ using Music;
 using Pathfinding;
 using SaveSystem;
 using SI;
-using SI.SIScriptedActions;
 using Steamworks.NET;
 using TMPro;
 using UI.WinLoseViews;
@@ -55,14 +54,13 @@ namespace Host
     {
         public const string Name = "World";
         private const int MapSize = 20;
-        public static bool SkipHexes = true; // TEMP: stand-in AddComponent overflows on HexNode <-> BattleCursorChanger
 
-        private static readonly Dictionary<StatisticsType, StatisticsData> Stats = new Dictionary<StatisticsType, StatisticsData>();
+        private static readonly Dictionary<StatisticsType, StatisticsData> _stats = new Dictionary<StatisticsType, StatisticsData>();
         private static ResourceData _gold;
 
         public static void Build()
         {
-            Stats.Clear();
+            _stats.Clear();
             _gold = Data<ResourceData>("Gold", x => { x.resourceType = ResourceType.Gold; x.resourceName = "Gold"; });
 
             // Templates ("prefabs"): never active in the scene, far from the map.
@@ -114,7 +112,7 @@ namespace Host
             castleCamera.AddComponent<AudioSource>();
             GameObject defaultCamera = Make("DefaultCamera", null, Vector3.zero);
             defaultCamera.AddComponent<Camera>();
-            GameObject battleCamera = Make("BattleCamera", null, new Vector3(200, 0, -10));
+            GameObject battleCamera = Make("BattleCamera", null, new Vector3(8, 4, -10));
             battleCamera.AddComponent<Camera>();
 
             // Scene-wide singletons.
@@ -152,7 +150,7 @@ namespace Host
 
             // Managers.
             GameObject managers = Make("Managers", null, Vector3.zero);
-            TurnManager turnManager = Make("TurnManager", managers.transform, Vector3.zero, true).AddComponent<TurnManager>();
+            Make("TurnManager", managers.transform, Vector3.zero, true).AddComponent<TurnManager>();
             WorldManager worldManager = Make("WorldManager", managers.transform, Vector3.zero, true).AddComponent<WorldManager>();
             Set(worldManager, "tilemapGroup", tilemapGroup);
             Make("CastleManager", managers.transform, Vector3.zero, true).AddComponent<CastleManager>();
@@ -185,7 +183,7 @@ namespace Host
 
             // Neutral map objects: a mine, two gold piles, a guard spawned by the game's spawner.
             GameObject world = Make("WorldObjects", null, Vector3.zero);
-            PlaceMine(world.transform, neutral, new Vector3(0, -6, 0));
+            PlaceMine(world.transform, new Vector3(0, -6, 0));
             PlaceGoldPile(world.transform, new Vector3(-3, 0, 0));
             PlaceGoldPile(world.transform, new Vector3(3, 0, 0));
             UnitSpanner spawner = Make("GuardSpawner", world.transform, new Vector3(0, 4, 0), true).AddComponent<UnitSpanner>();
@@ -197,7 +195,7 @@ namespace Host
                 {
                     unitCreatureSpawns = new List<UnitCreatureSpawn>
                     {
-                        new UnitCreatureSpawn { creatureData = wolf, range = new Game.Battle.BattleUnits.Calculations.MinMaxValueI(3, 5) }
+                        new UnitCreatureSpawn { creatureData = wolf, range = new MinMaxValueI(3, 5) }
                     }
                 }
             };
@@ -213,7 +211,8 @@ namespace Host
 
             siSharedData.wayPointContainers = new List<WayPointContainer> { wayPoints };
 
-            // Activation: what others read in Awake/OnEnable first.
+            // Activation, in the order Awake/OnEnable read each other: cameras, services and UI, then
+            // managers (GameManager last), then players and map objects.
             foreach (GameObject go in new[] { worldCamera.gameObject, miniMapCamera, mapCanvas, castleCamera, defaultCamera, battleCamera, services, ui, managers, playersRoot, world })
             {
                 go.SetActive(true);
@@ -224,7 +223,10 @@ namespace Host
             unitB.Init(heroB);
         }
 
-        /// <summary>An inactive (or, for children, active) GameObject at a world position.</summary>
+        /// <summary>
+        /// A GameObject at a world position: roots start inactive (Build activates them at the end),
+        /// children are active unless <paramref name="active"/> is false.
+        /// </summary>
         private static GameObject Make(string name, Transform parent, Vector3 position, bool active = false)
         {
             var go = new GameObject(name);
@@ -262,10 +264,10 @@ namespace Host
 
         private static StatisticsData Stat(StatisticsType type)
         {
-            if (!Stats.TryGetValue(type, out StatisticsData data))
+            if (!_stats.TryGetValue(type, out StatisticsData data))
             {
                 data = Data<StatisticsData>(type.ToString(), x => { x.statisticsType = type; x.statisticsName = type.ToString(); });
-                Stats[type] = data;
+                _stats[type] = data;
             }
 
             return data;
@@ -297,7 +299,6 @@ namespace Host
                 x.prefab = prefab;
                 x.tier = tier;
                 x.icons = new CreatureIcons();
-                x.cost = GoldContainer(10);
                 x.baseStatistics = MakeStatistics((StatisticsType.Health, health), (StatisticsType.MaxHealth, health),
                     (StatisticsType.Strenght, strength), (StatisticsType.DamageRange, 1), (StatisticsType.Armor, 0),
                     (StatisticsType.AttackRange, 1), (StatisticsType.MovmentRange, 4), (StatisticsType.MovmentSpeed, 2),
@@ -339,6 +340,8 @@ namespace Host
         {
             GameObject go = Make("UnitPrefab", prefabs, Vector3.zero, true);
             MapObject(go);
+            // Armies treat neutrals as enemies, so neutral guards and garrisons can be fought.
+            go.GetComponent<BaseWorldObject>().neutralIsEnemy = true;
             go.AddComponent<Rigidbody2D>().isKinematic = true;
             Unit unit = go.AddComponent<Unit>();
             go.AddComponent<TurnBasedNavAgent>().speed = 5;
@@ -401,14 +404,14 @@ namespace Host
             Set(castle.BaseWorldObject, "owner", player);
         }
 
-        private static void PlaceMine(Transform parent, Player neutral, Vector3 position)
+        /// <summary>Unowned, so it starts neutral (BaseWorldObject.Start) with a garrison from GameData.</summary>
+        private static void PlaceMine(Transform parent, Vector3 position)
         {
             GameObject go = Make("Gold mine", parent, position, true);
             MapObject(go);
             ResourceBuilding mine = go.AddComponent<ResourceBuilding>();
             mine.buildingData = Data<ResourceBuildingData>("Gold mine", x => x.buildingName = "Gold mine");
             mine.resourcesPerTurn = new List<ResourceValue> { new ResourceValue(100, _gold) };
-            Set(mine.BaseWorldObject, "owner", neutral);
         }
 
         private static void PlaceGoldPile(Transform parent, Vector3 position)
@@ -426,7 +429,7 @@ namespace Host
         /// </summary>
         private static Battlefield BuildBattlefield(Transform parent)
         {
-            GameObject go = Make("Battlefield", parent, new Vector3(200, 0, 0), true);
+            GameObject go = Make("Battlefield", parent, Vector3.zero, true);
             HexGrid hexGrid = go.AddComponent<HexGrid>();
             Battlefield battlefield = go.AddComponent<Battlefield>();
             battlefield.hexGrid = hexGrid;
@@ -441,8 +444,7 @@ namespace Host
                     hex.transform.localPosition = HexagonMath.ToPosition(1, HexOrientation.PointyTop, coordinates);
                     hex.AddComponent<SpriteRenderer>();
                     hex.AddComponent<CircleCollider2D>().radius = 0.85f;
-                    HexNode node = SkipHexes ? null : hex.AddComponent<HexNode>();
-                    if (node == null) continue;
+                    HexNode node = hex.AddComponent<HexNode>();
                     node.isWalkable = true;
                     Set(node, "spriteRenderer", hex.GetComponent<SpriteRenderer>());
                     Set(node, "fillSpriteRenderer", Make("Fill", hex.transform, hex.transform.position, true).AddComponent<SpriteRenderer>());

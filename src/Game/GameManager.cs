@@ -264,11 +264,12 @@ namespace Game
 
         /// <summary>
         /// Prefers the owned castle with the highest Level, then the player's active unit, then the
-        /// hero unit with the highest hero level. Throws when there is no current non-AI player.
+        /// hero unit with the highest hero level. Does nothing when every player is a computer.
         /// </summary>
         private void FocusPlayer()
         {
             Player currentPlayer = TurnManager.Instance.GetCurrentPlayerNonAi();
+            if (currentPlayer == null) return;
             Castle castleToFocus = currentPlayer.castles.Where(x => x != null).OrderByDescending(x => x.Level)
                 .FirstOrDefault();
 

@@ -195,12 +195,11 @@ namespace Game.HexGrids
         private float HexCost(HexCoordinates hexCoordinates, BattleUnit battleUnit)
         {
             var hex = this[hexCoordinates];
-            // Cost is infinite for missing or unwalkable hexes and for hexes held by another unit;
-            // a hex with this unit itself keeps its cost.
-            if (hex == null || hex.isWalkable == false || (hex.battleUnit != null &&
+            // Cost is infinite for missing hexes, for unwalkable hexes unless the unit flies and for
+            // hexes held by another unit; a hex with this unit itself keeps its cost.
+            if (hex == null || (hex.isWalkable == false && !battleUnit.battleUnitData.canFlyOverObstacles) || (hex.battleUnit != null &&
                                                            hex.battleUnit.gameObject.GetInstanceID() !=
-                                                           battleUnit.gameObject.GetInstanceID()) || 
-                battleUnit.battleUnitData.canFlyOverObstacles)
+                                                           battleUnit.gameObject.GetInstanceID()))
                 return Mathf.Infinity;
             
             return hex.cost;

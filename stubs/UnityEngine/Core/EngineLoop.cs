@@ -24,6 +24,11 @@ namespace UnityEngine
         /// <summary>Raised each frame after Update and the Unity coroutines.</summary>
         public static event Action Updated;
 
+        /// <summary>Raised each frame after FixedUpdate, before Update: the 2D physics step (trigger
+        /// messages), then the mouse messages.</summary>
+        internal static event Action PhysicsStep;
+        internal static event Action InputStep;
+
         /// <summary>Raised at the end of <see cref="Reset"/> so other stand-ins clear their static state.</summary>
         public static event Action Resetting;
 
@@ -42,6 +47,8 @@ namespace UnityEngine
             }
             Each(behaviours, t => t.FixedUpdate);
             Coroutines.Run(Coroutine.Wait.Fixed);
+            PhysicsStep?.Invoke();
+            InputStep?.Invoke();
             Each(behaviours, t => t.Update);
             Coroutines.Run(Coroutine.Wait.Frame);
             Coroutines.Run(Coroutine.Wait.Seconds);

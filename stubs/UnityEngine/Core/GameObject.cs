@@ -175,7 +175,8 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        /// <summary>Adds required components first, fills serializer defaults, then Awake/OnEnable if active.</summary>
+        /// <summary>Attaches the component and, first in waking order, the components it requires (two
+        /// that require each other don't loop); then Awake/OnEnable if active, requirements first.</summary>
         public Component AddComponent(Type type)
         {
             if (type == typeof(Transform))
@@ -186,20 +187,31 @@ namespace UnityEngine
             {
                 return _transform as RectTransform ?? MakeRectTransform();
             }
+            var added = new List<Component>();
+            var c = AttachWithRequirements(type, added);
+            foreach (var a in added)
+            {
+                WakeAndEnable(a);
+            }
+            return c;
+        }
+
+        private Component AttachWithRequirements(Type type, List<Component> added)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            Attach(c);
+            Serializer.ApplyDefaults(c, 0);
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
                 foreach (var t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
                 {
                     if (t != null && !t.IsAbstract && GetComponent(t) == null)
                     {
-                        AddComponent(t);
+                        AttachWithRequirements(t, added);
                     }
                 }
             }
-            var c = (Component)Activator.CreateInstance(type, true);
-            Attach(c);
-            Serializer.ApplyDefaults(c, 0);
-            WakeAndEnable(c);
+            added.Add(c);
             return c;
         }
 

@@ -8,7 +8,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Queries look at every enabled Collider2D on an active GameObject whose layer bit is in the
-    /// mask (triggers included, as Unity's default). Once a frame (after Update) the trigger pairs
+    /// mask (triggers included, as Unity's default). Once a frame (before Update) the trigger pairs
     /// are found: two overlapping colliders, at least one a trigger and at least one on a simulated
     /// Rigidbody2D, not on the same body. New pairs get OnTriggerEnter2D, vanished ones
     /// OnTriggerExit2D, sent to the MonoBehaviours of both GameObjects.
@@ -124,8 +124,10 @@ namespace UnityEngine
                 return;
             }
             _hooked = true;
-            EngineLoop.Updated += StepTriggers;
+            EngineLoop.PhysicsStep += StepTriggers;
+            EngineLoop.InputStep += MouseMessages.Step;
             EngineLoop.Resetting += () => _contacts.Clear();
+            EngineLoop.Resetting += MouseMessages.Clear;
         }
 
         private static void StepTriggers()

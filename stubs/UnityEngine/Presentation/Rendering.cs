@@ -58,6 +58,11 @@ namespace UnityEngine
         private readonly Dictionary<int, Color> _colors = new Dictionary<int, Color>();
         private readonly HashSet<string> _keywords = new HashSet<string>();
 
+        /// <summary>A blank material, as Resources.Load gives for missing art.</summary>
+        internal Material()
+        {
+        }
+
         public Material(Shader shader)
         {
             this.shader = shader;

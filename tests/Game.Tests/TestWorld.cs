@@ -1,0 +1,148 @@
+using System.Reflection;
+using Game.World;
+using Game.World.GameManagers;
+using Game.World.Interactables;
+using Game.World.Players;
+using Game.World.Players.Units;
+using Game.World.Players.Units.BattleUnits.Creatures;
+using Game.World.Players.Units.BattleUnits.Heroes;
+using SaveSystem;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// World-map pieces several tests need, made as the World scene and its prefabs hold them:
+    /// templates are children of an inactive, DontDestroyOnLoad "Prefabs" object and are cloned
+    /// with Object.Instantiate; data assets come from ScriptableObject.CreateInstance. Make one per
+    /// test in the test's constructor body: a field initializer would run before EngineTest's reset
+    /// and lose it. The scene's TurnManager is made with it, since players and units subscribe to
+    /// it when they wake.
+    /// </summary>
+    public class TestWorld
+    {
+        private readonly Transform _prefabs;
+        private Unit _unitPrefab;
+        private Creature _creaturePrefab;
+        private Hero _heroPrefab;
+
+        public TestWorld()
+        {
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            Object.DontDestroyOnLoad(prefabs);
+            _prefabs = prefabs.transform;
+            new GameObject("TurnManager").AddComponent<TurnManager>();
+        }
+
+        /// <summary>A data asset with the name its file would give it.</summary>
+        public static T Data<T>(string name) where T : ScriptableObject
+        {
+            var data = ScriptableObject.CreateInstance<T>();
+            data.name = name;
+            return data;
+        }
+
+        /// <summary>A creature kind cloned from the shared creature template.</summary>
+        public CreatureData CreatureData(string name)
+        {
+            var data = Data<CreatureData>(name);
+            data.creatureName = name;
+            data.prefab = _creaturePrefab ??= Template("CreaturePrefab").AddComponent<Creature>();
+            return data;
+        }
+
+        /// <summary>A hero cloned from the shared hero template.</summary>
+        public HeroData HeroData(string name)
+        {
+            var data = Data<HeroData>(name);
+            data.heroName = name;
+            data.prefab = _heroPrefab ??= Template("HeroPrefab").AddComponent<Hero>();
+            return data;
+        }
+
+        /// <summary>An active player object, as the scene holds it under "Players".</summary>
+        public static Player Player(string name, bool isAi = true, Fraction fraction = Fraction.Poland)
+        {
+            var player = new GameObject(name).AddComponent<Player>();
+            player.playerData.name = name;
+            player.playerData.isAi = isAi;
+            player.playerData.fraction = fraction;
+            return player;
+        }
+
+        /// <summary>
+        /// An army for owner, spawned as UnitSpanner does it: a clone of the unit template (a map
+        /// object with owner, interaction and the Unit), Init from its UnitData, the owner set,
+        /// then registered with the player.
+        /// </summary>
+        public Unit SpawnUnit(Player owner, HeroData hero, params (CreatureData kind, int count)[] army)
+        {
+            var data = Data<UnitData>("Army");
+            data.hero = hero;
+            data.prefab = _unitPrefab ??= UnitTemplate();
+            for (var i = 0; i < army.Length; i++)
+            {
+                data.creatures[i] = new CreatureCount { creatureData = army[i].kind, count = army[i].count };
+            }
+
+            var unit = Object.Instantiate(data.prefab);
+            unit.Init(data);
+            unit.BaseWorldObject.SetStartOwner(owner);
+            owner.AddUnit(unit);
+            return unit;
+        }
+
+        /// <summary>
+        /// The GameManager holding the players and the neutral player, with the SaveManager its
+        /// IsLoaded asks. Its object is left inactive: its Awake and Start (the state managers,
+        /// the first turn, the camera) only run once a test activates it; Instance finds it anyway.
+        /// </summary>
+        public static GameManager GameManager(Player neutral, params Player[] players)
+        {
+            new GameObject("SaveManager").AddComponent<SaveManager>();
+            var go = new GameObject("GameManager");
+            go.SetActive(false);
+            var gameManager = go.AddComponent<GameManager>();
+            gameManager.neutralPlayer = neutral;
+            gameManager.players.AddRange(players);
+            return gameManager;
+        }
+
+        /// <summary>Sets a private serialized field, as the scene file would.</summary>
+        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+        /// <summary>Reads a private serialized field, as the inspector would show it.</summary>
+        public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
+
+        private static FieldInfo Field(object target, string field)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (info != null)
+                {
+                    return info;
+                }
+            }
+
+            throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        private GameObject Template(string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(_prefabs);
+            return go;
+        }
+
+        private Unit UnitTemplate()
+        {
+            var go = Template("UnitPrefab");
+            go.AddComponent<BoxCollider2D>();
+            go.AddComponent<BaseWorldObject>();
+            go.AddComponent<Interactable>();
+            return go.AddComponent<Unit>();
+        }
+    }
+}
