@@ -2,7 +2,7 @@ namespace Game
 {
     /// <summary>
     /// Which manager runs the scene; GameManager enables the manager mapped to the current state.
-    /// Play is checked by PlayerUnitHandler but set by no caller.
+    /// Play is the world map's state under the name PlayerUnitHandler reads.
     /// </summary>
     public enum GameState
     {
@@ -11,6 +11,6 @@ namespace Game
         Castle,
         GameWon,
         GameLost,
-        Play,
+        Play = World,
     }
 }
