@@ -34,9 +34,9 @@ namespace Game.Tips
 
         public override void Close()
         {
-            // The callback runs before the base close.
-            _onCloseAction?.Invoke();
+            // The callback runs after the base close, so a tip it shows stays open.
             base.Close();
+            _onCloseAction?.Invoke();
         }
     }
 }

@@ -60,8 +60,7 @@ namespace Game.World.Quests
 
         public override void Open(Unit unit)
         {
-            // Turn-ins come first; a new quest is offered only when the player has no quest
-            // container list.
+            // Turn-ins come first, then the next quest is offered.
             if (PlayerQuestContainer?.quests != null)
             {
                 // Matched by instance ID, so only quests from this giver waiting for return are
@@ -71,7 +70,7 @@ namespace Game.World.Quests
                     quest.CompleteInQuestGiver();
                 }
             }
-            else if (HasQuest())
+            if (HasQuest())
             {
                 AcceptQuestView.Instance.Open(availableQuests.FirstOrDefault(), QuestAccepted);
             }

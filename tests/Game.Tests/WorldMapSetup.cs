@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Game.World;
+using Game.World.Buildings;
+using Game.World.GameManagers;
+using Game.World.Interactables;
+using Game.World.Items.Resources;
+using Game.World.Players;
+using Game.World.Players.Units;
+using Host;
+using TMPro;
+using UI.World.BuildingsViews;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The host's World scene with the first player made human (so no computer turn runs while a
+    /// test acts), an EventSystem, the default building view's texts, and map buildings placed as
+    /// the scene file would hold them; the world camera gets its mover and bounds, as a human's
+    /// turn focuses it. Errors logged by messages are captured in Errors.
+    /// </summary>
+    public abstract class WorldMapSetup : EngineTest
+    {
+        private readonly TextWriter _console = Console.Error;
+        protected readonly StringWriter Errors = new StringWriter();
+        protected Player Human;
+        protected Player Computer;
+        protected Unit HumanHero;
+        protected Unit ComputerHero;
+        protected ResourceData Gold;
+
+        protected void LoadWorld()
+        {
+            Console.SetError(Errors);
+            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
+            SceneManager.LoadScene(WorldScene.Name);
+            Human = GameManager.Instance.players[0];
+            Computer = GameManager.Instance.players[1];
+            Human.playerData.isAi = false;
+            HumanHero = Human.GetUnits().Single();
+            ComputerHero = Computer.GetUnits().Single();
+            Gold = UnityEngine.Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>().resourcesPerTurn[0].resourceData;
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            new GameObject("CameraCollider").AddComponent<BoxCollider2D>().size = new Vector2(40, 30);
+            WorldManager.Instance.WorldCamera.gameObject.AddComponent<Game.World.Cameras.CameraMovement>();
+            var view = Resources.FindObjectsOfTypeAll<DefaultBuildingView>()[0];
+            TestWorld.Set(view, "title", view.gameObject.AddComponent<TextMeshProUGUI>());
+            TestWorld.Set(view, "description", new GameObject("Description").AddComponent<TextMeshProUGUI>());
+            EngineLoop.RunFrame();
+        }
+
+        public override void Dispose()
+        {
+            Console.SetError(_console);
+            base.Dispose();
+        }
+
+        /// <summary>The gold of a player's stock.</summary>
+        protected static float GoldOf(Player player) => player.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
+
+        /// <summary>
+        /// A map building at position: made inactive with its map-object parts, filled by setup,
+        /// then woken; one frame runs its Start. A building without a garrison of its own gets an
+        /// empty one, so it opens without a fight.
+        /// </summary>
+        protected T Place<T>(Vector3 position, Action<T> setup = null, bool garrison = false) where T : Building
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
+            go.AddComponent<BaseWorldObject>();
+            go.AddComponent<Interactable>();
+            var building = go.AddComponent<T>();
+            building.buildingData = TestWorld.Data<BuildingData>(typeof(T).Name);
+            building.buildingData.buildingName = typeof(T).Name;
+            building.buildingData.description = "Got {experience}{level}{mana}";
+            building.buildingData.emptyDescription = "Empty";
+            if (!garrison)
+            {
+                building.startingUnits = new List<UnitData> { TestWorld.Data<UnitData>("Nobody") };
+                building.startingUnits[0].prefab = GameData.Instance.buildingBaseUnitPrefab;
+            }
+
+            setup?.Invoke(building);
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+            return building;
+        }
+
+        /// <summary>A hero steps onto a map object (one frame), then the mouse-up message clicks it.</summary>
+        protected static void Click(Unit hero, Component target)
+        {
+            hero.transform.position = target.transform.position;
+            EngineLoop.RunFrame();
+            target.GetComponent<Interactable>().OnMouseUp();
+        }
+
+        /// <summary>Runs a computer's coroutine entry to its end, frame by frame.</summary>
+        protected static void RunToEnd(IEnumerator<float> routine, int maxFrames = 3000)
+        {
+            var handle = MEC.Timing.RunCoroutine(routine);
+            for (var i = 0; i < maxFrames && handle.IsRunning; i++)
+            {
+                EngineLoop.RunFrame();
+            }
+        }
+
+        /// <summary>Ends turns until the calendar has passed the given number of days.</summary>
+        protected static void PassDays(int days)
+        {
+            var turnManager = TurnManager.Instance;
+            for (var end = turnManager.turn + days; turnManager.turn < end;)
+            {
+                turnManager.EndTurn();
+            }
+        }
+    }
+}

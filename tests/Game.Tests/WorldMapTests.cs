@@ -1,0 +1,472 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Actions;
+using Game.Battle.BattleUnits.Calculations;
+using Game.GameEvents.DialogEvent;
+using Game.GameEvents.WorldEvents;
+using Game.Tips;
+using Game.World.Buildings.CreatureBarracksBuildings;
+using Game.World.Buildings.ExperienceBuildings;
+using Game.World.Buildings.LevelBuildings;
+using Game.World.Buildings.ManaRegenBuildings;
+using Game.World.Buildings.RandomResourceBuildings;
+using Game.World.Buildings.ResourceBuildings;
+using Game.World.Buildings.RewardBuildings;
+using Game.World.Cameras;
+using Game.World.GameManagers;
+using Game.World.GameObjectStatistics;
+using Game.World.Items.Resources;
+using Game.World.Quests;
+using Game.World.Quests.QuestTasks;
+using Game.World.Quests.QuestTasks.QuestTaskObjectives;
+using Game.World.Quests.Ui;
+using Game.World.Rewards;
+using Game.World.Players.Units;
+using Game.World.Spawners;
+using TMPro;
+using UI.World.BuildingsViews;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// World-map jobs on the host's World scene: capturing buildings and their income, hero
+    /// buildings, rewards, map dwellings, quests, scripted events and actions, spawned guards,
+    /// the camera and tips.
+    /// </summary>
+    public class WorldMapTests : WorldMapSetup
+    {
+        private static readonly Vector3 Spot = new Vector3(-5, -4, 0);
+
+        private ResourceBuilding Mine => Object.FindObjectOfType<ResourceBuilding>();
+
+        private static T View<T>(params string[] texts) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            var view = go.AddComponent<T>();
+            foreach (var text in texts)
+            {
+                TestWorld.Set(view, text, new GameObject(text).AddComponent<TextMeshProUGUI>());
+            }
+
+            return view;
+        }
+
+        private static string Description() => TestWorld.Get<TextMeshProUGUI>(DefaultBuildingView.Instance, "description").text;
+
+        private static QuestTask Task(params QuestTaskObjective[] objectives)
+        {
+            return new QuestTask { title = "Task", questTaskObjectives = objectives.ToList(), questDependentItems = new List<QuestDependentItem>() };
+        }
+
+        private void ComputersTurn() => TurnManager.Instance.currentPlayerIndex = 1;
+
+        [Fact]
+        public void CaptureBuilding_ComputerHeroBeatsTheGarrisonAndTakesTheMine()
+        {
+            LoadWorld();
+            var mine = Mine;
+            var owners = new List<string>();
+            mine.BaseWorldObject.ownerChanged.AddListener((_, owner) => owners.Add(owner.name));
+            ComputerHero.transform.position = mine.transform.position;
+
+            RunToEnd(mine.OpenBySi(ComputerHero));
+
+            Assert.Equal(new[] { Computer.name }, owners);
+            Assert.Same(Computer, mine.DefendingUnit.Player);
+            Assert.Same(ComputerHero, mine.EntranceUnit);
+            Assert.True(ComputerHero.isAlive);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void CaptureBuilding_HumanClickOnAGuardedMineStartsABattleAndKeepsTheOwner()
+        {
+            LoadWorld();
+            var mine = Mine;
+            var neutral = mine.owner;
+
+            Click(HumanHero, mine);
+
+            Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);
+            Assert.True(HumanHero.inBattle);
+            Assert.Same(neutral, mine.owner);
+        }
+
+        [Fact]
+        public void ResourceBuilding_PaysOnCaptureAndAtEveryDayEnd()
+        {
+            LoadWorld();
+            var mine = Mine;
+            var random = Place<RandomResourceBuilding>(Spot, x => x.resourcesPerTurn = new List<ResourceValue> { new ResourceValue(10, Gold), new ResourceValue(20, Gold) });
+            // Both castles pay alike, so the mine's part is the human's lead over the computer.
+            float Lead() => GoldOf(Human) - GoldOf(Computer);
+            var lead = Lead();
+
+            mine.SetOwner(Human);
+            mine.SetOwner(Human);
+            Assert.Equal(lead + 100, Lead());
+            PassDays(2);
+            Assert.Equal(lead + 300, Lead());
+
+            random.SetOwner(Human);
+            var paid = Lead() - lead - 300;
+            Assert.Contains(paid, new[] { 10f, 20f });
+            TurnManager.Instance.day = 7;
+            PassDays(1);
+            Assert.Contains(Lead() - lead - 400 - paid, new[] { 10f, 20f });
+        }
+
+        [Fact]
+        public void OneShotBuilding_GivesEachHeroExperienceOncePerWeek()
+        {
+            LoadWorld();
+            var shrine = Place<ExperienceBuilding>(Spot, x => { x.experienceToAdd = 50; x.clearOnWeekEnd = true; });
+
+            Click(HumanHero, shrine);
+            Assert.Equal(50f, HumanHero.hero.experience);
+            Assert.True(DefaultBuildingView.Instance.gameObject.activeSelf);
+            Assert.Equal("Got 50{level}{mana}", Description());
+
+            Click(HumanHero, shrine);
+            Assert.Equal(50f, HumanHero.hero.experience);
+            Assert.Equal("Empty", Description());
+
+            TurnManager.Instance.day = 7;
+            PassDays(1);
+            Click(HumanHero, shrine);
+            Assert.Equal(100f, HumanHero.hero.experience);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void OneShotBuildings_RaiseALevelAndFillManaForHumansAndComputers()
+        {
+            LoadWorld();
+            var school = Place<LevelBuilding>(Spot);
+            var well = Place<ManaRegenBuilding>(Spot + new Vector3(4, 0, 0));
+            HumanHero.hero.statistics[StatisticsType.Mana].value = 3;
+
+            Click(HumanHero, school);
+            Assert.Equal(2, HumanHero.hero.level);
+            Assert.Equal("Got {experience}2{mana}", Description());
+            Click(HumanHero, well);
+            Assert.Equal(10f, HumanHero.hero.statistics[StatisticsType.Mana].value);
+            Assert.Equal("Got {experience}{level}7", Description());
+
+            // A computer hero opens it through its coroutine entry; only the active unit may.
+            ComputerHero.hero.statistics[StatisticsType.Mana].value = 1;
+            ComputerHero.transform.position = well.transform.position;
+            RunToEnd(well.OpenBySi(ComputerHero));
+            Assert.Equal(1f, ComputerHero.hero.statistics[StatisticsType.Mana].value);
+            ComputersTurn();
+            RunToEnd(well.OpenBySi(ComputerHero));
+            Assert.Equal(10f, ComputerHero.hero.statistics[StatisticsType.Mana].value);
+        }
+
+        [Fact]
+        public void RewardBuilding_ComputerTakesTheRewardsAndTheBuildingEmpties()
+        {
+            LoadWorld();
+            var rewards = new RewardsContainer
+            {
+                expRewards = new List<ExpReward> { new ExpReward { experience = 30 } },
+                resourceRewards = new List<ResourceReward> { new ResourceReward { resourceValue = new ResourceValue(40, Gold) } },
+                artifactRewards = new List<ArtifactReward>(),
+                takeExpRewards = 1,
+                takeResourceRewards = 1,
+            };
+            var chest = Place<RewardBuilding>(Spot, x =>
+            {
+                TestWorld.Set(x, "rewardsContainer", rewards);
+                TestWorld.Set(x, "disappearAfterRewardPicked", true);
+            });
+            var gold = GoldOf(Computer);
+            ComputersTurn();
+            ComputerHero.transform.position = chest.transform.position;
+
+            RunToEnd(chest.OpenBySi(ComputerHero));
+
+            Assert.Equal(30f, ComputerHero.hero.experience);
+            Assert.Equal(gold + 40, GoldOf(Computer));
+            Assert.True(chest.isEmpty);
+            Assert.Empty(chest.GetRewards());
+        }
+
+        [Fact]
+        public void MapDwelling_ComputerBuysWhatItCanAffordAndStockRefillsWeekly()
+        {
+            LoadWorld();
+            var footmen = ComputerHero.creatures[0];
+            var cost = new ResourceContainer();
+            TestWorld.Set(cost, "values", new List<ResourceValue> { new ResourceValue(10, Gold) });
+            footmen.creatureData.cost = cost;
+            var dwelling = Place<CreatureBarracksWorldBuilding>(Spot, x =>
+            {
+                TestWorld.Set(x, "unitsPerWeek", 5);
+                TestWorld.Set(x, "creatureData", footmen.creatureData);
+            });
+            Computer.ResourceInventory.Clear();
+            Computer.ResourceInventory.Add(new ResourceValue(35, Gold));
+            ComputersTurn();
+            ComputerHero.transform.position = dwelling.transform.position;
+
+            RunToEnd(dwelling.OpenBySi(ComputerHero));
+
+            Assert.Equal(23, footmen.count);
+            Assert.Equal(5f, GoldOf(Computer));
+            Assert.Equal(2, dwelling.Count());
+            TurnManager.Instance.day = 7;
+            PassDays(1);
+            Assert.Equal(5, dwelling.Count());
+        }
+
+        [Fact]
+        public void QuestGiver_OffersTheNextQuestAndAcceptingGivesItToThePlayer()
+        {
+            LoadWorld();
+            var view = View<AcceptQuestView>("titleText", "descriptionText");
+            TestWorld.Set(view, "objectivesTransform", new GameObject("Objectives").transform);
+            TestWorld.Set(view, "rewardsTransform", new GameObject("Rewards").transform);
+            var bridge = new GameObject("Bridge");
+            bridge.SetActive(false);
+            var dependent = bridge.AddComponent<QuestDependentItem>();
+            dependent.enableOnQuestBegin = true;
+            var task = Task();
+            task.questDependentItems.Add(dependent);
+            var quest = new Quest { title = "Bridge", description = "Mend it", questTasks = new List<QuestTask> { task } };
+            var later = new Quest { title = "Later", questTasks = new List<QuestTask>() };
+            var giver = Place<QuestGiver>(Spot, x => x.availableQuests = new List<Quest> { quest, later });
+
+            Click(HumanHero, giver);
+            Assert.True(view.gameObject.activeSelf);
+            Assert.Equal("Bridge", TestWorld.Get<TextMeshProUGUI>(view, "titleText").text);
+            view.Accept();
+
+            Assert.False(view.gameObject.activeSelf);
+            Assert.Contains(quest, Human.questContainer.quests);
+            Assert.Equal(QuestStatus.New, quest.QuestStatus);
+            Assert.Equal(QuestTaskStatus.Active, task.QuestTaskStatus);
+            Assert.True(bridge.activeSelf);
+            Assert.Equal(new[] { later }, giver.availableQuests);
+        }
+
+        [Fact]
+        public void Quest_CapturingTheTargetAndReturningToTheGiverPaysTheReward()
+        {
+            LoadWorld();
+            var mine = Mine;
+            var objective = new GameObject("Objective").AddComponent<CaptureBuildingObjective>();
+            objective.target = mine.gameObject;
+            var task = Task(objective);
+            var quest = new Quest { returnToQuestGiver = true, questTasks = new List<QuestTask> { task } };
+            quest.resourceRewards.Add(new ResourceReward { resourceValue = new ResourceValue(500, Gold) });
+            var giver = Place<QuestGiver>(Spot, x => x.availableQuests = new List<Quest>());
+            quest.owner = giver;
+            Human.questContainer.Add(quest);
+
+            mine.SetOwner(Human);
+            Assert.Equal(QuestTaskStatus.Completed, task.QuestTaskStatus);
+            Assert.Equal(QuestStatus.ReturnToQuestGiver, quest.QuestStatus);
+            var gold = GoldOf(Human);
+
+            Click(HumanHero, giver);
+            Assert.Equal(QuestStatus.Completed, quest.QuestStatus);
+            Assert.Equal(gold + 500, GoldOf(Human));
+        }
+
+        [Fact]
+        public void Quest_FailsWhenTimeRunsOutOrAnotherPlayerTakesTheItem()
+        {
+            LoadWorld();
+            var timed = new Quest { maxDuration = 1, questTasks = new List<QuestTask> { Task() } };
+            Human.questContainer.Add(timed);
+            PassDays(1);
+            Assert.Equal(QuestStatus.New, timed.QuestStatus);
+            PassDays(1);
+            Assert.Equal(QuestStatus.Failed, timed.QuestStatus);
+
+            var pile = Object.FindObjectOfType<Resource>();
+            var objective = new GameObject("Objective").AddComponent<CollectItemObjective>();
+            objective.target = pile.gameObject;
+            EngineLoop.RunFrame();
+            var collect = new Quest { questTasks = new List<QuestTask> { Task(objective) } };
+            Human.questContainer.Add(collect);
+            ComputerHero.transform.position = pile.transform.position;
+            Assert.True(pile.PickUp(ComputerHero));
+            Assert.Equal(QuestStatus.Failed, collect.QuestStatus);
+        }
+
+        [Fact]
+        public void GameEvent_AHeroWalkingInGrowsItsCreaturesOnceAndTheEventGoes()
+        {
+            LoadWorld();
+            var popup = View<EventPopoutMsgView>("text");
+            var footmen = HumanHero.creatures[0];
+            var go = new GameObject("Event");
+            go.SetActive(false);
+            go.transform.position = Spot;
+            go.AddComponent<BoxCollider2D>().isTrigger = true;
+            var growth = go.AddComponent<GrowBattleUnitsInUnits>();
+            TestWorld.Set(growth, "creatureId", footmen.creatureData.id);
+            TestWorld.Set(growth, "increaseValue", new MinMaxValueI { min = 2, max = 3 });
+            growth.message = "Reinforcements";
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+
+            HumanHero.transform.position = Spot;
+            EngineLoop.RunFrames(2);
+
+            Assert.Equal(22, footmen.count);
+            Assert.True(popup.gameObject.activeSelf);
+            Assert.Equal("Reinforcements", TestWorld.Get<TextMeshProUGUI>(popup, "text").text);
+            Assert.True(growth == null);
+        }
+
+        [Fact]
+        public void GameEvents_CalendarFiresOnePendingEventPerDayAndRegisteredOnesThemselves()
+        {
+            LoadWorld();
+            View<EventPopoutMsgView>("text");
+            ResourceGameEvent Gift(bool registered)
+            {
+                var go = new GameObject("Gift");
+                go.SetActive(false);
+                var gift = go.AddComponent<ResourceGameEvent>();
+                gift.calendarEventType = CalendarEventType.DayEnd;
+                gift.registerToTurnManager = registered;
+                TestWorld.Set(gift, "resourceInventory", new ResourceInventory { resourceValues = { new ResourceValue(7, Gold) } });
+                go.SetActive(true);
+                return gift;
+            }
+
+            var pending = new[] { Gift(false), Gift(false) };
+            var own = Gift(true);
+            var collection = new GameObject("Events").AddComponent<WorldGameEventCollection>();
+            TestWorld.Set(collection, "gameEvents", pending.Cast<Game.GameEvents.GameEvent>().ToList());
+            EngineLoop.RunFrame();
+
+            PassDays(1);
+            EngineLoop.RunFrame();
+            Assert.True(own == null);
+            Assert.Single(pending, x => x == null);
+            PassDays(1);
+            EngineLoop.RunFrame();
+            Assert.All(pending, x => Assert.True(x == null));
+        }
+
+        [Fact]
+        public void ScriptedActions_ActivateTargetsWhenEveryListedUnitDiesOrTheItemIsTaken()
+        {
+            LoadWorld();
+            var guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
+            var garrison = Mine.DefendingUnit;
+            var gate = new GameObject("Gate");
+            gate.SetActive(false);
+            var bridge = new GameObject("Bridge");
+            bridge.SetActive(false);
+            var go = new GameObject("Actions");
+            go.SetActive(false);
+            var killed = go.AddComponent<OnUnitKilledAction>();
+            TestWorld.Set(killed, "activateOnCompletes", new List<GameObject> { gate });
+            TestWorld.Set(killed, "unitsToKill", new List<Unit> { guard, garrison });
+            var picked = new GameObject("PickUp").AddComponent<PickUpAction>();
+            var pile = Object.FindObjectOfType<Resource>();
+            TestWorld.Set(picked, "activateOnCompletes", new List<GameObject> { bridge });
+            TestWorld.Set(picked, "pickUpItem", pile);
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+
+            guard.Die();
+            EngineLoop.RunFrame();
+            Assert.False(gate.activeSelf);
+            garrison.Die();
+            Assert.True(gate.activeSelf);
+
+            Click(HumanHero, pile);
+            Assert.True(bridge.activeSelf);
+            EngineLoop.RunFrame();
+            Assert.True(picked == null);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void GuardSpawner_PlacesANeutralArmyThatGuardsItsObjects()
+        {
+            LoadWorld();
+            var guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
+            Assert.Equal(new Vector2(0, 4), (Vector2)guard.transform.position);
+            Assert.InRange(guard.creatures[0].count, 3, 4);
+            Assert.Null(GameObject.Find("GuardSpawner"));
+
+            var pile = Object.FindObjectOfType<Resource>().BaseWorldObject;
+            var spawner = new GameObject("Spawner");
+            spawner.SetActive(false);
+            spawner.transform.position = new Vector3(-6, 2, 0);
+            var spanner = spawner.AddComponent<UnitSpanner>();
+            spanner.unitPrefab = GameData.Instance.buildingBaseUnitPrefab;
+            spanner.unitData = new List<UnitData> { GameData.Instance.buildingBaseUnitData };
+            var wolf = GameData.Instance.buildingBaseUnitData.creatures[0].creatureData;
+            spanner.unitCreatureSlots = new[] { new UnitCreatureSlot { unitCreatureSpawns = new List<UnitCreatureSpawn> { new UnitCreatureSpawn { creatureData = wolf, range = new MinMaxValueI { min = 2, max = 3 } } } } };
+            spanner.objectsToGuard = new List<Game.World.BaseWorldObject> { pile };
+            spawner.SetActive(true);
+            EngineLoop.RunFrame();
+
+            var second = GameManager.Instance.neutralPlayer.GetUnits().Last();
+            Assert.NotSame(guard, second);
+            Assert.Same(second, pile.guardedBy);
+            Assert.Equal(2, second.creatures[0].count);
+            Assert.True(spanner == null);
+        }
+
+        [Fact]
+        public void WorldCamera_PansWithKeysInsideItsBoundsAndFocusesATarget()
+        {
+            LoadWorld();
+            var go = WorldManager.Instance.WorldCamera.gameObject;
+            var movement = go.GetComponent<CameraMovement>();
+            Input.mousePosition = new Vector3(960, 540, 0);
+            EngineLoop.RunFrame();
+
+            var x0 = go.transform.position.x;
+            Input.SetKey(KeyCode.D, true);
+            EngineLoop.RunFrames(10);
+            Assert.Equal(x0 + 2f, go.transform.position.x, 3);
+            EngineLoop.RunFrames(200);
+            Input.SetKey(KeyCode.D, false);
+            Assert.Equal(20f - 5f * 1920 / 1080, go.transform.position.x, 3);
+
+            Assert.True(movement.Focus(HumanHero.transform));
+            Assert.Equal(new Vector3(-5, -7, -10), go.transform.position);
+        }
+
+        [Fact]
+        public void Tips_ShowStartTipsInTurnAndALevelUpTipOnce()
+        {
+            LoadWorld();
+            var view = new GameObject("TipView").AddComponent<TipView>();
+            view.title = view.gameObject.AddComponent<TextMeshProUGUI>();
+            view.message = new GameObject("Message").AddComponent<TextMeshProUGUI>();
+            view.gameObject.SetActive(false);
+            var tips = new GameObject("Tips").AddComponent<TipsManager>();
+            tips.startTipData = new List<TipData> { new TipData { id = 1, title = "Move" }, new TipData { id = 2, title = "Fight" } };
+            tips.tipData = new List<TipData> { new TipData { id = 3, title = "Level", eventName = "herolevelup", showOnce = true } };
+            EngineLoop.RunFrame();
+
+            Assert.Equal("Move", view.title.text);
+            view.Close();
+            Assert.Equal("Fight", view.title.text);
+            Assert.True(view.gameObject.activeSelf);
+            view.Close();
+            Assert.False(view.gameObject.activeSelf);
+
+            HumanHero.hero.AddExperience(150);
+            Assert.Equal("Level", view.title.text);
+            view.Close();
+            HumanHero.hero.AddExperience(500);
+            Assert.False(view.gameObject.activeSelf);
+        }
+    }
+}
