@@ -346,9 +346,9 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Creatures
             }
             else
             {
-                // The new creature is parented under the source unit, and the assigned count then
+                // The new creature takes this slot and is parented under the source unit, and the assigned count then
                 // overrides what Create set.
-                var created = Creature.Create(other.Creature.creatureData, amount);
+                var created = Creature = Creature.Create(other.Creature.creatureData, amount);
                 created.transform.parent = other.Creature.unit.transform;
                 Creature.count = amount;
                 other.Creature.count -= amount;

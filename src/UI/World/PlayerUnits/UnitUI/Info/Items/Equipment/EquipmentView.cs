@@ -14,7 +14,7 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Items.Equipment {
 
         public void Init(Game.World.Players.Units.Inventories.Artifacts.Equipment equipment) {
             _equipment = equipment;
-            foreach (var slot in slotsTransform.GetComponentsInChildren<EquipmentSlotView>()) {
+            foreach (var slot in slotsTransform.GetComponentsInChildren<EquipmentSlotView>(true)) {
                 slot.Init(GetSlot);
             }
         }

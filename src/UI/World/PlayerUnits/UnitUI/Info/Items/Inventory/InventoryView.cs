@@ -17,7 +17,7 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Items.Inventory {
         public void Init(Game.World.Players.Units.Inventories.Artifacts.Inventory inventory) {
             _inventory = inventory;
             int i = 0;
-            foreach (var slot in slotsTransform.GetComponentsInChildren<ArtifactInventorySlotView>()) {
+            foreach (var slot in slotsTransform.GetComponentsInChildren<ArtifactInventorySlotView>(true)) {
                 slot.Init(i, GetSlot);
                 i++;
             }
