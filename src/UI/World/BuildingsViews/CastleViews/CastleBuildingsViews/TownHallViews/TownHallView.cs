@@ -27,7 +27,7 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews
             // dialog never stays visible.
             if (_castleBuildingBuyView == null)
             {
-                _castleBuildingBuyView = GetComponentInChildren<CastleBuildingBuyView>();
+                _castleBuildingBuyView = GetComponentInChildren<CastleBuildingBuyView>(true);
             }
 
             _castleBuildingBuyView.Close();
