@@ -341,6 +341,7 @@ namespace Game.World.Buildings.Castles.CastleBuildings
             unit.SetActive(false);
             unit.Init(unitData);
             unit.BaseWorldObject.SetStartOwner(castle.owner);
+            castle.owner.AddUnit(unit);
             castle.AddUnit(unit);
 
             // Drops the just-recruited hero from the offer.
