@@ -13,6 +13,7 @@ using Game.Biomes;
 using Game.HexGrids;
 using Game.Tips;
 using Game.World;
+using Game.World.Cameras;
 using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Buildings.ResourceBuildings;
@@ -39,6 +40,7 @@ using UI.World.BuildingsViews.CastleViews;
 using UI.World.BuildingsViews.CreatureBarracksWorldBuildingViews;
 using UI.World.BuildingsViews.RewardsBuildingViews;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
@@ -103,6 +105,12 @@ namespace Host
             // Cameras and canvases the managers find by name.
             Camera worldCamera = Make("WorldCamera", null, new Vector3(0, 0, -10)).AddComponent<Camera>();
             worldCamera.gameObject.AddComponent<FogOfWarLegacy>();
+            worldCamera.gameObject.AddComponent<CameraMovement>();
+            GameObject cameraCollider = Make("CameraCollider", null, Vector3.zero);
+            cameraCollider.layer = 2;
+            cameraCollider.AddComponent<BoxCollider2D>().size = new Vector2(2 * MapSize, 1.5f * MapSize);
+            GameObject eventSystem = Make("EventSystem", null, Vector3.zero);
+            eventSystem.AddComponent<EventSystem>();
             GameObject miniMapCamera = Make("MiniMapCamera", null, Vector3.zero);
             miniMapCamera.AddComponent<Camera>();
             GameObject mapCanvas = Make("MapCanvas", null, Vector3.zero);
@@ -213,7 +221,7 @@ namespace Host
 
             // Activation, in the order Awake/OnEnable read each other: cameras, services and UI, then
             // managers (GameManager last), then players and map objects.
-            foreach (GameObject go in new[] { worldCamera.gameObject, miniMapCamera, mapCanvas, castleCamera, defaultCamera, battleCamera, services, ui, managers, playersRoot, world })
+            foreach (GameObject go in new[] { cameraCollider, eventSystem, worldCamera.gameObject, miniMapCamera, mapCanvas, castleCamera, defaultCamera, battleCamera, services, ui, managers, playersRoot, world })
             {
                 go.SetActive(true);
             }

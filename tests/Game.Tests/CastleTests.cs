@@ -82,11 +82,6 @@ namespace Game.Tests
                 player.playerData.isAi = false;
             }
 
-            // A human's world camera pans and focuses; its bounds are not needed here.
-            var camera = GameObject.Find("WorldCamera").AddComponent<CameraMovement>();
-            var bounds = camera.gameObject.AddComponent<BoxCollider2D>();
-            bounds.enabled = false;
-            TestWorld.Set(camera, "movementCollider", bounds);
             _owner = GameManager.Instance.players[0];
             _castle = _owner.GetComponentInChildren<Castle>();
             // The mouse is off the screen: hover feedback is not part of these jobs.

@@ -45,9 +45,6 @@ namespace Game.Tests
             HumanHero = Human.GetUnits().Single();
             ComputerHero = Computer.GetUnits().Single();
             Gold = UnityEngine.Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>().resourcesPerTurn[0].resourceData;
-            new GameObject("EventSystem").AddComponent<EventSystem>();
-            new GameObject("CameraCollider").AddComponent<BoxCollider2D>().size = new Vector2(40, 30);
-            WorldManager.Instance.WorldCamera.gameObject.AddComponent<Game.World.Cameras.CameraMovement>();
             var view = Resources.FindObjectsOfTypeAll<DefaultBuildingView>()[0];
             TestWorld.Set(view, "title", view.gameObject.AddComponent<TextMeshProUGUI>());
             TestWorld.Set(view, "description", new GameObject("Description").AddComponent<TextMeshProUGUI>());
