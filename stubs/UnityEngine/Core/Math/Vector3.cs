@@ -3,8 +3,8 @@ using System;
 
 namespace UnityEngine
 {
-    /// <summary>A 3D vector of floats.</summary>
-    [Serializable]
+    /// <summary>A 3D vector of floats; saved to JSON as its x, y and z, as the Unity converters do.</summary>
+    [Serializable, Newtonsoft.Json.JsonObject(Newtonsoft.Json.MemberSerialization.Fields)]
     public struct Vector3 : IEquatable<Vector3>
     {
         public float x;

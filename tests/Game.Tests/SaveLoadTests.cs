@@ -1,0 +1,190 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Game.World;
+using Game.World.Buildings.ResourceBuildings;
+using Game.World.GameManagers;
+using Game.World.Items.Resources;
+using Game.World.Players;
+using Game.World.Players.Units;
+using GameSelection;
+using Host;
+using SaveSystem;
+using SaveSystem.SaveItems;
+using SaveSystem.SaveItems.Buildings;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Utils;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Saving the world to a slot, loading it back, the save index, and campaign progress.
+    /// </summary>
+    public class SaveLoadTests : EngineTest
+    {
+        [Fact]
+        public void SaveGame_WritesNumberedSlotsAndIndex()
+        {
+            LoadWorld();
+            TurnManager.Instance.day = 3;
+
+            SaveManager.Instance.Save();
+            SaveManager.Instance.Save();
+            SaveManager.Instance.Save("quicksave");
+
+            Assert.Equal(new[] { "QuickSave", "QuickSave1", "quicksave2" }, SaveManager.Instance.gameSaves.Select(x => x.fileSaveName));
+            Assert.All(SaveManager.Instance.gameSaves, x => Assert.True(File.Exists(x.savePath)));
+            string json = File.ReadAllText(SaveManager.Instance.gameSaves[1].savePath);
+            var saved = Newtonsoft.Json.JsonConvert.DeserializeObject<WorldSaveData>(json);
+            Assert.Equal(WorldScene.Name, saved.sceneName);
+            Assert.Equal(3, saved.turnSaveData.day);
+            Assert.Equal(ObjectFinder.FindObjectInScene<UnitSaveItem>().Count, saved.units.Count);
+            Assert.Equal(2, saved.players.Count);
+            Assert.True(File.Exists(Path.Combine(DataPath, "gameSaves.json")));
+        }
+
+        [Fact]
+        public void LoadGame_BringsBackWhatWasSaved()
+        {
+            LoadWorld();
+            Player a = GameManager.Instance.players[0];
+            Player b = GameManager.Instance.players[1];
+            Unit hero = a.GetUnits().Single();
+            System.Guid heroId = hero.Id;
+            ResourceBuilding mine = Object.FindObjectOfType<ResourceBuilding>();
+            mine.BaseWorldObject.SetOwner(a);
+            hero.transform.position = new Vector3(2, 2, 0);
+            hero.creatures[0].count = 7;
+            a.ResourceInventory.Set(new ResourceValue(1234, mine.resourcesPerTurn[0].resourceData));
+            byte[] fog = null;
+            a.GetComponent<FoW.FogOfWarTeam>().GetTotalFogValues(ref fog);
+            TurnManager.Instance.turn = 5;
+            TurnManager.Instance.day = 5;
+            SaveManager.Instance.Save("Slot");
+
+            hero.transform.position = new Vector3(-2, -2, 0);
+            hero.creatures[0].count = 1;
+            a.ResourceInventory[ResourceType.Gold].value = 0;
+            mine.BaseWorldObject.SetOwner(b);
+            a.GetComponent<FoW.FogOfWarTeam>().SetTotalFogValues(new byte[fog.Length]);
+            TurnManager.Instance.turn = 9;
+            SaveManager.Instance.Load("Slot");
+
+            Unit loaded = ObjectFinder.FindObjectInScene<Unit>().Single(x => x.Id == heroId);
+            Assert.True(hero == null);
+            Assert.Equal(new Vector3(2, 2, 0), loaded.transform.position);
+            Assert.Equal(a, loaded.Player);
+            Assert.Equal("Anna", loaded.hero.heroData.heroName);
+            Assert.Equal(7, loaded.creatures[0].count);
+            Assert.Equal(1234, a.ResourceInventory[ResourceType.Gold].value);
+            Assert.Equal(fog, a.GetComponent<FoW.FogOfWarTeam>().fogValuesTotal);
+            Assert.Equal(a, Object.FindObjectOfType<ResourceBuilding>().BaseWorldObject.GetOwner());
+            Assert.Equal(5, TurnManager.Instance.turn);
+            Assert.False(SaveManager.Instance.IsLoading());
+        }
+
+        [Fact]
+        public void SaveIndex_ListsAndDeletesSaves()
+        {
+            LoadWorld();
+            SaveManager.Instance.Save("One");
+            SaveManager.Instance.Save("Two");
+            string path = SaveManager.Instance.gameSaves[0].savePath;
+
+            SaveManager.Instance.Delete("not a save");
+            SaveManager.Instance.Delete(path);
+
+            Assert.False(File.Exists(path));
+            Assert.Equal(new[] { "Two" }, SaveManager.Instance.gameSaves.Select(x => x.name));
+            var restarted = new GameObject("Saves").AddComponent<SaveManager>();
+            Assert.Equal(new[] { "One", "Two" }, restarted.gameSaves.Select(x => x.name));
+            SaveManager.Instance.Load("One");
+            Assert.False(SaveManager.Instance.IsLoading());
+        }
+
+        [Fact]
+        public void Campaign_CompletedLevelsPersistAndUnlock()
+        {
+            Campaign campaign = MakeCampaign();
+            Assert.False(campaign.IsUnlocked(campaign.levels[1].levelData));
+            campaign.CompleteLevel(campaign.levels[0].levelData);
+            campaign.CompleteLevel(Level(3));
+
+            EngineLoop.Reset();
+            Campaign reloaded = MakeCampaign();
+            Assert.True(reloaded.levels[0].completed);
+            Assert.True(reloaded.IsUnlocked(reloaded.levels[1].levelData));
+            Assert.True(reloaded.IsUnlocked(Level(3)));
+        }
+
+        private static LevelData Level(int id)
+        {
+            LevelData level = TestWorld.Data<LevelData>("Level" + id);
+            level.id = id;
+            return level;
+        }
+
+        /// <summary>The campaign object as the menu scene holds it: level 2 needs level 1.</summary>
+        private static Campaign MakeCampaign()
+        {
+            var go = new GameObject("Campaign");
+            go.SetActive(false);
+            Campaign campaign = go.AddComponent<Campaign>();
+            LevelData first = Level(1);
+            campaign.levels = new List<CampaignLevel>
+            {
+                new CampaignLevel { levelData = first, unlockedByLevelData = new List<LevelData>() },
+                new CampaignLevel { levelData = Level(2), unlockedByLevelData = new List<LevelData> { first } }
+            };
+            go.SetActive(true);
+            return campaign;
+        }
+
+        /// <summary>
+        /// The World scene with what its prefabs and data registry hold in the game: save items on
+        /// players, armies and the mine, templates kept out of the scene, data assets with ids.
+        /// </summary>
+        private static void LoadWorld()
+        {
+            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
+            SceneManager.LoadScene(WorldScene.Name);
+            EngineLoop.RunFrame();
+            GameObject prefabs = ObjectFinder.FindObjectInScene("Prefabs");
+            Object.DontDestroyOnLoad(prefabs);
+            prefabs.GetComponentInChildren<Unit>(true).gameObject.AddComponent<UnitSaveItem>();
+            GameObjectManager registry = GameObjectManager.Instance;
+            var id = 1;
+            foreach (Unit unit in ObjectFinder.FindObjectInScene<Unit>())
+            {
+                unit.gameObject.AddComponent<UnitSaveItem>();
+                unit.unitData.id = id++;
+                registry.unitData.Add(unit.unitData);
+                if (unit.hero != null)
+                {
+                    unit.hero.heroData.id = id++;
+                    registry.heroData.Add(unit.hero.heroData);
+                }
+
+                foreach (var creature in unit.creatures.Where(x => x != null && !registry.creatureData.Contains(x.creatureData)))
+                {
+                    creature.creatureData.id = id++;
+                    registry.creatureData.Add(creature.creatureData);
+                }
+            }
+
+            foreach (Player player in GameManager.Instance.players)
+            {
+                player.gameObject.AddComponent<PlayerSaveItem>();
+                player.gameObject.AddComponent<FoW.FogOfWarTeam>().team = player.playerData.team;
+            }
+
+            ResourceBuilding mine = Object.FindObjectOfType<ResourceBuilding>();
+            registry.resourceData.Add(mine.resourcesPerTurn[0].resourceData);
+            mine.gameObject.AddComponent<ResourceBuildingSaveItem>();
+            ResourceBuilding template = Object.Instantiate(mine, prefabs.transform);
+            registry.resourceBuildings.Add(template);
+        }
+    }
+}
