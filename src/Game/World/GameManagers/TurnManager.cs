@@ -188,10 +188,8 @@ namespace Game.World.GameManagers
 
         private void YearEnd()
         {
-            // Unlike the lower levels, this event fires before the counter changes, so handlers
-            // see the year that is ending.
-            OnYearEnd?.Invoke();
             year++;
+            OnYearEnd?.Invoke();
         }
         #endregion
 
