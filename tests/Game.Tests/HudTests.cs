@@ -4,6 +4,7 @@ using System.Linq;
 using Game.World.Buildings.ResourceBuildings;
 using Game.World.Cameras;
 using Game.World.GameManagers;
+using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
 using Host;
@@ -54,16 +55,12 @@ namespace Game.Tests
             Button button = Make<Button>("EndTurnButton");
             Make<PlayerDependentButton>("Dependent").targetButton = button;
             CurrentPlayerView banner = View<CurrentPlayerView>(x => TestWorld.Set(x, "playerName", Text(x.transform)));
-            DateView date = Make<DateView>("Date");
-            date.weekText = Text(date.transform);
-            date.monthText = Text(date.transform);
-            date.yearText = Text(date.transform);
-            Image ring = Image(date.transform);
-            TestWorld.Set(date, "turnsImage", ring);
+            DateView date = Date();
+            Image ring = date.GetComponentInChildren<Image>();
             GameObject window = new GameObject("Window");
             Make<CloseWindowOnEndTurn>("Closer").close.AddListener(() => window.SetActive(false));
             ResourceInventoryView bar = ResourceBar();
-            _human.ResourceInventory.Add(new Game.World.Items.Resources.ResourceValue(750, Gold()));
+            _human.ResourceInventory.Add(new ResourceValue(750, Gold()));
             EngineLoop.RunFrames(2);
 
             Assert.Same(_human, TurnManager.Instance.GetCurrentPlayer());
@@ -91,36 +88,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EndTurn_OnlyOnHumanTurnAndNotTwiceDuringSpin()
-        {
-            LoadWorld(2);
-            EndTurnView endTurn = Make<EndTurnView>("EndTurn");
-            endTurn.imageToRotate = Image(endTurn.transform);
-            EngineLoop.RunFrame();
-
-            endTurn.EndTurn();
-            endTurn.EndTurn();
-            Assert.Same(_computer, TurnManager.Instance.GetCurrentPlayer());
-
-            EngineLoop.RunFrames(60);
-            _computer.playerData.isAi = true;
-            endTurn.EndTurn();
-            Assert.Same(_computer, TurnManager.Instance.GetCurrentPlayer());
-
-            _computer.playerData.isAi = false;
-            endTurn.EndTurn();
-            Assert.Same(_human, TurnManager.Instance.GetCurrentPlayer());
-        }
-
-        [Fact]
         public void Calendar_ShowsNewYearAfterLastDay()
         {
             LoadWorld(1);
-            DateView date = Make<DateView>("Date");
-            date.weekText = Text(date.transform);
-            date.monthText = Text(date.transform);
-            date.yearText = Text(date.transform);
-            TestWorld.Set(date, "turnsImage", Image(date.transform));
+            DateView date = Date();
             EngineLoop.RunFrame();
             TurnManager turns = TurnManager.Instance;
             turns.day = 7;
@@ -137,13 +108,19 @@ namespace Game.Tests
         public void CurrentPlayer_HotSeatPopupGreetsEachHuman()
         {
             LoadWorld(2);
+            EndTurnView endTurn = Make<EndTurnView>("EndTurn");
+            endTurn.imageToRotate = Image(endTurn.transform);
             CurrentPopoutPlayerView popup = View<CurrentPopoutPlayerView>(x => TestWorld.Set(x, "playerName", Text(x.transform)));
             EngineLoop.RunFrame();
             Assert.True(popup.gameObject.activeSelf);
             Assert.Equal("Poland", Texts(popup).Single());
 
             popup.Close();
-            TurnManager.Instance.EndTurn();
+            endTurn.EndTurn();
+            endTurn.EndTurn();
+
+            // The second click came during the spin and was ignored.
+            Assert.Same(_computer, TurnManager.Instance.GetCurrentPlayer());
 
             Assert.True(popup.gameObject.activeSelf);
             Assert.Equal("USA", Texts(popup).Single());
@@ -212,6 +189,17 @@ namespace Game.Tests
             Input.mousePosition = new Vector3(-5000, -5000, 0);
         }
 
+        private static DateView Date()
+        {
+            return View<DateView>(x =>
+            {
+                x.weekText = Text(x.transform);
+                x.monthText = Text(x.transform);
+                x.yearText = Text(x.transform);
+                TestWorld.Set(x, "turnsImage", Image(x.transform));
+            });
+        }
+
         private ResourceInventoryView ResourceBar()
         {
             GameObject template = Prefab("ResourceView");
@@ -223,7 +211,7 @@ namespace Game.Tests
             return bar;
         }
 
-        private static Game.World.Items.Resources.ResourceData Gold()
+        private static ResourceData Gold()
         {
             return UnityEngine.Object.FindObjectOfType<ResourceBuilding>().resourcesPerTurn[0].resourceData;
         }

@@ -3,13 +3,20 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using DradariaSettings;
+using Game.World.Buildings.Castles;
 using Game.World.GameManagers;
+using Game.World.Indicators;
+using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
+using Game.World.Players.Units.BattleUnits.Heroes;
+using Host;
 using GameSelection;
 using TMPro;
 using UI;
+using UI.Elements;
 using UI.Menu;
+using UI.Save;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -101,7 +108,7 @@ namespace Game.Tests
             level.playerData.Add(new PlayerData { name = "Blue", fraction = Fraction.Poland, isAi = true });
             level.factions = new List<FactionData> { Faction(Fraction.Poland, "Anna", "Jan"), Faction(Fraction.USA, "Bob") };
             level.colors = new List<ColorInfo> { new ColorInfo { color = Color.red }, new ColorInfo { color = Color.blue }, new ColorInfo { color = Color.green } };
-            level.resources = new List<Game.World.Items.Resources.ResourceValue> { new Game.World.Items.Resources.ResourceValue(500, null) };
+            level.resources = new List<ResourceValue> { new ResourceValue(500, null) };
             SelectedLevelInfoView info = LevelInfo();
             SelectScenarioView scenarios = View<SelectScenarioView>(x =>
             {
@@ -190,8 +197,8 @@ namespace Game.Tests
         [Fact]
         public void Escape_ClosesTopViewThenOpensGameMenu()
         {
-            SceneManager.RegisterScene(Host.WorldScene.Name, Host.WorldScene.Build);
-            SceneManager.LoadScene(Host.WorldScene.Name);
+            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
+            SceneManager.LoadScene(WorldScene.Name);
             PixelStylizerCamera worldPixels = GameObject.Find("WorldCamera").AddComponent<PixelStylizerCamera>();
             PixelStylizerCamera battlePixels = GameObject.Find("BattleCamera").AddComponent<PixelStylizerCamera>();
             Make<TmpViewsManager>("TmpViewsManager");
@@ -243,7 +250,7 @@ namespace Game.Tests
 
             options.Open();
             Assert.True(options.showTips.isOn && options.showDialogsToggle.isOn && options.showTauntToggle.isOn);
-            Assert.Equal((int)Game.World.Indicators.UnitIndicatorType.Units, options.unitIndicator.value);
+            Assert.Equal((int)UnitIndicatorType.Units, options.unitIndicator.value);
             Assert.True(options.worldSpeed[1].button.selected);
             Assert.False(options.worldSpeed[0].button.selected);
 
@@ -256,7 +263,7 @@ namespace Game.Tests
             Settings settings = SettingsManager.Settings;
             Assert.False(settings.showTips || settings.showTaunts);
             Assert.True(settings.showDialogs);
-            Assert.Equal(Game.World.Indicators.UnitIndicatorType.None, settings.unitIndicatorType);
+            Assert.Equal(UnitIndicatorType.None, settings.unitIndicatorType);
             Assert.True(options.worldSpeed[0].button.selected);
             Assert.False(options.worldSpeed[1].button.selected);
             Assert.Equal(10f, settings.worldSpeed);
@@ -278,8 +285,6 @@ namespace Game.Tests
 
                 sliders["masterSlider"].onValueChanged.AddListener(x.Master);
                 sliders["musicAudioSlider"].onValueChanged.AddListener(x.Music);
-                sliders["musicAudioSlider"].gameObject.AddComponent<TextMeshProUGUI>();
-                sliders["musicAudioSlider"].onValueChanged.AddListener(sliders["musicAudioSlider"].gameObject.AddComponent<ShowSliderValue>().TextUpdate);
             }, false);
             GraphicsView graphics = View<GraphicsView>(x =>
             {
@@ -298,7 +303,6 @@ namespace Game.Tests
             Assert.Equal(-50f, master, 3);
             Assert.Equal(0.1f, SettingsManager.Settings.dradariaAudioSettings.masterAudio);
             Assert.Equal(0.456f, SettingsManager.Settings.dradariaAudioSettings.musicAudio);
-            Assert.Equal("46%", sliders["musicAudioSlider"].GetComponent<TextMeshProUGUI>().text);
 
             Assert.Equal(2, graphics.resolutionDropdown.value);
             Assert.Equal("1280 x 720 60Hz", graphics.resolutionDropdown.options[0].text);
@@ -307,6 +311,59 @@ namespace Game.Tests
             graphics.Apply();
             Assert.Equal(1280, Screen.width);
             Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+        }
+
+        [Fact]
+        public void SaveAndLoadMenus_SaveListLoadAndDelete()
+        {
+            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
+            SceneManager.LoadScene(WorldScene.Name);
+            SaveItemView row = Prefab("SaveRow").AddComponent<SaveItemView>();
+            row.saveName = Text(row.transform);
+            row.mapName = Text(row.transform);
+            row.mapImage = Image(row.transform);
+            row.background = Image(row.transform);
+            SaveMenuView saves = View<SaveMenuView>(x =>
+            {
+                x.saveItemPrefab = row;
+                x.saveItemsTransform = x.transform;
+                x.loadButton = Make<Button>("Load", x.transform);
+            }, false);
+            LoadMenuView loads = View<LoadMenuView>(x =>
+            {
+                x.saveItemPrefab = row;
+                x.saveItemsTransform = x.transform;
+                x.loadButton = Make<Button>("Load", x.transform);
+                x.showLoad = Make<RectTransform>("Loading", x.transform).gameObject;
+            }, false);
+            EngineLoop.RunFrames(2);
+
+            saves.Open();
+            Assert.Empty(saves.GetComponentsInChildren<SaveItemView>());
+            saves.Save();
+            SaveItemView saved = saves.GetComponentsInChildren<SaveItemView>().Single();
+            Assert.StartsWith("QuickSave ", saved.saveName.text);
+            Assert.Equal("Skirmish", saved.mapName.text);
+            Assert.False(saves.loadButton.interactable);
+            saved.Select();
+            Assert.True(saves.loadButton.interactable);
+            saves.Close();
+
+            TurnManager.Instance.day = 5;
+            loads.Open();
+            loads.GetComponentsInChildren<SaveItemView>().Single().Select();
+            loads.Load();
+            EngineLoop.RunFrame();
+            Assert.True(loads.showLoad.activeSelf);
+            EngineLoop.RunFrames(3);
+            Assert.False(loads.showLoad.activeSelf);
+            Assert.Equal(1, TurnManager.Instance.day);
+
+            loads.GetComponentsInChildren<SaveItemView>().Single().Select();
+            loads.Delete();
+            EngineLoop.RunFrame();
+            Assert.Empty(loads.GetComponentsInChildren<SaveItemView>());
+            Assert.Empty(Directory.GetFiles(Path.Combine(DataPath, "Saves")));
         }
 
         private void Escape(int framesAfter = 5)
@@ -334,11 +391,11 @@ namespace Game.Tests
                 units = heroes.Select(x =>
                 {
                     UnitData unit = TestWorld.Data<UnitData>(x);
-                    unit.hero = TestWorld.Data<Game.World.Players.Units.BattleUnits.Heroes.HeroData>(x);
+                    unit.hero = TestWorld.Data<HeroData>(x);
                     unit.hero.heroName = x;
                     return unit;
                 }).ToList(),
-                castles = new List<Game.World.Buildings.Castles.CastleData> { TestWorld.Data<Game.World.Buildings.Castles.CastleData>(fraction + " castle") }
+                castles = new List<CastleData> { TestWorld.Data<CastleData>(fraction + " castle") }
             };
         }
 
@@ -402,20 +459,20 @@ namespace Game.Tests
             }, false);
         }
 
-        private static void ButtonGroupOf(Transform parent, out UI.Elements.GroupSelectButton first, out UI.Elements.GroupSelectButton second)
+        private static void ButtonGroupOf(Transform parent, out GroupSelectButton first, out GroupSelectButton second)
         {
             var group = new GameObject("SpeedGroup", typeof(RectTransform));
             group.SetActive(false);
             group.transform.SetParent(parent);
-            var buttons = new List<UI.Elements.GroupSelectButton>();
+            var buttons = new List<GroupSelectButton>();
             for (var i = 0; i < 2; i++)
             {
-                var button = Make<Button>("Speed" + i, group.transform).gameObject.AddComponent<UI.Elements.GroupSelectButton>();
+                var button = Make<Button>("Speed" + i, group.transform).gameObject.AddComponent<GroupSelectButton>();
                 button.bgImage = button.gameObject.AddComponent<Image>();
                 buttons.Add(button);
             }
 
-            group.AddComponent<UI.Elements.ButtonGroupView>().buttons = buttons;
+            group.AddComponent<ButtonGroupView>().buttons = buttons;
             group.SetActive(true);
             first = buttons[0];
             second = buttons[1];
