@@ -11,7 +11,14 @@ using TMPro;
 using UI.Battle;
 using UI.Battle.BattleFeedbackViews;
 using UI.Battle.Queue;
+using Game.World.Buildings.ResourceBuildings;
+using TauntMessages;
+using UI.TauntMessages;
+using UI.WinLoseViews;
+using UI.World.QuickBattle;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -150,6 +157,148 @@ namespace Game.Tests
             Assert.True(loser == null || !loser.isAlive);
             Assert.Equal(200, winner.hero.GetExperience());
             Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void GuardedBuilding_QuickBattlePreviewsTheResultAndAcceptAppliesIt()
+        {
+            var mine = UnityEngine.Object.FindObjectOfType<ResourceBuilding>();
+            mine.showStartBattleNotification = true;
+            mine.startBattleMessage = "Guards block the way";
+            var guard = mine.DefendingUnit;
+            var prompt = BuildingStartBattleView.Instance;
+            var quick = QuickBattleView.Instance;
+
+            mine.Open(_attacker);
+            Assert.True(prompt.gameObject.activeSelf);
+            Assert.Equal("Guards block the way", Text(prompt, "text"));
+
+            prompt.QuickBattle();
+            Assert.True(quick.gameObject.activeSelf);
+            for (var i = 0; i < 500 && BattleViewSetup.Get<Transform>(quick, "simulatingTransform").gameObject.activeSelf; i++)
+            {
+                EngineLoop.RunFrame();
+            }
+
+            var defenderView = BattleViewSetup.Get<BattleFeedbackUnitView>(quick, "defenderUnitView");
+            Assert.False(BattleViewSetup.Get<Transform>(quick, "simulatingTransform").gameObject.activeSelf);
+            Assert.True(BattleViewSetup.Get<Transform>(BattleViewSetup.Get<BattleFeedbackUnitView>(quick, "attackerUnitView"), "winFeedbackTransform").gameObject.activeSelf);
+            Assert.Equal("-3", BattleViewSetup.Get<System.Collections.Generic.List<BattleFeedbackUnitLostCreatureView>>(defenderView, "battleFeedbackUnitLostCreatureViews")[0].lostText.text);
+            Assert.NotEmpty(BattleViewSetup.Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
+            Assert.True(guard.isAlive);
+
+            quick.Accept();
+            EngineLoop.RunFrame();
+
+            Assert.False(quick.gameObject.activeSelf);
+            Assert.False(prompt.gameObject.activeSelf);
+            Assert.False(guard != null && guard.isAlive);
+            Assert.Empty(BattleViewSetup.Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void GuardedBuilding_FightStartsTheBattleAndCancelClosesThePrompt()
+        {
+            var mine = UnityEngine.Object.FindObjectOfType<ResourceBuilding>();
+            mine.showStartBattleNotification = true;
+            var prompt = BuildingStartBattleView.Instance;
+
+            mine.Open(_attacker);
+            prompt.Cancel();
+            Assert.False(prompt.gameObject.activeSelf);
+            Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+
+            mine.Open(_attacker);
+            prompt.StartBattle();
+            Assert.False(prompt.gameObject.activeSelf);
+            Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);
+            Assert.Same(mine.DefendingUnit, Battle.defender);
+        }
+
+        [Fact]
+        public void Taunt_SidesTakeTurnsWithLinesForTheOtherFactionThenBattleStarts()
+        {
+            // The defender opens (the speaker flips before the first line), the attacker answers.
+            _attacker.unitData.fraction = Fraction.Poland;
+            _defender.unitData.fraction = Fraction.USA;
+            var attack = Line(1, "Turn back!", Fraction.Poland, x => x.tauntMessageEvents.Add(TauntMessageEvent.Attack));
+            var wrongSide = Line(2, "Not for you", Fraction.USA, x => x.tauntMessageEvents.Add(TauntMessageEvent.Attack));
+            var reply = Line(3, "Never!", Fraction.USA, x => x.responseToIds.Add(1));
+            _defender.unitData.tauntMessageCollection = Collection(attack, wrongSide);
+            _attacker.unitData.tauntMessageCollection = Collection(reply);
+            var view = TauntMessageStartBattleView.Instance;
+
+            view.Show(_attacker, _defender);
+            Assert.True(view.gameObject.activeSelf);
+            Assert.Equal(_defender.unitData.unitName, Text(view, "unitName"));
+            EngineLoop.RunFrames(5);
+            Assert.Equal("Turn ", Text(view, "dialog"));
+            EngineLoop.RunFrames(20);
+            Assert.Equal("Turn back!", Text(view, "dialog"));
+
+            view.Next();
+            Assert.Equal(_attacker.unitData.unitName, Text(view, "unitName"));
+            EngineLoop.RunFrames(60);
+            Assert.Equal("Never!", Text(view, "dialog"));
+            view.Next();
+            Assert.False(view.nextBtn.interactable);
+
+            view.StartBattle();
+            Assert.False(view.gameObject.activeSelf);
+            Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);
+            Assert.Same(_defender, Battle.defender);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        private static TauntMessage Line(int id, string text, Fraction to, Action<TauntMessage> fill)
+        {
+            var line = TestWorld.Data<TauntMessage>(text);
+            line.id = id;
+            line.message = text;
+            line.toFractions.Add(to);
+            fill(line);
+            return line;
+        }
+
+        private static TauntMessageCollection Collection(params TauntMessage[] lines)
+        {
+            var collection = TestWorld.Data<TauntMessageCollection>("Taunts");
+            collection.tauntMessages.AddRange(lines);
+            return collection;
+        }
+
+        [Fact]
+        public void EndOfGame_WinViewShowsTheWinnerAndLostViewTheLastPersonsDefeat()
+        {
+            var menu = 0;
+            SceneManager.RegisterScene("Menu", () => menu++);
+            var (person, computer) = (GameManager.Instance.players[0], GameManager.Instance.players[1]);
+            computer.playerData.isAi = true;
+            BattleViewSetup.Set(WinView.Instance, "sceneToLoadOnClose", "Menu");
+            BattleViewSetup.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
+
+            GameManager.Instance.Win(person);
+            Assert.True(WinView.Instance.gameObject.activeSelf);
+            Assert.Equal(person.playerData.name, Text(WinView.Instance, "playerName"));
+            Assert.Equal(person.playerData.tintColor, BattleViewSetup.Get<Image>(WinView.Instance, "playerImage").color);
+            WinView.Instance.Close();
+            Assert.Equal(1, menu);
+
+            SceneManager.RegisterScene(BattleViewSetup.Scene, () => { });
+            BattleViewSetup.LoadBattleWorld();
+            (person, computer) = (GameManager.Instance.players[0], GameManager.Instance.players[1]);
+            GameManager.Instance.players.ForEach(x => x.playerData.isAi = x != person);
+            BattleViewSetup.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
+            EngineLoop.RunFrame();
+
+            GameManager.Instance.PlayerLost(person);
+            Assert.True(LostView.Instance.gameObject.activeSelf);
+            Assert.True(LostView.Instance.gameLost.activeSelf);
+            Assert.False(LostView.Instance.playerLost.activeSelf);
+            Assert.Equal(person.playerData.name, Text(LostView.Instance, "playerName"));
+            LostView.Instance.Close();
+            Assert.Equal(2, menu);
         }
     }
 }
