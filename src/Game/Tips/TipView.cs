@@ -34,9 +34,9 @@ namespace Game.Tips
 
         public override void Close()
         {
-            // The callback runs before the base close.
-            _onCloseAction?.Invoke();
+            // The view closes before the callback, so a tip the callback opens stays shown.
             base.Close();
+            _onCloseAction?.Invoke();
         }
     }
 }

@@ -46,7 +46,7 @@ namespace UI.Elements
             audioSource.clip = data.audioClip;
             audioSource.Play();
             // With delay 0.02, a 100-character text takes about two seconds to reveal.
-            for (var i = 0; i < targetString.Length; i++)
+            for (var i = 0; i <= targetString.Length; i++)
             {
                 textDisplay.text = targetString.Substring(0, i);
                 yield return Timing.WaitForSeconds(delay);

@@ -1,0 +1,205 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.Tips;
+using Game.World.Items.Resources;
+using TMPro;
+using UI;
+using UI.Elements;
+using UI.ToolTips;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Help and presentation: tooltips over UI items and map objects, start and event tips, the
+    /// intro video and the narrated text panel.
+    /// </summary>
+    public class PresentationTests : EngineTest
+    {
+        private static T Tip<T>(Transform canvas, int layer = 0) where T : ToolTip
+        {
+            var tip = BattleViewSetup.Child<T>(canvas, typeof(T).Name);
+            tip.gameObject.AddComponent<RectTransform>();
+            tip.canvasRectTransform = (RectTransform)canvas;
+            tip.layerIndex = layer;
+            BattleViewSetup.Set(tip, "contentText", BattleViewSetup.Child<TextMeshProUGUI>(tip.transform, "Content"));
+            return tip;
+        }
+
+        /// <summary>The tooltip canvas the scene holds, found by name, with one tooltip per kind.</summary>
+        private static ToolTipManager ToolTipCanvas(params ToolTip[] extra)
+        {
+            var go = new GameObject("ToolTipCanvas");
+            go.SetActive(false);
+            var canvas = go.AddComponent<RectTransform>();
+            canvas.sizeDelta = new Vector2(1920, 1080);
+            var manager = go.AddComponent<ToolTipManager>();
+            manager.toolTips = new List<ToolTip> { Tip<ToolTip>(canvas) };
+            var resource = Tip<ResourceOnMapToolTip>(canvas, 1);
+            BattleViewSetup.Set(resource, "title", BattleViewSetup.Child<TextMeshProUGUI>(resource.transform, "Title"));
+            BattleViewSetup.Set(resource, "image", BattleViewSetup.Child<Image>(resource.transform, "Image"));
+            manager.toolTips.Add(resource);
+            go.SetActive(true);
+            return manager;
+        }
+
+        private static string Content(ToolTip tip) => BattleViewSetup.Get<TextMeshProUGUI>(tip, "contentText").text;
+
+        [Fact]
+        public void UiTooltip_ShowsAfterHoverDelay_HidesOnExit_QuickExitShowsNothing()
+        {
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            var manager = ToolTipCanvas();
+            var tip = manager.toolTips[0];
+            var item = new GameObject("Gold").AddComponent<UiToolTipItem>();
+            item.gameObject.AddComponent<RectTransform>();
+            item.description = "Gold pays for everything";
+            var pointer = new PointerEventData(EventSystem.current);
+
+            item.OnPointerEnter(pointer);
+            EngineLoop.RunFrame();
+            Assert.False(tip.gameObject.activeSelf);
+            EngineLoop.RunFrames(3);
+            Assert.True(tip.gameObject.activeSelf);
+            Assert.Equal("Gold pays for everything", Content(tip));
+
+            item.OnPointerExit(pointer);
+            Assert.False(tip.gameObject.activeSelf);
+
+            item.OnPointerEnter(pointer);
+            item.OnPointerExit(pointer);
+            EngineLoop.RunFrames(5);
+            Assert.False(tip.gameObject.activeSelf);
+
+            // A right-click item ignores hovering and shows while the button is held.
+            item.uiToolTipItemDisplayOn = UiToolTipItemDisplayOn.RightClick;
+            item.OnPointerEnter(pointer);
+            EngineLoop.RunFrames(5);
+            Assert.False(tip.gameObject.activeSelf);
+            pointer.button = PointerEventData.InputButton.Right;
+            item.OnPointerDown(pointer);
+            EngineLoop.RunFrames(5);
+            Assert.True(tip.gameObject.activeSelf);
+            item.OnPointerUp(pointer);
+            Assert.False(tip.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Tooltips_SameLayerReplacesTheTop_OtherLayerStacks_HideAllClearsTheStack()
+        {
+            var manager = ToolTipCanvas();
+            var (text, resource) = (manager.toolTips[0], manager.toolTips[1]);
+            var gold = TestWorld.Data<ResourceData>("Gold");
+            gold.resourceName = "Gold";
+            gold.description = "Shiny";
+
+            manager.Show(Vector3.zero, "first");
+            manager.ShowResourceOnMap(Vector3.zero, null);
+            Assert.False(resource.gameObject.activeSelf);
+            new GameObject("Camera").AddComponent<Camera>();
+            var pile = new GameObject("Pile").AddComponent<Resource>();
+            pile.resourceValue = new ResourceValue(5, gold);
+            manager.ShowResourceOnMap(Vector3.zero, pile);
+            Assert.True(text.gameObject.activeSelf);
+            Assert.True(resource.gameObject.activeSelf);
+            Assert.Equal("Gold", BattleViewSetup.Get<TextMeshProUGUI>(resource, "title").text);
+            Assert.Equal("Shiny", Content(resource));
+
+            manager.Hide();
+            Assert.False(resource.gameObject.activeSelf);
+            Assert.True(text.gameObject.activeSelf);
+            manager.Show(Vector3.zero, "second");
+            manager.ShowResourceOnMap(Vector3.zero, pile);
+            manager.Hide(true);
+            Assert.False(resource.gameObject.activeSelf);
+            Assert.False(text.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void Tips_StartTipsFollowOneAnother_EventTipShowsOnceWhenMarked()
+        {
+            new TestWorld();
+            var view = new GameObject("TipView").AddComponent<TipView>();
+            view.title = BattleViewSetup.Child<TextMeshProUGUI>(view.transform, "Title");
+            view.message = BattleViewSetup.Child<TextMeshProUGUI>(view.transform, "Message");
+            view.gameObject.SetActive(false);
+            var tips = new GameObject("Tips").AddComponent<TipsManager>();
+            tips.startTipData = new List<TipData> { new TipData { id = 1, title = "Welcome" }, new TipData { id = 2, title = "Move" } };
+            tips.tipData = new List<TipData> { new TipData { id = 3, title = "Castle lost", eventName = "AllCastlesLost", showOnce = true } };
+
+            EngineLoop.RunFrame();
+            Assert.True(view.gameObject.activeSelf);
+            Assert.Equal("Welcome", view.title.text);
+            view.Close();
+            Assert.Equal("Move", view.title.text);
+            Assert.True(view.gameObject.activeSelf);
+            view.Close();
+            Assert.False(view.gameObject.activeSelf);
+
+            tips.RiseEvent("allcastleslost");
+            Assert.Equal("Castle lost", view.title.text);
+            view.Close();
+            tips.RiseEvent("AllCastlesLost");
+            Assert.False(view.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void IntroVideo_SpaceSkipsTheVideoAndLoadsTheNextScene()
+        {
+            var loaded = 0;
+            SceneManager.RegisterScene("Menu", () => loaded++);
+            var scene = new GameObject("Video").AddComponent<VideoScene>();
+            scene.videoPlayer = scene.gameObject.AddComponent<VideoPlayer>();
+            scene.target = new GameObject("Menu canvas");
+            scene.sceneToLoad = "Menu";
+            scene.videoPlayer.Play();
+
+            EngineLoop.RunFrames(30);
+            Assert.False(scene.target.activeSelf);
+            Assert.Equal(0, loaded);
+            Input.SetKey(KeyCode.Space, true);
+            EngineLoop.RunFrame();
+            Input.SetKey(KeyCode.Space, false);
+            EngineLoop.RunFrame();
+
+            Assert.False(scene.videoPlayer.isPlaying);
+            Assert.Equal(1, loaded);
+        }
+
+        [Fact]
+        public void AnimatedText_TypesEachTextWithItsVoiceAndNextMovesOn()
+        {
+            var go = new GameObject("Narration");
+            go.SetActive(false);
+            var view = go.AddComponent<AnimatedTextView>();
+            view.startDelay = 0.1f;
+            view.texts = new List<AnimatedTextData> { new AnimatedTextData { text = "Hello there" }, new AnimatedTextData { text = "Bye" } };
+            view.textDisplay = BattleViewSetup.Child<TextMeshProUGUI>(go.transform, "Text");
+            view.nextButton = BattleViewSetup.Child<Button>(go.transform, "Next");
+            view.display = new GameObject("Display");
+            view.display.SetActive(false);
+            view.audioSource = go.AddComponent<AudioSource>();
+            go.SetActive(true);
+
+            EngineLoop.RunFrames(8);
+            Assert.True(view.display.activeSelf);
+            Assert.True(view.audioSource.isPlaying);
+            Assert.Equal("He", view.textDisplay.text);
+            Assert.NotEqual("Hello there", view.textDisplay.text);
+
+            view.Next();
+            EngineLoop.RunFrames(10);
+            Assert.Equal("Bye", view.textDisplay.text);
+            Assert.False(view.audioSource.isPlaying);
+            view.Next();
+            Assert.Equal("Bye", view.textDisplay.text);
+            view.Close();
+            Assert.False(go.activeSelf);
+        }
+    }
+}
