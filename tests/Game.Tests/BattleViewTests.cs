@@ -66,7 +66,13 @@ namespace Game.Tests
 
         private bool? Won { get; set; }
 
-        private static string Text(Component view, string field) => BattleViewSetup.Get<TextMeshProUGUI>(view, field).text;
+        private static T Get<T>(object view, string field) => BattleViewSetup.Get<T>(view, field);
+
+        private static string Text(Component view, string field) => Get<TextMeshProUGUI>(view, field).text;
+
+        private static bool Shown(object view, string field) => Get<Transform>(view, field).gameObject.activeSelf;
+
+        private static string Lost(BattleFeedbackUnitView view) => Get<System.Collections.Generic.List<BattleFeedbackUnitLostCreatureView>>(view, "battleFeedbackUnitLostCreatureViews")[0].lostText.text;
 
         [Fact]
         public void BattleQueue_ShowsCurrentUnitThisRoundRoundMarkerAndNextRounds()
@@ -110,7 +116,7 @@ namespace Game.Tests
 
             Battle.BattleLog.LogDamage(Battle.current, enemy, 7.5f);
             Battle.BattleLog.LogDeaths(Battle.current, enemy, 2);
-            var lines = BattleViewSetup.Get<Transform>(log, "logsTransform").GetComponentsInChildren<TextMeshProUGUI>();
+            var lines = Get<Transform>(log, "logsTransform").GetComponentsInChildren<TextMeshProUGUI>();
 
             Assert.Equal(2, lines.Length);
             Assert.Contains("dealt 7.5 damage", lines[0].text);
@@ -123,7 +129,7 @@ namespace Game.Tests
 
             Battle.BattleLog.Clear();
             EngineLoop.RunFrame();
-            Assert.Empty(BattleViewSetup.Get<Transform>(log, "logsTransform").GetComponentsInChildren<TextMeshProUGUI>());
+            Assert.Empty(Get<Transform>(log, "logsTransform").GetComponentsInChildren<TextMeshProUGUI>());
         }
 
         [Fact]
@@ -133,8 +139,8 @@ namespace Game.Tests
             var view = BattleFeedbackView.Instance;
             var attackerSurrenders = Battle.current.Player == _attacker.Player;
             var (winner, loser) = attackerSurrenders ? (_defender, _attacker) : (_attacker, _defender);
-            var winnerView = BattleViewSetup.Get<BattleFeedbackUnitView>(view, attackerSurrenders ? "defenderUnitView" : "attackerUnitView");
-            var loserView = BattleViewSetup.Get<BattleFeedbackUnitView>(view, attackerSurrenders ? "attackerUnitView" : "defenderUnitView");
+            var winnerView = Get<BattleFeedbackUnitView>(view, attackerSurrenders ? "defenderUnitView" : "attackerUnitView");
+            var loserView = Get<BattleFeedbackUnitView>(view, attackerSurrenders ? "attackerUnitView" : "defenderUnitView");
 
             Battle.Surrender();
             Assert.False(view.gameObject.activeSelf);
@@ -142,11 +148,11 @@ namespace Game.Tests
 
             Assert.True(view.gameObject.activeSelf);
             Assert.Equal(winner.Player.playerData.name, Text(winnerView, "playerName"));
-            Assert.True(BattleViewSetup.Get<Transform>(winnerView, "winFeedbackTransform").gameObject.activeSelf);
-            Assert.False(BattleViewSetup.Get<Transform>(loserView, "winFeedbackTransform").gameObject.activeSelf);
+            Assert.True(Shown(winnerView, "winFeedbackTransform"));
+            Assert.False(Shown(loserView, "winFeedbackTransform"));
             Assert.Equal("200", Text(winnerView, "xpGained"));
-            Assert.Equal("0", BattleViewSetup.Get<System.Collections.Generic.List<BattleFeedbackUnitLostCreatureView>>(winnerView, "battleFeedbackUnitLostCreatureViews")[0].lostText.text);
-            Assert.Equal("-20", BattleViewSetup.Get<System.Collections.Generic.List<BattleFeedbackUnitLostCreatureView>>(loserView, "battleFeedbackUnitLostCreatureViews")[0].lostText.text);
+            Assert.Equal("0", Lost(winnerView));
+            Assert.Equal("-20", Lost(loserView));
 
             view.Close();
             EngineLoop.RunFrame();
@@ -175,16 +181,16 @@ namespace Game.Tests
 
             prompt.QuickBattle();
             Assert.True(quick.gameObject.activeSelf);
-            for (var i = 0; i < 500 && BattleViewSetup.Get<Transform>(quick, "simulatingTransform").gameObject.activeSelf; i++)
+            for (var i = 0; i < 500 && Shown(quick, "simulatingTransform"); i++)
             {
                 EngineLoop.RunFrame();
             }
 
-            var defenderView = BattleViewSetup.Get<BattleFeedbackUnitView>(quick, "defenderUnitView");
-            Assert.False(BattleViewSetup.Get<Transform>(quick, "simulatingTransform").gameObject.activeSelf);
-            Assert.True(BattleViewSetup.Get<Transform>(BattleViewSetup.Get<BattleFeedbackUnitView>(quick, "attackerUnitView"), "winFeedbackTransform").gameObject.activeSelf);
-            Assert.Equal("-3", BattleViewSetup.Get<System.Collections.Generic.List<BattleFeedbackUnitLostCreatureView>>(defenderView, "battleFeedbackUnitLostCreatureViews")[0].lostText.text);
-            Assert.NotEmpty(BattleViewSetup.Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
+            var defenderView = Get<BattleFeedbackUnitView>(quick, "defenderUnitView");
+            Assert.False(Shown(quick, "simulatingTransform"));
+            Assert.True(Shown(Get<BattleFeedbackUnitView>(quick, "attackerUnitView"), "winFeedbackTransform"));
+            Assert.Equal("-3", Lost(defenderView));
+            Assert.NotEmpty(Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
             Assert.True(guard.isAlive);
 
             quick.Accept();
@@ -193,7 +199,7 @@ namespace Game.Tests
             Assert.False(quick.gameObject.activeSelf);
             Assert.False(prompt.gameObject.activeSelf);
             Assert.False(guard != null && guard.isAlive);
-            Assert.Empty(BattleViewSetup.Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
+            Assert.Empty(Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
             Assert.Equal("", _errors.ToString());
         }
 
@@ -281,13 +287,12 @@ namespace Game.Tests
             GameManager.Instance.Win(person);
             Assert.True(WinView.Instance.gameObject.activeSelf);
             Assert.Equal(person.playerData.name, Text(WinView.Instance, "playerName"));
-            Assert.Equal(person.playerData.tintColor, BattleViewSetup.Get<Image>(WinView.Instance, "playerImage").color);
+            Assert.Equal(person.playerData.tintColor, Get<Image>(WinView.Instance, "playerImage").color);
             WinView.Instance.Close();
             Assert.Equal(1, menu);
 
-            SceneManager.RegisterScene(BattleViewSetup.Scene, () => { });
             BattleViewSetup.LoadBattleWorld();
-            (person, computer) = (GameManager.Instance.players[0], GameManager.Instance.players[1]);
+            person = GameManager.Instance.players[0];
             GameManager.Instance.players.ForEach(x => x.playerData.isAi = x != person);
             BattleViewSetup.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
             EngineLoop.RunFrame();

@@ -190,7 +190,6 @@ namespace Game.Tests
             Assert.True(view.display.activeSelf);
             Assert.True(view.audioSource.isPlaying);
             Assert.Equal("He", view.textDisplay.text);
-            Assert.NotEqual("Hello there", view.textDisplay.text);
 
             view.Next();
             EngineLoop.RunFrames(10);
@@ -200,6 +199,26 @@ namespace Game.Tests
             Assert.Equal("Bye", view.textDisplay.text);
             view.Close();
             Assert.False(go.activeSelf);
+        }
+
+        [Fact]
+        public void MapTooltip_RightClickOnAGoldPileShowsItsResourceUntilReleased()
+        {
+            BattleViewSetup.LoadBattleWorld();
+            var tip = ToolTipCanvas().toolTips[1];
+            EngineLoop.RunFrame();
+            var pile = Object.FindObjectsOfType<Resource>().First();
+
+            Input.mousePosition = Camera.main.WorldToScreenPoint(pile.transform.position);
+            EngineLoop.RunFrame();
+            Input.SetMouseButton(1, true);
+            EngineLoop.RunFrame();
+            Assert.True(tip.gameObject.activeSelf);
+            Assert.Equal("Gold", BattleViewSetup.Get<TextMeshProUGUI>(tip, "title").text);
+
+            Input.SetMouseButton(1, false);
+            EngineLoop.RunFrame();
+            Assert.False(tip.gameObject.activeSelf);
         }
     }
 }
