@@ -2,7 +2,7 @@ namespace Game
 {
     /// <summary>
     /// Which manager runs the scene; GameManager enables the manager mapped to the current state.
-    /// Play is checked by PlayerUnitHandler but set by no caller.
+    /// Play is the world map being played: PlayerUnitHandler checks it while World is set.
     /// </summary>
     public enum GameState
     {
@@ -11,6 +11,6 @@ namespace Game
         Castle,
         GameWon,
         GameLost,
-        Play,
+        Play = World,
     }
 }

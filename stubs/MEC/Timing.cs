@@ -10,7 +10,7 @@ namespace MEC
     /// A coroutine yields the <see cref="Time.time"/> at which it wants to go on: a past time,
     /// <see cref="WaitForOneFrame"/> or 0 mean the next frame. <c>WaitUntilDone</c> yields NaN and
     /// leaves the awaited coroutine for the scheduler, which resumes the caller as soon as that
-    /// coroutine ends. A new coroutine runs at once up to its first yield.
+    /// coroutine ends (next frame when it has already ended). A new coroutine runs at once up to its first yield.
     /// </summary>
     public static class Timing
     {
@@ -54,11 +54,14 @@ namespace MEC
             return Time.time + waitTime;
         }
 
-        /// <summary>Makes the yielding coroutine wait until the given one has ended.</summary>
+        /// <summary>
+        /// Makes the yielding coroutine wait until the given one has ended; one that has already
+        /// ended costs a frame, so a coroutine never ends inside the RunCoroutine that started it
+        /// (callers store the handle and clear it when the coroutine ends).
+        /// </summary>
         public static float WaitUntilDone(CoroutineHandle handle)
         {
-            _running.TryGetValue(handle.Id, out _pendingWait);
-            return float.NaN;
+            return _running.TryGetValue(handle.Id, out _pendingWait) ? float.NaN : WaitForOneFrame;
         }
 
         /// <summary>Starts the coroutine and makes the yielding coroutine wait until it has ended.</summary>
