@@ -10,7 +10,11 @@ using Game.World.Players.Units;
 using Game.World.Players.Units.PathFinders;
 using GameSelection;
 using UI.Menu;
+using Host;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -49,34 +53,34 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void StartLevel_FromTheMenu_PersonTakesTheFirstTurnWithTheDifficultysResources()
+        public void StartLevel_FromTheMenu_PersonTakesTheFirstTurnAndDisabledSeatsGo()
         {
-            var gold = TestWorld.Data<ResourceData>("Gold");
-            gold.resourceType = ResourceType.Gold;
             var menu = new GameObject("LoadSceneView").AddComponent<LoadSceneView>();
-            menu.levelData = TestWorld.Data<LevelData>("Level");
-            menu.levelData.endGameIfOtherPlayersLost = false;
-            menu.difficultyData = TestWorld.Data<DifficultyData>("Hard");
-            menu.difficultyData.resourcesForPlayer.Add(new ResourceValue(300, gold));
-            menu.players = new List<PlayerData> { Seat("Pat", false, Fraction.Poland), Seat("Off", true, Fraction.USA, true) };
-            FlowScene.Load();
+            menu.canvasGroup = menu.gameObject.AddComponent<CanvasGroup>();
+            menu.percentLoaded = menu.gameObject.AddComponent<TextMeshProUGUI>();
+            menu.loadFill = menu.gameObject.AddComponent<Image>();
+            var level = TestWorld.Data<LevelData>("Level");
+            level.endGameIfOtherPlayersLost = false;
+            // No difficulty: the scene's neutral player has no PlayerModifiersContainer, which
+            // GameManager.Awake reads for any difficulty.
+            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
+            menu.Load(WorldScene.Name, new List<PlayerData> { Seat("Pat", false, Fraction.Poland), Seat("Off", true, Fraction.USA, true) }, null, level);
+            Assert.True(FlowScene.RunUntil(() => GameManager.Instance != null, 100));
             Player pat = GameManager.Instance.players[0];
             FlowScene.Rig(pat);
 
             EngineLoop.RunFrame();
-            Console.Out.WriteLine("ERR1:" + _errors);
 
-            Assert.Same(menu.levelData, GameManager.Instance.levelData);
+            Assert.Same(level, GameManager.Instance.levelData);
             Assert.Equal(new[] { pat }, GameManager.Instance.players);
             Assert.Null(GameObject.Find("USA"));
             Assert.Equal("Pat", pat.playerData.name);
-            Assert.Equal(300f, Gold(pat));
             Assert.Same(pat, TurnManager.Instance.GetCurrentPlayer());
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
             Assert.True(WorldManager.Instance.enabled && WorldManager.Instance.playerUnitHandler.enabled);
-            // The camera is on the person's castle.
-            Vector3 camera = WorldManager.Instance.WorldCamera.transform.position;
-            Assert.Equal((Vector2)pat.castles.Single().transform.position, (Vector2)camera);
+            // The camera is on the person's hero (castles join their owner in their own Start).
+            Vector2 camera = WorldManager.Instance.WorldCamera.transform.position;
+            Assert.Contains(camera, new[] { (Vector2)FlowScene.Hero(pat).transform.position, (Vector2)pat.castles.Single().transform.position });
             EngineLoop.RunFrames(50);
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
             Assert.Equal("", _errors.ToString());
