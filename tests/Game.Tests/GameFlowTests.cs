@@ -6,16 +6,19 @@ using Game.World.Buildings.Castles;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;
+using Game.World.Players.LoseConditions;
 using Game.World.Players.Units;
 using Game.World.Players.Units.PathFinders;
 using GameSelection;
 using UI.Menu;
+using UI.WinLoseViews;
 using Host;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -108,6 +111,109 @@ namespace Game.Tests
             Assert.Equal((Vector2)target, (Vector2)hero.transform.position);
             Assert.True(agent.GetMovementPointsLeft() < agent.GetMovementPoints());
             Assert.Equal("", _errors.ToString());
+        }
+        [Fact]
+        public void EndTurn_EveryPlayerInTurnThenTheCalendarRollsDaysWeeksAndMonths()
+        {
+            FlowScene.Load();
+            EngineLoop.RunFrame();
+            TurnManager turns = TurnManager.Instance;
+            Player first = turns.GetCurrentPlayer();
+            TurnBasedNavAgent agent = FlowScene.Hero(first).turnBasedNavAgent;
+            agent.WasteMovementPoints();
+            var order = new List<Player>();
+            int days = 0, weeks = 0, months = 0;
+            turns.OnPlayerChanged += order.Add;
+            turns.OnDayEnd += () => days++;
+            turns.OnWeekEnd += () => weeks++;
+            turns.OnMonthEnd += () => months++;
+
+            turns.EndTurn();
+            Assert.Equal(1, turns.day);
+            turns.EndTurn();
+            Assert.Equal((2, 2, 1), (turns.turn, turns.day, days));
+            Assert.Equal(agent.GetMovementPoints(), agent.GetMovementPointsLeft());
+            for (var i = 2; i < 2 * 28; i++)
+            {
+                turns.EndTurn();
+            }
+
+            List<Player> seats = GameManager.Instance.players;
+            Assert.Equal(new[] { seats[1], seats[0], seats[1], seats[0] }, order.Take(4));
+            Assert.Equal((29, 28, 4, 1), (turns.turn, days, weeks, months));
+            Assert.Equal((1, 1, 2, 1), (turns.day, turns.week, turns.month, turns.year));
+            Assert.Same(first, turns.GetCurrentPlayer());
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void WinGame_LastRivalLosesItsCastleForTwoDaysAndThePersonWins()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Player rival = FlowScene.Player("USA");
+            EngineLoop.RunFrame();
+            var countdown = rival.gameObject.AddComponent<CastleLostLoseCondition>();
+            TestWorld.Set(countdown, "turnsToDefeat", 2);
+            rival.castles.Single().SetOwner(GameManager.Instance.neutralPlayer);
+            Assert.Empty(rival.castles);
+
+            TurnManager.Instance.EndTurn();
+            TurnManager.Instance.EndTurn();
+            Assert.Contains(rival, GameManager.Instance.players);
+            TurnManager.Instance.EndTurn();
+            TurnManager.Instance.EndTurn();
+
+            Assert.Equal(new[] { person }, GameManager.Instance.players);
+            Assert.False(rival.gameObject.activeSelf);
+            Assert.Equal(GameState.GameWon, GameManager.Instance.currentGameState);
+            Assert.True(DefaultManager.Instance.enabled && !WorldManager.Instance.enabled);
+            Assert.True(WinView.Instance.gameObject.activeSelf);
+            Assert.Equal("Poland", WinView.Instance.GetComponent<TextMeshProUGUI>().text);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void LoseGame_PersonsHeroDiesAndTheGameIsLost()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Unit hero = FlowScene.Hero(person);
+            var condition = new GameObject("HeroLose").AddComponent<HeroLoseCondition>();
+            condition.transform.SetParent(person.transform);
+            condition.heroData = hero.hero.heroData;
+            TestWorld.Set(condition, "player", person);
+            EngineLoop.RunFrame();
+
+            hero.Die();
+
+            Assert.Equal(new[] { FlowScene.Player("USA") }, GameManager.Instance.players);
+            Assert.False(person.gameObject.activeSelf);
+            LostView lost = LostView.Instance;
+            Assert.True(lost.gameObject.activeSelf && lost.gameLost.activeSelf && !lost.playerLost.activeSelf);
+            Assert.Equal("Poland", lost.GetComponent<TextMeshProUGUI>().text);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void LeaveLevel_WinViewsCloseLoadsTheNextSceneAndQuitAsksToQuit()
+        {
+            FlowScene.Load();
+            SceneManager.RegisterScene("Menu", () => new GameObject("MenuRoot"));
+            EngineLoop.RunFrame();
+            TestWorld.Set(WinView.Instance, "sceneToLoadOnClose", "Menu");
+            GameManager.Instance.Win(FlowScene.Player("Poland"));
+
+            WinView.Instance.Close();
+
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+            Assert.NotNull(GameObject.Find("MenuRoot"));
+            Assert.Empty(Object.FindObjectsOfType<GameManager>());
+            Assert.False(Application.quitRequested);
+            new GameObject("GameManager").AddComponent<GameManager>().QuitGame();
+            Assert.True(Application.quitRequested);
         }
     }
 }
