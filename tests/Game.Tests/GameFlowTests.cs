@@ -2,12 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Game.Pathfinding;
+using Game.World;
 using Game.World.Buildings.Castles;
+using Game.World.GameObjectStatistics;
+using Game.World.Interactables;
+using Game.World.Items.Artifacts;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.LoseConditions;
 using Game.World.Players.Units;
+using Game.World.Players.Units.Inventories.Artifacts;
 using Game.World.Players.Units.PathFinders;
 using GameSelection;
 using UI.Menu;
@@ -214,6 +220,64 @@ namespace Game.Tests
             Assert.False(Application.quitRequested);
             new GameObject("GameManager").AddComponent<GameManager>().QuitGame();
             Assert.True(Application.quitRequested);
+        }
+        /// <summary>An artifact lying on the map, made as its prefab is, awake and started.</summary>
+        private static Artifact ArtifactOnMap(ArtifactData data, Vector3 position)
+        {
+            var go = new GameObject(data.name);
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
+            go.AddComponent<BaseWorldObject>();
+            go.AddComponent<Interactable>();
+            go.AddComponent<AudioSource>();
+            go.AddComponent<SingleNodeBlocker>();
+            var artifact = go.AddComponent<Artifact>();
+            artifact.artifactData = data;
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+            return artifact;
+        }
+
+        [Fact]
+        public void PickUpArtifact_ClickNextToItEquipsItThenAFullSlotSendsTheNextToTheInventory()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Unit hero = FlowScene.Hero(person);
+            EngineLoop.RunFrame();
+            // The unit prefab's equipment: slot i holds EquipmentSlotType i.
+            EquipmentSlot[] slots = hero.equipment.Slots;
+            for (var i = 0; i < slots.Length; i++)
+            {
+                object slot = slots[i];
+                TestWorld.Set(slot, "equipmentSlotType", (EquipmentSlotType)i);
+                slots[i] = (EquipmentSlot)slot;
+            }
+
+            StatisticsValue strength = hero.hero.statistics[StatisticsType.Strenght];
+            float before = strength.value;
+            var sword = TestWorld.Data<ArtifactData>("Sword");
+            sword.type = ArtifactType.Weapon;
+            sword.heroStatistics.values.Add(new StatisticsValue(3, strength.statisticsData));
+            float points = hero.turnBasedNavAgent.GetMovementPointsLeft();
+            // Beside the hero, its collider reaching over him; clicked on its far side.
+            Vector3 near = hero.transform.position + new Vector3(1, 0, 0);
+            Vector3 click = near + new Vector3(0.9f, 0, 0);
+
+            Artifact first = ArtifactOnMap(sword, near);
+            FlowScene.Click(click);
+            Artifact second = ArtifactOnMap(sword, near);
+            FlowScene.Click(click);
+
+            Assert.Same(sword, hero.equipment[EquipmentSlotType.Weapon].Item);
+            Assert.Equal(before + 3, strength.value);
+            Assert.Equal(new[] { sword, sword }, hero.GetAllItems());
+            Assert.Same(sword, hero.inventory.slots[0].item);
+            Assert.True(first == null && second == null);
+            Assert.Equal(points - 2, hero.turnBasedNavAgent.GetMovementPointsLeft());
+            Assert.Equal("", _errors.ToString());
         }
     }
 }
