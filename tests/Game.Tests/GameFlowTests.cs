@@ -279,5 +279,27 @@ namespace Game.Tests
             Assert.Equal(points - 2, hero.turnBasedNavAgent.GetMovementPointsLeft());
             Assert.Equal("", _errors.ToString());
         }
+        [Fact]
+        public void UseMapObject_ClickAFarPileWalkThereAndItIsPickedUpOnArrival()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Unit hero = FlowScene.Hero(person);
+            Resource pile = Object.FindObjectsOfType<Resource>().OrderBy(x => x.transform.position.x).First();
+            pile.GetComponent<Interactable>().moveUnitIfNotInRange = true;
+            EngineLoop.RunFrame();
+            float gold = Gold(person);
+
+            FlowScene.Click(pile.transform.position);
+            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
+            Assert.True(FlowScene.RunUntil(() => end.gameObject.activeSelf, 50));
+            Assert.Same(pile.GetComponent<Interactable>(), end.interact.interactable);
+            Assert.Equal(gold, Gold(person));
+
+            FlowScene.Click(end.transform.position);
+            Assert.True(FlowScene.RunUntil(() => pile == null, 500));
+            Assert.Equal(gold + 250, Gold(person));
+            Assert.Equal("", _errors.ToString());
+        }
     }
 }
