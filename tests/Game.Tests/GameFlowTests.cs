@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Game.Pathfinding;
+using Game.World;
+using Game.World.Buildings.Castles;
+using Game.World.GameObjectStatistics;
+using Game.World.Interactables;
+using Game.World.Items.Artifacts;
+using Game.World.GameManagers;
+using Game.World.Items.Resources;
+using Game.World.Players;
+using Game.World.Players.LoseConditions;
+using Game.World.Players.Units;
+using Game.World.Players.Units.Inventories.Artifacts;
+using Game.World.Players.Units.PathFinders;
+using GameSelection;
+using UI.Menu;
+using UI.WinLoseViews;
+using Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Game flow on the World scene: starting a level (from the menu or a save), ending turns and
+    /// the calendar, winning, losing, leaving, and a person's hero walking, visiting and picking up.
+    /// Every test fails on an exception logged by a message or coroutine.
+    /// </summary>
+    public class GameFlowTests : EngineTest
+    {
+        private readonly TextWriter _console = Console.Error;
+        private readonly StringWriter _errors = new StringWriter();
+
+        public GameFlowTests()
+        {
+            Console.SetError(_errors);
+        }
+
+        public override void Dispose()
+        {
+            Console.SetError(_console);
+            base.Dispose();
+        }
+
+        private static float Gold(Player player) => player.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
+
+        private static PlayerData Seat(string name, bool isAi, Fraction fraction, bool disabled = false)
+        {
+            return new PlayerData
+            {
+                name = name, isAi = isAi, fraction = fraction, disabled = disabled,
+                startingUnit = TestWorld.Data<UnitData>("Start army"),
+                startCastleData = TestWorld.Data<CastleData>("Start castle"),
+            };
+        }
+
+        [Fact]
+        public void StartLevel_FromTheMenu_PersonTakesTheFirstTurnAndDisabledSeatsGo()
+        {
+            var menu = new GameObject("LoadSceneView").AddComponent<LoadSceneView>();
+            menu.canvasGroup = menu.gameObject.AddComponent<CanvasGroup>();
+            menu.percentLoaded = menu.gameObject.AddComponent<TextMeshProUGUI>();
+            menu.loadFill = menu.gameObject.AddComponent<Image>();
+            var level = TestWorld.Data<LevelData>("Level");
+            level.endGameIfOtherPlayersLost = false;
+            // No difficulty: the scene's neutral player has no PlayerModifiersContainer, which
+            // GameManager.Awake reads for any difficulty.
+            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
+            menu.Load(WorldScene.Name, new List<PlayerData> { Seat("Pat", false, Fraction.Poland), Seat("Off", true, Fraction.USA, true) }, null, level);
+            Assert.True(FlowScene.RunUntil(() => GameManager.Instance != null, 100));
+            Player pat = GameManager.Instance.players[0];
+            FlowScene.Rig(pat);
+
+            EngineLoop.RunFrame();
+
+            Assert.Same(level, GameManager.Instance.levelData);
+            Assert.Equal(new[] { pat }, GameManager.Instance.players);
+            Assert.Null(GameObject.Find("USA"));
+            Assert.Equal("Pat", pat.playerData.name);
+            Assert.Same(pat, TurnManager.Instance.GetCurrentPlayer());
+            Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+            Assert.True(WorldManager.Instance.enabled && WorldManager.Instance.playerUnitHandler.enabled);
+            // The camera is on the person's hero (castles join their owner in their own Start).
+            Vector2 camera = WorldManager.Instance.WorldCamera.transform.position;
+            Assert.Contains(camera, new[] { (Vector2)FlowScene.Hero(pat).transform.position, (Vector2)pat.castles.Single().transform.position });
+            EngineLoop.RunFrames(50);
+            Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void MoveHero_ClickPlansThePathAndClickingItsEndWalksIt()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Unit hero = FlowScene.Hero(person);
+            EngineLoop.RunFrame();
+            TurnBasedNavAgent agent = hero.turnBasedNavAgent;
+            Vector3 start = hero.transform.position;
+            Vector3 target = start + new Vector3(-3, 3, 0);
+
+            FlowScene.Click(target);
+            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
+            Assert.True(FlowScene.RunUntil(() => end.gameObject.activeSelf, 50));
+            Assert.Equal((Vector2)target, (Vector2)end.transform.position);
+            Assert.Equal(start, hero.transform.position);
+
+            FlowScene.Click(target);
+            Assert.True(FlowScene.RunUntil(() => !agent.IsMoving && hero.transform.position != start, 500));
+            Assert.Equal((Vector2)target, (Vector2)hero.transform.position);
+            Assert.True(agent.GetMovementPointsLeft() < agent.GetMovementPoints());
+            Assert.Equal("", _errors.ToString());
+        }
+        [Fact]
+        public void EndTurn_EveryPlayerInTurnThenTheCalendarRollsDaysWeeksAndMonths()
+        {
+            FlowScene.Load();
+            EngineLoop.RunFrame();
+            TurnManager turns = TurnManager.Instance;
+            Player first = turns.GetCurrentPlayer();
+            TurnBasedNavAgent agent = FlowScene.Hero(first).turnBasedNavAgent;
+            agent.WasteMovementPoints();
+            var order = new List<Player>();
+            int days = 0, weeks = 0, months = 0;
+            turns.OnPlayerChanged += order.Add;
+            turns.OnDayEnd += () => days++;
+            turns.OnWeekEnd += () => weeks++;
+            turns.OnMonthEnd += () => months++;
+
+            turns.EndTurn();
+            Assert.Equal(1, turns.day);
+            turns.EndTurn();
+            Assert.Equal((2, 2, 1), (turns.turn, turns.day, days));
+            Assert.Equal(agent.GetMovementPoints(), agent.GetMovementPointsLeft());
+            for (var i = 2; i < 2 * 28; i++)
+            {
+                turns.EndTurn();
+            }
+
+            List<Player> seats = GameManager.Instance.players;
+            Assert.Equal(new[] { seats[1], seats[0], seats[1], seats[0] }, order.Take(4));
+            Assert.Equal((29, 28, 4, 1), (turns.turn, days, weeks, months));
+            Assert.Equal((1, 1, 2, 1), (turns.day, turns.week, turns.month, turns.year));
+            Assert.Same(first, turns.GetCurrentPlayer());
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void WinGame_LastRivalLosesItsCastleForTwoDaysAndThePersonWins()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Player rival = FlowScene.Player("USA");
+            EngineLoop.RunFrame();
+            var countdown = rival.gameObject.AddComponent<CastleLostLoseCondition>();
+            TestWorld.Set(countdown, "turnsToDefeat", 2);
+            rival.castles.Single().SetOwner(GameManager.Instance.neutralPlayer);
+            Assert.Empty(rival.castles);
+
+            TurnManager.Instance.EndTurn();
+            TurnManager.Instance.EndTurn();
+            Assert.Contains(rival, GameManager.Instance.players);
+            TurnManager.Instance.EndTurn();
+            TurnManager.Instance.EndTurn();
+
+            Assert.Equal(new[] { person }, GameManager.Instance.players);
+            Assert.False(rival.gameObject.activeSelf);
+            Assert.Equal(GameState.GameWon, GameManager.Instance.currentGameState);
+            Assert.True(DefaultManager.Instance.enabled && !WorldManager.Instance.enabled);
+            Assert.True(WinView.Instance.gameObject.activeSelf);
+            Assert.Equal("Poland", WinView.Instance.GetComponent<TextMeshProUGUI>().text);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void LoseGame_PersonsHeroDiesAndTheGameIsLost()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Unit hero = FlowScene.Hero(person);
+            var condition = new GameObject("HeroLose").AddComponent<HeroLoseCondition>();
+            condition.transform.SetParent(person.transform);
+            condition.heroData = hero.hero.heroData;
+            TestWorld.Set(condition, "player", person);
+            EngineLoop.RunFrame();
+
+            hero.Die();
+
+            Assert.Equal(new[] { FlowScene.Player("USA") }, GameManager.Instance.players);
+            Assert.False(person.gameObject.activeSelf);
+            LostView lost = LostView.Instance;
+            Assert.True(lost.gameObject.activeSelf && lost.gameLost.activeSelf && !lost.playerLost.activeSelf);
+            Assert.Equal("Poland", lost.GetComponent<TextMeshProUGUI>().text);
+            EngineLoop.RunFrames(5);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void LeaveLevel_WinViewsCloseLoadsTheNextSceneAndQuitAsksToQuit()
+        {
+            FlowScene.Load();
+            SceneManager.RegisterScene("Menu", () => new GameObject("MenuRoot"));
+            EngineLoop.RunFrame();
+            TestWorld.Set(WinView.Instance, "sceneToLoadOnClose", "Menu");
+            GameManager.Instance.Win(FlowScene.Player("Poland"));
+
+            WinView.Instance.Close();
+
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+            Assert.NotNull(GameObject.Find("MenuRoot"));
+            Assert.Empty(Object.FindObjectsOfType<GameManager>());
+            Assert.False(Application.quitRequested);
+            new GameObject("GameManager").AddComponent<GameManager>().QuitGame();
+            Assert.True(Application.quitRequested);
+        }
+        /// <summary>An artifact lying on the map, made as its prefab is, awake and started.</summary>
+        private static Artifact ArtifactOnMap(ArtifactData data, Vector3 position)
+        {
+            var go = new GameObject(data.name);
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
+            go.AddComponent<BaseWorldObject>();
+            go.AddComponent<Interactable>();
+            go.AddComponent<AudioSource>();
+            go.AddComponent<SingleNodeBlocker>();
+            var artifact = go.AddComponent<Artifact>();
+            artifact.artifactData = data;
+            go.SetActive(true);
+            EngineLoop.RunFrame();
+            return artifact;
+        }
+
+        [Fact]
+        public void PickUpArtifact_ClickNextToItEquipsItThenAFullSlotSendsTheNextToTheInventory()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Unit hero = FlowScene.Hero(person);
+            EngineLoop.RunFrame();
+            // The unit prefab's equipment: slot i holds EquipmentSlotType i.
+            EquipmentSlot[] slots = hero.equipment.Slots;
+            for (var i = 0; i < slots.Length; i++)
+            {
+                object slot = slots[i];
+                TestWorld.Set(slot, "equipmentSlotType", (EquipmentSlotType)i);
+                slots[i] = (EquipmentSlot)slot;
+            }
+
+            StatisticsValue strength = hero.hero.statistics[StatisticsType.Strenght];
+            float before = strength.value;
+            var sword = TestWorld.Data<ArtifactData>("Sword");
+            sword.type = ArtifactType.Weapon;
+            sword.heroStatistics.values.Add(new StatisticsValue(3, strength.statisticsData));
+            float points = hero.turnBasedNavAgent.GetMovementPointsLeft();
+            // Beside the hero, its collider reaching over him; clicked on its far side.
+            Vector3 near = hero.transform.position + new Vector3(1, 0, 0);
+            Vector3 click = near + new Vector3(0.9f, 0, 0);
+
+            Artifact first = ArtifactOnMap(sword, near);
+            FlowScene.Click(click);
+            Artifact second = ArtifactOnMap(sword, near);
+            FlowScene.Click(click);
+
+            Assert.Same(sword, hero.equipment[EquipmentSlotType.Weapon].Item);
+            Assert.Equal(before + 3, strength.value);
+            Assert.Equal(new[] { sword, sword }, hero.GetAllItems());
+            Assert.Same(sword, hero.inventory.slots[0].item);
+            Assert.True(first == null && second == null);
+            Assert.Equal(points - 2, hero.turnBasedNavAgent.GetMovementPointsLeft());
+            Assert.Equal("", _errors.ToString());
+        }
+        [Fact]
+        public void UseMapObject_ClickAFarPileWalkThereAndItIsPickedUpOnArrival()
+        {
+            FlowScene.Load();
+            Player person = FlowScene.Human("Poland");
+            Unit hero = FlowScene.Hero(person);
+            Resource pile = Object.FindObjectsOfType<Resource>().OrderBy(x => x.transform.position.x).First();
+            pile.GetComponent<Interactable>().moveUnitIfNotInRange = true;
+            EngineLoop.RunFrame();
+            float gold = Gold(person);
+
+            FlowScene.Click(pile.transform.position);
+            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
+            Assert.True(FlowScene.RunUntil(() => end.gameObject.activeSelf, 50));
+            Assert.Same(pile.GetComponent<Interactable>(), end.interact.interactable);
+            Assert.Equal(gold, Gold(person));
+
+            FlowScene.Click(end.transform.position);
+            Assert.True(FlowScene.RunUntil(() => pile == null, 500));
+            Assert.Equal(gold + 250, Gold(person));
+            Assert.Equal("", _errors.ToString());
+        }
+    }
+}
