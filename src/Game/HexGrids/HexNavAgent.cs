@@ -97,9 +97,7 @@ namespace Game.HexGrids
         }
 
         /// <summary>
-        /// Succeeded is set before the walk runs, and the walk is only handed to WaitUntilDone
-        /// without being started, so a caller cannot rely on this coroutine to wait for the unit to
-        /// arrive.
+        /// Succeeded is set before the walk runs; the coroutine ends when the unit has arrived.
         /// </summary>
         public IEnumerator<float> _MoveTo(HexNode targetHexNode, HexNavAgentMoveToNodeResult hexNavAgentMoveToNodeResult)
         {
@@ -126,7 +124,7 @@ namespace Game.HexGrids
             if (pathNodes != null && pathNodes.Any())
             {
                 hexNavAgentMoveToNodeResult.Succeeded = true;
-                Timing.WaitUntilDone(_MoveTo(pathNodes));
+                yield return Timing.WaitUntilDone(_MoveTo(pathNodes));
             }
             else
             {

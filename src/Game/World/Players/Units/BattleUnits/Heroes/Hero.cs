@@ -50,7 +50,7 @@ namespace Game.World.Players.Units.BattleUnits.Heroes
 
         public override Player Player => unit.BaseWorldObject.GetOwner();
         public override int UnitsCount { get => 1; set { } }
-        public override bool CanAttack => base.CanAttack && !spellCaster.IsCasting;
+        public override bool CanAttack => base.CanAttack && !SpellCaster.IsCasting;
         public override HexNode HexNode => null;
         public override HexNode HexNode2 => null;
         public override Vector3 Position => transform.position;
