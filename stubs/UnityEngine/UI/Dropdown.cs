@@ -8,49 +8,82 @@ namespace UnityEngine.UI
     /// <summary>
     /// A list of options with one selected; <see cref="onValueChanged"/> runs when the index changes.
     /// </summary>
-    public class Dropdown : Selectable
+    public class Dropdown : OptionDropdown<Dropdown.OptionData, Dropdown.DropdownEvent>
     {
         [Serializable]
         public class DropdownEvent : UnityEvent<int>
         {
         }
 
-        /// <summary>
-        /// One option: a label and an optional image.
-        /// </summary>
         [Serializable]
-        public class OptionData
+        public class OptionData : DropdownOption
         {
-            [SerializeField] private string _text;
-            [SerializeField] private Sprite _image;
-
             public OptionData()
             {
             }
 
-            public OptionData(string text)
+            public OptionData(string text) : base(text)
             {
-                _text = text;
-            }
-
-            public string text
-            {
-                get => _text;
-                set => _text = value;
-            }
-
-            public Sprite image
-            {
-                get => _image;
-                set => _image = value;
             }
         }
 
-        [SerializeField] private List<OptionData> _options = new List<OptionData>();
-        [SerializeField] private int _value;
-        [SerializeField] private DropdownEvent _onValueChanged = new DropdownEvent();
+        public void AddOptions(List<OptionData> options)
+        {
+            this.options.AddRange(options);
+            RefreshShownValue();
+        }
 
-        public List<OptionData> options
+        public void AddOptions(List<string> options)
+        {
+            foreach (string option in options)
+            {
+                this.options.Add(new OptionData(option));
+            }
+            RefreshShownValue();
+        }
+    }
+
+    /// <summary>
+    /// One option: a label and an optional image.
+    /// </summary>
+    [Serializable]
+    public class DropdownOption
+    {
+        [SerializeField] private string _text;
+        [SerializeField] private Sprite _image;
+
+        public DropdownOption()
+        {
+        }
+
+        public DropdownOption(string text)
+        {
+            _text = text;
+        }
+
+        public string text
+        {
+            get => _text;
+            set => _text = value;
+        }
+
+        public Sprite image
+        {
+            get => _image;
+            set => _image = value;
+        }
+    }
+
+    /// <summary>
+    /// The option list and selected index shared by the UI and TextMesh Pro dropdowns.
+    /// </summary>
+    public abstract class OptionDropdown<TOption, TEvent> : Selectable where TEvent : UnityEvent<int>, new()
+    {
+        [SerializeField] private List<TOption> _options = new List<TOption>();
+        [SerializeField] private int _value;
+        [SerializeField] private TEvent _onValueChanged = new TEvent();
+
+        public List<TOption> options
         {
             get => _options;
             set
@@ -60,7 +93,7 @@ namespace UnityEngine.UI
             }
         }
 
-        public DropdownEvent onValueChanged
+        public TEvent onValueChanged
         {
             get => _onValueChanged;
             set => _onValueChanged = value;
@@ -71,21 +104,6 @@ namespace UnityEngine.UI
         {
             get => _value;
             set => Set(value, true);
-        }
-
-        public void AddOptions(List<OptionData> options)
-        {
-            _options.AddRange(options);
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<string> options)
-        {
-            foreach (string option in options)
-            {
-                _options.Add(new OptionData(option));
-            }
-            RefreshShownValue();
         }
 
         public void ClearOptions()
