@@ -87,6 +87,7 @@ namespace SaveSystem.SaveItems
             unit.Init(unitData, GetHeroData(), LoadCreatures());
 
             Load(unit.BaseWorldObject, units);
+            unit.Player.AddUnit(unit);
 
             if (inventorySaveItemData != null)
             {
