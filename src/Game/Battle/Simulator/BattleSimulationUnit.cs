@@ -114,7 +114,7 @@ namespace Game.Battle.Simulator
         private List<string> GetAttackResultLog(AttackResult attackResult, BattleSimulationUnit target)
         {
             var logs = new List<string>();
-            logs.Add($"{GetLogPrefix()} Attack: {target.Name} result: ( damage: {attackResult.Damage}, isCritical: {attackResult.IsCritical}, isBlocked: {attackResult.IsCritical})");
+            logs.Add($"{GetLogPrefix()} Attack: {target.Name} result: ( damage: {attackResult.Damage}, isCritical: {attackResult.IsCritical}, isBlocked: {attackResult.IsBlocked})");
             logs.Add($"{target.GetLogPrefix()} Units died: {attackResult.UnitsDied}");
             return logs;
         }
