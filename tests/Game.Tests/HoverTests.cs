@@ -1,0 +1,345 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Game.Battle.BattleUnits;
+using Game.Battle.BattleUnits.Calculations;
+using Game.Cursors;
+using Game.World;
+using Game.World.Buildings.Castles;
+using Game.World.Buildings.Castles.CastleBuildings;
+using Game.World.GameObjectStatistics;
+using Game.World.Indicators;
+using Game.World.Interactables;
+using Game.World.Items.Artifacts;
+using Game.World.Players;
+using Game.World.Players.Units;
+using Game.World.Players.Units.BattleUnits.Creatures;
+using GameSelection;
+using TMPro;
+using UI;
+using UI.Menu;
+using UI.ToolTips;
+using UI.ToolTips.Artifacts;
+using UI.ToolTips.Buildings;
+using UI.ToolTips.Units;
+using UI.World;
+using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews;
+using UI.World.PlayerUnits.UnitUI.Info.Creatures;
+using UI.World.PlayerUnits.UnitUI.Info.Statistics;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Hover and inspect feedback: outline, cursor and markers on the world map, tooltips of map
+    /// objects, battle hexes and views, and re-translating texts when the language changes.
+    /// </summary>
+    public class HoverTests : EngineTest
+    {
+        private readonly TextWriter _console = Console.Error;
+        private readonly StringWriter _errors = new StringWriter();
+
+        public HoverTests()
+        {
+            Console.SetError(_errors);
+        }
+
+        public override void Dispose()
+        {
+            _console.WriteLine(_errors.ToString());
+            Console.SetError(_console);
+            base.Dispose();
+        }
+
+        /// <summary>The scene's tooltip canvas (found by name) holding one wired tooltip of each kind.</summary>
+        private static ToolTipManager Tooltips(params Type[] kinds)
+        {
+            var go = new GameObject("ToolTipCanvas", typeof(RectTransform));
+            go.SetActive(false);
+            var canvas = (RectTransform)go.transform;
+            canvas.sizeDelta = new Vector2(1920, 1080);
+            var manager = go.AddComponent<ToolTipManager>();
+            var prefabs = new GameObject("TooltipPrefabs");
+            prefabs.SetActive(false);
+            manager.toolTips = kinds.Select(kind =>
+            {
+                var tip = (ToolTip)new GameObject(kind.Name, typeof(RectTransform)).AddComponent(kind);
+                tip.transform.SetParent(canvas);
+                tip.canvasRectTransform = canvas;
+                if (tip is CastleOnMapTooltip)
+                {
+                    TestWorld.Set(tip, "creatureSlotViews", Enumerable.Range(0, 7).Select(_ => ViewSetup.View<CreatureSlotView>(tip.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList());
+                }
+
+                return Park(BattleSetup.Fill(tip), prefabs.transform);
+            }).ToList();
+            go.SetActive(true);
+            return manager;
+        }
+
+        /// <summary>Moves the templates a view clones (its "...Prefab" fields) out of the scene, as prefab assets are.</summary>
+        private static T Park<T>(T view, Transform holder) where T : Component
+        {
+            for (Type type = view.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(view) is Component part && part != null && part.transform.parent == view.transform)
+                    {
+                        if (field.Name.EndsWith("refab"))
+                        {
+                            part.transform.SetParent(holder);
+                        }
+                        else if (part is MonoBehaviour)
+                        {
+                            Park(part, holder);
+                        }
+                    }
+                }
+            }
+
+            return view;
+        }
+
+        private static string Text(object view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
+
+        /// <summary>Moves the mouse onto a world point seen by the main camera and runs a frame.</summary>
+        private static void Hover(Vector3 world)
+        {
+            Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>
+        /// The host's World scene with Poland's seat taken by a person. The host lays the battle
+        /// board over the map's north-east; it is moved aside so the mouse reaches the map there.
+        /// </summary>
+        private static Player LoadMap()
+        {
+            FlowScene.Load();
+            Game.Battle.BattleManager.Instance.battlefield.transform.position = new Vector3(100, 100, 0);
+            return FlowScene.Human("Poland");
+        }
+
+        private static void RightClick(bool down)
+        {
+            Input.SetMouseButton(1, down);
+            EngineLoop.RunFrame();
+        }
+
+        [Fact]
+        public void HoverOnMap_OutlineCursorAndMarkersShowWhoOwnsWhatIsPointedAt()
+        {
+            MenuSetup.FreshSettings();
+            Player poland = LoadMap();
+            Unit own = FlowScene.Hero(poland);
+            Unit enemy = FlowScene.Hero(FlowScene.Player("USA"));
+            var attack = new Texture2D(1, 1);
+            var self = new Texture2D(1, 1);
+            foreach (Unit unit in new[] { own, enemy })
+            {
+                var cursor = unit.gameObject.AddComponent<UnitCursorChanger>();
+                TestWorld.Set(cursor, "attack", attack);
+                TestWorld.Set(cursor, "self", self);
+                var marker = new GameObject("Marker");
+                marker.transform.SetParent(unit.transform, false);
+                TestWorld.Set(marker.AddComponent<UnitIndicator>(), "animationCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
+            }
+
+            EngineLoop.RunFrames(3);
+            Material Outline(Component x) => x.GetComponent<SpriteRenderer>().material;
+            BaseWorldObject mine = GameObject.Find("Gold mine").GetComponent<BaseWorldObject>();
+
+            Hover(enemy.transform.position);
+            Assert.True(Outline(enemy).IsKeywordEnabled("OUTBASE_ON"));
+            Assert.Equal(Color.red, Outline(enemy).GetColor(Shader.PropertyToID("_OutlineColor")));
+            Assert.Same(attack, Cursor.texture);
+            Hover(own.transform.position);
+            Assert.False(Outline(enemy).IsKeywordEnabled("OUTBASE_ON"));
+            Assert.Equal(Color.green, Outline(own).GetColor(Shader.PropertyToID("_OutlineColor")));
+            Assert.Same(self, Cursor.texture);
+            Hover(mine.transform.position);
+            Assert.Null(Cursor.texture);
+            Assert.Equal(Color.yellow, Outline(mine).GetColor(Shader.PropertyToID("_OutlineColor")));
+
+            Assert.Equal(Color.cyan, own.GetComponentInChildren<UnitIndicator>().GetComponent<SpriteRenderer>().color);
+            Assert.Equal(Color.red, enemy.GetComponentInChildren<UnitIndicator>().GetComponent<SpriteRenderer>().color);
+            Assert.Equal("", _errors.ToString());
+        }
+        [Fact]
+        public void MapTooltips_RightClickOnACastleABuildingOrAnArtifactShowsItsTooltip()
+        {
+            Player poland = LoadMap();
+            var sword = new GameObject("Sword");
+            sword.SetActive(false);
+            sword.transform.position = new Vector3(-3, -3, 0);
+            sword.AddComponent<BoxCollider2D>();
+            var artifact = sword.AddComponent<Artifact>();
+            sword.AddComponent<Interactable>();
+            artifact.artifactData = TestWorld.Data<ArtifactData>("Sword");
+            artifact.artifactData.artifactName = "Sword";
+            artifact.artifactData.rarity = Rarity.Epic;
+            artifact.artifactData.heroStatistics.values.Add(new StatisticsValue(2, TestWorld.Data<StatisticsData>("Strength")));
+            sword.SetActive(true);
+            var manager = Tooltips(typeof(CastleOnMapTooltip), typeof(BuildingOnMapToolTip), typeof(ArtifactOnMapToolTip));
+            var (castleTip, buildingTip, artifactTip) = (manager.toolTips[0], manager.toolTips[1], manager.toolTips[2]);
+            var castle = (CastleOnMapTooltip)castleTip;
+            castle.powerCompare.Add(new PowerCompare { maxValue = 0.5f, textValue = "Easy" });
+            castle.powerCompare.Add(new PowerCompare { maxValue = 1f, textValue = "Hard" });
+            EngineLoop.RunFrames(3);
+            Unit hero = FlowScene.Hero(poland);
+
+            // The enemy castle: its garrison's slots and its power against the person's hero.
+            Hover(GameObject.Find("Boston").transform.position);
+            RightClick(true);
+            Assert.True(castleTip.gameObject.activeSelf);
+            Castle boston = GameObject.Find("Boston").GetComponent<Castle>();
+            Assert.Equal(boston.DefendingUnit.unitData.unitName, Text(castleTip, "title"));
+            float share = hero.GetPower() / (hero.GetPower() + boston.DefendingUnit.GetPower());
+            Assert.Equal($"{Mathf.RoundToInt(share * 100)} - {100 - Mathf.RoundToInt(share * 100)}", Text(castleTip, "powerText"));
+            Assert.Equal("Easy", Text(castleTip, "difficultyText"));
+            RightClick(false);
+            Assert.False(castleTip.gameObject.activeSelf);
+
+            // The own castle shows no comparison; leaving a building closes its tooltip.
+            Hover(GameObject.Find("Krakow").transform.position);
+            RightClick(true);
+            RightClick(false);
+            Assert.False(TestWorld.Get<TextMeshProUGUI>(castleTip, "powerText").gameObject.activeSelf);
+            Hover(GameObject.Find("Gold mine").transform.position);
+            RightClick(true);
+            Input.SetMouseButton(1, false);
+            Assert.True(buildingTip.gameObject.activeSelf);
+            Assert.Equal("Gold mine", Text(buildingTip, "title"));
+            Assert.Equal("Neutral", Text(buildingTip, "owner"));
+            Hover(new Vector3(-9, 9, 0));
+            Assert.False(buildingTip.gameObject.activeSelf);
+
+            Hover(sword.transform.position);
+            RightClick(true);
+            Assert.True(artifactTip.gameObject.activeSelf);
+            Assert.Equal("Sword", Text(artifactTip, "title"));
+            Assert.Equal("Epic", Text(artifactTip, "rarity"));
+            Assert.Single(TestWorld.Get<Transform>(artifactTip, "statisticsContainer").GetComponentsInChildren<StatisticsValueView>());
+            Hover(new Vector3(-9, 9, 0));
+            Assert.False(artifactTip.gameObject.activeSelf);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void BattleHexTooltips_RightClickShowsTheCreature_RestingOnAnEnemyPreviewsTheDamage()
+        {
+            using var battle = new BattleSetup();
+            var manager = Tooltips(typeof(CreatureToolTipOnMap), typeof(DamageIndicatorToolTip));
+            var (info, damage) = (manager.toolTips[0], (DamageIndicatorToolTip)manager.toolTips[1]);
+            BattleUnit current = battle.StartAndWaitFirstTurn();
+            Creature enemy = battle.Defender.creatures.First(x => x != null && x.IsEnemyTo(current));
+
+            BattleSetup.Hover(enemy.transform.position);
+            EngineLoop.RunFrames(10);
+            Assert.False(damage.gameObject.activeSelf);
+            EngineLoop.RunFrames(20);
+            Assert.True(damage.gameObject.activeSelf);
+            var attack = DealDamageCalculation.GetMinMaxAttack(current, enemy);
+            Assert.Equal(Math.Floor(attack.Damage.min).ToString(), damage.minDmgText.text);
+            Assert.Equal(attack.UnitsToDie.max.ToString(), damage.maxToKillText.text);
+
+            Input.SetMouseButton(1, true);
+            EngineLoop.RunFrame();
+            Input.SetMouseButton(1, false);
+            Assert.True(info.gameObject.activeSelf);
+            Assert.Equal("Footman", Text(info, "title"));
+            Assert.False(damage.gameObject.activeSelf);
+
+            // Leaving the hex closes the preview; the creature card stays until its close button.
+            BattleSetup.Hover(new Vector3(-50, -50, 0));
+            Assert.True(info.gameObject.activeSelf);
+            ((CreatureToolTipOnMap)info).HideClick();
+            Assert.False(info.gameObject.activeSelf);
+            Assert.Equal("", battle.Errors);
+        }
+
+        [Fact]
+        public void ViewTooltips_ArmySlotShowsItsCreature_CastleBuildingShowsItsBuilding()
+        {
+            FlowScene.Load();
+            ViewSetup.Ui("DragCanvas").AddComponent<DragCanvas>();
+            var manager = Tooltips(typeof(CreatureToolTip), typeof(BuildingInCastleToolTip));
+            var (creatureTip, buildingTip) = ((CreatureToolTip)manager.toolTips[0], manager.toolTips[1]);
+            EngineLoop.RunFrames(3);
+            Unit hero = FlowScene.Hero(FlowScene.Player("Poland"));
+            var army = ViewSetup.View<UnitCreaturesView>(null);
+            army.slotViews = new List<CreatureSlotView> { ViewSetup.View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground") };
+            army.Init(hero);
+            var right = ViewSetup.Pointer(button: PointerEventData.InputButton.Right);
+
+            // The creature card lists the stack's statistics and stays up until closed.
+            army.slotViews[0].OnPointerDown(right);
+            Assert.True(creatureTip.gameObject.activeSelf);
+            Assert.Equal("Footman", Text(creatureTip, "title"));
+            var rows = TestWorld.Get<StatisticsView>(creatureTip, "statisticsView").GetComponentsInChildren<StatisticsValueView>();
+            Assert.Equal(hero.creatures[0].statistics.Count(), rows.Length);
+            army.slotViews[0].OnPointerUp(right);
+            Assert.True(creatureTip.gameObject.activeSelf);
+            creatureTip.HideClick();
+
+            var go = ViewSetup.Ui("TownHallButton", null, false);
+            go.AddComponent<Image>();
+            var button = go.AddComponent<CastleBuildingButton>();
+            button.castleBuildingType = CastleBuildingType.TownHall;
+            go.SetActive(true);
+            button.Init(GameObject.Find("Krakow").GetComponent<Castle>());
+            button.OnPointerClick(right);
+            Assert.True(buildingTip.gameObject.activeSelf);
+            Assert.Equal("Town hall", Text(buildingTip, "title"));
+            Assert.Equal("TownHall", Text(buildingTip, "type"));
+            button.OnPointerExit(right);
+            Assert.False(buildingTip.gameObject.activeSelf);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void LanguageChange_RetranslatesTheTextsOfOpenAndHiddenViews()
+        {
+            MenuSetup.View<Campaign>(x => x.levels = new List<CampaignLevel>());
+            var level = TestWorld.Data<LevelData>("Level");
+            level.title = "level/title";
+            level.description = "level/text";
+            var info = MenuSetup.View<SelectedLevelInfoView>(x =>
+            {
+                foreach (string field in new[] { "title", "description", "mapDifficult" })
+                {
+                    TestWorld.Set(x, field, MenuSetup.Text(x.transform));
+                }
+
+                TestWorld.Set(x, "icon", MenuSetup.Image(x.transform));
+            });
+            info.Init(level);
+            var hidden = new GameObject("ScenarioList", typeof(RectTransform));
+            var row = MenuSetup.Make<LevelSelectionItemView>("Row", hidden.transform);
+            foreach (string field in new[] { "title", "playersCount" })
+            {
+                TestWorld.Set(row, field, MenuSetup.Text(row.transform));
+            }
+
+            TestWorld.Set(row, "icon", MenuSetup.Image(row.transform));
+            TestWorld.Set(row, "background", MenuSetup.Image(row.transform));
+            row.Init(level, null);
+            hidden.SetActive(false);
+            Assert.Equal("level/title", Text(info, "title"));
+
+            I2.Loc.LocalizationManager.AddTerm("level/title", "Zamek");
+            I2.Loc.LocalizationManager.AddTerm("level/text", "Opis");
+            new GameObject("Language").AddComponent<TranslationChange>().OnLanguageChanged();
+
+            Assert.Equal("Zamek", Text(info, "title"));
+            Assert.Equal("Opis", Text(info, "description"));
+            Assert.Equal("Zamek", Text(row, "title"));
+        }
+    }
+}
