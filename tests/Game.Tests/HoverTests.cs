@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using Game.Battle.BattleUnits;
 using Game.Battle.BattleUnits.Calculations;
+using DradariaSettings;
 using Game.Cursors;
 using Game.World;
 using Game.World.Buildings.Castles;
@@ -51,7 +52,7 @@ namespace Game.Tests
 
         public override void Dispose()
         {
-            _console.WriteLine(_errors.ToString());
+            MenuSetup.FreshSettings();
             Console.SetError(_console);
             base.Dispose();
         }
@@ -63,6 +64,7 @@ namespace Game.Tests
             go.SetActive(false);
             var canvas = (RectTransform)go.transform;
             canvas.sizeDelta = new Vector2(1920, 1080);
+            canvas.position = new Vector3(960, 540, 0);
             var manager = go.AddComponent<ToolTipManager>();
             var prefabs = new GameObject("TooltipPrefabs");
             prefabs.SetActive(false);
@@ -126,21 +128,13 @@ namespace Game.Tests
             return FlowScene.Human("Poland");
         }
 
-        private static void RightClick(bool down)
-        {
-            Input.SetMouseButton(1, down);
-            EngineLoop.RunFrame();
-        }
-
-        [Fact]
-        public void HoverOnMap_OutlineCursorAndMarkersShowWhoOwnsWhatIsPointedAt()
+        /// <summary>The map with both heroes given a unit cursor (attack and self textures) and a marker.</summary>
+        private static (Unit own, Unit enemy) MarkedHeroes(out Texture2D attack, out Texture2D self)
         {
             MenuSetup.FreshSettings();
-            Player poland = LoadMap();
-            Unit own = FlowScene.Hero(poland);
+            Unit own = FlowScene.Hero(LoadMap());
             Unit enemy = FlowScene.Hero(FlowScene.Player("USA"));
-            var attack = new Texture2D(1, 1);
-            var self = new Texture2D(1, 1);
+            (attack, self) = (new Texture2D(1, 1), new Texture2D(1, 1));
             foreach (Unit unit in new[] { own, enemy })
             {
                 var cursor = unit.gameObject.AddComponent<UnitCursorChanger>();
@@ -152,6 +146,21 @@ namespace Game.Tests
             }
 
             EngineLoop.RunFrames(3);
+            return (own, enemy);
+        }
+
+        private static SpriteRenderer Marker(Unit unit) => unit.GetComponentInChildren<UnitIndicator>(true).GetComponent<SpriteRenderer>();
+
+        private static void RightClick(bool down)
+        {
+            Input.SetMouseButton(1, down);
+            EngineLoop.RunFrame();
+        }
+
+        [Fact]
+        public void HoverOnMap_OutlineCursorAndMarkersShowWhoOwnsWhatIsPointedAt()
+        {
+            var (own, enemy) = MarkedHeroes(out Texture2D attack, out Texture2D self);
             Material Outline(Component x) => x.GetComponent<SpriteRenderer>().material;
             BaseWorldObject mine = GameObject.Find("Gold mine").GetComponent<BaseWorldObject>();
 
@@ -167,10 +176,11 @@ namespace Game.Tests
             Assert.Null(Cursor.texture);
             Assert.Equal(Color.yellow, Outline(mine).GetColor(Shader.PropertyToID("_OutlineColor")));
 
-            Assert.Equal(Color.cyan, own.GetComponentInChildren<UnitIndicator>().GetComponent<SpriteRenderer>().color);
-            Assert.Equal(Color.red, enemy.GetComponentInChildren<UnitIndicator>().GetComponent<SpriteRenderer>().color);
+            Assert.Equal(Color.cyan, Marker(own).color);
+            Assert.Equal(Color.red, Marker(enemy).color);
             Assert.Equal("", _errors.ToString());
         }
+
         [Fact]
         public void MapTooltips_RightClickOnACastleABuildingOrAnArtifactShowsItsTooltip()
         {
@@ -213,12 +223,12 @@ namespace Game.Tests
             Assert.False(TestWorld.Get<TextMeshProUGUI>(castleTip, "powerText").gameObject.activeSelf);
             Hover(GameObject.Find("Gold mine").transform.position);
             RightClick(true);
-            Input.SetMouseButton(1, false);
             Assert.True(buildingTip.gameObject.activeSelf);
             Assert.Equal("Gold mine", Text(buildingTip, "title"));
             Assert.Equal("Neutral", Text(buildingTip, "owner"));
             Hover(new Vector3(-9, 9, 0));
             Assert.False(buildingTip.gameObject.activeSelf);
+            RightClick(false);
 
             Hover(sword.transform.position);
             RightClick(true);
@@ -228,6 +238,7 @@ namespace Game.Tests
             Assert.Single(TestWorld.Get<Transform>(artifactTip, "statisticsContainer").GetComponentsInChildren<StatisticsValueView>());
             Hover(new Vector3(-9, 9, 0));
             Assert.False(artifactTip.gameObject.activeSelf);
+            RightClick(false);
             Assert.Equal("", _errors.ToString());
         }
 
@@ -340,6 +351,64 @@ namespace Game.Tests
             Assert.Equal("Zamek", Text(info, "title"));
             Assert.Equal("Opis", Text(info, "description"));
             Assert.Equal("Zamek", Text(row, "title"));
+        }
+
+        [Fact]
+        public void HoverOnMap_UiAboveTheMapAndFogStopFeedback_MarkerSettingPicksTheUnits()
+        {
+            var (own, enemy) = MarkedHeroes(out _, out _);
+            Material outline = enemy.GetComponent<SpriteRenderer>().material;
+
+            EventSystem.current.pointerOverGameObject = true;
+            Hover(enemy.transform.position);
+            Assert.False(outline.IsKeywordEnabled("OUTBASE_ON"));
+            Assert.Null(Cursor.texture);
+            EventSystem.current.pointerOverGameObject = false;
+            Hover(new Vector3(-9, 9, 0));
+            enemy.BaseWorldObject.HideInFog();
+            Hover(enemy.transform.position);
+            Assert.Null(Cursor.texture);
+
+            SettingsManager.Settings.unitIndicatorType = UnitIndicatorType.Active;
+            EngineLoop.RunFrame();
+            Assert.True(Marker(own).enabled);
+            Assert.False(Marker(enemy).enabled);
+            SettingsManager.Settings.unitIndicatorType = UnitIndicatorType.None;
+            EngineLoop.RunFrame();
+            Assert.False(Marker(own).enabled);
+
+            // A neutral army's marker switches itself off for good.
+            SettingsManager.Settings.unitIndicatorType = UnitIndicatorType.Units;
+            enemy.BaseWorldObject.SilentSetOwnerOrNeutral(null);
+            EngineLoop.RunFrame();
+            Assert.False(Marker(enemy).gameObject.activeSelf);
+            Assert.Equal("", _errors.ToString());
+        }
+
+        [Fact]
+        public void Tooltips_StayInsideTheCanvas_CreatureKindShowsBaseStats_BattleCardOnlyInABattle()
+        {
+            var world = new TestWorld();
+            var manager = Tooltips(typeof(ToolTip), typeof(CreatureToolTip));
+            var (text, card) = (manager.toolTips[0], (CreatureToolTip)manager.toolTips[1]);
+            ((RectTransform)text.transform).sizeDelta = new Vector2(100, 40);
+            manager.Show(new Vector3(10, 2000, 0), "Edge");
+            Assert.Equal(new Vector3(55, 1055, 0), text.transform.position);
+            manager.Show(new Vector3(5000, -30, 0), "Edge");
+            Assert.Equal(new Vector3(1865, 25, 0), text.transform.position);
+
+            CreatureData wolf = world.CreatureData("Wolf");
+            wolf.tier = CreatureTier.Tier3;
+            wolf.description = "Howls";
+            wolf.baseStatistics.values.Add(new StatisticsValue(6, TestWorld.Data<StatisticsData>("Health")));
+            manager.ShowCreature(Vector3.zero, wolf, false, 0);
+            Assert.Equal(Color.magenta, TestWorld.Get<TextMeshProUGUI>(card, "title").color);
+            Assert.Equal("Howls", Text(card, "contentText"));
+            Assert.Single(TestWorld.Get<StatisticsView>(card, "statisticsView").GetComponentsInChildren<StatisticsValueView>());
+            card.HideClick();
+            manager.ShowCreature(Vector3.zero, wolf, true, 0);
+            Assert.False(card.gameObject.activeSelf);
+            Assert.Equal("", _errors.ToString());
         }
     }
 }
