@@ -132,7 +132,7 @@ namespace UI.World.BuildingsViews.RewardsBuildingViews
             // count still to choose.
             if (selectedRewards.Count != _maxSelectionPoints && _maxSelectionPoints > 0)
             {
-                MonoBehaviourSingleton<SelectRewardMsgView>.Instance.Open(_selectionPoints - selectedRewards.Count);
+                MonoBehaviourSingleton<SelectRewardMsgView>.Instance.Open(_maxSelectionPoints - selectedRewards.Count);
                 return;
             }
             
