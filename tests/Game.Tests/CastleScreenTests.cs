@@ -12,6 +12,7 @@ using Game.World.Rewards;
 using TMPro;
 using UI.World.BuildingsViews.CastleViews;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews;
+using UI.World.BuildingsViews.CastleViews.Overview;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.RecruitUnitsViews;
 using UI.World.BuildingsViews.CreatureBarracksWorldBuildingViews;
 using UI.World.BuildingsViews.RewardsBuildingViews;
@@ -65,6 +66,48 @@ namespace Game.Tests
             Wire(skills, "targetTransform");
             TestWorld.Set(skills, "recruitUnitSkillViewPrefab", Prefab<RecruitUnitSkillView>("icon"));
         }
+
+        /// <summary>Castle building data of type T with its one level in field, as the asset holds it.</summary>
+        private static T Building<T, TLevel>(CastleBuildingType type, string field, int startLevel, TLevel level)
+            where T : CastleBuildingData where TLevel : CastleBuildingLevelData
+        {
+            var data = TestWorld.Data<T>(type.ToString());
+            data.CastleBuildingType = type;
+            data.BuildingName = type.ToString();
+            data.Id = (int)type + 1;
+            TestWorld.Set(data, "startLevel", startLevel);
+            TestWorld.Set(data, field, new List<TLevel> { level });
+            return data;
+        }
+
+        private CreatureBarracksBuildingData Dwelling(CastleBuildingType type, int startLevel) =>
+            Building<CreatureBarracksBuildingData, CreatureBarracksBuildingLevelData>(type, "creaturesLevelData", startLevel,
+                new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = Gold(100) });
+
+        /// <summary>The castle is set up again with these buildings added, and the owner given gold.</summary>
+        private void Start(float gold, params CastleBuildingData[] buildings)
+        {
+            _castle.CastleData.buildings.AddRange(buildings);
+            _castle.Init(_castle.CastleData);
+            SetGold(gold);
+            EngineLoop.RunFrame();
+        }
+
+        private static Transform Screen => CastleView.Instance.transform;
+
+        /// <summary>The building panels of the castle screen, with a dwelling's recruit panel of type.</summary>
+        private static (CastleBuildingsViewsManager, CreatureBarracksView) Kennel(CastleBuildingType type)
+        {
+            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var kennel = View<CreatureBarracksView>(panels.transform, "title", "unitImage", "slider", "toRecruitText",
+                "availableText", "growthText", "costTarget", "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
+            kennel.castleBuildingType = type;
+            TestWorld.Set(kennel, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            Panels(kennel);
+            return (panels, kennel);
+        }
+
+        private int Garrison => _castle.DefendingUnit.creatures.Where(x => x != null && x.creatureData == _footman).Sum(x => x.count);
 
         [Fact]
         public void RewardBuilding_HumanPicksTwoOfThreeRewardsAndTakesThem()
@@ -150,6 +193,115 @@ namespace Game.Tests
             Assert.Equal(5f, GoldOf(Human));
             Assert.Equal("2", Text(view, "availableText"));
             Assert.Equal(2, slider.maxValue);
+            Assert.Equal("", Errors.ToString());
+        }
+    
+
+        [Fact]
+        public void CastleScreen_RightPanelBuildingsOfThisCastleAndButtonsFollowTheDwelling()
+        {
+            Start(200, Dwelling(CastleBuildingType.CreatureBarracks1, 0));
+            var calendar = View<CastleRightPanelView>(Screen, "yearText", "monthText", "weekText", "image");
+            var krakow = Ui("Krakow", Screen).AddComponent<CastleBuildingsView>();
+            var boston = Ui("Boston", Screen).AddComponent<CastleBuildingsView>();
+            var building = Ui("KennelBuilding", krakow.transform);
+            building.AddComponent<Image>();
+            var button = building.AddComponent<CastleBuildingButton>();
+            button.castleBuildingType = CastleBuildingType.CreatureBarracks1;
+            var (_, kennel) = Kennel(CastleBuildingType.CreatureBarracks1);
+            var recruit = Ui("RecruitButton", Screen);
+            var multi = recruit.AddComponent<Testowe.MultiImageButton>();
+            recruit.AddComponent<CastleBuildingDependentButton>().castleBuildingViews = new List<CastleBuildingView> { kennel };
+            TurnManager.Instance.day = 3;
+
+            _castle.Open(null);
+            EngineLoop.RunFrame();
+            var turns = TurnManager.Instance;
+            Assert.Equal(new[] { "Y: " + turns.year, "M: " + turns.month, "W: " + turns.week },
+                new[] { calendar.yearText.text, calendar.monthText.text, calendar.weekText.text });
+            Assert.Equal(3f / 7, calendar.image.fillAmount, 3);
+            Assert.True(krakow.gameObject.activeSelf);
+            Assert.False(boston.gameObject.activeSelf);
+            Assert.False(building.activeSelf);
+            Assert.False(multi.enabled);
+
+            // Once built, the dwelling shows in the castle; a left click opens its panel.
+            _castle.GetBuildingByBuildingTypeIgnoreLevel<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Build();
+            Assert.True(building.activeSelf);
+            button.OnPointerClick(Pointer());
+            Assert.True(kennel.gameObject.activeSelf);
+            EngineLoop.RunFrame();
+            Assert.True(multi.enabled);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void CastleOverview_ShowsIncomeAndDwellingsAndSwitchesToAnotherOwnCastle()
+        {
+            Start(0, Dwelling(CastleBuildingType.CreatureBarracks1, 1),
+                Building<MineCastleBuildingData, MineCastleBuildingLevelData>(CastleBuildingType.Mine, "mineLevelData", 1,
+                    new MineCastleBuildingLevelData { cost = Gold(0), resourcesPerWeek = Gold(1000), resourcesPerDay = Gold(50) }));
+            var overview = View<CastleOverview>(Screen, "cityName", "cityImage", "resourceIncomeImage", "resourceIncomeText",
+                "mineIncomeImage1", "mineIncomeText1", "mineIncomeImage2", "mineIncomeText2");
+            overview.buyUnitViews = Enumerable.Range(0, 2).Select(_ => View<BuyUnitView>(overview.transform, "bgImg", "icon", "unitsCountText")).ToList();
+            var (_, kennel) = Kennel(CastleBuildingType.CreatureBarracks1);
+            var list = View<CastleOverviewListView>(Screen, "targetTransform");
+            list.prefab = Prefab<CastleOverviewListViewItem>("icon", "castleName");
+            var boston = Computer.GetComponentInChildren<Castle>();
+            Human.AddCastle(boston);
+
+            _castle.Open(null);
+            Assert.Equal("Krakow", overview.cityName.text);
+            Assert.Equal("+500", overview.resourceIncomeText.text);
+            Assert.Equal(new[] { "+1000/week", "+50/day" }, new[] { overview.mineIncomeText1.text, overview.mineIncomeText2.text });
+            Assert.Equal(new[] { "+6(0)", "" }, overview.buyUnitViews.Select(x => x.unitsCountText.text));
+            overview.BuyAllUnits();
+            Assert.True(kennel.gameObject.activeSelf);
+
+            // The castle list names both castles; choosing the second refills the screen for it.
+            list.Open();
+            var items = list.GetComponentsInChildren<CastleOverviewListViewItem>();
+            Assert.Equal(new[] { "Krakow", "Boston" }, items.Select(x => x.castleName.text));
+            items[1].OpenCastle();
+            Assert.Equal("Boston", overview.cityName.text);
+            Assert.False(overview.mineIncomeText1.gameObject.activeSelf);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void RecruitAllAndCreatureInfo_ShowEveryDwellingAndBuyFromOne()
+        {
+            Start(135, Dwelling(CastleBuildingType.CreatureBarracks1, 0), Dwelling(CastleBuildingType.CreatureBarracks2, 0));
+            _castle.GetBuildingByBuildingTypeIgnoreLevel<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Build();
+            var all = View<RecruitUnitViews>(Screen);
+            var rows = Enumerable.Range(0, 2).Select(_ =>
+            {
+                var row = View<RecruitUnitView>(all.transform, "icon", "unitName", "slider", "unitsCountText", "unitsAvailableText", "totalCostTarget");
+                TestWorld.Set(row, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+                return row;
+            }).ToList();
+            TestWorld.Set(all, "recruitUnitViews", rows);
+            var info = View<CastleShowUnitsInfoView>(Screen);
+            var item = View<CastleShowUnitsInfoViewItem>(info.transform, "buildingImage", "unitImage", "buildingName", "creatureName", "availableText", "growthText");
+            item.castleBuildingType = CastleBuildingType.CreatureBarracks1;
+            info.castleShowUnitsInfoViewItem.Add(item);
+
+            _castle.Open(null);
+            info.Open();
+            Assert.Equal(new[] { "CreatureBarracks1", "Footman", "6", "6" },
+                new[] { item.buildingName.text, item.creatureName.text, Text(item, "availableText"), Text(item, "growthText") });
+
+            // The first row's dwelling is built, the second's not; as many as the gold pays are bought.
+            all.Open();
+            var garrison = Garrison;
+            Assert.Equal(new[] { true, false }, rows.Select(x => x.gameObject.activeSelf));
+            Assert.Equal(new[] { "Footman", "6" }, new[] { Text(rows[0], "unitName"), Text(rows[0], "unitsAvailableText") });
+            rows[0].SetMax();
+            Assert.Equal("3", Text(rows[0], "unitsCountText"));
+            rows[0].Buy();
+            Assert.Equal(garrison + 3, Garrison);
+            Assert.Equal(5f, GoldOf(Human));
+            Assert.Equal("3", Text(rows[0], "unitsAvailableText"));
             Assert.Equal("", Errors.ToString());
         }
     }
