@@ -4,23 +4,30 @@ using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Buildings.CreatureBarracksBuildings;
 using Game.World.Buildings.RewardBuildings;
+using Game;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Rewards;
 using TMPro;
+using UI.World;
 using UI.World.BuildingsViews.CastleViews;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews;
 using UI.World.BuildingsViews.CastleViews.Overview;
+using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.HeroBarracksViews;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.RecruitUnitsViews;
+using UI.World.BuildingsViews.CastleViews.Units;
 using UI.World.BuildingsViews.CreatureBarracksWorldBuildingViews;
 using UI.World.BuildingsViews.RewardsBuildingViews;
 using UI.World.Items.Resources;
+using UI.World.PlayerUnits.UnitUI;
+using UI.World.PlayerUnits.UnitUI.Info.Creatures;
 using UI.World.PlayerUnits.UnitUI.Info.Statistics;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 using static Game.Tests.ViewSetup;
 
 namespace Game.Tests
@@ -32,8 +39,8 @@ namespace Game.Tests
     public class CastleScreenTests : WorldMapSetup
     {
         private static readonly Vector3 Spot = new Vector3(-5, -4, 0);
-        private Castle _castle;
-        private CreatureData _footman;
+        private readonly Castle _castle;
+        private readonly CreatureData _footman;
 
         public CastleScreenTests()
         {
@@ -95,8 +102,8 @@ namespace Game.Tests
 
         private static Transform Screen => CastleView.Instance.transform;
 
-        /// <summary>The building panels of the castle screen, with a dwelling's recruit panel of type.</summary>
-        private static (CastleBuildingsViewsManager, CreatureBarracksView) Kennel(CastleBuildingType type)
+        /// <summary>The castle screen's building panels, holding a dwelling's recruit panel of type.</summary>
+        private static CreatureBarracksView Kennel(CastleBuildingType type)
         {
             var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
             var kennel = View<CreatureBarracksView>(panels.transform, "title", "unitImage", "slider", "toRecruitText",
@@ -104,7 +111,7 @@ namespace Game.Tests
             kennel.castleBuildingType = type;
             TestWorld.Set(kennel, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
             Panels(kennel);
-            return (panels, kennel);
+            return kennel;
         }
 
         private int Garrison => _castle.DefendingUnit.creatures.Where(x => x != null && x.creatureData == _footman).Sum(x => x.count);
@@ -208,7 +215,7 @@ namespace Game.Tests
             building.AddComponent<Image>();
             var button = building.AddComponent<CastleBuildingButton>();
             button.castleBuildingType = CastleBuildingType.CreatureBarracks1;
-            var (_, kennel) = Kennel(CastleBuildingType.CreatureBarracks1);
+            var kennel = Kennel(CastleBuildingType.CreatureBarracks1);
             var recruit = Ui("RecruitButton", Screen);
             var multi = recruit.AddComponent<Testowe.MultiImageButton>();
             recruit.AddComponent<CastleBuildingDependentButton>().castleBuildingViews = new List<CastleBuildingView> { kennel };
@@ -244,7 +251,7 @@ namespace Game.Tests
             var overview = View<CastleOverview>(Screen, "cityName", "cityImage", "resourceIncomeImage", "resourceIncomeText",
                 "mineIncomeImage1", "mineIncomeText1", "mineIncomeImage2", "mineIncomeText2");
             overview.buyUnitViews = Enumerable.Range(0, 2).Select(_ => View<BuyUnitView>(overview.transform, "bgImg", "icon", "unitsCountText")).ToList();
-            var (_, kennel) = Kennel(CastleBuildingType.CreatureBarracks1);
+            var kennel = Kennel(CastleBuildingType.CreatureBarracks1);
             var list = View<CastleOverviewListView>(Screen, "targetTransform");
             list.prefab = Prefab<CastleOverviewListViewItem>("icon", "castleName");
             var boston = Computer.GetComponentInChildren<Castle>();
@@ -304,5 +311,112 @@ namespace Game.Tests
             Assert.Equal("3", Text(rows[0], "unitsAvailableText"));
             Assert.Equal("", Errors.ToString());
         }
+    
+
+        [Fact]
+        public void HeroBarracks_HumanChoosesAHeroAndHiresIt()
+        {
+            var known = Object.Instantiate(HumanHero.unitData);
+            known.id = 7;
+            known.unitName = "Anna";
+            known.cost = Gold(2500);
+            Start(3000, Building<HeroBarracksBuildingData, HeroBarracksBuildingLevelData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
+                new HeroBarracksBuildingLevelData { cost = Gold(0), units = new List<UnitData> { known } }));
+            HumanHero.transform.position = Spot;
+            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var barracks = View<HeroBarracksView>(panels.transform, "heroBarracksSelectionView", "unitsContainer");
+            barracks.castleBuildingType = CastleBuildingType.HeroBarracks;
+            var selection = TestWorld.Get<HeroBarracksSelectionView>(barracks, "heroBarracksSelectionView");
+            Wire(selection, "bg", "icon", "unitName", "costContainer", "creaturesContainer");
+            View<ResourceCostItemView>(TestWorld.Get<Transform>(selection, "costContainer"), "bg", "icon", "count");
+            View<CreatureCountView>(TestWorld.Get<Transform>(selection, "creaturesContainer"), "countBg", "bg", "icon", "count");
+            var slots = Enumerable.Range(0, 2).Select(_ => View<SelectableHeroView>(TestWorld.Get<Transform>(barracks, "unitsContainer"), "bg", "icon")).ToArray();
+            EngineLoop.RunFrame();
+
+            _castle.Open(null);
+            panels.Open(CastleBuildingType.HeroBarracks);
+            Assert.True(barracks.gameObject.activeSelf);
+            Assert.Equal(new[] { true, false }, slots.Select(x => TestWorld.Get<Image>(x, "icon").gameObject.activeSelf));
+            slots[0].OnPointerClick(Pointer());
+            Assert.Equal("Anna", Text(selection, "unitName"));
+            Assert.Equal("2500", Text(selection.GetComponentInChildren<ResourceCostItemView>(), "count"));
+
+            barracks.Recruit();
+            Assert.Same(known, _castle.EntranceUnit.unitData);
+            Assert.Equal(500f, GoldOf(Human));
+            Assert.False(TestWorld.Get<Image>(slots[0], "icon").gameObject.activeSelf);
+            Assert.False(TestWorld.Get<TextMeshProUGUI>(selection, "unitName").gameObject.activeSelf);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void Market_WithGoldTheOnlyResourceHasNothingToTradeFor()
+        {
+            Start(100, Building<MarketCastleBuildingData, MarketCastleBuildingLevelData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
+                new MarketCastleBuildingLevelData { cost = Gold(0), resourceRate = 1 }));
+            var info = TestWorld.Data<ResourcesGameInfo>("Resources");
+            info.resources.Add(base.Gold);
+            GameData.Instance.resourcesGameInfo = info;
+            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var market = View<MarketBuildingView>(panels.transform, "fromResource", "toResource", "slider", "playerResourcesContainer", "marketResourcesContainer");
+            market.castleBuildingType = CastleBuildingType.Market;
+            market.resourceViewPrefab = Prefab<ResourceView>("image", "background", "text");
+            Wire(market.fromResource, "image", "background", "text");
+            Wire(market.toResource, "image", "background", "text");
+
+            // The player's gold and the market's gold are listed; no second resource exists to buy.
+            _castle.Open(null);
+            Assert.Throws<System.InvalidOperationException>(() => panels.Open(CastleBuildingType.Market));
+            Assert.Single(market.marketResourcesContainer.GetComponentsInChildren<ResourceView>(true));
+            Assert.Single(market.playerResourcesContainer.GetComponentsInChildren<ResourceView>(true));
+            Assert.False(market.gameObject.activeSelf);
+            Assert.Equal(100f, GoldOf(Human));
+        }
+
+        [Fact]
+        public void Garrison_HeroDraggedInAndOutAndArmiesMoved()
+        {
+            Start(0);
+            Ui("DragCanvas").AddComponent<DragCanvas>();
+            var units = View<CastleUnitsView>(Screen, "castleUnitView", "entranceUnitView");
+            foreach (var army in new[] { units.castleUnitView, units.entranceUnitView })
+            {
+                Wire(army, "castleUnitHeroView");
+                Wire(army.castleUnitHeroView, "heroIcon", "levelText", "movementLeftImg", "manaLeftImg");
+                army.slotViews = Enumerable.Range(0, 7)
+                    .Select(_ => View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList();
+            }
+
+            var baseDefender = _castle.DefendingUnit;
+            HumanHero.transform.position = _castle.transform.position;
+            EngineLoop.RunFrames(10);
+            Assert.Same(HumanHero, _castle.EntranceUnit);
+
+            _castle.Open(null);
+            Assert.Equal(HumanHero.hero.level.ToString(), Text(units.entranceUnitView.castleUnitHeroView, "levelText"));
+            Assert.False(TestWorld.Get<Image>(units.castleUnitView.castleUnitHeroView, "heroIcon").gameObject.activeSelf);
+
+            // The visitor's icon dropped on the garrison's: the hero moves in with the garrison's creatures.
+            DragOnto(units.entranceUnitView.castleUnitHeroView, units.castleUnitView.castleUnitHeroView);
+            Assert.Same(HumanHero, _castle.DefendingUnit);
+            Assert.Null(_castle.EntranceUnit);
+            Assert.Equal(HumanHero.hero.level.ToString(), Text(units.castleUnitView.castleUnitHeroView, "levelText"));
+            Assert.Equal(Counts(HumanHero), Slots(units.castleUnitView));
+
+            // Back out; then the garrison takes the visitor's army but one stack.
+            DragOnto(units.castleUnitView.castleUnitHeroView, units.entranceUnitView.castleUnitHeroView);
+            Assert.Same(HumanHero, _castle.EntranceUnit);
+            EngineLoop.RunFrames(5);
+            units.MoveUnitsUp();
+            Assert.Single(HumanHero.creatures, x => x != null);
+            Assert.Equal(Counts(baseDefender), Slots(units.castleUnitView));
+            Assert.Equal(Counts(HumanHero), Slots(units.entranceUnitView));
+            Assert.DoesNotContain("at UI.", Errors.ToString());
+        }
+
+        private static string[] Counts(Unit unit) => unit.creatures.Where(x => x != null).Select(x => x.count.ToString()).ToArray();
+
+        private static string[] Slots(UnitCreaturesView army) =>
+            army.slotViews.Where(x => !x.IsEmpty()).Select(x => Text(x, "creaturesCount")).ToArray();
     }
 }

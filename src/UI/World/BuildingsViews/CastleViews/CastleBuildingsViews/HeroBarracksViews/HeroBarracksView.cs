@@ -27,7 +27,7 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.HeroBarracksV
         /// The barracks is read as castle building index 0 on each access.
         /// </summary>
         private HeroBarracksBuilding HeroBarracksBuilding => GetCastleBuilding<HeroBarracksBuilding>(0);
-        private SelectableHeroView[] CreatureCountViews => unitsContainer.GetComponentsInChildren<SelectableHeroView>();
+        private SelectableHeroView[] CreatureCountViews => unitsContainer.GetComponentsInChildren<SelectableHeroView>(true);
         private UnitData SelectedUnitData => heroBarracksSelectionView.GetUnitData();
 
         /// <summary>
