@@ -1,0 +1,422 @@
+using System.Collections.Generic;
+using System.Linq;
+using Game.World.Buildings.Castles;
+using Game.World.Buildings.Castles.CastleBuildings;
+using Game.World.Buildings.CreatureBarracksBuildings;
+using Game.World.Buildings.RewardBuildings;
+using Game;
+using Game.World.GameManagers;
+using Game.World.Items.Resources;
+using Game.World.Players.Units;
+using Game.World.Players.Units.BattleUnits.Creatures;
+using Game.World.Rewards;
+using TMPro;
+using UI.World;
+using UI.World.BuildingsViews.CastleViews;
+using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews;
+using UI.World.BuildingsViews.CastleViews.Overview;
+using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.HeroBarracksViews;
+using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.RecruitUnitsViews;
+using UI.World.BuildingsViews.CastleViews.Units;
+using UI.World.BuildingsViews.CreatureBarracksWorldBuildingViews;
+using UI.World.BuildingsViews.RewardsBuildingViews;
+using UI.World.Items.Resources;
+using UI.World.PlayerUnits.UnitUI;
+using UI.World.PlayerUnits.UnitUI.Info.Creatures;
+using UI.World.PlayerUnits.UnitUI.Info.Statistics;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+using static Game.Tests.ViewSetup;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Map building windows and the castle screen's panels (J25, J26, J28-J37) in the host's World
+    /// scene, wired as the scene's inspector would and driven through their buttons.
+    /// </summary>
+    public class CastleScreenTests : WorldMapSetup
+    {
+        private static readonly Vector3 Spot = new Vector3(-5, -4, 0);
+        private readonly Castle _castle;
+        private readonly CreatureData _footman;
+
+        public CastleScreenTests()
+        {
+            LoadWorld();
+            _castle = Human.GetComponentInChildren<Castle>();
+            _footman = HumanHero.creatures[0].creatureData;
+            _footman.cost = Gold(10);
+        }
+
+        private ResourceContainer Gold(float amount)
+        {
+            var cost = new ResourceContainer();
+            TestWorld.Set(cost, "values", new List<ResourceValue> { new ResourceValue(amount, base.Gold) });
+            return cost;
+        }
+
+        private void SetGold(float amount)
+        {
+            Human.ResourceInventory.Clear();
+            Human.ResourceInventory.Add(new ResourceValue(amount, base.Gold));
+        }
+
+        private static string Text(Component view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
+
+        /// <summary>A recruit panel's statistics and skills, with their item templates.</summary>
+        private static void Panels(Component view)
+        {
+            TestWorld.Set(TestWorld.Get<StatisticsView>(view, "statisticsView"), "prefab", Prefab<StatisticsValueView>("valueText"));
+            var skills = TestWorld.Get<RecruitUnitSkillPanelView>(view, "recruitUnitSkillPanelView");
+            Wire(skills, "targetTransform");
+            TestWorld.Set(skills, "recruitUnitSkillViewPrefab", Prefab<RecruitUnitSkillView>("icon"));
+        }
+
+        /// <summary>Castle building data of type T with its one level in field, as the asset holds it.</summary>
+        private static T Building<T, TLevel>(CastleBuildingType type, string field, int startLevel, TLevel level)
+            where T : CastleBuildingData where TLevel : CastleBuildingLevelData
+        {
+            var data = TestWorld.Data<T>(type.ToString());
+            data.CastleBuildingType = type;
+            data.BuildingName = type.ToString();
+            data.Id = (int)type + 1;
+            TestWorld.Set(data, "startLevel", startLevel);
+            TestWorld.Set(data, field, new List<TLevel> { level });
+            return data;
+        }
+
+        private CreatureBarracksBuildingData Dwelling(CastleBuildingType type, int startLevel) =>
+            Building<CreatureBarracksBuildingData, CreatureBarracksBuildingLevelData>(type, "creaturesLevelData", startLevel,
+                new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = Gold(100) });
+
+        /// <summary>The castle is set up again with these buildings added, and the owner given gold.</summary>
+        private void Start(float gold, params CastleBuildingData[] buildings)
+        {
+            _castle.CastleData.buildings.AddRange(buildings);
+            _castle.Init(_castle.CastleData);
+            SetGold(gold);
+            EngineLoop.RunFrame();
+        }
+
+        private static Transform Screen => CastleView.Instance.transform;
+
+        /// <summary>The castle screen's building panels, holding a dwelling's recruit panel of type.</summary>
+        private static CreatureBarracksView Kennel(CastleBuildingType type)
+        {
+            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var kennel = View<CreatureBarracksView>(panels.transform, "title", "unitImage", "slider", "toRecruitText",
+                "availableText", "growthText", "costTarget", "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
+            kennel.castleBuildingType = type;
+            TestWorld.Set(kennel, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            Panels(kennel);
+            return kennel;
+        }
+
+        private int Garrison => _castle.DefendingUnit.creatures.Where(x => x != null && x.creatureData == _footman).Sum(x => x.count);
+
+        [Fact]
+        public void RewardBuilding_HumanPicksTwoOfThreeRewardsAndTakesThem()
+        {
+            var rewards = new RewardsContainer
+            {
+                expRewards = new List<ExpReward> { new ExpReward { experience = 30 } },
+                resourceRewards = new List<ResourceReward>
+                {
+                    new ResourceReward { resourceValue = new ResourceValue(40, base.Gold) },
+                    new ResourceReward { resourceValue = new ResourceValue(5, base.Gold) }
+                },
+                artifactRewards = new List<ArtifactReward>(),
+                takeExpRewards = 1,
+                takeResourceRewards = 2,
+            };
+            var chest = Place<RewardBuilding>(Spot, x =>
+            {
+                TestWorld.Set(x, "rewardsContainer", rewards);
+                x.selectionPoints = 2;
+            });
+            var view = UnityEngine.Object.FindObjectsOfType<RewardsBuildingView>(true).Single();
+            Wire(view, "title", "description", "rewardsContainer");
+            TestWorld.Set(view, "rewardViewPrefab", Prefab<RewardView>("reawardImage", "bgImage", "bgcCountImage"));
+            var message = View<SelectRewardMsgView>(null, false, "countText");
+            var gold = GoldOf(Human);
+
+            Click(HumanHero, chest);
+            Assert.True(view.gameObject.activeSelf);
+            var tiles = view.GetComponentsInChildren<RewardView>();
+            Assert.Equal(3, tiles.Length);
+            Assert.Equal("RewardBuilding", Text(view, "title"));
+
+            // One of two picks made: taking is refused with the one still to choose.
+            tiles[0].Select();
+            view.TakeRewards();
+            Assert.True(message.gameObject.activeSelf);
+            Assert.Equal("1", Text(message, "countText"));
+
+            // A third pick drops the oldest (the experience); the two gold rewards are taken.
+            tiles[1].Select();
+            tiles[2].Select();
+            Assert.False(tiles[0].IsSelected);
+            view.TakeRewards();
+            Assert.False(view.gameObject.activeSelf);
+            Assert.Equal(gold + 45, GoldOf(Human));
+            Assert.Equal(0f, HumanHero.hero.experience);
+            Assert.True(chest.isEmpty);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void MapDwelling_HumanRecruitsWhatTheGoldPaysThroughTheWindow()
+        {
+            var dwelling = Place<CreatureBarracksWorldBuilding>(Spot, x =>
+            {
+                TestWorld.Set(x, "unitsPerWeek", 5);
+                TestWorld.Set(x, "creatureData", _footman);
+            });
+            var view = UnityEngine.Object.FindObjectsOfType<CreatureBarracksWorldBuildingView>(true).Single();
+            Wire(view, "title", "unitImage", "slider", "toRecruitText", "availableText", "growthText", "costTarget",
+                "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
+            TestWorld.Set(view, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            Panels(view);
+            var slider = TestWorld.Get<Slider>(view, "slider");
+            slider.onValueChanged.AddListener(_ => view.SliderOnValueChange());
+            SetGold(35);
+            var footmen = HumanHero.creatures[0].count;
+
+            Click(HumanHero, dwelling);
+            Assert.True(view.gameObject.activeSelf);
+            Assert.Equal("5", Text(view, "availableText"));
+            Assert.Equal("5/week", Text(view, "growthText"));
+
+            // Five wanted, three paid for: the slider is cut to 3 and the total shows their price.
+            slider.value = 5;
+            Assert.Equal(3, slider.value);
+            Assert.Equal("3", Text(view, "toRecruitText"));
+            var total = TestWorld.Get<RectTransform>(view, "totalCostTarget").GetComponentInChildren<ResourceCostItemView>();
+            Assert.Equal("30", Text(total, "count"));
+            view.AddClick();
+            Assert.Equal(footmen + 3, HumanHero.creatures[0].count);
+            Assert.Equal(5f, GoldOf(Human));
+            Assert.Equal("2", Text(view, "availableText"));
+            Assert.Equal(2, slider.maxValue);
+            Assert.Equal("", Errors.ToString());
+        }
+    
+
+        [Fact]
+        public void CastleScreen_RightPanelBuildingsOfThisCastleAndButtonsFollowTheDwelling()
+        {
+            Start(200, Dwelling(CastleBuildingType.CreatureBarracks1, 0));
+            var calendar = View<CastleRightPanelView>(Screen, "yearText", "monthText", "weekText", "image");
+            var krakow = Ui("Krakow", Screen).AddComponent<CastleBuildingsView>();
+            var boston = Ui("Boston", Screen).AddComponent<CastleBuildingsView>();
+            var building = Ui("KennelBuilding", krakow.transform);
+            building.AddComponent<Image>();
+            var button = building.AddComponent<CastleBuildingButton>();
+            button.castleBuildingType = CastleBuildingType.CreatureBarracks1;
+            var kennel = Kennel(CastleBuildingType.CreatureBarracks1);
+            var recruit = Ui("RecruitButton", Screen);
+            var multi = recruit.AddComponent<Testowe.MultiImageButton>();
+            recruit.AddComponent<CastleBuildingDependentButton>().castleBuildingViews = new List<CastleBuildingView> { kennel };
+            TurnManager.Instance.day = 3;
+
+            _castle.Open(null);
+            EngineLoop.RunFrame();
+            var turns = TurnManager.Instance;
+            Assert.Equal(new[] { "Y: " + turns.year, "M: " + turns.month, "W: " + turns.week },
+                new[] { calendar.yearText.text, calendar.monthText.text, calendar.weekText.text });
+            Assert.Equal(3f / 7, calendar.image.fillAmount, 3);
+            Assert.True(krakow.gameObject.activeSelf);
+            Assert.False(boston.gameObject.activeSelf);
+            Assert.False(building.activeSelf);
+            Assert.False(multi.enabled);
+
+            // Once built, the dwelling shows in the castle; a left click opens its panel.
+            _castle.GetBuildingByBuildingTypeIgnoreLevel<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Build();
+            Assert.True(building.activeSelf);
+            button.OnPointerClick(Pointer());
+            Assert.True(kennel.gameObject.activeSelf);
+            EngineLoop.RunFrame();
+            Assert.True(multi.enabled);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void CastleOverview_ShowsIncomeAndDwellingsAndSwitchesToAnotherOwnCastle()
+        {
+            Start(0, Dwelling(CastleBuildingType.CreatureBarracks1, 1),
+                Building<MineCastleBuildingData, MineCastleBuildingLevelData>(CastleBuildingType.Mine, "mineLevelData", 1,
+                    new MineCastleBuildingLevelData { cost = Gold(0), resourcesPerWeek = Gold(1000), resourcesPerDay = Gold(50) }));
+            var overview = View<CastleOverview>(Screen, "cityName", "cityImage", "resourceIncomeImage", "resourceIncomeText",
+                "mineIncomeImage1", "mineIncomeText1", "mineIncomeImage2", "mineIncomeText2");
+            overview.buyUnitViews = Enumerable.Range(0, 2).Select(_ => View<BuyUnitView>(overview.transform, "bgImg", "icon", "unitsCountText")).ToList();
+            var kennel = Kennel(CastleBuildingType.CreatureBarracks1);
+            var list = View<CastleOverviewListView>(Screen, "targetTransform");
+            list.prefab = Prefab<CastleOverviewListViewItem>("icon", "castleName");
+            var boston = Computer.GetComponentInChildren<Castle>();
+            Human.AddCastle(boston);
+
+            _castle.Open(null);
+            Assert.Equal("Krakow", overview.cityName.text);
+            Assert.Equal("+500", overview.resourceIncomeText.text);
+            Assert.Equal(new[] { "+1000/week", "+50/day" }, new[] { overview.mineIncomeText1.text, overview.mineIncomeText2.text });
+            Assert.Equal(new[] { "+6(0)", "" }, overview.buyUnitViews.Select(x => x.unitsCountText.text));
+            overview.BuyAllUnits();
+            Assert.True(kennel.gameObject.activeSelf);
+
+            // The castle list names both castles; choosing the second refills the screen for it.
+            list.Open();
+            var items = list.GetComponentsInChildren<CastleOverviewListViewItem>();
+            Assert.Equal(new[] { "Krakow", "Boston" }, items.Select(x => x.castleName.text));
+            items[1].OpenCastle();
+            Assert.Equal("Boston", overview.cityName.text);
+            Assert.False(overview.mineIncomeText1.gameObject.activeSelf);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void RecruitAllAndCreatureInfo_ShowEveryDwellingAndBuyFromOne()
+        {
+            Start(135, Dwelling(CastleBuildingType.CreatureBarracks1, 0), Dwelling(CastleBuildingType.CreatureBarracks2, 0));
+            _castle.GetBuildingByBuildingTypeIgnoreLevel<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Build();
+            var all = View<RecruitUnitViews>(Screen);
+            var rows = Enumerable.Range(0, 2).Select(_ =>
+            {
+                var row = View<RecruitUnitView>(all.transform, "icon", "unitName", "slider", "unitsCountText", "unitsAvailableText", "totalCostTarget");
+                TestWorld.Set(row, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+                return row;
+            }).ToList();
+            TestWorld.Set(all, "recruitUnitViews", rows);
+            var info = View<CastleShowUnitsInfoView>(Screen);
+            var item = View<CastleShowUnitsInfoViewItem>(info.transform, "buildingImage", "unitImage", "buildingName", "creatureName", "availableText", "growthText");
+            item.castleBuildingType = CastleBuildingType.CreatureBarracks1;
+            info.castleShowUnitsInfoViewItem.Add(item);
+
+            _castle.Open(null);
+            info.Open();
+            Assert.Equal(new[] { "CreatureBarracks1", "Footman", "6", "6" },
+                new[] { item.buildingName.text, item.creatureName.text, Text(item, "availableText"), Text(item, "growthText") });
+
+            // The first row's dwelling is built, the second's not; as many as the gold pays are bought.
+            all.Open();
+            var garrison = Garrison;
+            Assert.Equal(new[] { true, false }, rows.Select(x => x.gameObject.activeSelf));
+            Assert.Equal(new[] { "Footman", "6" }, new[] { Text(rows[0], "unitName"), Text(rows[0], "unitsAvailableText") });
+            rows[0].SetMax();
+            Assert.Equal("3", Text(rows[0], "unitsCountText"));
+            rows[0].Buy();
+            Assert.Equal(garrison + 3, Garrison);
+            Assert.Equal(5f, GoldOf(Human));
+            Assert.Equal("3", Text(rows[0], "unitsAvailableText"));
+            Assert.Equal("", Errors.ToString());
+        }
+    
+
+        [Fact]
+        public void HeroBarracks_HumanChoosesAHeroAndHiresIt()
+        {
+            var known = Object.Instantiate(HumanHero.unitData);
+            known.id = 7;
+            known.unitName = "Anna";
+            known.cost = Gold(2500);
+            Start(3000, Building<HeroBarracksBuildingData, HeroBarracksBuildingLevelData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
+                new HeroBarracksBuildingLevelData { cost = Gold(0), units = new List<UnitData> { known } }));
+            HumanHero.transform.position = Spot;
+            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var barracks = View<HeroBarracksView>(panels.transform, "heroBarracksSelectionView", "unitsContainer");
+            barracks.castleBuildingType = CastleBuildingType.HeroBarracks;
+            var selection = TestWorld.Get<HeroBarracksSelectionView>(barracks, "heroBarracksSelectionView");
+            Wire(selection, "bg", "icon", "unitName", "costContainer", "creaturesContainer");
+            View<ResourceCostItemView>(TestWorld.Get<Transform>(selection, "costContainer"), "bg", "icon", "count");
+            View<CreatureCountView>(TestWorld.Get<Transform>(selection, "creaturesContainer"), "countBg", "bg", "icon", "count");
+            var slots = Enumerable.Range(0, 2).Select(_ => View<SelectableHeroView>(TestWorld.Get<Transform>(barracks, "unitsContainer"), "bg", "icon")).ToArray();
+            EngineLoop.RunFrame();
+
+            _castle.Open(null);
+            panels.Open(CastleBuildingType.HeroBarracks);
+            Assert.True(barracks.gameObject.activeSelf);
+            Assert.Equal(new[] { true, false }, slots.Select(x => TestWorld.Get<Image>(x, "icon").gameObject.activeSelf));
+            slots[0].OnPointerClick(Pointer());
+            Assert.Equal("Anna", Text(selection, "unitName"));
+            Assert.Equal("2500", Text(selection.GetComponentInChildren<ResourceCostItemView>(), "count"));
+
+            barracks.Recruit();
+            Assert.Same(known, _castle.EntranceUnit.unitData);
+            Assert.Equal(500f, GoldOf(Human));
+            Assert.False(TestWorld.Get<Image>(slots[0], "icon").gameObject.activeSelf);
+            Assert.False(TestWorld.Get<TextMeshProUGUI>(selection, "unitName").gameObject.activeSelf);
+            Assert.Equal("", Errors.ToString());
+        }
+
+        [Fact]
+        public void Market_WithGoldTheOnlyResourceHasNothingToTradeFor()
+        {
+            Start(100, Building<MarketCastleBuildingData, MarketCastleBuildingLevelData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
+                new MarketCastleBuildingLevelData { cost = Gold(0), resourceRate = 1 }));
+            var info = TestWorld.Data<ResourcesGameInfo>("Resources");
+            info.resources.Add(base.Gold);
+            GameData.Instance.resourcesGameInfo = info;
+            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var market = View<MarketBuildingView>(panels.transform, "fromResource", "toResource", "slider", "playerResourcesContainer", "marketResourcesContainer");
+            market.castleBuildingType = CastleBuildingType.Market;
+            market.resourceViewPrefab = Prefab<ResourceView>("image", "background", "text");
+            Wire(market.fromResource, "image", "background", "text");
+            Wire(market.toResource, "image", "background", "text");
+
+            // The player's gold and the market's gold are listed; no second resource exists to buy.
+            _castle.Open(null);
+            Assert.Throws<System.InvalidOperationException>(() => panels.Open(CastleBuildingType.Market));
+            Assert.Single(market.marketResourcesContainer.GetComponentsInChildren<ResourceView>(true));
+            Assert.Single(market.playerResourcesContainer.GetComponentsInChildren<ResourceView>(true));
+            Assert.False(market.gameObject.activeSelf);
+            Assert.Equal(100f, GoldOf(Human));
+        }
+
+        [Fact]
+        public void Garrison_HeroDraggedInAndOutAndArmiesMoved()
+        {
+            Start(0);
+            Ui("DragCanvas").AddComponent<DragCanvas>();
+            var units = View<CastleUnitsView>(Screen, "castleUnitView", "entranceUnitView");
+            foreach (var army in new[] { units.castleUnitView, units.entranceUnitView })
+            {
+                Wire(army, "castleUnitHeroView");
+                Wire(army.castleUnitHeroView, "heroIcon", "levelText", "movementLeftImg", "manaLeftImg");
+                army.slotViews = Enumerable.Range(0, 7)
+                    .Select(_ => View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList();
+            }
+
+            var baseDefender = _castle.DefendingUnit;
+            HumanHero.transform.position = _castle.transform.position;
+            EngineLoop.RunFrames(10);
+            Assert.Same(HumanHero, _castle.EntranceUnit);
+
+            _castle.Open(null);
+            Assert.Equal(HumanHero.hero.level.ToString(), Text(units.entranceUnitView.castleUnitHeroView, "levelText"));
+            Assert.False(TestWorld.Get<Image>(units.castleUnitView.castleUnitHeroView, "heroIcon").gameObject.activeSelf);
+
+            // The visitor's icon dropped on the garrison's: the hero moves in with the garrison's creatures.
+            DragOnto(units.entranceUnitView.castleUnitHeroView, units.castleUnitView.castleUnitHeroView);
+            Assert.Same(HumanHero, _castle.DefendingUnit);
+            Assert.Null(_castle.EntranceUnit);
+            Assert.Equal(HumanHero.hero.level.ToString(), Text(units.castleUnitView.castleUnitHeroView, "levelText"));
+            Assert.Equal(Counts(HumanHero), Slots(units.castleUnitView));
+
+            // Back out; then the garrison takes the visitor's army but one stack.
+            DragOnto(units.castleUnitView.castleUnitHeroView, units.entranceUnitView.castleUnitHeroView);
+            Assert.Same(HumanHero, _castle.EntranceUnit);
+            EngineLoop.RunFrames(5);
+            units.MoveUnitsUp();
+            Assert.Single(HumanHero.creatures, x => x != null);
+            Assert.Equal(Counts(baseDefender), Slots(units.castleUnitView));
+            Assert.Equal(Counts(HumanHero), Slots(units.entranceUnitView));
+            Assert.DoesNotContain("at UI.", Errors.ToString());
+        }
+
+        private static string[] Counts(Unit unit) => unit.creatures.Where(x => x != null).Select(x => x.count.ToString()).ToArray();
+
+        private static string[] Slots(UnitCreaturesView army) =>
+            army.slotViews.Where(x => !x.IsEmpty()).Select(x => Text(x, "creaturesCount")).ToArray();
+    }
+}
