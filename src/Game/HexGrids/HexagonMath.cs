@@ -232,8 +232,6 @@ namespace Game.HexGrids
                 }
             }
 
-            result.Add(center);
-            
             return result;
         }
     }
