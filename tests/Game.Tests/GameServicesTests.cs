@@ -3,11 +3,14 @@ using System.Linq;
 using Game.Battle.BattleUnits;
 using Game.Battle.BattleUnits.Spells;
 using Game.HexGrids;
+using Game.World.GameManagers;
 using Game.World.GameObjectStatistics;
+using Music;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Players.Units.BattleUnits.Heroes;
 using Prefabs.Spells.Scripts;
 using Spells;
+using TauntMessages;
 using UI.ToolTips;
 using UnityEngine;
 using UnityEngine.UI;
@@ -185,6 +188,142 @@ namespace Game.Tests
             Assert.Equal("10", TestWorld.Get<TMPro.TextMeshProUGUI>(book, "manaText").text);
             book.Close();
             Assert.Empty(Tiles(book));
+        }
+
+        /// <summary>A view's music, as its scene object holds it: a source and one queue of a clip.</summary>
+        private static AudioSource Music(InstanceAudioMixer mixer, string clip)
+        {
+            var source = mixer.gameObject.AddComponent<AudioSource>();
+            var queue = new MusicQueue();
+            TestWorld.Set(queue, "audioClips", new List<AudioClip> { new AudioClip { name = clip, length = 100 } });
+            mixer.Init(new List<MusicQueue> { queue }, 0.5f);
+            mixer.SetAudioSource(source);
+            return source;
+        }
+
+        [Fact]
+        public void Music_EachViewPlaysItsOwnAndTheWorldResumesAfterBattle()
+        {
+            using var b = new BattleSetup();
+            AudioSource world = Music(WorldManager.Instance.GetComponent<InstanceAudioMixer>(), "World");
+            var battleMixer = Manager.GetComponent<InstanceAudioMixer>();
+            AudioSource battle = Music(battleMixer, "Battle");
+            TestWorld.Set(battleMixer.master, "startClip", new AudioClip());
+            WorldManager.Instance.StopAudio();
+            WorldManager.Instance.PlayAudio();
+            EngineLoop.RunFrames(50);
+            Assert.True(world.isPlaying);
+            Assert.Equal("World", world.clip.name);
+            Assert.InRange(world.volume, 0.01f, 0.99f);
+            float at = world.time;
+
+            // The battle pauses the world's music and plays its intro, then its own queue.
+            b.Start();
+            EngineLoop.RunFrame();
+            Assert.False(world.isPlaying);
+            Assert.NotNull(GameObject.Find("startAudio"));
+            Assert.True(RunUntil(() => battle.isPlaying, 200));
+            Assert.Null(GameObject.Find("startAudio"));
+            Assert.Equal("Battle", battle.clip.name);
+
+            // Back on the map the world's track goes on from where it stopped.
+            Manager.EndBattleDraw();
+            EngineLoop.RunFrames(3);
+            Assert.False(battle.isPlaying);
+            Assert.True(world.isPlaying);
+            Assert.Equal("World", world.clip.name);
+            Assert.InRange(world.time, at, at + 0.1f);
+            Assert.Equal("", b.Errors);
+        }
+
+        private static TauntMessage Line(int id, string text, TauntMessageEvent when)
+        {
+            var line = TestWorld.Data<TauntMessage>(text);
+            line.id = id;
+            line.message = text;
+            line.tauntMessageEvents.Add(when);
+            return line;
+        }
+
+        private static TauntMessageCollection Taunts(params TauntMessage[] lines)
+        {
+            var collection = TestWorld.Data<TauntMessageCollection>("Taunts");
+            collection.tauntMessages.AddRange(lines);
+            return collection;
+        }
+
+        /// <summary>The speech bubble prefab (a template under an inactive parent), shown half a second a line.</summary>
+        private static TauntMessagePopout Bubble(float chance)
+        {
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var go = new GameObject("TauntBubble");
+            go.transform.SetParent(prefabs.transform);
+            var bubble = go.AddComponent<TauntMessagePopout>();
+            TestWorld.Set(bubble, "textMeshPro", go.AddComponent<TMPro.TextMeshPro>());
+            TestWorld.Set(bubble, "disappearsAfter", 0.5f);
+            TestWorld.Set(bubble, "offset", Vector3.up);
+            TestWorld.Set(bubble, "chance", chance);
+            TestWorld.Set(bubble, "tauntMessagePopoutPrefab", bubble);
+            return bubble;
+        }
+
+        [Fact]
+        public void Taunt_AttackingStackSaysItsLineOverItsHead()
+        {
+            using var b = new BattleSetup();
+            Creature a = b.Attacker.creatures[0];
+            Creature d = b.Defender.creatures[0];
+            Stat(a, StatisticsType.Priority, 5);
+            Stat(a, StatisticsType.MovmentRange, 10);
+            d.battleUnitData = Object.Instantiate(d.creatureData);
+            a.battleUnitData.tauntMessageCollection = Taunts(Line(1, "Charge!", TauntMessageEvent.Attack));
+            d.battleUnitData.tauntMessageCollection = Taunts(Line(3, "Ouch", TauntMessageEvent.Defend));
+            var bubble = Bubble(1f);
+            foreach (BattleUnit unit in Units(b.Attacker).Concat(Units(b.Defender)))
+            {
+                unit.tauntMessagePopoutPrefab = bubble;
+            }
+
+            DradariaSettings.SettingsManager.Settings.showTaunts = true;
+            b.StartAndWaitFirstTurn();
+
+            var seen = new List<(string, Vector3)>();
+            bool Listen()
+            {
+                seen.AddRange(Object.FindObjectsOfType<TauntMessagePopout>().Select(x => x.GetComponent<TMPro.TextMeshPro>())
+                    .Where(x => x.text != "").Select(x => (x.text, x.transform.position)));
+                return Object.FindObjectsOfType<TauntMessagePopout>().Length == 0 && Manager.current != a;
+            }
+
+            Click(d.transform.position);
+            Assert.True(RunUntil(Listen));
+            // The struck side keeps quiet: one line an attack.
+            Assert.Equal(new[] { ("Charge!", a.transform.position + Vector3.up) }, seen.Distinct());
+            Assert.Equal("", b.Errors);
+        }
+
+        [Fact]
+        public void Taunt_SettingsChanceEventsAndSubCollectionsDecideWhatIsSaid()
+        {
+            using var b = new BattleSetup();
+            Creature a = b.Attacker.creatures[0];
+            Creature d = b.Defender.creatures[0];
+            var inner = Taunts(Line(2, "Hold!", TauntMessageEvent.Defend));
+            var outer = Taunts(Line(1, "Go!", TauntMessageEvent.Attack));
+            outer.subCollections.Add(inner);
+            Assert.Equal(new[] { "Go!", "Hold!" }, outer.GetMessages().Select(x => x.message));
+            a.battleUnitData.tauntMessageCollection = outer;
+            var sure = Bubble(1f);
+
+            Assert.False(TauntMessagePopout.ShowMessage(sure, a, d, TauntMessageEvent.Attack));
+            DradariaSettings.SettingsManager.Settings.showTaunts = true;
+            Assert.False(TauntMessagePopout.ShowMessage(Bubble(0f), a, d, TauntMessageEvent.Attack));
+            Assert.False(TauntMessagePopout.ShowMessage(sure, b.Attacker.hero, d, TauntMessageEvent.Attack));
+            Assert.True(TauntMessagePopout.ShowMessage(sure, a, d, TauntMessageEvent.Defend));
+            EngineLoop.RunFrames(2);
+            Assert.Equal("Hold!", Object.FindObjectsOfType<TauntMessagePopout>().Single().GetComponent<TMPro.TextMeshPro>().text);
+            Assert.True(RunUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Length == 0, 100));
         }
     }
 }
