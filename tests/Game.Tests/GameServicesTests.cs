@@ -15,6 +15,11 @@ using UI.ToolTips;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Game.World.Buildings.Castles.CastleBuildings;
+using Game.World.Buildings.RewardBuildings;
+using Game.World.Items.Resources;
+using Game.World.Rewards;
+using UI.World.BuildingsViews.RewardsBuildingViews;
 using static Game.Tests.BattleSetup;
 
 namespace Game.Tests
@@ -324,6 +329,120 @@ namespace Game.Tests
             EngineLoop.RunFrames(2);
             Assert.Equal("Hold!", Object.FindObjectsOfType<TauntMessagePopout>().Single().GetComponent<TMPro.TextMeshPro>().text);
             Assert.True(RunUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Length == 0, 100));
+        }
+
+        [Fact]
+        public void OpenUrl_TheLinkButtonOpensItsAddress()
+        {
+            var link = new GameObject("Link").AddComponent<OpenUrl>();
+            link.Url = "https://example.org/help";
+            link.Open();
+            Assert.Equal("https://example.org/help", Application.openedUrl);
+        }
+
+        /// <summary>A holder of a serialized dictionary, as an asset would keep one.</summary>
+        private sealed class Holder : MonoBehaviour
+        {
+            public CustomEditors.Game.Buildings.CastleBuildings.CastleBuildingDataDictionary data = new CustomEditors.Game.Buildings.CastleBuildings.CastleBuildingDataDictionary();
+        }
+
+        [Fact]
+        public void SmallServices_FinderSpeedAndSerializedDictionary()
+        {
+            // The finder sees the active scene's objects, inactive ones too, but not kept ones.
+            var root = new GameObject("Root");
+            var near = new GameObject("Near").AddComponent<OpenUrl>();
+            near.transform.SetParent(root.transform);
+            near.transform.position = new Vector3(1, 1, 0);
+            near.gameObject.SetActive(false);
+            new GameObject("Far").AddComponent<OpenUrl>().transform.position = new Vector3(9, 0, 0);
+            var kept = new GameObject("Kept").AddComponent<OpenUrl>();
+            Object.DontDestroyOnLoad(kept.gameObject);
+            Assert.Equal(2, Utils.ObjectFinder.FindObjectInScene<OpenUrl>().Count);
+            Assert.Same(near, Utils.ObjectFinder.FindObjectInScene<OpenUrl>(Vector3.zero, 2f).Single());
+            Assert.Same(near.gameObject, Utils.ObjectFinder.FindObjectInScene("Near"));
+            Assert.Null(Utils.ObjectFinder.FindObjectInScene("Kept"));
+            var msg = new GameObject("Msg");
+            msg.SetActive(false);
+            var view = msg.AddComponent<SelectRewardMsgView>();
+            Assert.Same(view, Utils.ObjectFinder.FindObjectInSceneImplements<UI.Menu.IBaseView>().Single());
+
+            // A speed hook takes the stored speed when it wakes and only its own setting's changes.
+            DradariaSettings.SettingsManager.Settings.worldSpeed = 3f;
+            var pushed = new List<float>();
+            var go = new GameObject("Walker");
+            go.SetActive(false);
+            var speed = go.AddComponent<Utils.EntitySpeed>();
+            speed.eventName = "worldSpeed";
+            speed.entitySpeedEvent.AddListener(pushed.Add);
+            go.SetActive(true);
+            speed.SetSpeed("battleSpeed", 5f);
+            speed.SetSpeed("worldSpeed", 4f);
+            Assert.Equal(new[] { 3f, 4f }, pushed);
+
+            // A serialized dictionary keeps its pairs through a copy of its holder.
+            var holder = new GameObject("Holder").AddComponent<Holder>();
+            var hall = TestWorld.Data<CastleBuildingData>("Hall");
+            holder.data[CastleBuildingType.TownHall] = new List<CastleBuildingData> { hall };
+            var copy = Object.Instantiate(holder);
+            Assert.Same(hall, copy.data[CastleBuildingType.TownHall].Single());
+            Assert.NotSame(holder.data, copy.data);
+        }
+    }
+
+    /// <summary>
+    /// Reward tiles of a chest on the world map, opened by the human player's hero.
+    /// </summary>
+    public class RewardPickTests : WorldMapSetup
+    {
+        [Fact]
+        public void PickRewards_PlayerChoosesTilesUpToThePointsAndTakesThem()
+        {
+            LoadWorld();
+            var view = Fill(Resources.FindObjectsOfTypeAll<RewardsBuildingView>()[0]);
+            Fill(TestWorld.Get<RewardView>(view, "rewardViewPrefab"));
+            var go = new GameObject("SelectRewardMsg");
+            go.SetActive(false);
+            var message = Fill(go.AddComponent<SelectRewardMsgView>());
+            var rewards = new RewardsContainer
+            {
+                expRewards = new List<ExpReward> { new ExpReward { experience = 30 } },
+                resourceRewards = new List<ResourceReward> { new ResourceReward { resourceValue = new ResourceValue(40.6f, Gold) } },
+                artifactRewards = new List<ArtifactReward>(),
+                takeExpRewards = 1,
+                takeResourceRewards = 1,
+            };
+            var chest = Place<RewardBuilding>(new Vector3(-5, -4, 0), x =>
+            {
+                TestWorld.Set(x, "rewardsContainer", rewards);
+                x.selectionPoints = 1;
+            });
+            float gold = GoldOf(Human);
+
+            Click(HumanHero, chest);
+            Assert.True(view.gameObject.activeSelf);
+            var tiles = TestWorld.Get<Transform>(view, "rewardsContainer").GetComponentsInChildren<RewardView>();
+            Assert.Equal(new[] { "30", "41" }, tiles.Select(x => x.GetComponentsInChildren<TMPro.TextMeshProUGUI>()[1].text));
+            Assert.All(tiles, x => Assert.False(x.IsSelected));
+
+            // One point: picking the second drops the first; unpicking gives the point back.
+            tiles[0].Select();
+            tiles[1].Select();
+            Assert.False(tiles[0].IsSelected);
+            Assert.True(tiles[1].IsSelected);
+            tiles[1].Select();
+            Assert.False(tiles[1].IsSelected);
+            view.TakeRewards();
+            Assert.True(view.gameObject.activeSelf);
+            Assert.True(message.gameObject.activeSelf);
+            Assert.Equal("1", TestWorld.Get<TMPro.TextMeshProUGUI>(message, "countText").text);
+            tiles[1].Select();
+            view.TakeRewards();
+
+            Assert.False(view.gameObject.activeSelf);
+            Assert.Equal(gold + 40.6f, GoldOf(Human), 3);
+            Assert.Equal(0f, HumanHero.hero.experience);
+            Assert.True(chest.isEmpty);
         }
     }
 }

@@ -27,8 +27,9 @@ namespace UnityEngine
 
         public static void Quit() => quitRequested = true;
 
-        public static void OpenURL(string url)
-        {
-        }
+        /// <summary>The last URL opened: the stand-in for the browser records it instead of opening it.</summary>
+        public static string openedUrl { get; private set; }
+
+        public static void OpenURL(string url) => openedUrl = url;
     }
 }
