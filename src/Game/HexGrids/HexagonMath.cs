@@ -218,8 +218,7 @@ namespace Game.HexGrids
         }
 
         /// <summary>
-        /// Yields every hex within radius by hex distance, including the center. The center is also
-        /// appended a second time after the loop, so callers receive it twice.
+        /// Yields every hex within radius by hex distance, including the center once.
         /// </summary>
         public static List<HexCoordinates> GetInRange(HexCoordinates center, int radius)
         {
