@@ -30,7 +30,22 @@ using Game.World.Spawners;
 using GameSelection;
 using Music;
 using Pathfinding;
+using Game.Battle.BattleUnits.Data;
+using Game.World.Modifiers.Player;
+using Game.World.Players.Units.Inventories.Artifacts;
+using Spells;
+using Testowe.Spele;
+using UI.Battle;
+using UI.Battle.BattleFeedbackViews;
+using UI.Battle.Queue;
+using UI.TauntMessages;
+using UI.World.Items.Artifacts;
+using UI.World.QuickBattle;
+using UnityEditor.Events;
+using Utils;
 using SaveSystem;
+using SaveSystem.SaveItems;
+using SaveSystem.SaveItems.Buildings;
 using SI;
 using Steamworks.NET;
 using TMPro;
@@ -48,9 +63,11 @@ namespace Host
 {
     /// <summary>
     /// Builds the World scene in code, as the Unity scene file would hold it: the objects the
-    /// managers look up by name, the managers, a 20 x 20 map with two computer players (a hero and a
-    /// castle each), a neutral guard, a mine, two gold piles and the waypoints the computer heroes
-    /// roam. Every object is made inactive, filled in, then activated in dependency order.
+    /// managers look up by name, the managers, the UI they call, a 20 x 20 map with two computer
+    /// players (a hero and a castle each), a neutral guard, a mine, two gold piles and the
+    /// waypoints the computer heroes roam. Map objects are clones of templates ("prefabs", kept
+    /// out of the scene with DontDestroyOnLoad) that the save registry spawns from on loading.
+    /// Every object is made inactive, filled in, then activated in dependency order.
     /// </summary>
     public static class WorldScene
     {
@@ -59,25 +76,45 @@ namespace Host
 
         private static readonly Dictionary<StatisticsType, StatisticsData> _stats = new Dictionary<StatisticsType, StatisticsData>();
         private static ResourceData _gold;
+        private static GameObject _prefabs;
 
         public static void Build()
         {
             _stats.Clear();
-            _gold = Data<ResourceData>("Gold", x => { x.resourceType = ResourceType.Gold; x.resourceName = "Gold"; });
+            _gold = Data<ResourceData>("Gold", x => { x.resourceType = ResourceType.Gold; x.resourceName = "Gold"; x.id = 1; });
 
-            // Templates ("prefabs"): never active in the scene, far from the map.
-            GameObject prefabs = Make("Prefabs", null, new Vector3(-1000, -1000, 0));
-            Unit unitPrefab = UnitTemplate(prefabs.transform);
-            Hero heroPrefab = Make("HeroPrefab", prefabs.transform, Vector3.zero, true).AddComponent<Hero>();
-            Creature creaturePrefab = Make("CreaturePrefab", prefabs.transform, Vector3.zero, true).AddComponent<Creature>();
+            // Templates ("prefabs"): never active, outside the scene; a new build replaces them.
+            if (_prefabs != null)
+            {
+                Object.Destroy(_prefabs);
+            }
 
-            CreatureData footman = MakeCreatureData("Footman", creaturePrefab, CreatureTier.Tier1, 12, 4, 3);
-            CreatureData wolf = MakeCreatureData("Wolf", creaturePrefab, CreatureTier.Tier1, 6, 2, 5);
-            UnitData heroA = MakeUnitData("Hero A", MakeHeroData("Anna", heroPrefab), unitPrefab, new CreatureCount { creatureData = footman, count = 20 });
-            UnitData heroB = MakeUnitData("Hero B", MakeHeroData("Boris", heroPrefab), unitPrefab, new CreatureCount { creatureData = footman, count = 20 });
-            UnitData guard = MakeUnitData("Guard", null, unitPrefab);
-            UnitData garrison = MakeUnitData("Garrison", null, unitPrefab, new CreatureCount { creatureData = wolf, count = 3 });
-            LevelData level = Data<LevelData>("Skirmish", x => { x.title = "Skirmish"; x.sceneName = Name; });
+            _prefabs = Make("Prefabs", null, new Vector3(-1000, -1000, 0));
+            Object.DontDestroyOnLoad(_prefabs);
+            Transform prefabs = _prefabs.transform;
+            Unit unitPrefab = UnitTemplate(prefabs);
+            GameObject heroObject = Make("HeroPrefab", prefabs, Vector3.zero, true);
+            Hero heroPrefab = heroObject.AddComponent<Hero>();
+            heroObject.AddComponent<SpellCaster>();
+            GameObject creatureObject = Make("CreaturePrefab", prefabs, Vector3.zero, true);
+            Creature creaturePrefab = creatureObject.AddComponent<Creature>();
+            EntitySpeed battleSpeed = creatureObject.AddComponent<EntitySpeed>();
+            battleSpeed.eventName = "battleSpeed";
+            UnityEventTools.AddPersistentListener(battleSpeed.entitySpeedEvent, creaturePrefab.SetSpeed);
+
+            CreatureData footman = MakeCreatureData("Footman", 1, creaturePrefab, CreatureTier.Tier1, 12, 4, 3);
+            CreatureData wolf = MakeCreatureData("Wolf", 2, creaturePrefab, CreatureTier.Tier1, 6, 2, 5);
+            HeroData anna = MakeHeroData("Anna", 1, heroPrefab);
+            HeroData boris = MakeHeroData("Boris", 2, heroPrefab);
+            UnitData heroA = MakeUnitData("Hero A", 1, anna, unitPrefab, new CreatureCount { creatureData = footman, count = 20 });
+            UnitData heroB = MakeUnitData("Hero B", 2, boris, unitPrefab, new CreatureCount { creatureData = footman, count = 20 });
+            UnitData guard = MakeUnitData("Guard", 3, null, unitPrefab);
+            UnitData garrison = MakeUnitData("Garrison", 4, null, unitPrefab, new CreatureCount { creatureData = wolf, count = 3 });
+            LevelData level = Data<LevelData>("Skirmish", x => { x.title = "Skirmish"; x.sceneName = Name; x.id = 1; });
+            Castle krakow = CastleTemplate(prefabs, "Krakow", 1);
+            Castle boston = CastleTemplate(prefabs, "Boston", 2);
+            ResourceBuilding minePrefab = MineTemplate(prefabs);
+            Resource goldPrefab = GoldPileTemplate(prefabs);
 
             // Map: ground tiles on every cell, the graph built from them by the game's PathFinder.
             GameObject map = Make("Map", null, Vector3.zero);
@@ -126,8 +163,17 @@ namespace Host
             // Scene-wide singletons.
             GameObject services = Make("Services", null, Vector3.zero);
             services.AddComponent<GameAudioMixer>();
-            services.AddComponent<SaveManager>();
-            services.AddComponent<GameObjectManager>().levelData.Add(level);
+            SaveManager saveManager = services.AddComponent<SaveManager>();
+            GameObjectManager registry = services.AddComponent<GameObjectManager>();
+            registry.levelData.Add(level);
+            registry.unitData.AddRange(new[] { heroA, heroB, guard, garrison });
+            registry.heroData.AddRange(new[] { anna, boris });
+            registry.creatureData.AddRange(new[] { footman, wolf });
+            registry.resourceData.Add(_gold);
+            registry.resourcePrefabs.Add(goldPrefab);
+            registry.castleData.AddRange(new[] { krakow.CastleData, boston.CastleData });
+            registry.castles.AddRange(new[] { krakow, boston });
+            registry.resourceBuildings.Add(minePrefab);
             services.AddComponent<TipsManager>();
             services.AddComponent<SteamAchievementsManager>();
             GameData gameData = services.AddComponent<GameData>();
@@ -139,11 +185,15 @@ namespace Host
             GameObject ui = Make("UI", null, Vector3.zero);
             BuildingsViewsManager buildingsViews = Make("BuildingsViews", ui.transform, Vector3.zero, true).AddComponent<BuildingsViewsManager>();
             Set(buildingsViews, "castleView", Make("CastleView", buildingsViews.transform, Vector3.zero).AddComponent<CastleView>());
-            Set(buildingsViews, "defaultBuildingView", Make("DefaultBuildingView", buildingsViews.transform, Vector3.zero).AddComponent<DefaultBuildingView>());
+            DefaultBuildingView defaultView = Make("DefaultBuildingView", buildingsViews.transform, Vector3.zero).AddComponent<DefaultBuildingView>();
+            Set(defaultView, "title", Child<TextMeshProUGUI>(defaultView, "Title"));
+            Set(defaultView, "description", Child<TextMeshProUGUI>(defaultView, "Description"));
+            Set(buildingsViews, "defaultBuildingView", defaultView);
             Set(buildingsViews, "creatureBarracksWorldBuildingView", Make("CreatureBarracksView", buildingsViews.transform, Vector3.zero).AddComponent<CreatureBarracksWorldBuildingView>());
             Set(buildingsViews, "rewardsBuildingView", Make("RewardsView", buildingsViews.transform, Vector3.zero).AddComponent<RewardsBuildingView>());
             GameObject battleUi = Make("BattleUI", ui.transform, Vector3.zero, true);
             battleUi.AddComponent<BattleUI>();
+            BuildBattleViews(ui.transform, battleUi.transform);
             GameObject loadScreen = Make("LoadScreen", battleUi.transform, Vector3.zero, true);
             loadScreen.AddComponent<Image>();
             loadScreen.AddComponent<LoadScreen>();
@@ -180,20 +230,22 @@ namespace Host
             Player neutral = Make("NeutralPlayer", playersRoot.transform, Vector3.zero, true).AddComponent<Player>();
             neutral.playerData.name = "Neutral";
             neutral.playerData.fraction = Fraction.Neutral;
+            Make("Modifiers", neutral.transform, Vector3.zero, true).AddComponent<PlayerModifiersContainer>();
             Player playerA = MakePlayer("Poland", Fraction.Poland, 1, 0, Color.red, playersRoot.transform);
             Player playerB = MakePlayer("USA", Fraction.USA, 2, 1, Color.blue, playersRoot.transform);
             gameManager.neutralPlayer = neutral;
             gameManager.players = new List<Player> { playerA, playerB };
             Unit unitA = PlaceHero(playerA, unitPrefab, new Vector3(-5, -7, 0));
             Unit unitB = PlaceHero(playerB, unitPrefab, new Vector3(5, 7, 0));
-            PlaceCastle(playerA, "Krakow", new Vector3(-7, -7, 0));
-            PlaceCastle(playerB, "Boston", new Vector3(7, 7, 0));
+            Place(krakow, playerA.transform, new Vector3(-7, -7, 0), playerA);
+            Place(boston, playerB.transform, new Vector3(7, 7, 0), playerB);
 
             // Neutral map objects: a mine, two gold piles, a guard spawned by the game's spawner.
             GameObject world = Make("WorldObjects", null, Vector3.zero);
-            PlaceMine(world.transform, new Vector3(0, -6, 0));
-            PlaceGoldPile(world.transform, new Vector3(-3, 0, 0));
-            PlaceGoldPile(world.transform, new Vector3(3, 0, 0));
+            saveManager.buildingsTransform = saveManager.resourceParentTransform = saveManager.artifactParentTransform = world.transform;
+            Place(minePrefab, world.transform, new Vector3(0, -6, 0));
+            Place(goldPrefab, world.transform, new Vector3(-3, 0, 0));
+            Place(goldPrefab, world.transform, new Vector3(3, 0, 0));
             UnitSpanner spawner = Make("GuardSpawner", world.transform, new Vector3(0, 4, 0), true).AddComponent<UnitSpanner>();
             spawner.unitPrefab = unitPrefab;
             spawner.unitData = new List<UnitData> { guard };
@@ -299,11 +351,12 @@ namespace Host
             return container;
         }
 
-        private static CreatureData MakeCreatureData(string name, Creature prefab, CreatureTier tier, float health, float strength, float priority)
+        private static CreatureData MakeCreatureData(string name, int id, Creature prefab, CreatureTier tier, float health, float strength, float priority)
         {
             return Data<CreatureData>(name, x =>
             {
                 x.creatureName = name;
+                x.id = id;
                 x.prefab = prefab;
                 x.tier = tier;
                 x.icons = new CreatureIcons();
@@ -311,29 +364,45 @@ namespace Host
                     (StatisticsType.Strenght, strength), (StatisticsType.DamageRange, 1), (StatisticsType.Armor, 0),
                     (StatisticsType.AttackRange, 1), (StatisticsType.MovmentRange, 4), (StatisticsType.MovmentSpeed, 2),
                     (StatisticsType.Priority, priority), (StatisticsType.Experience, 10), (StatisticsType.AttacksBack, 1));
+                Clips(x);
             });
         }
 
-        private static HeroData MakeHeroData(string name, Hero prefab)
+        /// <summary>A hero reaches any target (AttackRange 99) and has an empty spell book.</summary>
+        private static HeroData MakeHeroData(string name, int id, Hero prefab)
         {
             return Data<HeroData>(name, x =>
             {
                 x.heroName = name;
+                x.id = id;
                 x.prefab = prefab;
                 x.icons = new HeroIcons();
+                x.spellBook = ScriptableObject.CreateInstance<SpellBook>();
                 x.levelTable = new[] { 100f, 300f, 600f, 1000f };
                 x.levelUpStatistics = MakeStatistics((StatisticsType.Strenght, 1));
                 x.baseStatistics = MakeStatistics((StatisticsType.Strenght, 2), (StatisticsType.Mana, 10),
                     (StatisticsType.MaxMana, 10), (StatisticsType.ManaRegen, 1), (StatisticsType.Experience, 0),
-                    (StatisticsType.Priority, 0));
+                    (StatisticsType.Priority, 0), (StatisticsType.AttackRange, 99));
+                Clips(x);
             });
         }
 
-        private static UnitData MakeUnitData(string name, HeroData hero, Unit prefab, params CreatureCount[] creatures)
+        /// <summary>The animation clips the art supplies: walk and idle 0.5 s, hit and death 0.2 s, attacks 0.3 s.</summary>
+        private static void Clips(BattleUnitData data)
+        {
+            BattleUnitAnimations a = data.animations;
+            a.idleEast = a.idleWest = a.moveEast = a.moveWest = new AnimationClip { length = 0.5f };
+            a.hitEast = a.hitWest = a.deathEast = a.deathWest = new AnimationClip { length = 0.2f };
+            var attack = new AnimationClip { length = 0.3f };
+            data.meleeAttack.attackEast = data.meleeAttack.attackWest = data.rangedAttack.attackEast = data.rangedAttack.attackWest = attack;
+        }
+
+        private static UnitData MakeUnitData(string name, int id, HeroData hero, Unit prefab, params CreatureCount[] creatures)
         {
             return Data<UnitData>(name, x =>
             {
                 x.unitName = name;
+                x.id = id;
                 x.hero = hero;
                 x.prefab = prefab;
                 x.icons = new UnitIcons();
@@ -343,7 +412,11 @@ namespace Host
             });
         }
 
-        /// <summary>The world unit: a map object with an owner, a nav agent and the computer's hero logic.</summary>
+        /// <summary>
+        /// The world unit: a map object with an owner, a nav agent, the computer's hero logic, the
+        /// path display for a person's hero, fog clearing, equipment slots (slot i holds
+        /// EquipmentSlotType i) and its save item.
+        /// </summary>
         private static Unit UnitTemplate(Transform prefabs)
         {
             GameObject go = Make("UnitPrefab", prefabs, Vector3.zero, true);
@@ -354,6 +427,26 @@ namespace Host
             Unit unit = go.AddComponent<Unit>();
             go.AddComponent<TurnBasedNavAgent>().speed = 5;
             go.AddComponent<HeroUnitSI>();
+            go.AddComponent<FogOfWarUnit>();
+            go.AddComponent<UnitSaveItem>();
+            EquipmentSlot[] slots = unit.equipment.Slots;
+            for (int i = 0; i < slots.Length; i++)
+            {
+                object slot = slots[i];
+                Set(slot, "equipmentSlotType", (EquipmentSlotType)i);
+                slots[i] = (EquipmentSlot)slot;
+            }
+
+            GameObject end = Make("PathEnd", prefabs, Vector3.zero, true);
+            end.AddComponent<SpriteRenderer>();
+            end.AddComponent<BoxCollider2D>();
+            end.AddComponent<Interactable>();
+            GameObject arrow = Make("PathArrow", prefabs, Vector3.zero, true);
+            arrow.AddComponent<SpriteRenderer>();
+            arrow.AddComponent<BoxCollider2D>().size = new Vector2(0.3f, 0.3f);
+            PathIndicator indicator = go.AddComponent<PathIndicator>();
+            Set(indicator, "pathEndIndicatorPrefab", end.AddComponent<PathEndIndicator>());
+            Set(indicator, "pathNodeIndicatorPrefab", arrow.AddComponent<PathNodeIndicator>());
             return unit;
         }
 
@@ -367,6 +460,7 @@ namespace Host
             go.AddComponent<Interactable>();
         }
 
+        /// <summary>A player as its prefab holds it: fog team and save item.</summary>
         private static Player MakePlayer(string name, Fraction fraction, int team, int order, Color color, Transform parent)
         {
             Player player = Make(name, parent, Vector3.zero, true).AddComponent<Player>();
@@ -376,6 +470,8 @@ namespace Host
             player.playerData.team = team;
             player.playerData.tintColor = color;
             player.order = order;
+            player.gameObject.AddComponent<FogOfWarTeam>().team = team;
+            player.gameObject.AddComponent<PlayerSaveItem>();
             return player;
         }
 
@@ -389,7 +485,20 @@ namespace Host
             return unit;
         }
 
-        private static void PlaceCastle(Player player, string name, Vector3 position)
+        /// <summary>A clone of a map object template under parent, named as the template, owned by owner when given.</summary>
+        private static void Place(Component prefab, Transform parent, Vector3 position, Player owner = null)
+        {
+            Component clone = Object.Instantiate(prefab, parent);
+            clone.name = prefab.name;
+            clone.transform.position = position;
+            if (owner != null)
+            {
+                Set(clone.GetComponent<BaseWorldObject>(), "owner", owner);
+            }
+        }
+
+        /// <summary>A castle with its data (a town hall giving 500 gold a week) and save item.</summary>
+        private static Castle CastleTemplate(Transform prefabs, string name, int id)
         {
             TownHallBuildingData townHall = Data<TownHallBuildingData>("Town hall", x =>
             {
@@ -398,37 +507,136 @@ namespace Host
                 Set(x, "startLevel", 1);
                 Set(x, "townHallLevelData", new List<TownHallBuildingLevelData> { new TownHallBuildingLevelData { resourcesPerWeek = GoldContainer(500) } });
             });
-            CastleData castleData = Data<CastleData>(name, x =>
-            {
-                x.buildingName = name;
-                x.castleNames = new List<string> { name };
-                x.buildings = new List<CastleBuildingData> { townHall };
-            });
-            GameObject go = Make(name, player.transform, position, true);
+            GameObject go = Make(name, prefabs, Vector3.zero, true);
             MapObject(go);
             go.AddComponent<InstanceAudioMixer>();
             Castle castle = go.AddComponent<Castle>();
-            castle.buildingData = castleData;
-            Set(castle.BaseWorldObject, "owner", player);
+            castle.buildingData = Data<CastleData>(name, x =>
+            {
+                x.buildingName = name;
+                x.id = id;
+                x.castleNames = new List<string> { name };
+                x.buildings = new List<CastleBuildingData> { townHall };
+            });
+            go.AddComponent<CastleSaveItem>();
+            return castle;
         }
 
         /// <summary>Unowned, so it starts neutral (BaseWorldObject.Start) with a garrison from GameData.</summary>
-        private static void PlaceMine(Transform parent, Vector3 position)
+        private static ResourceBuilding MineTemplate(Transform prefabs)
         {
-            GameObject go = Make("Gold mine", parent, position, true);
+            GameObject go = Make("Gold mine", prefabs, Vector3.zero, true);
             MapObject(go);
             ResourceBuilding mine = go.AddComponent<ResourceBuilding>();
-            mine.buildingData = Data<ResourceBuildingData>("Gold mine", x => x.buildingName = "Gold mine");
+            mine.prefabId = 1;
+            mine.buildingData = Data<ResourceBuildingData>("Gold mine", x => { x.buildingName = "Gold mine"; x.id = 1; });
             mine.resourcesPerTurn = new List<ResourceValue> { new ResourceValue(100, _gold) };
+            go.AddComponent<ResourceBuildingSaveItem>();
+            return mine;
         }
 
-        private static void PlaceGoldPile(Transform parent, Vector3 position)
+        private static Resource GoldPileTemplate(Transform prefabs)
         {
-            GameObject go = Make("Gold", parent, position, true);
+            GameObject go = Make("Gold", prefabs, Vector3.zero, true);
             MapObject(go);
             go.AddComponent<AudioSource>();
             go.AddComponent<Game.Pathfinding.SingleNodeBlocker>();
-            go.AddComponent<Resource>().resourceValue = new ResourceValue(250, _gold);
+            Resource pile = go.AddComponent<Resource>();
+            pile.resourceValue = new ResourceValue(250, _gold);
+            go.AddComponent<ResourceOnMapSaveItem>();
+            return pile;
+        }
+
+        /// <summary>A component on a new active child object.</summary>
+        private static T Child<T>(Component parent, string name) where T : Component
+        {
+            return Make(name, parent.transform, parent.transform.position, true).AddComponent<T>();
+        }
+
+        /// <summary>
+        /// The battle screens as the UI canvas holds them: the result view, quick battle, the taunt
+        /// dialogue and the guarded-building prompt under the UI; the turn queue and combat log
+        /// under the battle UI.
+        /// </summary>
+        private static void BuildBattleViews(Transform ui, Transform battleUi)
+        {
+            BattleFeedbackView feedback = Make("BattleFeedbackView", ui, Vector3.zero, true).AddComponent<BattleFeedbackView>();
+            feedback.gameObject.AddComponent<AudioSource>();
+            ResultParts(feedback);
+            QuickBattleView quick = Make("QuickBattleView", ui, Vector3.zero, true).AddComponent<QuickBattleView>();
+            ResultParts(quick);
+            Set(quick, "simulatingTransform", Child<RectTransform>(quick, "Simulating"));
+            Set(quick, "logTransform", Child<RectTransform>(quick, "Log"));
+
+            TauntMessageStartBattleView taunt = Make("TauntView", ui, Vector3.zero).AddComponent<TauntMessageStartBattleView>();
+            Set(taunt, "attackerImage", Child<Image>(taunt, "AttackerImage"));
+            Set(taunt, "defenderImage", Child<Image>(taunt, "DefenderImage"));
+            Set(taunt, "dialog", Child<TextMeshProUGUI>(taunt, "Dialog"));
+            Set(taunt, "unitName", Child<TextMeshProUGUI>(taunt, "UnitName"));
+            Set(taunt, "scrollSpeed", 0.02f);
+            Set(taunt, "nextMsgDelay", 0.5f);
+            taunt.nextBtn = Child<Button>(taunt, "Next");
+            BuildingStartBattleView prompt = Make("BuildingStartBattleView", ui, Vector3.zero).AddComponent<BuildingStartBattleView>();
+            Set(prompt, "text", Child<TextMeshProUGUI>(prompt, "Text"));
+
+            BattleQueueView queue = Make("Queue", battleUi, Vector3.zero, true).AddComponent<BattleQueueView>();
+            queue.current = QueueItem(queue);
+            queue.queueItems = new List<QueueItemView>();
+            for (int i = 0; i < 8; i++)
+            {
+                queue.queueItems.Add(QueueItem(queue));
+            }
+
+            CombatLogView log = Make("CombatLog", battleUi, Vector3.zero, true).AddComponent<CombatLogView>();
+            Set(log, "logsTransform", Make("Logs", log.transform, Vector3.zero, true).transform);
+        }
+
+        private static QueueItemView QueueItem(Component queue)
+        {
+            QueueItemView item = Child<QueueItemView>(queue, "QueueItem");
+            item.icon = Child<Image>(item, "Icon");
+            item.bgImage = item.gameObject.AddComponent<Image>();
+            item.roundText = Child<TextMeshProUGUI>(item, "Round");
+            item.unitsCountText = Child<TextMeshProUGUI>(item, "Count");
+            return item;
+        }
+
+        /// <summary>A result screen's parts: both sides' panels, the won items' list and its template.</summary>
+        private static void ResultParts(Component view)
+        {
+            Set(view, "attackerUnitView", SideView(view, "Attacker"));
+            Set(view, "defenderUnitView", SideView(view, "Defender"));
+            Set(view, "itemsTransform", Child<RectTransform>(view, "Items"));
+            Set(view, "itemsTitleTransform", Child<RectTransform>(view, "ItemsTitle"));
+            ArtifactDisplayItem item = Make("ArtifactDisplayItem", view.transform, Vector3.zero).AddComponent<ArtifactDisplayItem>();
+            Set(item, "icon", item.gameObject.AddComponent<Image>());
+            Set(view, "_artifactDisplayItemPrefab", item);
+        }
+
+        /// <summary>One side's panel: icon, names, win marker, XP widgets and seven lost-creature cells.</summary>
+        private static BattleFeedbackUnitView SideView(Component parent, string name)
+        {
+            BattleFeedbackUnitView view = Child<BattleFeedbackUnitView>(parent, name);
+            foreach (string field in new[] { "unitName", "playerName", "xpProgress", "xpGained" })
+            {
+                Set(view, field, Child<TextMeshProUGUI>(view, field));
+            }
+
+            Set(view, "unitIcon", Child<Image>(view, "unitIcon"));
+            Set(view, "xpFill", Child<Image>(view, "xpFill"));
+            Set(view, "winFeedbackTransform", Make("Win", view.transform, Vector3.zero, true).transform);
+            var cells = new List<BattleFeedbackUnitLostCreatureView>();
+            for (int i = 0; i < 7; i++)
+            {
+                BattleFeedbackUnitLostCreatureView cell = Child<BattleFeedbackUnitLostCreatureView>(view, "Lost" + i);
+                cell.image = Child<Image>(cell, "Image");
+                cell.bgImage = cell.gameObject.AddComponent<Image>();
+                cell.lostText = Child<TextMeshProUGUI>(cell, "Text");
+                cells.Add(cell);
+            }
+
+            Set(view, "battleFeedbackUnitLostCreatureViews", cells);
+            return view;
         }
 
         /// <summary>
@@ -454,6 +662,7 @@ namespace Host
                     hex.AddComponent<CircleCollider2D>().radius = 0.85f;
                     HexNode node = hex.AddComponent<HexNode>();
                     node.isWalkable = true;
+                    node.cost = 1;
                     Set(node, "spriteRenderer", hex.GetComponent<SpriteRenderer>());
                     Set(node, "fillSpriteRenderer", Make("Fill", hex.transform, hex.transform.position, true).AddComponent<SpriteRenderer>());
                     if (column == 0)

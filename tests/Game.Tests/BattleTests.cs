@@ -33,12 +33,6 @@ namespace Game.Tests
             Stat(_a, StatisticsType.Priority, 5);
         }
 
-        public override void Dispose()
-        {
-            _b.Dispose();
-            base.Dispose();
-        }
-
         private static BattleManager M => Manager;
 
         [Fact]
@@ -67,7 +61,7 @@ namespace Game.Tests
             var reach = Grid.hexes.Values.Where(x => x.isWalkable && x.hexCoordinates.GetDistance(_a.HexNode.hexCoordinates) <= 4).ToList();
             Assert.NotEmpty(marked);
             Assert.Equal(reach.OrderBy(x => x.GetInstanceID()), marked.OrderBy(x => x.GetInstanceID()));
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -78,13 +72,13 @@ namespace Game.Tests
 
             // A hex out of reach is not marked: clicking it does nothing.
             Click(_d.HexNode.GetNeighbours().First(x => x.isWalkable).transform.position);
-            RunUntil(() => false, 20);
+            RunBattleUntil(() => false, 20);
             Assert.Same(_a, M.current);
             Assert.Same(start, _a.HexNode);
 
             HexNode target = Grid.hexes.Values.Where(x => x.isMarkedAsWalkable).OrderByDescending(x => x.hexCoordinates.GetDistance(start.hexCoordinates)).First();
             Click(target.transform.position);
-            Assert.True(RunUntil(() => M.current != _a));
+            Assert.True(RunBattleUntil(() => M.current != _a));
 
             // The turn passes once the creature stands on the hex.
             Assert.Equal(target.transform.position, _a.transform.position);
@@ -93,7 +87,7 @@ namespace Game.Tests
             Assert.True(start.isWalkable);
             Assert.Null(start.battleUnit);
             Assert.Same(_d, M.current);
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -128,14 +122,14 @@ namespace Game.Tests
             _b.StartAndWaitFirstTurn();
 
             Click(_d.transform.position);
-            Assert.True(RunUntil(() => M.current != _a));
+            Assert.True(RunBattleUntil(() => M.current != _a));
 
             Assert.Equal(1, Distance(_a, _d));
             Assert.InRange(_d.count, 1, 19);
             Assert.InRange(_a.count, 1, 19);
             Assert.Equal(Mathf.CeilToInt(_d.health / 12), _d.count);
             Assert.Contains(CombatLogView.Instance.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), x => x.text.Contains("dealt"));
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -174,9 +168,9 @@ namespace Game.Tests
             M.EndTurn();
             Assert.Same(_d, M.current);
 
-            Assert.True(RunUntil(() => M.current == _b.Attacker.hero));
+            Assert.True(RunBattleUntil(() => M.current == _b.Attacker.hero));
             M.EndTurn();
-            RunUntil(() => false, 2);
+            RunBattleUntil(() => false, 2);
             Assert.Same(_a, M.current);
             Assert.Equal(1, M.Round);
 
@@ -186,7 +180,7 @@ namespace Game.Tests
             Assert.Equal(0.5f, hex.GetComponent<SpriteRenderer>().color.a);
             M.ChangeGridOpacity();
             Assert.Equal(0f, hex.GetComponent<SpriteRenderer>().color.a);
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -196,7 +190,7 @@ namespace Game.Tests
             float experience = _b.Attacker.hero.experience;
 
             _d.TakeDamage(10000f);
-            Assert.True(RunUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
+            Assert.True(RunBattleUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
             Assert.Equal(BattleManagerState.EndBattle, M.battleManagerState);
             BattleFeedbackView.Instance.Close();
             EngineLoop.RunFrame();
@@ -210,7 +204,7 @@ namespace Game.Tests
             Assert.False(_b.Attacker.inBattle);
             Assert.Same(_b.Attacker.transform, _a.transform.parent);
             Assert.Equal(20, _a.count);
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -218,14 +212,14 @@ namespace Game.Tests
         {
             _b.StartAndWaitFirstTurn();
             M.Surrender();
-            Assert.True(RunUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
+            Assert.True(RunBattleUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
             BattleFeedbackView.Instance.Close();
             EngineLoop.RunFrame();
 
             Assert.False(_b.AttackerWon);
             Assert.True(_b.Attacker == null);
             Assert.Equal(20, _d.count);
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -239,7 +233,7 @@ namespace Game.Tests
             Assert.True(_b.Attacker.isAlive && _b.Defender.isAlive);
             Assert.False(_b.Attacker.inBattle || _b.Defender.inBattle);
             Assert.False(BattleFeedbackView.Instance.gameObject.activeSelf);
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -250,13 +244,13 @@ namespace Game.Tests
             float experience = _b.Attacker.hero.experience;
 
             Timing.RunCoroutine(_b.Attacker.SiStartBattle(_b.Defender));
-            Assert.True(RunUntil(() => _b.Defender == null));
+            Assert.True(RunBattleUntil(() => _b.Defender == null));
 
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
             Assert.True(_b.Attacker.isAlive);
             Assert.False(_b.Attacker.inBattle);
             Assert.True(_b.Attacker.hero.experience > experience);
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -267,18 +261,18 @@ namespace Game.Tests
             M.EndTurn();
 
             // The computer's footmen walk their 4 hexes towards the nearest enemy.
-            Assert.True(RunUntil(() => M.current != _d));
+            Assert.True(RunBattleUntil(() => M.current != _d));
             Assert.Equal(5, Distance(_a, _d));
 
             // Its hero shoots at the footmen; then the human hero's turn waits for the player.
-            Assert.True(RunUntil(() => M.current == _b.Attacker.hero));
+            Assert.True(RunBattleUntil(() => M.current == _b.Attacker.hero));
             Assert.True(_a.health < 240);
 
             // Handing the human side to the computer plays its turns too.
             BattleUnitSi.Instance.SetPlayerSi();
-            Assert.True(RunUntil(() => M.current == _d));
+            Assert.True(RunBattleUntil(() => M.current == _d));
             Assert.True(_d.count < 20);
-            Assert.Equal("", _b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -322,7 +316,7 @@ namespace Game.Tests
             Assert.All(inRange, x => Assert.True(x.hexCoordinates.GetDistance(_d.HexNode.hexCoordinates) <= 1));
 
             Click(_d.transform.position);
-            RunUntil(() => false, 50);
+            RunBattleUntil(() => false, 50);
             Assert.Same(_a, M.current);
             Assert.Equal(20, _d.count);
 

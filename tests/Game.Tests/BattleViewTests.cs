@@ -29,26 +29,17 @@ namespace Game.Tests
     /// </summary>
     public class BattleViewTests : EngineTest
     {
-        private readonly TextWriter _console = Console.Error;
-        private readonly StringWriter _errors = new StringWriter();
         private Unit _attacker;
         private Unit _defender;
 
         public BattleViewTests()
         {
-            Console.SetError(_errors);
-            BattleViewSetup.LoadBattleWorld();
+            LoadWorldScene();
             // Both sides are played by people here, so no computer turn runs on the map or in battle.
             GameManager.Instance.players.ForEach(x => x.playerData.isAi = false);
             EngineLoop.RunFrame();
             _attacker = GameManager.Instance.players[0].GetUnits().Single();
             _defender = GameManager.Instance.players[1].GetUnits().Single();
-        }
-
-        public override void Dispose()
-        {
-            Console.SetError(_console);
-            base.Dispose();
         }
 
         private static BattleManager Battle => BattleManager.Instance;
@@ -66,7 +57,7 @@ namespace Game.Tests
 
         private bool? Won { get; set; }
 
-        private static T Get<T>(object view, string field) => BattleViewSetup.Get<T>(view, field);
+        private static T Get<T>(object view, string field) => TestWorld.Get<T>(view, field);
 
         private static string Text(Component view, string field) => Get<TextMeshProUGUI>(view, field).text;
 
@@ -89,7 +80,7 @@ namespace Game.Tests
 
             Assert.Equal("1", view.queueItems[expected.Count].roundText.text);
             Assert.False(view.queueItems[expected.Count].icon.gameObject.activeSelf);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -162,7 +153,7 @@ namespace Game.Tests
             Assert.Equal(!attackerSurrenders, Won);
             Assert.True(loser == null || !loser.isAlive);
             Assert.Equal(200, winner.hero.GetExperience());
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -200,7 +191,7 @@ namespace Game.Tests
             Assert.False(prompt.gameObject.activeSelf);
             Assert.False(guard != null && guard.isAlive);
             Assert.Empty(Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -254,7 +245,7 @@ namespace Game.Tests
             Assert.False(view.gameObject.activeSelf);
             Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);
             Assert.Same(_defender, Battle.defender);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         private static TauntMessage Line(int id, string text, Fraction to, Action<TauntMessage> fill)
@@ -281,8 +272,8 @@ namespace Game.Tests
             SceneManager.RegisterScene("Menu", () => menu++);
             var (person, computer) = (GameManager.Instance.players[0], GameManager.Instance.players[1]);
             computer.playerData.isAi = true;
-            BattleViewSetup.Set(WinView.Instance, "sceneToLoadOnClose", "Menu");
-            BattleViewSetup.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
+            TestWorld.Set(WinView.Instance, "sceneToLoadOnClose", "Menu");
+            TestWorld.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
 
             GameManager.Instance.Win(person);
             Assert.True(WinView.Instance.gameObject.activeSelf);
@@ -291,10 +282,10 @@ namespace Game.Tests
             WinView.Instance.Close();
             Assert.Equal(1, menu);
 
-            BattleViewSetup.LoadBattleWorld();
+            LoadWorldScene();
             person = GameManager.Instance.players[0];
             GameManager.Instance.players.ForEach(x => x.playerData.isAi = x != person);
-            BattleViewSetup.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
+            TestWorld.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
             EngineLoop.RunFrame();
 
             GameManager.Instance.PlayerLost(person);

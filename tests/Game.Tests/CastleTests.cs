@@ -25,23 +25,14 @@ namespace Game.Tests
     /// </summary>
     public class CastleTests : EngineTest
     {
-        private readonly TextWriter _console = Console.Error;
-        private readonly StringWriter _errors = new StringWriter();
         private readonly ResourceData _gold;
         private Castle _castle;
         private Player _owner;
 
         public CastleTests()
         {
-            Console.SetError(_errors);
             _gold = TestWorld.Data<ResourceData>("Gold");
             _gold.resourceType = ResourceType.Gold;
-        }
-
-        public override void Dispose()
-        {
-            Console.SetError(_console);
-            base.Dispose();
         }
 
         private float Gold => _owner.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
@@ -75,8 +66,7 @@ namespace Game.Tests
         /// <summary>Loads the World scene, its players made human, before its first frame.</summary>
         private void Load()
         {
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             foreach (var player in GameManager.Instance.players)
             {
                 player.playerData.isAi = false;
@@ -84,8 +74,6 @@ namespace Game.Tests
 
             _owner = GameManager.Instance.players[0];
             _castle = _owner.GetComponentInChildren<Castle>();
-            // The mouse is off the screen: hover feedback is not part of these jobs.
-            Input.mousePosition = new Vector3(-10000, -10000, 0);
         }
 
         /// <summary>The castle holds these buildings besides its town hall; the first frame starts it.</summary>
@@ -155,7 +143,7 @@ namespace Game.Tests
             Assert.Null(_castle.EntranceUnit);
             Assert.DoesNotContain(wallModifier, hero.battleUnitModifiers);
             Assert.Contains(lifeSteal, hero.battleUnitModifiers);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -196,7 +184,7 @@ namespace Game.Tests
             _castle.Build(wall);
             Assert.Equal(1, Get<WallCastleBuilding>(CastleBuildingType.Wall).GetLevel());
             Assert.Equal(1050, Gold);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -237,7 +225,7 @@ namespace Game.Tests
             Assert.Equal(9, Count(_castle.DefendingUnit, "Pikeman"));
             Assert.Equal(20, Gold);
             Assert.Equal(5, barracks.Count());
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -268,7 +256,7 @@ namespace Game.Tests
             barracks.Recruit(second);
             Assert.Equal(500, Gold);
             Assert.Equal(2, _owner.GetUnits(false).Count);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -300,7 +288,7 @@ namespace Game.Tests
             _castle.MoveUintsToEntranceUnit();
             Assert.Equal(new[] { 20, 3 }, new[] { Count(hero, "Footman"), Count(hero, "Wolf") });
             Assert.All(baseDefender.creatures, Assert.Null);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -318,7 +306,7 @@ namespace Game.Tests
             Assert.Equal(1050, Gold);
             EndDays(5);
             Assert.Equal(1050 + 5 * 550 + 1000, Gold);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
     }

@@ -38,24 +38,14 @@ namespace Game.Tests
         private readonly Player _player;
         private readonly Castle _castle;
         private readonly ResourceData _gold;
-        private readonly TextWriter _console = Console.Error;
-        private readonly StringWriter _errors = new StringWriter();
 
         public CastleViewTests()
         {
-            Console.SetError(_errors);
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             _player = GameManager.Instance.players[0];
             _player.playerData.isAi = false;
             _castle = _player.GetComponentInChildren<Castle>();
             _gold = Object.FindObjectsOfType<Game.World.Items.Resources.Resource>()[0].resourceValue.resourceData;
-        }
-
-        public override void Dispose()
-        {
-            Console.SetError(_console);
-            base.Dispose();
         }
 
         private ResourceContainer Gold(float amount)
@@ -70,7 +60,6 @@ namespace Game.Tests
         {
             EngineLoop.RunFrame();
             var view = Object.FindObjectsOfType<DefaultBuildingView>(true).Single();
-            Wire(view, "title", "description");
             var mine = Object.FindObjectsOfType<ResourceBuilding>().Single();
             mine.buildingData.description = "Gives gold";
 
@@ -152,7 +141,7 @@ namespace Game.Tests
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
             EngineLoop.RunFrame();
             // The World scene has no camera mover for a human's turn; only the views are judged here.
-            Assert.DoesNotContain("at UI.", _errors.ToString());
+            Assert.DoesNotContain("at UI.", Errors);
         }
     }
 }

@@ -107,8 +107,7 @@ namespace Game.Tests
 
         private static void LoadWorld()
         {
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             EngineLoop.RunFrame();
         }
 

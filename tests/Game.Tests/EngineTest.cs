@@ -1,6 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
+using DradariaSettings;
+using Game.World.Players.Units;
+using Host;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -9,31 +14,68 @@ namespace Game.Tests
 {
     /// <summary>
     /// Base of every test: the stand-in engine is static, so each test starts from an empty scene,
-    /// a seeded Random and its own persistent data folder.
+    /// a seeded Random, the mouse off the screen, an empty persistent data folder and no static state left by the last test.
+    /// The folder is one per test process (emptied between tests), as the game's never moves:
+    /// SettingsManager fixes its file path the first time it is touched. Errors logged by
+    /// messages and coroutines (Console.Error) are captured in Errors.
     /// </summary>
     public abstract class EngineTest : IDisposable
     {
-        protected readonly string DataPath;
+        protected static readonly string DataPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
+        private readonly TextWriter _console = Console.Error;
+        private readonly StringWriter _errors = new StringWriter();
 
         protected EngineTest()
         {
+            Console.SetError(_errors);
             EngineLoop.Reset();
             UnityEngine.Random.InitState(12345);
-            DataPath = Path.Combine(Path.GetTempPath(), "GameTests", Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(DataPath);
+            Input.mousePosition = new Vector3(-5000, -5000, 0);
+            Empty();
             Application.persistentDataPath = DataPath;
+            typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(Unit).GetField(nameof(Unit.OnPickupResource), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        /// <summary>The settings file, where SettingsManager keeps it.</summary>
+        protected static string SettingsFile => Path.Combine(DataPath, "dradariaSettings.json");
+
+        /// <summary>What was logged to Console.Error so far.</summary>
+        protected string Errors => _errors.ToString();
+
+        /// <summary>Loads the host's World scene (its first frame not run yet).</summary>
+        protected static void LoadWorldScene()
+        {
+            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
+            SceneManager.LoadScene(WorldScene.Name);
+        }
+
+        /// <summary>Runs frames until done holds; false when it does not within max frames.</summary>
+        protected static bool RunUntil(Func<bool> done, int max = 3000)
+        {
+            for (var i = 0; i < max && !done(); i++)
+            {
+                EngineLoop.RunFrame();
+            }
+
+            return done();
         }
 
         public virtual void Dispose()
         {
             EngineLoop.Reset();
-            try
+            Console.SetError(_console);
+            Empty();
+        }
+
+        private static void Empty()
+        {
+            if (Directory.Exists(DataPath))
             {
                 Directory.Delete(DataPath, true);
             }
-            catch (IOException)
-            {
-            }
+
+            Directory.CreateDirectory(DataPath);
         }
     }
 }

@@ -35,19 +35,6 @@ namespace Game.Tests
     /// </summary>
     public class GameFlowTests : EngineTest
     {
-        private readonly TextWriter _console = Console.Error;
-        private readonly StringWriter _errors = new StringWriter();
-
-        public GameFlowTests()
-        {
-            Console.SetError(_errors);
-        }
-
-        public override void Dispose()
-        {
-            Console.SetError(_console);
-            base.Dispose();
-        }
 
         private static float Gold(Player player) => player.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
 
@@ -70,13 +57,10 @@ namespace Game.Tests
             menu.loadFill = menu.gameObject.AddComponent<Image>();
             var level = TestWorld.Data<LevelData>("Level");
             level.endGameIfOtherPlayersLost = false;
-            // No difficulty: the scene's neutral player has no PlayerModifiersContainer, which
-            // GameManager.Awake reads for any difficulty.
             SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
             menu.Load(WorldScene.Name, new List<PlayerData> { Seat("Pat", false, Fraction.Poland), Seat("Off", true, Fraction.USA, true) }, null, level);
-            Assert.True(FlowScene.RunUntil(() => GameManager.Instance != null, 100));
+            Assert.True(RunUntil(() => GameManager.Instance != null, 100));
             Player pat = GameManager.Instance.players[0];
-            FlowScene.Rig(pat);
 
             EngineLoop.RunFrame();
 
@@ -92,13 +76,13 @@ namespace Game.Tests
             Assert.Contains(camera, new[] { (Vector2)FlowScene.Hero(pat).transform.position, (Vector2)pat.castles.Single().transform.position });
             EngineLoop.RunFrames(50);
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void MoveHero_ClickPlansThePathAndClickingItsEndWalksIt()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             Player person = FlowScene.Human("Poland");
             Unit hero = FlowScene.Hero(person);
             EngineLoop.RunFrame();
@@ -108,20 +92,20 @@ namespace Game.Tests
 
             FlowScene.Click(target);
             PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
-            Assert.True(FlowScene.RunUntil(() => end.gameObject.activeSelf, 50));
+            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
             Assert.Equal((Vector2)target, (Vector2)end.transform.position);
             Assert.Equal(start, hero.transform.position);
 
             FlowScene.Click(target);
-            Assert.True(FlowScene.RunUntil(() => !agent.IsMoving && hero.transform.position != start, 500));
+            Assert.True(RunUntil(() => !agent.IsMoving && hero.transform.position != start, 500));
             Assert.Equal((Vector2)target, (Vector2)hero.transform.position);
             Assert.True(agent.GetMovementPointsLeft() < agent.GetMovementPoints());
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
         [Fact]
         public void EndTurn_EveryPlayerInTurnThenTheCalendarRollsDaysWeeksAndMonths()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             EngineLoop.RunFrame();
             TurnManager turns = TurnManager.Instance;
             Player first = turns.GetCurrentPlayer();
@@ -149,13 +133,13 @@ namespace Game.Tests
             Assert.Equal((29, 28, 4, 1), (turns.turn, days, weeks, months));
             Assert.Equal((1, 1, 2, 1), (turns.day, turns.week, turns.month, turns.year));
             Assert.Same(first, turns.GetCurrentPlayer());
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void WinGame_LastRivalLosesItsCastleForTwoDaysAndThePersonWins()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             Player person = FlowScene.Human("Poland");
             Player rival = FlowScene.Player("USA");
             EngineLoop.RunFrame();
@@ -177,13 +161,13 @@ namespace Game.Tests
             Assert.True(WinView.Instance.gameObject.activeSelf);
             Assert.Equal("Poland", WinView.Instance.GetComponent<TextMeshProUGUI>().text);
             EngineLoop.RunFrames(5);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void LoseGame_PersonsHeroDiesAndTheGameIsLost()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             Player person = FlowScene.Human("Poland");
             Unit hero = FlowScene.Hero(person);
             var condition = new GameObject("HeroLose").AddComponent<HeroLoseCondition>();
@@ -200,13 +184,13 @@ namespace Game.Tests
             Assert.True(lost.gameObject.activeSelf && lost.gameLost.activeSelf && !lost.playerLost.activeSelf);
             Assert.Equal("Poland", lost.GetComponent<TextMeshProUGUI>().text);
             EngineLoop.RunFrames(5);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void LeaveLevel_WinViewsCloseLoadsTheNextSceneAndQuitAsksToQuit()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             SceneManager.RegisterScene("Menu", () => new GameObject("MenuRoot"));
             EngineLoop.RunFrame();
             TestWorld.Set(WinView.Instance, "sceneToLoadOnClose", "Menu");
@@ -243,19 +227,10 @@ namespace Game.Tests
         [Fact]
         public void PickUpArtifact_ClickNextToItEquipsItThenAFullSlotSendsTheNextToTheInventory()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             Player person = FlowScene.Human("Poland");
             Unit hero = FlowScene.Hero(person);
             EngineLoop.RunFrame();
-            // The unit prefab's equipment: slot i holds EquipmentSlotType i.
-            EquipmentSlot[] slots = hero.equipment.Slots;
-            for (var i = 0; i < slots.Length; i++)
-            {
-                object slot = slots[i];
-                TestWorld.Set(slot, "equipmentSlotType", (EquipmentSlotType)i);
-                slots[i] = (EquipmentSlot)slot;
-            }
-
             StatisticsValue strength = hero.hero.statistics[StatisticsType.Strenght];
             float before = strength.value;
             var sword = TestWorld.Data<ArtifactData>("Sword");
@@ -277,12 +252,12 @@ namespace Game.Tests
             Assert.Same(sword, hero.inventory.slots[0].item);
             Assert.True(first == null && second == null);
             Assert.Equal(points - 2, hero.turnBasedNavAgent.GetMovementPointsLeft());
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
         [Fact]
         public void UseMapObject_ClickAFarPileWalkThereAndItIsPickedUpOnArrival()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             Player person = FlowScene.Human("Poland");
             Unit hero = FlowScene.Hero(person);
             Resource pile = Object.FindObjectsOfType<Resource>().OrderBy(x => x.transform.position.x).First();
@@ -292,14 +267,14 @@ namespace Game.Tests
 
             FlowScene.Click(pile.transform.position);
             PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
-            Assert.True(FlowScene.RunUntil(() => end.gameObject.activeSelf, 50));
+            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
             Assert.Same(pile.GetComponent<Interactable>(), end.interact.interactable);
             Assert.Equal(gold, Gold(person));
 
             FlowScene.Click(end.transform.position);
-            Assert.True(FlowScene.RunUntil(() => pile == null, 500));
+            Assert.True(RunUntil(() => pile == null, 500));
             Assert.Equal(gold + 250, Gold(person));
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
     }
 }

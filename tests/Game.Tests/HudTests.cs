@@ -29,22 +29,8 @@ namespace Game.Tests
     /// </summary>
     public class HudTests : EngineTest
     {
-        private readonly TextWriter _console = Console.Error;
-        private readonly StringWriter _errors = new StringWriter();
         private Player _human;
         private Player _computer;
-
-        public HudTests()
-        {
-            FreshSettings();
-            Console.SetError(_errors);
-        }
-
-        public override void Dispose()
-        {
-            Console.SetError(_console);
-            base.Dispose();
-        }
 
         [Fact]
         public void EndTurn_HumanEndsTurnAndHudFollows()
@@ -78,13 +64,13 @@ namespace Game.Tests
             Assert.Equal("750", Texts(bar).Single());
             Assert.NotEqual(Quaternion.identity, endTurn.imageToRotate.transform.rotation);
 
-            RunUntil(() => TurnManager.Instance.GetCurrentPlayer() == _human);
+            Assert.True(RunUntil(() => TurnManager.Instance.GetCurrentPlayer() == _human, 5000));
             EngineLoop.RunFrames(2);
             Assert.Equal(2, TurnManager.Instance.day);
             Assert.Equal(2f / 7f, ring.fillAmount, 3);
             Assert.True(button.interactable);
             Assert.Equal(Quaternion.identity, endTurn.imageToRotate.transform.rotation);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -166,27 +152,17 @@ namespace Game.Tests
             TurnManager.Instance.EndTurn();
             Assert.True(town.gameObject.activeSelf);
             Assert.Equal(1, heroes.GetComponentsInChildren<ViewUnitListItem>().Length);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         /// <summary>The World scene with its first (and, for two, second) player made human.</summary>
         private void LoadWorld(int humans)
         {
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             _human = GameManager.Instance.players[0];
             _computer = GameManager.Instance.players[1];
             _human.playerData.isAi = false;
             _computer.playerData.isAi = humans < 2;
-
-            // A human's turn focuses the camera (CameraMovement), kept inside the map's bounds.
-            BoxCollider2D bounds = Make<BoxCollider2D>("CameraCollider");
-            bounds.size = new Vector2(60, 60);
-            bounds.enabled = false;
-            CameraMovement mover = GameObject.Find("WorldCamera").AddComponent<CameraMovement>();
-            TestWorld.Set(mover, "movementCollider", bounds);
-            mover.screenEdgeBorder = 0;
-            Input.mousePosition = new Vector3(-5000, -5000, 0);
         }
 
         private static DateView Date()
@@ -224,16 +200,6 @@ namespace Game.Tests
         private static Image[] Images(Component view)
         {
             return view.GetComponentsInChildren<Image>(true);
-        }
-
-        private static void RunUntil(Func<bool> done)
-        {
-            for (var frame = 0; !done() && frame < 5000; frame++)
-            {
-                EngineLoop.RunFrame();
-            }
-
-            Assert.True(done());
         }
     }
 }

@@ -1,7 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
-using DradariaSettings;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -9,25 +6,10 @@ using UnityEngine.UI;
 namespace Game.Tests
 {
     /// <summary>
-    /// Pieces the menu and HUD tests build views from: UI elements made as a scene would hold them,
-    /// and a fresh settings file for each test.
+    /// Pieces the menu and HUD tests build views from: UI elements made as a scene would hold them.
     /// </summary>
     public static class MenuSetup
     {
-        /// <summary>
-        /// Forgets the settings in memory and on disk. SettingsManager fixes its file path the first
-        /// time it is touched (the persistent folder never changes in the game), so the folder of
-        /// that path is made again here.
-        /// </summary>
-        public static string FreshSettings()
-        {
-            typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            var path = (string)typeof(SettingsManager).GetField("FilePath", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.Delete(path);
-            return path;
-        }
-
         /// <summary>A component on a new active UI object (a RectTransform), under parent when given.</summary>
         public static T Make<T>(string name, Transform parent = null) where T : Component
         {

@@ -32,19 +32,11 @@ namespace Game.Tests
     /// </summary>
     public class MenuTests : EngineTest
     {
-        private readonly string _settingsFile;
         private int _levelLoads;
 
         public MenuTests()
         {
-            _settingsFile = FreshSettings();
             SceneManager.RegisterScene("Level", () => _levelLoads++);
-        }
-
-        public override void Dispose()
-        {
-            FreshSettings();
-            base.Dispose();
         }
 
         [Fact]
@@ -197,8 +189,7 @@ namespace Game.Tests
         [Fact]
         public void Escape_ClosesTopViewThenOpensGameMenu()
         {
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             PixelStylizerCamera worldPixels = GameObject.Find("WorldCamera").AddComponent<PixelStylizerCamera>();
             PixelStylizerCamera battlePixels = GameObject.Find("BattleCamera").AddComponent<PixelStylizerCamera>();
             Make<TmpViewsManager>("TmpViewsManager");
@@ -236,7 +227,7 @@ namespace Game.Tests
             Assert.False(worldPixels.enabled || battlePixels.enabled);
             menu.retroToggle.isOn = true;
             menu.SaveSettings();
-            Assert.True(JsonUtility.FromJson<Settings>(File.ReadAllText(_settingsFile)).retroMode);
+            Assert.True(JsonUtility.FromJson<Settings>(File.ReadAllText(SettingsFile)).retroMode);
         }
 
         [Fact]
@@ -316,8 +307,9 @@ namespace Game.Tests
         [Fact]
         public void SaveAndLoadMenus_SaveListLoadAndDelete()
         {
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
+            // A person saves and loads on their own turn.
+            GameManager.Instance.players[0].playerData.isAi = false;
             SaveItemView row = Prefab("SaveRow").AddComponent<SaveItemView>();
             row.saveName = Text(row.transform);
             row.mapName = Text(row.transform);

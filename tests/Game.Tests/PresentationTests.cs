@@ -23,11 +23,11 @@ namespace Game.Tests
     {
         private static T Tip<T>(Transform canvas, int layer = 0) where T : ToolTip
         {
-            var tip = BattleViewSetup.Child<T>(canvas, typeof(T).Name);
+            var tip = TestWorld.Child<T>(canvas, typeof(T).Name);
             tip.gameObject.AddComponent<RectTransform>();
             tip.canvasRectTransform = (RectTransform)canvas;
             tip.layerIndex = layer;
-            BattleViewSetup.Set(tip, "contentText", BattleViewSetup.Child<TextMeshProUGUI>(tip.transform, "Content"));
+            TestWorld.Set(tip, "contentText", TestWorld.Child<TextMeshProUGUI>(tip.transform, "Content"));
             return tip;
         }
 
@@ -41,14 +41,14 @@ namespace Game.Tests
             var manager = go.AddComponent<ToolTipManager>();
             manager.toolTips = new List<ToolTip> { Tip<ToolTip>(canvas) };
             var resource = Tip<ResourceOnMapToolTip>(canvas, 1);
-            BattleViewSetup.Set(resource, "title", BattleViewSetup.Child<TextMeshProUGUI>(resource.transform, "Title"));
-            BattleViewSetup.Set(resource, "image", BattleViewSetup.Child<Image>(resource.transform, "Image"));
+            TestWorld.Set(resource, "title", TestWorld.Child<TextMeshProUGUI>(resource.transform, "Title"));
+            TestWorld.Set(resource, "image", TestWorld.Child<Image>(resource.transform, "Image"));
             manager.toolTips.Add(resource);
             go.SetActive(true);
             return manager;
         }
 
-        private static string Content(ToolTip tip) => BattleViewSetup.Get<TextMeshProUGUI>(tip, "contentText").text;
+        private static string Content(ToolTip tip) => TestWorld.Get<TextMeshProUGUI>(tip, "contentText").text;
 
         [Fact]
         public void UiTooltip_ShowsAfterHoverDelay_HidesOnExit_QuickExitShowsNothing()
@@ -107,7 +107,7 @@ namespace Game.Tests
             manager.ShowResourceOnMap(Vector3.zero, pile);
             Assert.True(text.gameObject.activeSelf);
             Assert.True(resource.gameObject.activeSelf);
-            Assert.Equal("Gold", BattleViewSetup.Get<TextMeshProUGUI>(resource, "title").text);
+            Assert.Equal("Gold", TestWorld.Get<TextMeshProUGUI>(resource, "title").text);
             Assert.Equal("Shiny", Content(resource));
 
             manager.Hide();
@@ -125,8 +125,8 @@ namespace Game.Tests
         {
             new TestWorld();
             var view = new GameObject("TipView").AddComponent<TipView>();
-            view.title = BattleViewSetup.Child<TextMeshProUGUI>(view.transform, "Title");
-            view.message = BattleViewSetup.Child<TextMeshProUGUI>(view.transform, "Message");
+            view.title = TestWorld.Child<TextMeshProUGUI>(view.transform, "Title");
+            view.message = TestWorld.Child<TextMeshProUGUI>(view.transform, "Message");
             view.gameObject.SetActive(false);
             var tips = new GameObject("Tips").AddComponent<TipsManager>();
             tips.startTipData = new List<TipData> { new TipData { id = 1, title = "Welcome" }, new TipData { id = 2, title = "Move" } };
@@ -179,8 +179,8 @@ namespace Game.Tests
             var view = go.AddComponent<AnimatedTextView>();
             view.startDelay = 0.1f;
             view.texts = new List<AnimatedTextData> { new AnimatedTextData { text = "Hello there" }, new AnimatedTextData { text = "Bye" } };
-            view.textDisplay = BattleViewSetup.Child<TextMeshProUGUI>(go.transform, "Text");
-            view.nextButton = BattleViewSetup.Child<Button>(go.transform, "Next");
+            view.textDisplay = TestWorld.Child<TextMeshProUGUI>(go.transform, "Text");
+            view.nextButton = TestWorld.Child<Button>(go.transform, "Next");
             view.display = new GameObject("Display");
             view.display.SetActive(false);
             view.audioSource = go.AddComponent<AudioSource>();
@@ -204,7 +204,7 @@ namespace Game.Tests
         [Fact]
         public void MapTooltip_RightClickOnAGoldPileShowsItsResourceUntilReleased()
         {
-            BattleViewSetup.LoadBattleWorld();
+            LoadWorldScene();
             var tip = ToolTipCanvas().toolTips[1];
             EngineLoop.RunFrame();
             var pile = Object.FindObjectsOfType<Resource>().First();
@@ -214,7 +214,7 @@ namespace Game.Tests
             Input.SetMouseButton(1, true);
             EngineLoop.RunFrame();
             Assert.True(tip.gameObject.activeSelf);
-            Assert.Equal("Gold", BattleViewSetup.Get<TextMeshProUGUI>(tip, "title").text);
+            Assert.Equal("Gold", TestWorld.Get<TextMeshProUGUI>(tip, "title").text);
 
             Input.SetMouseButton(1, false);
             EngineLoop.RunFrame();

@@ -142,49 +142,10 @@ namespace Game.Tests
             return campaign;
         }
 
-        /// <summary>
-        /// The World scene with what its prefabs and data registry hold in the game: save items on
-        /// players, armies and the mine, templates kept out of the scene, data assets with ids.
-        /// </summary>
         private static void LoadWorld()
         {
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             EngineLoop.RunFrame();
-            GameObject prefabs = ObjectFinder.FindObjectInScene("Prefabs");
-            Object.DontDestroyOnLoad(prefabs);
-            prefabs.GetComponentInChildren<Unit>(true).gameObject.AddComponent<UnitSaveItem>();
-            GameObjectManager registry = GameObjectManager.Instance;
-            var id = 1;
-            foreach (Unit unit in ObjectFinder.FindObjectInScene<Unit>())
-            {
-                unit.gameObject.AddComponent<UnitSaveItem>();
-                unit.unitData.id = id++;
-                registry.unitData.Add(unit.unitData);
-                if (unit.hero != null)
-                {
-                    unit.hero.heroData.id = id++;
-                    registry.heroData.Add(unit.hero.heroData);
-                }
-
-                foreach (var creature in unit.creatures.Where(x => x != null && !registry.creatureData.Contains(x.creatureData)))
-                {
-                    creature.creatureData.id = id++;
-                    registry.creatureData.Add(creature.creatureData);
-                }
-            }
-
-            foreach (Player player in GameManager.Instance.players)
-            {
-                player.gameObject.AddComponent<PlayerSaveItem>();
-                player.gameObject.AddComponent<FoW.FogOfWarTeam>().team = player.playerData.team;
-            }
-
-            ResourceBuilding mine = Object.FindObjectOfType<ResourceBuilding>();
-            registry.resourceData.Add(mine.resourcesPerTurn[0].resourceData);
-            mine.gameObject.AddComponent<ResourceBuildingSaveItem>();
-            ResourceBuilding template = Object.Instantiate(mine, prefabs.transform);
-            registry.resourceBuildings.Add(template);
         }
     }
 }

@@ -19,13 +19,9 @@ namespace Game.Tests
         public void Settings_PersistAndApply()
         {
             FieldInfo cached = typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static);
-            string path = (string)typeof(SettingsManager).GetField("FilePath", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.Delete(path);
-            cached.SetValue(null, null);
 
             Assert.Equal(2f, SettingsManager.Settings.GetSpeed("worldSpeed"));
-            Assert.True(File.Exists(path));
+            Assert.True(File.Exists(SettingsFile));
             SettingsManager.Settings.battleSpeed = 3f;
             SettingsManager.Settings.dradariaAudioSettings.musicAudio = 0.25f;
             SettingsManager.Save();
@@ -34,8 +30,6 @@ namespace Game.Tests
             Assert.Equal(3f, SettingsManager.Settings.GetSpeed("battleSpeed"));
             Assert.Equal(0.25f, SettingsManager.Settings.dradariaAudioSettings.musicAudio);
             Assert.Equal(1f, SettingsManager.Settings.GetSpeed("other"));
-            File.Delete(path);
-            cached.SetValue(null, null);
         }
 
         [Fact]

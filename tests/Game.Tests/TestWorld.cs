@@ -109,6 +109,14 @@ namespace Game.Tests
             return gameManager;
         }
 
+        /// <summary>A component on a new active child of parent, as a view's prefab holds its parts.</summary>
+        public static T Child<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            return go.AddComponent<T>();
+        }
+
         /// <summary>Sets a private serialized field, as the scene file would.</summary>
         public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 

@@ -20,14 +20,10 @@ namespace Game.Tests
 {
     /// <summary>
     /// The host's World scene with the first player made human (so no computer turn runs while a
-    /// test acts), an EventSystem, the default building view's texts, and map buildings placed as
-    /// the scene file would hold them; the world camera gets its mover and bounds, as a human's
-    /// turn focuses it. Errors logged by messages are captured in Errors.
+    /// test acts), and map buildings placed as the scene file would hold them.
     /// </summary>
     public abstract class WorldMapSetup : EngineTest
     {
-        private readonly TextWriter _console = Console.Error;
-        protected readonly StringWriter Errors = new StringWriter();
         protected Player Human;
         protected Player Computer;
         protected Unit HumanHero;
@@ -36,25 +32,14 @@ namespace Game.Tests
 
         protected void LoadWorld()
         {
-            Console.SetError(Errors);
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             Human = GameManager.Instance.players[0];
             Computer = GameManager.Instance.players[1];
             Human.playerData.isAi = false;
             HumanHero = Human.GetUnits().Single();
             ComputerHero = Computer.GetUnits().Single();
             Gold = UnityEngine.Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>().resourcesPerTurn[0].resourceData;
-            var view = Resources.FindObjectsOfTypeAll<DefaultBuildingView>()[0];
-            TestWorld.Set(view, "title", view.gameObject.AddComponent<TextMeshProUGUI>());
-            TestWorld.Set(view, "description", new GameObject("Description").AddComponent<TextMeshProUGUI>());
             EngineLoop.RunFrame();
-        }
-
-        public override void Dispose()
-        {
-            Console.SetError(_console);
-            base.Dispose();
         }
 
         /// <summary>The gold of a player's stock.</summary>

@@ -13,8 +13,9 @@ namespace UnityEngine.Events
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
     /// <summary>
-    /// Listener list of an event. Only runtime listeners exist here (no inspector-bound ones),
-    /// so the persistent count is 0. Listeners are not copied by Instantiate, as in Unity.
+    /// Listener list of an event: persistent (inspector-bound) calls, stored as target and method
+    /// name so Instantiate copies them onto the clone's objects, then runtime listeners, which
+    /// Instantiate does not copy, as in Unity.
     /// </summary>
     [Serializable]
     public abstract class UnityEventBase
@@ -22,9 +23,14 @@ namespace UnityEngine.Events
         [NonSerialized]
         private List<Delegate> _listeners = new List<Delegate>();
 
+        [SerializeField]
+        private List<PersistentCall> _persistentCalls = new List<PersistentCall>();
+
         private List<Delegate> Listeners => _listeners ??= new List<Delegate>();
 
-        public int GetPersistentEventCount() => 0;
+        public int GetPersistentEventCount() => _persistentCalls.Count;
+
+        internal void AddPersistent(Delegate call) => _persistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
 
         public void RemoveAllListeners() => Listeners.Clear();
 
@@ -39,8 +45,32 @@ namespace UnityEngine.Events
             }
         }
 
-        /// <summary>The listeners at the time of the call (listeners may change while it runs).</summary>
-        protected Delegate[] Snapshot() => Listeners.ToArray();
+        /// <summary>
+        /// The listeners at the time of the call (listeners may change while it runs): persistent
+        /// calls on live objects, as delegates of the event's action type, then runtime ones.
+        /// </summary>
+        protected Delegate[] Snapshot(Type action)
+        {
+            var calls = new List<Delegate>();
+            foreach (PersistentCall call in _persistentCalls)
+            {
+                if (!Object.IsNull(call.target))
+                {
+                    calls.Add(Delegate.CreateDelegate(action, call.target, call.methodName));
+                }
+            }
+
+            calls.AddRange(Listeners);
+            return calls.ToArray();
+        }
+    }
+
+    /// <summary>An inspector-bound call: a method of an object, by name.</summary>
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
     }
 
     /// <summary>An event without arguments.</summary>
@@ -53,7 +83,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            foreach (UnityAction call in Snapshot())
+            foreach (UnityAction call in Snapshot(typeof(UnityAction)))
             {
                 call();
             }
@@ -70,7 +100,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> call in Snapshot())
+            foreach (UnityAction<T0> call in Snapshot(typeof(UnityAction<T0>)))
             {
                 call(arg0);
             }
@@ -87,7 +117,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
-            foreach (UnityAction<T0, T1> call in Snapshot())
+            foreach (UnityAction<T0, T1> call in Snapshot(typeof(UnityAction<T0, T1>)))
             {
                 call(arg0, arg1);
             }
@@ -104,7 +134,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1, T2 arg2)
         {
-            foreach (UnityAction<T0, T1, T2> call in Snapshot())
+            foreach (UnityAction<T0, T1, T2> call in Snapshot(typeof(UnityAction<T0, T1, T2>)))
             {
                 call(arg0, arg1, arg2);
             }
