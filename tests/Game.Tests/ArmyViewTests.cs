@@ -187,14 +187,6 @@ namespace Game.Tests
         [Fact]
         public void EquipArtifact_DoubleClicksMoveItBetweenBackpackAndSlot()
         {
-            var slots = TestWorld.Get<EquipmentSlot[]>(_hero.equipment, "values");
-            for (var i = 0; i < slots.Length; i++)
-            {
-                object slot = slots[i];
-                TestWorld.Set(slot, "equipmentSlotType", (EquipmentSlotType)i);
-                slots[i] = (EquipmentSlot)slot;
-            }
-
             _hero.equipment.Init(_hero);
             var helmet = TestWorld.Data<ArtifactData>("Helmet");
             helmet.type = ArtifactType.Helmet;

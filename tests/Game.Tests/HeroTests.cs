@@ -164,16 +164,6 @@ namespace Game.Tests
         public void J31_EquipAndCarryArtifacts()
         {
             var unit = Army();
-            // The unit prefab's slots, one of each kind in enum order.
-            var slots = unit.equipment.Slots;
-            for (var i = 0; i < slots.Length; i++)
-            {
-                object slot = slots[i];
-                typeof(EquipmentSlot).GetField("equipmentSlotType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .SetValue(slot, (EquipmentSlotType)i);
-                slots[i] = (EquipmentSlot)slot;
-            }
-
             ArtifactData Ring(int id)
             {
                 var ring = TestWorld.Data<ArtifactData>("Ring" + id);

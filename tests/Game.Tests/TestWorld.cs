@@ -6,6 +6,7 @@ using Game.World.Players;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Players.Units.BattleUnits.Heroes;
+using Game.World.Players.Units.Inventories.Artifacts;
 using SaveSystem;
 using UnityEngine;
 
@@ -144,13 +145,23 @@ namespace Game.Tests
             return go;
         }
 
+        /// <summary>The unit prefab: clickable map object, its equipment slot i holding EquipmentSlotType i.</summary>
         private Unit UnitTemplate()
         {
             var go = Template("UnitPrefab");
             go.AddComponent<BoxCollider2D>();
             go.AddComponent<BaseWorldObject>();
             go.AddComponent<Interactable>();
-            return go.AddComponent<Unit>();
+            var unit = go.AddComponent<Unit>();
+            var slots = unit.equipment.Slots;
+            for (var i = 0; i < slots.Length; i++)
+            {
+                object slot = slots[i];
+                Set(slot, "equipmentSlotType", (EquipmentSlotType)i);
+                slots[i] = (EquipmentSlot)slot;
+            }
+
+            return unit;
         }
     }
 }
