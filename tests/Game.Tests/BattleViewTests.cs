@@ -1,12 +1,9 @@
 using System;
-using System.IO;
 using System.Linq;
 using Game.Battle;
-using Game.Battle.BattleUnits;
 using Game.World.GameManagers;
 using Game.World.Players;
 using Game.World.Players.Units;
-using Game.World.Players.Units.BattleUnits.Creatures;
 using TMPro;
 using UI.Battle;
 using UI.Battle.BattleFeedbackViews;

@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Game.Battle.BattleUnits.Modifiers;
 using Game.World.Buildings.Castles;
-using Game.World.Cameras;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
-using Game.World.Players.Units.BattleUnits.Creatures;
 using Host;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 

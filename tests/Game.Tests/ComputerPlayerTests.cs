@@ -11,7 +11,6 @@ using SI;
 using SI.SIScriptedActions;
 using UI.Menu;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -30,8 +29,8 @@ namespace Game.Tests
             float goldOfA = 0, goldOfB = 0;
             TurnManager.Instance.OnPlayerChanged += player =>
             {
-                goldOfA = Gold(a);
-                goldOfB = Gold(GameManager.Instance.players[1]);
+                goldOfA = GoldOf(a);
+                goldOfB = GoldOf(GameManager.Instance.players[1]);
             };
 
             for (var frame = 0; TurnManager.Instance.GetCurrentPlayer() == a && frame < Program.FramesPerDayCap; frame++)
@@ -121,7 +120,5 @@ namespace Game.Tests
             inventory.Set(new ResourceValue(gold, GoldData()));
             return new SiAddResources { turn = turn, resourceInventory = inventory };
         }
-
-        private static float Gold(Player player) => player.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
     }
 }

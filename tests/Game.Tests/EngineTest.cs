@@ -43,6 +43,9 @@ namespace Game.Tests
         /// <summary>What was logged to Console.Error so far.</summary>
         protected string Errors => _errors.ToString();
 
+        /// <summary>The gold in a player's stock.</summary>
+        protected static float GoldOf(Game.World.Players.Player player) => player.ResourceInventory[Game.World.Items.Resources.ResourceType.Gold]?.value ?? 0f;
+
         /// <summary>Loads the host's World scene (its first frame not run yet).</summary>
         protected static void LoadWorldScene()
         {

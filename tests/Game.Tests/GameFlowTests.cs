@@ -1,9 +1,6 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Game.Pathfinding;
-using Game.World;
 using Game.World.Buildings.Castles;
 using Game.World.GameObjectStatistics;
 using Game.World.Interactables;
@@ -35,8 +32,6 @@ namespace Game.Tests
     /// </summary>
     public class GameFlowTests : EngineTest
     {
-
-        private static float Gold(Player player) => player.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
 
         private static PlayerData Seat(string name, bool isAi, Fraction fraction, bool disabled = false)
         {
@@ -208,18 +203,11 @@ namespace Game.Tests
         /// <summary>An artifact lying on the map, made as its prefab is, awake and started.</summary>
         private static Artifact ArtifactOnMap(ArtifactData data, Vector3 position)
         {
-            var go = new GameObject(data.name);
-            go.SetActive(false);
-            go.transform.position = position;
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
-            go.AddComponent<BaseWorldObject>();
-            go.AddComponent<Interactable>();
-            go.AddComponent<AudioSource>();
-            go.AddComponent<SingleNodeBlocker>();
-            var artifact = go.AddComponent<Artifact>();
+            var artifact = TestWorld.MapObject<Artifact>(data.name, position);
+            artifact.gameObject.AddComponent<AudioSource>();
+            artifact.gameObject.AddComponent<SingleNodeBlocker>();
             artifact.artifactData = data;
-            go.SetActive(true);
+            artifact.gameObject.SetActive(true);
             EngineLoop.RunFrame();
             return artifact;
         }
@@ -263,17 +251,17 @@ namespace Game.Tests
             Resource pile = Object.FindObjectsOfType<Resource>().OrderBy(x => x.transform.position.x).First();
             pile.GetComponent<Interactable>().moveUnitIfNotInRange = true;
             EngineLoop.RunFrame();
-            float gold = Gold(person);
+            float gold = GoldOf(person);
 
             FlowScene.Click(pile.transform.position);
             PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
             Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
             Assert.Same(pile.GetComponent<Interactable>(), end.interact.interactable);
-            Assert.Equal(gold, Gold(person));
+            Assert.Equal(gold, GoldOf(person));
 
             FlowScene.Click(end.transform.position);
             Assert.True(RunUntil(() => pile == null, 500));
-            Assert.Equal(gold + 250, Gold(person));
+            Assert.Equal(gold + 250, GoldOf(person));
             Assert.Equal("", Errors);
         }
     }

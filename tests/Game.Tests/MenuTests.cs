@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,7 +9,6 @@ using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Heroes;
-using Host;
 using GameSelection;
 using TMPro;
 using UI;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Game.World;
 using Game.World.Buildings.ResourceBuildings;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
@@ -11,9 +10,7 @@ using GameSelection;
 using Host;
 using SaveSystem;
 using SaveSystem.SaveItems;
-using SaveSystem.SaveItems.Buildings;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Utils;
 using Xunit;
 

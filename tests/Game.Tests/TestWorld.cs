@@ -110,6 +110,22 @@ namespace Game.Tests
             return gameManager;
         }
 
+        /// <summary>
+        /// A map object of kind T at position, as its prefab holds it (renderer, clickable area one
+        /// node around, owner, interaction), made inactive so the caller fills it before waking it.
+        /// </summary>
+        public static T MapObject<T>(string name, Vector3 position) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
+            go.AddComponent<BaseWorldObject>();
+            go.AddComponent<Interactable>();
+            return go.AddComponent<T>();
+        }
+
         /// <summary>A component on a new active child of parent, as a view's prefab holds its parts.</summary>
         public static T Child<T>(Transform parent, string name) where T : Component
         {

@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Game.World;
 using Game.World.Buildings;
 using Game.World.GameManagers;
 using Game.World.Interactables;
 using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
-using Host;
 using TMPro;
 using UI.World.BuildingsViews;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace Game.Tests
@@ -42,9 +38,6 @@ namespace Game.Tests
             EngineLoop.RunFrame();
         }
 
-        /// <summary>The gold of a player's stock.</summary>
-        protected static float GoldOf(Player player) => player.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
-
         /// <summary>
         /// A map building at position: made inactive with its map-object parts, filled by setup,
         /// then woken; one frame runs its Start. A building without a garrison of its own gets an
@@ -52,14 +45,7 @@ namespace Game.Tests
         /// </summary>
         protected T Place<T>(Vector3 position, Action<T> setup = null, bool garrison = false) where T : Building
         {
-            var go = new GameObject(typeof(T).Name);
-            go.SetActive(false);
-            go.transform.position = position;
-            go.AddComponent<SpriteRenderer>();
-            go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
-            go.AddComponent<BaseWorldObject>();
-            go.AddComponent<Interactable>();
-            var building = go.AddComponent<T>();
+            var building = TestWorld.MapObject<T>(typeof(T).Name, position);
             building.buildingData = TestWorld.Data<BuildingData>(typeof(T).Name);
             building.buildingData.buildingName = typeof(T).Name;
             building.buildingData.description = "Got {experience}{level}{mana}";
@@ -71,7 +57,7 @@ namespace Game.Tests
             }
 
             setup?.Invoke(building);
-            go.SetActive(true);
+            building.gameObject.SetActive(true);
             EngineLoop.RunFrame();
             return building;
         }
