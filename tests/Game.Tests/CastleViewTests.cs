@@ -1,14 +1,10 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Buildings.ResourceBuildings;
-using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;
-using Game.World.Players.Units.BattleUnits.Creatures;
 using Host;
 using TMPro;
 using UI.RequirementViews;
@@ -20,7 +16,6 @@ using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews;
 using UI.World.Items.Resources;
 using UI.World.PlayerUnits.UnitUI.Info.Statistics;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.ViewSetup;
@@ -38,24 +33,14 @@ namespace Game.Tests
         private readonly Player _player;
         private readonly Castle _castle;
         private readonly ResourceData _gold;
-        private readonly TextWriter _console = Console.Error;
-        private readonly StringWriter _errors = new StringWriter();
 
         public CastleViewTests()
         {
-            Console.SetError(_errors);
-            SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            SceneManager.LoadScene(WorldScene.Name);
+            LoadWorldScene();
             _player = GameManager.Instance.players[0];
             _player.playerData.isAi = false;
             _castle = _player.GetComponentInChildren<Castle>();
             _gold = Object.FindObjectsOfType<Game.World.Items.Resources.Resource>()[0].resourceValue.resourceData;
-        }
-
-        public override void Dispose()
-        {
-            Console.SetError(_console);
-            base.Dispose();
         }
 
         private ResourceContainer Gold(float amount)
@@ -70,7 +55,6 @@ namespace Game.Tests
         {
             EngineLoop.RunFrame();
             var view = Object.FindObjectsOfType<DefaultBuildingView>(true).Single();
-            Wire(view, "title", "description");
             var mine = Object.FindObjectsOfType<ResourceBuilding>().Single();
             mine.buildingData.description = "Gives gold";
 
@@ -152,7 +136,7 @@ namespace Game.Tests
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
             EngineLoop.RunFrame();
             // The World scene has no camera mover for a human's turn; only the views are judged here.
-            Assert.DoesNotContain("at UI.", _errors.ToString());
+            Assert.DoesNotContain("at UI.", Errors);
         }
     }
 }

@@ -9,7 +9,6 @@ using Game.World.Modifiers.Player;
 using Game.World.Players;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
-using Game.World.Players.Units.BattleUnits.Heroes;
 using Game.World.Players.Units.Inventories.Artifacts;
 using Game.World.Players.Units.UnitSkills;
 using UnityEngine;
@@ -164,16 +163,6 @@ namespace Game.Tests
         public void J31_EquipAndCarryArtifacts()
         {
             var unit = Army();
-            // The unit prefab's slots, one of each kind in enum order.
-            var slots = unit.equipment.Slots;
-            for (var i = 0; i < slots.Length; i++)
-            {
-                object slot = slots[i];
-                typeof(EquipmentSlot).GetField("equipmentSlotType", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                    .SetValue(slot, (EquipmentSlotType)i);
-                slots[i] = (EquipmentSlot)slot;
-            }
-
             ArtifactData Ring(int id)
             {
                 var ring = TestWorld.Data<ArtifactData>("Ring" + id);

@@ -6,6 +6,7 @@ using Game.World.Players;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Players.Units.BattleUnits.Heroes;
+using Game.World.Players.Units.Inventories.Artifacts;
 using SaveSystem;
 using UnityEngine;
 
@@ -109,6 +110,30 @@ namespace Game.Tests
             return gameManager;
         }
 
+        /// <summary>
+        /// A map object of kind T at position, as its prefab holds it (renderer, clickable area one
+        /// node around, owner, interaction), made inactive so the caller fills it before waking it.
+        /// </summary>
+        public static T MapObject<T>(string name, Vector3 position) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            go.transform.position = position;
+            go.AddComponent<SpriteRenderer>();
+            go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
+            go.AddComponent<BaseWorldObject>();
+            go.AddComponent<Interactable>();
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>A component on a new active child of parent, as a view's prefab holds its parts.</summary>
+        public static T Child<T>(Transform parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent);
+            return go.AddComponent<T>();
+        }
+
         /// <summary>Sets a private serialized field, as the scene file would.</summary>
         public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
@@ -136,13 +161,23 @@ namespace Game.Tests
             return go;
         }
 
+        /// <summary>The unit prefab: clickable map object, its equipment slot i holding EquipmentSlotType i.</summary>
         private Unit UnitTemplate()
         {
             var go = Template("UnitPrefab");
             go.AddComponent<BoxCollider2D>();
             go.AddComponent<BaseWorldObject>();
             go.AddComponent<Interactable>();
-            return go.AddComponent<Unit>();
+            var unit = go.AddComponent<Unit>();
+            var slots = unit.equipment.Slots;
+            for (var i = 0; i < slots.Length; i++)
+            {
+                object slot = slots[i];
+                Set(slot, "equipmentSlotType", (EquipmentSlotType)i);
+                slots[i] = (EquipmentSlot)slot;
+            }
+
+            return unit;
         }
     }
 }
