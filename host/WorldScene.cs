@@ -49,6 +49,7 @@ using SaveSystem.SaveItems.Buildings;
 using SI;
 using Steamworks.NET;
 using TMPro;
+using UI.Save;
 using UI.WinLoseViews;
 using UI.World.BuildingsViews;
 using UI.World.BuildingsViews.CastleViews;
@@ -205,6 +206,8 @@ namespace Host
             Set(lostView, "playerName", lostView.gameObject.AddComponent<TextMeshProUGUI>());
             lostView.playerLost = Make("PlayerLost", lostView.transform, Vector3.zero);
             lostView.gameLost = Make("GameLost", lostView.transform, Vector3.zero);
+            // The save screen: GameManager.Start shows its loading marker when a save is loaded.
+            Make("SaveMenu", ui.transform, Vector3.zero).AddComponent<SaveMenuView>();
 
             // Managers.
             GameObject managers = Make("Managers", null, Vector3.zero);

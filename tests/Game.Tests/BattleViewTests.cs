@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Game.Battle;
-using Game.World.GameManagers;
 using Game.World.Players;
 using Game.World.Players.Units;
 using TMPro;

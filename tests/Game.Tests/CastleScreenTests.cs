@@ -4,7 +4,6 @@ using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Buildings.CreatureBarracksBuildings;
 using Game.World.Buildings.RewardBuildings;
-using Game;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players.Units;
@@ -47,20 +46,20 @@ namespace Game.Tests
             LoadWorld();
             _castle = Human.GetComponentInChildren<Castle>();
             _footman = HumanHero.creatures[0].creatureData;
-            _footman.cost = Gold(10);
+            _footman.cost = InGold(10);
         }
 
-        private ResourceContainer Gold(float amount)
+        private ResourceContainer InGold(float amount)
         {
             var cost = new ResourceContainer();
-            TestWorld.Set(cost, "values", new List<ResourceValue> { new ResourceValue(amount, base.Gold) });
+            TestWorld.Set(cost, "values", new List<ResourceValue> { new ResourceValue(amount, Gold) });
             return cost;
         }
 
         private void SetGold(float amount)
         {
             Human.ResourceInventory.Clear();
-            Human.ResourceInventory.Add(new ResourceValue(amount, base.Gold));
+            Human.ResourceInventory.Add(new ResourceValue(amount, Gold));
         }
 
         private static string Text(Component view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
@@ -89,7 +88,7 @@ namespace Game.Tests
 
         private CreatureBarracksBuildingData Dwelling(CastleBuildingType type, int startLevel) =>
             Building<CreatureBarracksBuildingData, CreatureBarracksBuildingLevelData>(type, "creaturesLevelData", startLevel,
-                new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = Gold(100) });
+                new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = InGold(100) });
 
         /// <summary>The castle is set up again with these buildings added, and the owner given gold.</summary>
         private void Start(float gold, params CastleBuildingData[] buildings)
@@ -124,8 +123,8 @@ namespace Game.Tests
                 expRewards = new List<ExpReward> { new ExpReward { experience = 30 } },
                 resourceRewards = new List<ResourceReward>
                 {
-                    new ResourceReward { resourceValue = new ResourceValue(40, base.Gold) },
-                    new ResourceReward { resourceValue = new ResourceValue(5, base.Gold) }
+                    new ResourceReward { resourceValue = new ResourceValue(40, Gold) },
+                    new ResourceReward { resourceValue = new ResourceValue(4.6f, Gold) }
                 },
                 artifactRewards = new List<ArtifactReward>(),
                 takeExpRewards = 1,
@@ -138,19 +137,24 @@ namespace Game.Tests
             });
             var view = UnityEngine.Object.FindObjectsOfType<RewardsBuildingView>(true).Single();
             Wire(view, "title", "description", "rewardsContainer");
-            TestWorld.Set(view, "rewardViewPrefab", Prefab<RewardView>("reawardImage", "bgImage", "bgcCountImage"));
+            TestWorld.Set(view, "rewardViewPrefab", Prefab<RewardView>("reawardImage", "bgImage", "bgcCountImage", "rewardCount"));
             var message = View<SelectRewardMsgView>(null, false, "countText");
             var gold = GoldOf(Human);
 
             Click(HumanHero, chest);
             Assert.True(view.gameObject.activeSelf);
             var tiles = view.GetComponentsInChildren<RewardView>();
-            Assert.Equal(3, tiles.Length);
+            Assert.Equal(new[] { "30", "40", "5" }, tiles.Select(x => Text(x, "rewardCount")).OrderBy(x => x));
+            Assert.All(tiles, x => Assert.False(x.IsSelected));
             Assert.Equal("RewardBuilding", Text(view, "title"));
 
-            // One of two picks made: taking is refused with the one still to choose.
+            // One of two picks made (unpicking gives a point back): taking is refused with the one still to choose.
             tiles[0].Select();
+            tiles[1].Select();
+            tiles[1].Select();
+            Assert.False(tiles[1].IsSelected);
             view.TakeRewards();
+            Assert.True(view.gameObject.activeSelf);
             Assert.True(message.gameObject.activeSelf);
             Assert.Equal("1", Text(message, "countText"));
 
@@ -160,10 +164,10 @@ namespace Game.Tests
             Assert.False(tiles[0].IsSelected);
             view.TakeRewards();
             Assert.False(view.gameObject.activeSelf);
-            Assert.Equal(gold + 45, GoldOf(Human));
+            Assert.Equal(gold + 44.6f, GoldOf(Human), 3);
             Assert.Equal(0f, HumanHero.hero.experience);
             Assert.True(chest.isEmpty);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -200,7 +204,7 @@ namespace Game.Tests
             Assert.Equal(5f, GoldOf(Human));
             Assert.Equal("2", Text(view, "availableText"));
             Assert.Equal(2, slider.maxValue);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
     
 
@@ -239,7 +243,7 @@ namespace Game.Tests
             Assert.True(kennel.gameObject.activeSelf);
             EngineLoop.RunFrame();
             Assert.True(multi.enabled);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -247,7 +251,7 @@ namespace Game.Tests
         {
             Start(0, Dwelling(CastleBuildingType.CreatureBarracks1, 1),
                 Building<MineCastleBuildingData, MineCastleBuildingLevelData>(CastleBuildingType.Mine, "mineLevelData", 1,
-                    new MineCastleBuildingLevelData { cost = Gold(0), resourcesPerWeek = Gold(1000), resourcesPerDay = Gold(50) }));
+                    new MineCastleBuildingLevelData { cost = InGold(0), resourcesPerWeek = InGold(1000), resourcesPerDay = InGold(50) }));
             var overview = View<CastleOverview>(Screen, "cityName", "cityImage", "resourceIncomeImage", "resourceIncomeText",
                 "mineIncomeImage1", "mineIncomeText1", "mineIncomeImage2", "mineIncomeText2");
             overview.buyUnitViews = Enumerable.Range(0, 2).Select(_ => View<BuyUnitView>(overview.transform, "bgImg", "icon", "unitsCountText")).ToList();
@@ -272,7 +276,7 @@ namespace Game.Tests
             items[1].OpenCastle();
             Assert.Equal("Boston", overview.cityName.text);
             Assert.False(overview.mineIncomeText1.gameObject.activeSelf);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -309,7 +313,7 @@ namespace Game.Tests
             Assert.Equal(garrison + 3, Garrison);
             Assert.Equal(5f, GoldOf(Human));
             Assert.Equal("3", Text(rows[0], "unitsAvailableText"));
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
     
 
@@ -319,9 +323,9 @@ namespace Game.Tests
             var known = Object.Instantiate(HumanHero.unitData);
             known.id = 7;
             known.unitName = "Anna";
-            known.cost = Gold(2500);
+            known.cost = InGold(2500);
             Start(3000, Building<HeroBarracksBuildingData, HeroBarracksBuildingLevelData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
-                new HeroBarracksBuildingLevelData { cost = Gold(0), units = new List<UnitData> { known } }));
+                new HeroBarracksBuildingLevelData { cost = InGold(0), units = new List<UnitData> { known } }));
             HumanHero.transform.position = Spot;
             var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
             var barracks = View<HeroBarracksView>(panels.transform, "heroBarracksSelectionView", "unitsContainer");
@@ -346,16 +350,16 @@ namespace Game.Tests
             Assert.Equal(500f, GoldOf(Human));
             Assert.False(TestWorld.Get<Image>(slots[0], "icon").gameObject.activeSelf);
             Assert.False(TestWorld.Get<TextMeshProUGUI>(selection, "unitName").gameObject.activeSelf);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void Market_WithGoldTheOnlyResourceHasNothingToTradeFor()
         {
             Start(100, Building<MarketCastleBuildingData, MarketCastleBuildingLevelData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
-                new MarketCastleBuildingLevelData { cost = Gold(0), resourceRate = 1 }));
+                new MarketCastleBuildingLevelData { cost = InGold(0), resourceRate = 1 }));
             var info = TestWorld.Data<ResourcesGameInfo>("Resources");
-            info.resources.Add(base.Gold);
+            info.resources.Add(Gold);
             GameData.Instance.resourcesGameInfo = info;
             var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
             var market = View<MarketBuildingView>(panels.transform, "fromResource", "toResource", "slider", "playerResourcesContainer", "marketResourcesContainer");
@@ -411,7 +415,7 @@ namespace Game.Tests
             Assert.Single(HumanHero.creatures, x => x != null);
             Assert.Equal(Counts(baseDefender), Slots(units.castleUnitView));
             Assert.Equal(Counts(HumanHero), Slots(units.entranceUnitView));
-            Assert.DoesNotContain("at UI.", Errors.ToString());
+            Assert.DoesNotContain("at UI.", Errors);
         }
 
         private static string[] Counts(Unit unit) => unit.creatures.Where(x => x != null).Select(x => x.count.ToString()).ToArray();

@@ -8,7 +8,6 @@ using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
-using Host;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;

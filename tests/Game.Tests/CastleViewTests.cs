@@ -5,7 +5,6 @@ using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Buildings.ResourceBuildings;
 using Game.World.Items.Resources;
 using Game.World.Players;
-using Host;
 using TMPro;
 using UI.RequirementViews;
 using UI.World.BuildingsViews;

@@ -13,13 +13,11 @@ using Game.World.Players.Units;
 using Game.World.Players.Units.Inventories.Artifacts;
 using Game.World.Players.Units.PathFinders;
 using GameSelection;
-using UI.Menu;
 using UI.WinLoseViews;
 using Host;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -46,10 +44,7 @@ namespace Game.Tests
         [Fact]
         public void StartLevel_FromTheMenu_PersonTakesTheFirstTurnAndDisabledSeatsGo()
         {
-            var menu = new GameObject("LoadSceneView").AddComponent<LoadSceneView>();
-            menu.canvasGroup = menu.gameObject.AddComponent<CanvasGroup>();
-            menu.percentLoaded = menu.gameObject.AddComponent<TextMeshProUGUI>();
-            menu.loadFill = menu.gameObject.AddComponent<Image>();
+            var menu = MenuSetup.LoadingScreen();
             var level = TestWorld.Data<LevelData>("Level");
             level.endGameIfOtherPlayersLost = false;
             SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);

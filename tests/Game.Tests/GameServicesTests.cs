@@ -16,9 +16,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using Game.World.Buildings.Castles.CastleBuildings;
-using Game.World.Buildings.RewardBuildings;
-using Game.World.Items.Resources;
-using Game.World.Rewards;
 using UI.World.BuildingsViews.RewardsBuildingViews;
 using static Game.Tests.BattleSetup;
 
@@ -53,9 +50,9 @@ namespace Game.Tests
         {
             var go = new GameObject("SpellBookView");
             go.SetActive(false);
-            var book = Fill(go.AddComponent<SpellBookView>());
+            var book = TestWorld.Fill(go.AddComponent<SpellBookView>());
             book.spellsPerPage = 1;
-            Fill(TestWorld.Get<SpellView>(book, "spellViewPrefab")).gameObject.AddComponent<Button>();
+            TestWorld.Fill(TestWorld.Get<SpellView>(book, "spellViewPrefab")).gameObject.AddComponent<Button>();
             new GameObject("ToolTipCanvas").AddComponent<ToolTipManager>();
             foreach (HexNode hex in Grid.hexes.Values)
             {
@@ -73,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void CastSpell_PlayerPicksASpellInTheBookAndClicksAnEnemy()
         {
-            using var b = new BattleSetup();
+            var b = new BattleSetup();
             Hero hero = b.Attacker.hero;
             Creature enemy = b.Defender.creatures[0];
             hero.heroData.spellBook.spells.Add(NewSpell<Spell>(1, SpellCastTarget.Unit, SpellTeamTarget.Enemy, 4, 30));
@@ -100,13 +97,13 @@ namespace Game.Tests
             // One spell a turn: the book offers it no more.
             book.Open();
             Assert.False(Tiles(book).Single().GetComponent<Button>().interactable);
-            Assert.Equal("", b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void CastSpell_TargetsSidesCancelUntargetedAndTurnRules()
         {
-            using var b = new BattleSetup();
+            var b = new BattleSetup();
             Hero hero = b.Attacker.hero;
             Creature mine = b.Attacker.creatures[0];
             Creature enemy = b.Defender.creatures[0];
@@ -128,7 +125,7 @@ namespace Game.Tests
             Assert.All(Tiles(book), x => Assert.False(x.GetComponent<Button>().interactable));
             book.Close();
             Manager.EndTurn();
-            Assert.True(RunUntil(() => Manager.current == hero));
+            Assert.True(RunBattleUntil(() => Manager.current == hero));
             float health = mine.health;
 
             // An enemy spell is refused on the caster's own stack; Escape cancels without cost.
@@ -139,7 +136,7 @@ namespace Game.Tests
             Input.SetKey(KeyCode.Escape, true);
             EngineLoop.RunFrame();
             Input.SetKey(KeyCode.Escape, false);
-            RunUntil(() => !caster.IsCasting, 100);
+            RunBattleUntil(() => !caster.IsCasting, 100);
             Assert.Equal(health, mine.health);
             Assert.Equal(10f, Mana(hero));
             Assert.False(caster.spellCasted);
@@ -158,13 +155,13 @@ namespace Game.Tests
             Assert.Equal(235f, enemy.health);
             Assert.Equal(240f, mine.health);
             Assert.Equal(8f, Mana(hero));
-            Assert.Equal("", b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void SpellBook_PagesAndFiltersTheHerosSpells()
         {
-            using var b = new BattleSetup();
+            var b = new BattleSetup();
             Hero hero = b.Attacker.hero;
             Stat(hero, StatisticsType.Priority, 10);
             hero.heroData.spellBook.spells.AddRange(new[] { 3, 1, 2 }.Select(x => NewSpell<Spell>(x, SpellCastTarget.Unit, SpellTeamTarget.Enemy, 20)));
@@ -209,7 +206,7 @@ namespace Game.Tests
         [Fact]
         public void Music_EachViewPlaysItsOwnAndTheWorldResumesAfterBattle()
         {
-            using var b = new BattleSetup();
+            var b = new BattleSetup();
             AudioSource world = Music(WorldManager.Instance.GetComponent<InstanceAudioMixer>(), "World");
             var battleMixer = Manager.GetComponent<InstanceAudioMixer>();
             AudioSource battle = Music(battleMixer, "Battle");
@@ -227,7 +224,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.False(world.isPlaying);
             Assert.NotNull(GameObject.Find("startAudio"));
-            Assert.True(RunUntil(() => battle.isPlaying, 200));
+            Assert.True(RunBattleUntil(() => battle.isPlaying, 200));
             Assert.Null(GameObject.Find("startAudio"));
             Assert.Equal("Battle", battle.clip.name);
 
@@ -238,7 +235,7 @@ namespace Game.Tests
             Assert.True(world.isPlaying);
             Assert.Equal("World", world.clip.name);
             Assert.InRange(world.time, at, at + 0.1f);
-            Assert.Equal("", b.Errors);
+            Assert.Equal("", Errors);
         }
 
         private static TauntMessage Line(int id, string text, TauntMessageEvent when)
@@ -260,10 +257,7 @@ namespace Game.Tests
         /// <summary>The speech bubble prefab (a template under an inactive parent), shown half a second a line.</summary>
         private static TauntMessagePopout Bubble(float chance)
         {
-            var prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            var go = new GameObject("TauntBubble");
-            go.transform.SetParent(prefabs.transform);
+            var go = MenuSetup.Prefab("TauntBubble");
             var bubble = go.AddComponent<TauntMessagePopout>();
             TestWorld.Set(bubble, "textMeshPro", go.AddComponent<TMPro.TextMeshPro>());
             TestWorld.Set(bubble, "disappearsAfter", 0.5f);
@@ -276,7 +270,7 @@ namespace Game.Tests
         [Fact]
         public void Taunt_AttackingStackSaysItsLineOverItsHead()
         {
-            using var b = new BattleSetup();
+            var b = new BattleSetup();
             Creature a = b.Attacker.creatures[0];
             Creature d = b.Defender.creatures[0];
             Stat(a, StatisticsType.Priority, 5);
@@ -302,16 +296,16 @@ namespace Game.Tests
             }
 
             Click(d.transform.position);
-            Assert.True(RunUntil(Listen));
+            Assert.True(RunBattleUntil(Listen));
             // The struck side keeps quiet: one line an attack.
             Assert.Equal(new[] { ("Charge!", a.transform.position + Vector3.up) }, seen.Distinct());
-            Assert.Equal("", b.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void Taunt_SettingsChanceEventsAndSubCollectionsDecideWhatIsSaid()
         {
-            using var b = new BattleSetup();
+            var b = new BattleSetup();
             Creature a = b.Attacker.creatures[0];
             Creature d = b.Defender.creatures[0];
             var inner = Taunts(Line(2, "Hold!", TauntMessageEvent.Defend));
@@ -328,7 +322,7 @@ namespace Game.Tests
             Assert.True(TauntMessagePopout.ShowMessage(sure, a, d, TauntMessageEvent.Defend));
             EngineLoop.RunFrames(2);
             Assert.Equal("Hold!", Object.FindObjectsOfType<TauntMessagePopout>().Single().GetComponent<TMPro.TextMeshPro>().text);
-            Assert.True(RunUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Length == 0, 100));
+            Assert.True(RunBattleUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Length == 0, 100));
         }
 
         [Fact]
@@ -387,62 +381,6 @@ namespace Game.Tests
             var copy = Object.Instantiate(holder);
             Assert.Same(hall, copy.data[CastleBuildingType.TownHall].Single());
             Assert.NotSame(holder.data, copy.data);
-        }
-    }
-
-    /// <summary>
-    /// Reward tiles of a chest on the world map, opened by the human player's hero.
-    /// </summary>
-    public class RewardPickTests : WorldMapSetup
-    {
-        [Fact]
-        public void PickRewards_PlayerChoosesTilesUpToThePointsAndTakesThem()
-        {
-            LoadWorld();
-            var view = Fill(Resources.FindObjectsOfTypeAll<RewardsBuildingView>()[0]);
-            Fill(TestWorld.Get<RewardView>(view, "rewardViewPrefab"));
-            var go = new GameObject("SelectRewardMsg");
-            go.SetActive(false);
-            var message = Fill(go.AddComponent<SelectRewardMsgView>());
-            var rewards = new RewardsContainer
-            {
-                expRewards = new List<ExpReward> { new ExpReward { experience = 30 } },
-                resourceRewards = new List<ResourceReward> { new ResourceReward { resourceValue = new ResourceValue(40.6f, Gold) } },
-                artifactRewards = new List<ArtifactReward>(),
-                takeExpRewards = 1,
-                takeResourceRewards = 1,
-            };
-            var chest = Place<RewardBuilding>(new Vector3(-5, -4, 0), x =>
-            {
-                TestWorld.Set(x, "rewardsContainer", rewards);
-                x.selectionPoints = 1;
-            });
-            float gold = GoldOf(Human);
-
-            Click(HumanHero, chest);
-            Assert.True(view.gameObject.activeSelf);
-            var tiles = TestWorld.Get<Transform>(view, "rewardsContainer").GetComponentsInChildren<RewardView>();
-            Assert.Equal(new[] { "30", "41" }, tiles.Select(x => x.GetComponentsInChildren<TMPro.TextMeshProUGUI>()[1].text));
-            Assert.All(tiles, x => Assert.False(x.IsSelected));
-
-            // One point: picking the second drops the first; unpicking gives the point back.
-            tiles[0].Select();
-            tiles[1].Select();
-            Assert.False(tiles[0].IsSelected);
-            Assert.True(tiles[1].IsSelected);
-            tiles[1].Select();
-            Assert.False(tiles[1].IsSelected);
-            view.TakeRewards();
-            Assert.True(view.gameObject.activeSelf);
-            Assert.True(message.gameObject.activeSelf);
-            Assert.Equal("1", TestWorld.Get<TMPro.TextMeshProUGUI>(message, "countText").text);
-            tiles[1].Select();
-            view.TakeRewards();
-
-            Assert.False(view.gameObject.activeSelf);
-            Assert.Equal(gold + 40.6f, GoldOf(Human), 3);
-            Assert.Equal(0f, HumanHero.hero.experience);
-            Assert.True(chest.isEmpty);
         }
     }
 }

@@ -9,7 +9,6 @@ using Game.World.Modifiers.Player;
 using Game.World.Players;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
-using Game.World.Players.Units.Inventories.Artifacts;
 using Game.World.Players.Units.UnitSkills;
 using UnityEngine;
 using Xunit;

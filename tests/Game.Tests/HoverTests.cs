@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -12,7 +11,6 @@ using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.GameObjectStatistics;
 using Game.World.Indicators;
-using Game.World.Interactables;
 using Game.World.Items.Artifacts;
 using Game.World.Players;
 using Game.World.Players.Units;
@@ -42,21 +40,6 @@ namespace Game.Tests
     /// </summary>
     public class HoverTests : EngineTest
     {
-        private readonly TextWriter _console = Console.Error;
-        private readonly StringWriter _errors = new StringWriter();
-
-        public HoverTests()
-        {
-            Console.SetError(_errors);
-        }
-
-        public override void Dispose()
-        {
-            MenuSetup.FreshSettings();
-            Console.SetError(_console);
-            base.Dispose();
-        }
-
         /// <summary>The scene's tooltip canvas (found by name) holding one wired tooltip of each kind.</summary>
         private static ToolTipManager Tooltips(params Type[] kinds)
         {
@@ -78,7 +61,7 @@ namespace Game.Tests
                     TestWorld.Set(tip, "creatureSlotViews", Enumerable.Range(0, 7).Select(_ => ViewSetup.View<CreatureSlotView>(tip.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList());
                 }
 
-                return Park(BattleSetup.Fill(tip), prefabs.transform);
+                return Park(TestWorld.Fill(tip), prefabs.transform);
             }).ToList();
             go.SetActive(true);
             return manager;
@@ -123,7 +106,7 @@ namespace Game.Tests
         /// </summary>
         private static Player LoadMap()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             Game.Battle.BattleManager.Instance.battlefield.transform.position = new Vector3(100, 100, 0);
             return FlowScene.Human("Poland");
         }
@@ -131,7 +114,6 @@ namespace Game.Tests
         /// <summary>The map with both heroes given a unit cursor (attack and self textures) and a marker.</summary>
         private static (Unit own, Unit enemy) MarkedHeroes(out Texture2D attack, out Texture2D self)
         {
-            MenuSetup.FreshSettings();
             Unit own = FlowScene.Hero(LoadMap());
             Unit enemy = FlowScene.Hero(FlowScene.Player("USA"));
             (attack, self) = (new Texture2D(1, 1), new Texture2D(1, 1));
@@ -178,24 +160,19 @@ namespace Game.Tests
 
             Assert.Equal(Color.cyan, Marker(own).color);
             Assert.Equal(Color.red, Marker(enemy).color);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void MapTooltips_RightClickOnACastleABuildingOrAnArtifactShowsItsTooltip()
         {
             Player poland = LoadMap();
-            var sword = new GameObject("Sword");
-            sword.SetActive(false);
-            sword.transform.position = new Vector3(-3, -3, 0);
-            sword.AddComponent<BoxCollider2D>();
-            var artifact = sword.AddComponent<Artifact>();
-            sword.AddComponent<Interactable>();
+            var artifact = TestWorld.MapObject<Artifact>("Sword", new Vector3(-3, -3, 0));
             artifact.artifactData = TestWorld.Data<ArtifactData>("Sword");
             artifact.artifactData.artifactName = "Sword";
             artifact.artifactData.rarity = Rarity.Epic;
             artifact.artifactData.heroStatistics.values.Add(new StatisticsValue(2, TestWorld.Data<StatisticsData>("Strength")));
-            sword.SetActive(true);
+            artifact.gameObject.SetActive(true);
             var manager = Tooltips(typeof(CastleOnMapTooltip), typeof(BuildingOnMapToolTip), typeof(ArtifactOnMapToolTip));
             var (castleTip, buildingTip, artifactTip) = (manager.toolTips[0], manager.toolTips[1], manager.toolTips[2]);
             var castle = (CastleOnMapTooltip)castleTip;
@@ -230,7 +207,7 @@ namespace Game.Tests
             Assert.False(buildingTip.gameObject.activeSelf);
             RightClick(false);
 
-            Hover(sword.transform.position);
+            Hover(artifact.transform.position);
             RightClick(true);
             Assert.True(artifactTip.gameObject.activeSelf);
             Assert.Equal("Sword", Text(artifactTip, "title"));
@@ -239,13 +216,13 @@ namespace Game.Tests
             Hover(new Vector3(-9, 9, 0));
             Assert.False(artifactTip.gameObject.activeSelf);
             RightClick(false);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void BattleHexTooltips_RightClickShowsTheCreature_RestingOnAnEnemyPreviewsTheDamage()
         {
-            using var battle = new BattleSetup();
+            var battle = new BattleSetup();
             var manager = Tooltips(typeof(CreatureToolTipOnMap), typeof(DamageIndicatorToolTip));
             var (info, damage) = (manager.toolTips[0], (DamageIndicatorToolTip)manager.toolTips[1]);
             BattleUnit current = battle.StartAndWaitFirstTurn();
@@ -272,13 +249,13 @@ namespace Game.Tests
             Assert.True(info.gameObject.activeSelf);
             ((CreatureToolTipOnMap)info).HideClick();
             Assert.False(info.gameObject.activeSelf);
-            Assert.Equal("", battle.Errors);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void ViewTooltips_ArmySlotShowsItsCreature_CastleBuildingShowsItsBuilding()
         {
-            FlowScene.Load();
+            LoadWorldScene();
             ViewSetup.Ui("DragCanvas").AddComponent<DragCanvas>();
             var manager = Tooltips(typeof(CreatureToolTip), typeof(BuildingInCastleToolTip));
             var (creatureTip, buildingTip) = ((CreatureToolTip)manager.toolTips[0], manager.toolTips[1]);
@@ -311,7 +288,7 @@ namespace Game.Tests
             Assert.Equal("TownHall", Text(buildingTip, "type"));
             button.OnPointerExit(right);
             Assert.False(buildingTip.gameObject.activeSelf);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -382,7 +359,7 @@ namespace Game.Tests
             enemy.BaseWorldObject.SilentSetOwnerOrNeutral(null);
             EngineLoop.RunFrame();
             Assert.False(Marker(enemy).gameObject.activeSelf);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -408,7 +385,7 @@ namespace Game.Tests
             card.HideClick();
             manager.ShowCreature(Vector3.zero, wolf, true, 0);
             Assert.False(card.gameObject.activeSelf);
-            Assert.Equal("", _errors.ToString());
+            Assert.Equal("", Errors);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Game.World.Buildings.ResourceBuildings;
 using Game.World.GameManagers;

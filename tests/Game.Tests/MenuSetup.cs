@@ -1,5 +1,6 @@
 using System;
 using TMPro;
+using UI.Menu;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,6 +26,14 @@ namespace Game.Tests
         public static TextMeshProUGUI Text(Transform parent) => Make<TextMeshProUGUI>("Text", parent);
 
         public static Image Image(Transform parent) => Make<Image>("Image", parent);
+
+        /// <summary>The loading screen, closed: it wakes (and stays across scene loads) when a load opens it.</summary>
+        public static LoadSceneView LoadingScreen() => View<LoadSceneView>(x =>
+        {
+            x.canvasGroup = x.gameObject.AddComponent<CanvasGroup>();
+            x.percentLoaded = Text(x.transform);
+            x.loadFill = Image(x.transform);
+        }, false);
 
         /// <summary>A template kept across scene loads under an inactive holder, as a prefab is.</summary>
         public static GameObject Prefab(string name)

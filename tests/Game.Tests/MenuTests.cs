@@ -11,14 +11,12 @@ using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Heroes;
 using GameSelection;
 using TMPro;
-using UI;
 using UI.Elements;
 using UI.Menu;
 using UI.Save;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using UnityEngine.Video;
 using Xunit;
 using static Game.Tests.MenuSetup;
 
@@ -162,29 +160,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void IntroVideo_SkipWithEscape_LoadsNextScene()
-        {
-            VideoPlayer player = Make<VideoPlayer>("Video");
-            player.Play();
-            GameObject target = new GameObject("Menu");
-            VideoScene scene = View<VideoScene>(x =>
-            {
-                x.videoPlayer = player;
-                x.sceneToLoad = "Level";
-                x.target = target;
-            });
-            EngineLoop.RunFrames(40);
-            Assert.False(target.activeSelf);
-            Assert.Equal(0, _levelLoads);
-
-            Input.SetKey(KeyCode.Escape, true);
-            EngineLoop.RunFrame();
-
-            Assert.Equal(1, _levelLoads);
-            Assert.False(player.isPlaying);
-        }
-
-        [Fact]
         public void Escape_ClosesTopViewThenOpensGameMenu()
         {
             LoadWorldScene();
@@ -313,12 +288,10 @@ namespace Game.Tests
             row.mapName = Text(row.transform);
             row.mapImage = Image(row.transform);
             row.background = Image(row.transform);
-            SaveMenuView saves = View<SaveMenuView>(x =>
-            {
-                x.saveItemPrefab = row;
-                x.saveItemsTransform = x.transform;
-                x.loadButton = Make<Button>("Load", x.transform);
-            }, false);
+            SaveMenuView saves = SaveMenuView.Instance;
+            saves.saveItemPrefab = row;
+            saves.saveItemsTransform = saves.transform;
+            saves.loadButton = Make<Button>("Load", saves.transform);
             LoadMenuView loads = View<LoadMenuView>(x =>
             {
                 x.saveItemPrefab = row;
@@ -387,16 +360,6 @@ namespace Game.Tests
                 }).ToList(),
                 castles = new List<CastleData> { TestWorld.Data<CastleData>(fraction + " castle") }
             };
-        }
-
-        private static LoadSceneView LoadingScreen()
-        {
-            return View<LoadSceneView>(x =>
-            {
-                x.canvasGroup = x.gameObject.AddComponent<CanvasGroup>();
-                x.percentLoaded = Text(x.transform);
-                x.loadFill = Image(x.transform);
-            }, false);
         }
 
         private static SelectedLevelInfoView LevelInfo()

@@ -123,14 +123,17 @@ namespace Game.Tests
         [Fact]
         public void Tips_StartTipsFollowOneAnother_EventTipShowsOnceWhenMarked()
         {
-            new TestWorld();
+            var world = new TestWorld();
             var view = new GameObject("TipView").AddComponent<TipView>();
             view.title = TestWorld.Child<TextMeshProUGUI>(view.transform, "Title");
             view.message = TestWorld.Child<TextMeshProUGUI>(view.transform, "Message");
             view.gameObject.SetActive(false);
             var tips = new GameObject("Tips").AddComponent<TipsManager>();
             tips.startTipData = new List<TipData> { new TipData { id = 1, title = "Welcome" }, new TipData { id = 2, title = "Move" } };
-            tips.tipData = new List<TipData> { new TipData { id = 3, title = "Castle lost", eventName = "AllCastlesLost", showOnce = true } };
+            tips.tipData = new List<TipData> { new TipData { id = 3, title = "Level", eventName = "herolevelup", showOnce = true } };
+            var anna = world.HeroData("Anna");
+            anna.levelTable = new[] { 100f };
+            var hero = world.SpawnUnit(TestWorld.Player("Poland"), anna).hero;
 
             EngineLoop.RunFrame();
             Assert.True(view.gameObject.activeSelf);
@@ -141,10 +144,11 @@ namespace Game.Tests
             view.Close();
             Assert.False(view.gameObject.activeSelf);
 
-            tips.RiseEvent("allcastleslost");
-            Assert.Equal("Castle lost", view.title.text);
+            // The hero's level-up raises its tip (names match ignoring case), once.
+            hero.AddExperience(150);
+            Assert.Equal("Level", view.title.text);
             view.Close();
-            tips.RiseEvent("AllCastlesLost");
+            tips.RiseEvent("HeroLevelUp");
             Assert.False(view.gameObject.activeSelf);
         }
 

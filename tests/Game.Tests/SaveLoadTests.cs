@@ -10,14 +10,17 @@ using GameSelection;
 using Host;
 using SaveSystem;
 using SaveSystem.SaveItems;
+using UI.Save;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Utils;
 using Xunit;
 
 namespace Game.Tests
 {
     /// <summary>
-    /// Saving the world to a slot, loading it back, the save index, and campaign progress.
+    /// Saving the world to a slot, loading it back (in the same scene and from the menu), the save
+    /// index, and campaign progress.
     /// </summary>
     public class SaveLoadTests : EngineTest
     {
@@ -68,8 +71,14 @@ namespace Game.Tests
             a.GetComponent<FoW.FogOfWarTeam>().SetTotalFogValues(new byte[fog.Length]);
             TurnManager.Instance.turn = 9;
             SaveManager.Instance.Load("Slot");
+            SaveManager.Instance.Load("Slot");
 
+            // Loaded twice, the army is there once and joins its owner. (A loaded castle garrison
+            // comes back as a plain army, its base-defender flag not saved: only heroes are checked.)
             Unit loaded = ObjectFinder.FindObjectInScene<Unit>().Single(x => x.Id == heroId);
+            Assert.Same(loaded, a.GetUnits(false).Single(x => x.hero != null));
+            Assert.Same(a.transform, loaded.transform.parent);
+            Assert.Same(loaded, a.ActiveUnit);
             Assert.True(hero == null);
             Assert.Equal(new Vector3(2, 2, 0), loaded.transform.position);
             Assert.Equal(a, loaded.Player);
@@ -80,6 +89,37 @@ namespace Game.Tests
             Assert.Equal(a, Object.FindObjectOfType<ResourceBuilding>().BaseWorldObject.GetOwner());
             Assert.Equal(5, TurnManager.Instance.turn);
             Assert.False(SaveManager.Instance.IsLoading());
+        }
+
+        [Fact]
+        public void StartLevel_FromASavedGame_TheComputerPlaysOnWithItsLoadedHero()
+        {
+            SceneManager.RegisterScene("Menu", () =>
+            {
+                new GameObject("SaveManager").AddComponent<SaveManager>();
+                MenuSetup.View<SaveMenuView>(_ => { });
+                MenuSetup.LoadingScreen();
+            });
+            LoadWorld();
+            Unit saved = GameManager.Instance.players[0].GetUnits().Single();
+            System.Guid heroId = saved.Id;
+            Vector3 savedAt = saved.transform.position;
+            SaveManager.Instance.Save("Slot");
+
+            SceneManager.LoadScene("Menu");
+            SaveMenuView.Instance.Load("Slot");
+            Assert.True(RunUntil(() => GameManager.Instance != null));
+            EngineLoop.RunFrame();
+            Assert.False(GameManager.Instance.IsLoaded);
+            Assert.True(RunUntil(() => GameManager.Instance.IsLoaded));
+
+            Player a = GameManager.Instance.players[0];
+            Unit hero = a.GetUnits().Single();
+            Assert.Equal(heroId, hero.Id);
+            Assert.Same(a, TurnManager.Instance.GetCurrentPlayer());
+            EngineLoop.RunFrames(300);
+            Assert.NotEqual(savedAt, hero.transform.position);
+            Assert.Equal("", Errors);
         }
 
         [Fact]

@@ -134,6 +134,40 @@ namespace Game.Tests
             return go.AddComponent<T>();
         }
 
+        /// <summary>
+        /// Gives a view what its prefab wires in the inspector: every empty serialized field of a
+        /// component kind gets a child holding one (filled in turn when a UI view), every empty
+        /// list of components seven.
+        /// </summary>
+        public static T Fill<T>(T view) where T : Component
+        {
+            for (var type = view.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    var kind = field.FieldType;
+                    if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
+                    {
+                        continue;
+                    }
+
+                    if (typeof(Component).IsAssignableFrom(kind) && field.GetValue(view) as Component == null)
+                    {
+                        field.SetValue(view, Part(view, kind));
+                    }
+                    else if (kind.IsGenericType && typeof(Component).IsAssignableFrom(kind.GetGenericArguments()[0]) && field.GetValue(view) is System.Collections.IList list && list.Count == 0)
+                    {
+                        for (var i = 0; i < 7; i++)
+                        {
+                            list.Add(Part(view, kind.GetGenericArguments()[0]));
+                        }
+                    }
+                }
+            }
+
+            return view;
+        }
+
         /// <summary>Sets a private serialized field, as the scene file would.</summary>
         public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 
@@ -152,6 +186,14 @@ namespace Game.Tests
             }
 
             throw new System.MissingFieldException(target.GetType().Name, field);
+        }
+
+        private static Component Part(Component parent, System.Type kind)
+        {
+            var go = new GameObject(kind.Name);
+            go.transform.SetParent(parent.transform);
+            var part = kind == typeof(Transform) ? go.transform : go.AddComponent(kind);
+            return kind.Namespace != null && kind.Namespace.StartsWith("UI") ? Fill(part) : part;
         }
 
         private GameObject Template(string name)

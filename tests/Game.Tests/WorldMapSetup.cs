@@ -7,10 +7,7 @@ using Game.World.Interactables;
 using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
-using TMPro;
-using UI.World.BuildingsViews;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace Game.Tests
 {

@@ -4,7 +4,6 @@ using Game.Actions;
 using Game.Battle.BattleUnits.Calculations;
 using Game.GameEvents.DialogEvent;
 using Game.GameEvents.WorldEvents;
-using Game.Tips;
 using Game.World.Buildings.CreatureBarracksBuildings;
 using Game.World.Buildings.ExperienceBuildings;
 using Game.World.Buildings.LevelBuildings;
@@ -440,33 +439,6 @@ namespace Game.Tests
 
             Assert.True(movement.Focus(HumanHero.transform));
             Assert.Equal(new Vector3(-5, -7, -10), go.transform.position);
-        }
-
-        [Fact]
-        public void Tips_ShowStartTipsInTurnAndALevelUpTipOnce()
-        {
-            LoadWorld();
-            var view = new GameObject("TipView").AddComponent<TipView>();
-            view.title = view.gameObject.AddComponent<TextMeshProUGUI>();
-            view.message = new GameObject("Message").AddComponent<TextMeshProUGUI>();
-            view.gameObject.SetActive(false);
-            var tips = new GameObject("Tips").AddComponent<TipsManager>();
-            tips.startTipData = new List<TipData> { new TipData { id = 1, title = "Move" }, new TipData { id = 2, title = "Fight" } };
-            tips.tipData = new List<TipData> { new TipData { id = 3, title = "Level", eventName = "herolevelup", showOnce = true } };
-            EngineLoop.RunFrame();
-
-            Assert.Equal("Move", view.title.text);
-            view.Close();
-            Assert.Equal("Fight", view.title.text);
-            Assert.True(view.gameObject.activeSelf);
-            view.Close();
-            Assert.False(view.gameObject.activeSelf);
-
-            HumanHero.hero.AddExperience(150);
-            Assert.Equal("Level", view.title.text);
-            view.Close();
-            HumanHero.hero.AddExperience(500);
-            Assert.False(view.gameObject.activeSelf);
         }
     }
 }
