@@ -73,10 +73,10 @@ namespace Game.Tests
             SaveManager.Instance.Load("Slot");
             SaveManager.Instance.Load("Slot");
 
-            // Loaded twice, the army is there once and joins its owner. (A loaded castle garrison
-            // comes back as a plain army, its base-defender flag not saved: only heroes are checked.)
+            // Loaded twice, the army is there once and joins its owner; the castle's garrison comes
+            // back as its garrison, not as a field army.
             Unit loaded = ObjectFinder.FindObjectInScene<Unit>().Single(x => x.Id == heroId);
-            Assert.Same(loaded, a.GetUnits(false).Single(x => x.hero != null));
+            Assert.Same(loaded, a.GetUnits(false).Single());
             Assert.Same(a.transform, loaded.transform.parent);
             Assert.Same(loaded, a.ActiveUnit);
             Assert.True(hero == null);

@@ -89,6 +89,7 @@ namespace SaveSystem.SaveItems.Buildings
                 }
 
                 building.baseDefendingUnit = unit;
+                unit.isBaseDefendingUnit = true;
 
                 // Defenders are hidden, but the entrance unit stays visible.
                 building.baseDefendingUnit.gameObject.SetActive(false);
