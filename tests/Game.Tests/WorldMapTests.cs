@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game.Actions;
+using Game.Battle.BattleUnits.Modifiers;
+using Game.Battle.BattleUnits.Modifiers.Skills;
 using Game.Battle.BattleUnits.Calculations;
 using Game.GameEvents.DialogEvent;
 using Game.GameEvents.WorldEvents;
@@ -11,6 +13,7 @@ using Game.World.Buildings.ManaRegenBuildings;
 using Game.World.Buildings.RandomResourceBuildings;
 using Game.World.Buildings.ResourceBuildings;
 using Game.World.Buildings.RewardBuildings;
+using Game.World.Buildings.UnitModifierBuildings;
 using Game.World.Cameras;
 using Game.World.GameManagers;
 using Game.World.GameObjectStatistics;
@@ -163,6 +166,23 @@ namespace Game.Tests
             ComputersTurn();
             RunToEnd(well.OpenBySi(ComputerHero));
             Assert.Equal(10f, ComputerHero.hero.statistics[StatisticsType.Mana].value);
+        }
+
+        [Fact]
+        public void BuffBuilding_GivesTheVisitorAModifierForItsDays()
+        {
+            LoadWorld();
+            var lifeSteal = ScriptableObject.CreateInstance<LifeSteal>();
+            var buff = new GameObject("BuffPrefab").AddComponent<UnitBuff>();
+            buff.unitsModifier = lifeSteal;
+            buff.turnsDuration = 1;
+            var shrine = Place<UnitModifierBuilding>(Spot, x => x.unitBuffPrefab = buff);
+
+            Click(HumanHero, shrine);
+            Assert.Contains(lifeSteal, HumanHero.battleUnitModifiers);
+            PassDays(1);
+            Assert.DoesNotContain(lifeSteal, HumanHero.battleUnitModifiers);
+            Assert.Equal("", Errors);
         }
 
         [Fact]

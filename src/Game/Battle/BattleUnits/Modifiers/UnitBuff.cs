@@ -25,6 +25,7 @@ namespace Game.Battle.BattleUnits.Modifiers
 
         public void Init(Unit unit)
         {
+            this.unit = unit;
             transform.parent = unit.transform;
             // On death the modifier is removed and the buff object is destroyed.
             unit.OnDeath += UnitOnOnDeath;
