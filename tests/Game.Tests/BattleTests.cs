@@ -204,6 +204,7 @@ namespace Game.Tests
             Assert.False(_b.Attacker.inBattle);
             Assert.Same(_b.Attacker.transform, _a.transform.parent);
             Assert.Equal(20, _a.count);
+            Assert.Equal(1, KilledUnitsStat());
             Assert.Equal("", Errors);
         }
 
@@ -219,6 +220,8 @@ namespace Game.Tests
             Assert.False(_b.AttackerWon);
             Assert.True(_b.Attacker == null);
             Assert.Equal(20, _d.count);
+            // The computer's win counts toward no achievement of the person.
+            Assert.Equal(0, KilledUnitsStat());
             Assert.Equal("", Errors);
         }
 
@@ -322,6 +325,12 @@ namespace Game.Tests
 
             Grid.ClearSpell();
             Assert.DoesNotContain(Grid.hexes.Values, x => x.isMarkedAsInSpellRange);
+        }
+
+        private static int KilledUnitsStat()
+        {
+            Steamworks.SteamUserStats.GetStat(Steamworks.Statistics.STAT_KILL_UNITS.ToString(), out int kills);
+            return kills;
         }
     }
 }

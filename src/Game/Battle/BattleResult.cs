@@ -111,7 +111,7 @@ namespace Game.Battle
             LostUnit.inBattle = false;
             LostUnit.Die();
 
-            if (!WonUnit.Player.IsValidForAchievements)
+            if (WonUnit.Player.IsValidForAchievements)
             {
                 Steamworks.NET.SteamAchievementsManager.Instance.KillUnits(1);
             }
