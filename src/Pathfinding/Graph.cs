@@ -109,8 +109,8 @@ namespace Pathfinding
         public GraphNode GetFromWorldPos(Vector3 position)
         {
             if (!Contains(position)) return null;
-            float percentX = (position.x + gridWorldSize.x / 2) / gridWorldSize.x;
-            float percentY = (position.y + gridWorldSize.y / 2) / gridWorldSize.y;
+            float percentX = (position.x - worldPosition.x + gridWorldSize.x / 2) / gridWorldSize.x;
+            float percentY = (position.y - worldPosition.y + gridWorldSize.y / 2) / gridWorldSize.y;
             percentX = Mathf.Clamp01(percentX);
             percentY = Mathf.Clamp01(percentY);
 

@@ -27,14 +27,14 @@ namespace Game.Tests
         /// <summary>
         /// A 6 x 6 map centred on the origin, built as the World scene does: a ground tile on every
         /// cell, obstacle tiles where given, and the PathFinder's graph created from the tilemaps.
-        /// Cell (x, y) is graph node (x, y) at world position (x - 3, y - 3).
+        /// Cell (x, y) is graph node (x, y) at world position (x - 3, y - 3), moved by offset.
         /// </summary>
-        private static PathFinder WorldMap(IEnumerable<Vector2Int> obstacles)
+        private static PathFinder WorldMap(IEnumerable<Vector2Int> obstacles, Vector3 offset = default)
         {
             var map = new GameObject("Map");
             var ground = new GameObject("Ground");
             ground.transform.SetParent(map.transform);
-            ground.transform.position = new Vector3(-MapSize / 2, -MapSize / 2, 0);
+            ground.transform.position = new Vector3(-MapSize / 2, -MapSize / 2, 0) + offset;
             var tilemap = ground.AddComponent<STETilemap>();
             var rock = new Tile();
             rock.paramContainer.SetParam("obsticle", true);
@@ -48,6 +48,7 @@ namespace Game.Tests
             }
 
             var go = new GameObject("PathFinder");
+            go.transform.position = offset;
             var pathFinder = go.AddComponent<PathFinder>();
             var graph = go.AddComponent<Graph>();
             graph.gridSize = new Vector2Int(MapSize, MapSize);
@@ -61,6 +62,19 @@ namespace Game.Tests
 
         private static IEnumerable<Vector2Int> Column(int x, int fromY, int toY) =>
             Enumerable.Range(fromY, toY - fromY + 1).Select(y => new Vector2Int(x, y));
+
+        [Fact]
+        public void WorldRouteOnAMapAwayFromTheOriginRunsBetweenTheGivenCells()
+        {
+            var offset = new Vector3(2, 1, 0);
+            var pathFinder = WorldMap(Column(2, 1, 5), offset);
+
+            var path = pathFinder.GetPath(World(0, 3) + offset, World(4, 3) + offset, null);
+
+            Assert.True(path.IsReady && path.IsValid);
+            Assert.Equal(new Vector2Int(0, 3), path.WayPoints.First().gridPosition);
+            Assert.Equal(new Vector2Int(4, 3), path.WayPoints.Last().gridPosition);
+        }
 
         [Fact]
         public void WorldRouteGoesTheShortestWayRoundAnObstacle()
