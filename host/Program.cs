@@ -43,6 +43,7 @@ namespace Host
         {
             SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
             SceneManager.LoadScene(WorldScene.Name);
+            WorldScene.AddDwellings();
             int lastTurn = 1;
             int frames = 0;
             while (lastTurn - 1 < days)

@@ -47,6 +47,7 @@ using SaveSystem;
 using SaveSystem.SaveItems;
 using SaveSystem.SaveItems.Buildings;
 using SI;
+using SI.SIScriptedActions;
 using Steamworks.NET;
 using TMPro;
 using UI.Save;
@@ -273,6 +274,8 @@ namespace Host
             }
 
             siSharedData.wayPointContainers = new List<WayPointContainer> { wayPoints };
+            // Computer heroes fetch their castle's creatures from turns 3 and 8.
+            siSharedData.siGetUnitsFromCastles = new List<SiGetUnitsFromCastle> { new SiGetUnitsFromCastle { turn = 3 }, new SiGetUnitsFromCastle { turn = 8 } };
 
             // Activation, in the order Awake/OnEnable read each other: cameras, services and UI, then
             // managers (GameManager last), then players and map objects.
@@ -429,7 +432,8 @@ namespace Host
             go.AddComponent<Rigidbody2D>().isKinematic = true;
             Unit unit = go.AddComponent<Unit>();
             go.AddComponent<TurnBasedNavAgent>().speed = 5;
-            go.AddComponent<HeroUnitSI>();
+            // Computer heroes seek out no armies (they would attack an enemy hero in range whatever its power).
+            go.AddComponent<HeroUnitSI>().enemyHeroSearch = 0;
             go.AddComponent<FogOfWarUnit>();
             go.AddComponent<UnitSaveItem>();
             EquipmentSlot[] slots = unit.equipment.Slots;
@@ -497,6 +501,27 @@ namespace Host
             if (owner != null)
             {
                 Set(clone.GetComponent<BaseWorldObject>(), "owner", owner);
+            }
+        }
+
+        /// <summary>
+        /// The host's run (before the first frame): each castle gets a dwelling of 6 footmen (20 gold
+        /// each) a week, unbuilt, that its computer player's queue builds from turn 1.
+        /// </summary>
+        public static void AddDwellings()
+        {
+            CreatureData footman = GameObjectManager.Instance.creatureData[0];
+            footman.cost = GoldContainer(20);
+            CreatureBarracksBuildingData dwelling = Data<CreatureBarracksBuildingData>("Dwelling", x =>
+            {
+                x.CastleBuildingType = CastleBuildingType.CreatureBarracks1;
+                x.Id = 1;
+                Set(x, "creaturesLevelData", new List<CreatureBarracksBuildingLevelData> { new CreatureBarracksBuildingLevelData { cost = GoldContainer(300), creatureData = footman, unitsPerWeek = 6 } });
+            });
+            foreach (Castle castle in Object.FindObjectsOfType<Castle>())
+            {
+                castle.CastleData.buildings.Add(dwelling);
+                castle.CastleData.siBuyCastleBuildingQueue = new SiBuyCastleBuildingQueue { siBuyCastleBuildings = new List<SiBuyCastleBuilding> { new SiBuyCastleBuilding { turn = 1, level = 1, castleBuildingData = dwelling } } };
             }
         }
 

@@ -41,9 +41,10 @@ namespace SI
                             castle.SwapHeroes();
                         }
                     }
-                    // Null when the entrance stayed empty after recruiting and swapping.
-                    return castle.EntranceUnit;
                 }
+
+                // Null when the entrance stayed empty after recruiting and swapping.
+                return castle.EntranceUnit;
             }
 
             return null;

@@ -382,11 +382,13 @@ namespace SI
             }
 
             getSiTurnActionResult.siTurnAction = currentBestAction;
+            if (currentBestAction != null)
+            {
+                yield break;
+            }
 
             yield return float.NegativeInfinity;
 
-            // GetWayPointAction clears the result first, so the choice made above is overwritten
-            // here.
             yield return Timing.WaitUntilDone(GetWayPointAction(getSiTurnActionResult));
 
             yield return float.NegativeInfinity;

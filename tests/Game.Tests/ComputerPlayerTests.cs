@@ -1,12 +1,17 @@
 using System.Collections.Generic;
 using System.Linq;
 using Game.Battle.BattleUnits.Calculations;
+using Game.World.Buildings.Castles;
+using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
+using Game.World.Players.Units.BattleUnits.Creatures;
+using Game.World.Players.Units.UnitSkills;
 using GameSelection;
 using Host;
+using SaveSystem;
 using SI;
 using SI.SIScriptedActions;
 using UI.Menu;
@@ -104,11 +109,134 @@ namespace Game.Tests
             Assert.Equal(1, SiSharedData.Instance.GetUnitTurnThreshold().unitsCount);
         }
 
+        [Fact]
+        public void ComputerPlayer_BuildsFromItsCastleQueue()
+        {
+            LoadWorldScene();
+            WorldScene.AddDwellings();
+            EngineLoop.RunFrame();
+            Player a = Player(0);
+            a.ResourceInventory.Add(new ResourceValue(1000, GoldData()));
+
+            RunTurnOf(a);
+
+            CastleBuilding dwelling = CastleOf(a).GetBuilding(CastleBuildingType.CreatureBarracks1);
+            Assert.Equal(1, dwelling?.GetLevel());
+            Assert.False(CastleOf(a).CanBuildBuilding());
+            Assert.Equal(1, CastleOf(Player(1)).Level);
+        }
+
+        [Fact]
+        public void ComputerPlayer_BuysCreaturesItCanAfford()
+        {
+            LoadWorldScene();
+            WorldScene.AddDwellings();
+            EngineLoop.RunFrame();
+            Player a = Player(0);
+            Stay(a);
+            a.ResourceInventory.Add(new ResourceValue(400, GoldData()));
+
+            RunTurnOf(a);
+
+            var dwelling = (CreatureBarracksBuilding)CastleOf(a).GetBuilding(CastleBuildingType.CreatureBarracks1);
+            Assert.Equal(5, CastleOf(a).DefendingUnit.creatures.Where(x => x != null && x.creatureData == dwelling.GetCreatureData()).Sum(x => x.count));
+            Assert.Equal(1, dwelling.Count());
+            Assert.Equal(0, GoldOf(a));
+        }
+
+        [Fact]
+        public void ComputerPlayer_RecruitsAHeroBelowTheThresholdAndItActs()
+        {
+            LoadWorldScene();
+            Player a = Player(0);
+            UnitData offered = GameObjectManager.Instance.unitData[1];
+            var barracks = TestWorld.Data<HeroBarracksBuildingData>("Tavern");
+            barracks.CastleBuildingType = CastleBuildingType.HeroBarracks;
+            barracks.Id = 7;
+            TestWorld.Set(barracks, "startLevel", 1);
+            TestWorld.Set(barracks, "heroLevelData", new List<HeroBarracksBuildingLevelData> { new HeroBarracksBuildingLevelData { units = new List<UnitData> { offered } } });
+            a.GetComponentInChildren<Castle>().CastleData.buildings.Add(barracks);
+            EngineLoop.RunFrame();
+            SiSharedData.Instance.unitTurnThresholds = new List<UnitTurnThreshold> { new UnitTurnThreshold { turn = 1, unitsCount = 2 } };
+
+            RunTurnOf(a);
+
+            Unit recruit = a.GetUnits().Single(x => x.unitData == offered);
+            Assert.True(recruit.gameObject.activeSelf);
+            Assert.True(recruit.turnBasedNavAgent.GetMovementPointsLeft() < offered.movementPoints);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void ComputerHero_TakesCastleUnitsAndScriptedCreatureBonus()
+        {
+            LoadWorld();
+            Player a = Player(0);
+            Unit hero = a.GetUnits().Single();
+            Castle castle = CastleOf(a);
+            SiSharedData.Instance.siGetUnitsFromCastles = new List<SiGetUnitsFromCastle> { new SiGetUnitsFromCastle { turn = 1 } };
+            SiSharedData.Instance.siMultiplyUnits = new List<SiMultiplyUnits>
+            {
+                new SiMultiplyUnits { turn = 1, siMultiplyUnitsByTiers = new List<SiMultiplyUnits.SiMultiplyUnitsByTier> { new SiMultiplyUnits.SiMultiplyUnitsByTier { creatureTier = CreatureTier.Tier1, value = 10, maxValue = 25 } } }
+            };
+            int wolves = castle.DefendingUnit.creatures.Where(x => x != null).Sum(x => x.count);
+            Assert.True(wolves > 0);
+
+            RunTurnOf(a);
+
+            Assert.Equal(0, castle.DefendingUnit.creatures.Where(x => x != null).Sum(x => x.count));
+            Assert.Equal(30, Count(hero, "Footman"));
+            Assert.Equal(wolves, Count(hero, "Wolf"));
+        }
+
+        [Fact]
+        public void ComputerHero_SpendsAtMostFiveSkillPoints()
+        {
+            LoadWorldScene();
+            Unit hero = Player(0).GetUnits().Single();
+            var branch = new UnitSkillBranch();
+            foreach (string name in new[] { "Might", "Lore" })
+            {
+                var skill = TestWorld.Data<HeroStatisticsUnitSkill>(name);
+                skill.maxLevel = 3;
+                skill.upgradeCost = new List<int> { 1, 1, 1 };
+                branch.unitSkills.Add(skill);
+            }
+
+            var tree = new UnitSkillTree();
+            tree.unitSkillBranches.Add(branch);
+            hero.unitData.skillTree = new UnitSkillContainer { skillPoints = 7, unitSkillTrees = new List<UnitSkillTree> { tree } };
+            hero.Init(hero.unitData);
+            EngineLoop.RunFrame();
+
+            RunTurnOf(Player(0));
+
+            Assert.Equal(2, hero.skillTree.skillPoints);
+            Assert.Equal(5, hero.skillTree.unitSkillTrees[0].unitSkillBranches[0].unitSkills.Sum(x => x.level));
+        }
+
         private static void LoadWorld()
         {
             LoadWorldScene();
             EngineLoop.RunFrame();
         }
+
+        /// <summary>Runs frames until the turn passes from player.</summary>
+        private static void RunTurnOf(Player player)
+        {
+            Assert.True(RunUntil(() => TurnManager.Instance.GetCurrentPlayer() != player, Program.FramesPerDayCap));
+        }
+
+        private static Castle CastleOf(Player player) => player.castles.Single();
+
+        /// <summary>The player's heroes keep out of this turn (no pickups, mines or battles).</summary>
+        private static void Stay(Player player)
+        {
+            player.GetUnits().Single().gameObject.SetActive(false);
+        }
+
+        private static int Count(Unit unit, string kind) =>
+            unit.creatures.Where(x => x != null && x.creatureData.creatureName == kind).Sum(x => x.count);
 
         private static ResourceData GoldData() => Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>().resourcesPerTurn[0].resourceData;
 
