@@ -9,7 +9,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The start (host/): the World scene runs on its own with two computer players.
+    /// The start (host/): the World scene, as the host runs it, goes on by itself with two computer
+    /// players.
     /// </summary>
     public class WorldSceneTests : EngineTest
     {
@@ -17,6 +18,7 @@ namespace Game.Tests
         public void WorldScene_ComputerPlayersPlayDays()
         {
             LoadWorldScene();
+            WorldScene.AddDwellings();
             List<Player> players = GameManager.Instance.players.ToList();
             List<Vector3> start = players.Select(x => x.GetUnits().Single().transform.position).ToList();
             List<float> gold = players.Select(GoldOf).ToList();
