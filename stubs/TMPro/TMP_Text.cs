@@ -9,15 +9,8 @@ namespace TMPro
     /// </summary>
     public enum TextAlignmentOptions
     {
-        TopLeft,
-        Top,
-        TopRight,
-        Left,
-        Center,
-        Right,
-        BottomLeft,
-        Bottom,
-        BottomRight
+        TopLeft = 0,
+        Center = 4
     }
 
     /// <summary>

@@ -28,6 +28,5 @@ namespace UnityEngine.Audio
     /// </summary>
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; set; }
     }
 }

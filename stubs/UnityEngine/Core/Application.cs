@@ -20,8 +20,6 @@ namespace UnityEngine
             set => _persistentDataPath = value;
         }
 
-        public static bool isPlaying => true;
-
         /// <summary>Set by <see cref="Quit"/>; the host may stop when it sees it.</summary>
         public static bool quitRequested { get; internal set; }
 

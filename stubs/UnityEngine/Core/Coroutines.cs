@@ -44,11 +44,6 @@ namespace UnityEngine
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float Seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            Seconds = seconds;
-        }
     }
 
     /// <summary>Resumes after the next FixedUpdate.</summary>
@@ -61,43 +56,12 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>A yield that waits while keepWaiting is true (checked as a nested routine).</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-
-        public bool MoveNext() => keepWaiting;
-
-        public virtual void Reset()
-        {
-        }
-    }
-
-    /// <summary>Waits until the predicate is true.</summary>
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            _predicate = predicate;
-        }
-
-        public override bool keepWaiting => !_predicate();
-    }
-
     /// <summary>A background operation (scene loads here finish at once).</summary>
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; } = true;
 
         public float progress => isDone ? 1f : 0f;
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
     }
 
     /// <summary>Runs Unity coroutines with Unity's yield rules on the engine loop.</summary>

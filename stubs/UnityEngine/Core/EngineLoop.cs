@@ -19,8 +19,6 @@ namespace UnityEngine
         /// <summary>Seconds of game time per frame (before timeScale).</summary>
         public static float FrameStep { get; set; } = 0.02f;
 
-        public static int FrameCount => Time.frameCount;
-
         /// <summary>Raised each frame after Update and the Unity coroutines.</summary>
         public static event Action Updated;
 

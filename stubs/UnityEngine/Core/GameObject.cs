@@ -43,8 +43,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public Scene scene => transform.root.gameObject._scene;
-
         public bool activeSelf => _activeSelf;
 
         public bool activeInHierarchy

@@ -32,25 +32,6 @@ namespace UnityEngine
             return Coroutines.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                Coroutines.Stop(routine);
-            }
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in _coroutines.ToArray())
-            {
-                if (c.Routine == routine)
-                {
-                    Coroutines.Stop(c);
-                }
-            }
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var c in _coroutines.ToArray())
@@ -58,7 +39,5 @@ namespace UnityEngine
                 Coroutines.Stop(c);
             }
         }
-
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -103,14 +103,8 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object =>
             (T)Cloner.Clone(original, parent, false, default, default, false);
 
-        public static T Instantiate<T>(T original, Transform parent, bool instantiateInWorldSpace) where T : Object =>
-            (T)Cloner.Clone(original, parent, false, default, default, instantiateInWorldSpace);
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Cloner.Clone(original, null, true, position, rotation, true);
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Cloner.Clone(original, parent, true, position, rotation, true);
 
         /// <summary>The first live object of T (components and game objects: active ones only).</summary>
         public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object

@@ -22,15 +22,5 @@ namespace UnityEngine
         }
 
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                var angle = value * Mathf.PI * 2f;
-                var r = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r);
-            }
-        }
     }
 }

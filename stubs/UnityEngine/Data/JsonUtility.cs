@@ -42,11 +42,6 @@ namespace UnityEngine
             return JsonConvert.DeserializeObject(json, type, Settings);
         }
 
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            JsonConvert.PopulateObject(json, objectToOverwrite, Settings);
-        }
-
         /// <summary>Builds object contracts out of the fields Unity serializes.</summary>
         private class UnityFieldResolver : DefaultContractResolver
         {

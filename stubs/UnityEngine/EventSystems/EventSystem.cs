@@ -76,8 +76,6 @@ namespace UnityEngine.EventSystems
     {
         private bool _used;
 
-        public virtual bool used => _used;
-
         public virtual void Use()
         {
             _used = true;

@@ -26,10 +26,6 @@ namespace UnityEngine
 
         public static Vector2 mouseScrollDelta { get; set; }
 
-        public static bool anyKey => Held.Count > 0;
-
-        public static bool anyKeyDown => DownFrame.Values.Any(f => f == Time.frameCount);
-
         public static void SetKey(KeyCode key, bool down)
         {
             if (Held.Contains(key) == down)
@@ -50,24 +46,15 @@ namespace UnityEngine
 
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 
-        public static void SetAxis(string axisName, float value) => Axes[axisName] = value;
-
         public static bool GetKey(KeyCode key) => Held.Contains(key);
 
         public static bool GetKeyDown(KeyCode key) => DownFrame.TryGetValue(key, out int frame) && frame == Time.frameCount;
 
         public static bool GetKeyUp(KeyCode key) => UpFrame.TryGetValue(key, out int frame) && frame == Time.frameCount;
 
-        public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-
-        /// <summary>The value last set for the axis (0 if never set); no smoothing.</summary>
-        public static float GetAxis(string axisName) => Axes.TryGetValue(axisName, out float value) ? value : 0f;
-
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         /// <summary>Lets go of every key and button and zeroes the axes, mouse position and scroll.</summary>
         public static void Clear()

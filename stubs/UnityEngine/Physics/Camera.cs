@@ -12,7 +12,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         [SerializeField] private float? _aspect;
-        [SerializeField] private bool _orthographic = true;
         [SerializeField] private float _orthographicSize = 5f;
         [SerializeField] private float _nearClipPlane = 0.3f;
 
@@ -32,8 +31,6 @@ namespace UnityEngine
                 return cameras.FirstOrDefault(c => c.gameObject.CompareTag("MainCamera")) ?? cameras.FirstOrDefault();
             }
         }
-
-        public bool orthographic { get => _orthographic; set => _orthographic = value; }
 
         public float orthographicSize { get => _orthographicSize; set => _orthographicSize = value; }
 

@@ -17,8 +17,6 @@ namespace UnityEngine
 
         public bool isTrigger { get => _isTrigger; set => _isTrigger = value; }
 
-        public Vector2 offset { get => _offset; set => _offset = value; }
-
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         /// <summary>World bounds of the shape; z is the transform's, with no depth.</summary>

@@ -8,12 +8,6 @@ namespace UnityEngine
         public bool useLayerMask;
         public LayerMask layerMask;
 
-        public void SetLayerMask(LayerMask mask)
-        {
-            layerMask = mask;
-            useLayerMask = true;
-        }
-
         internal bool Accepts(Collider2D collider)
         {
             return (useTriggers || !collider.isTrigger) && (!useLayerMask || (layerMask.value & (1 << collider.gameObject.layer)) != 0);

@@ -9,14 +9,11 @@ namespace UnityEngine
     {
         [SerializeField] private RigidbodyType2D _bodyType = RigidbodyType2D.Dynamic;
         [SerializeField] private RigidbodyConstraints2D _constraints;
-        [SerializeField] private Vector2 _velocity;
         [SerializeField] private bool _simulated = true;
 
         public RigidbodyType2D bodyType { get => _bodyType; set => _bodyType = value; }
 
         public RigidbodyConstraints2D constraints { get => _constraints; set => _constraints = value; }
-
-        public Vector2 velocity { get => _velocity; set => _velocity = value; }
 
         public bool simulated { get => _simulated; set => _simulated = value; }
 
@@ -24,17 +21,6 @@ namespace UnityEngine
         {
             get => bodyType == RigidbodyType2D.Kinematic;
             set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-        }
-
-        public Vector2 position
-        {
-            get => transform.position;
-            set => MovePosition(value);
-        }
-
-        public void MovePosition(Vector2 position)
-        {
-            transform.position = new Vector3(position.x, position.y, transform.position.z);
         }
 
         /// <summary>Fills results with colliders overlapping any collider of this body; returns the count.</summary>
@@ -64,18 +50,14 @@ namespace UnityEngine
     public enum RigidbodyType2D
     {
         Dynamic = 0,
-        Kinematic = 1,
-        Static = 2
+        Kinematic = 1
     }
 
     [System.Flags]
     public enum RigidbodyConstraints2D
     {
-        None = 0,
         FreezePositionX = 1,
         FreezePositionY = 2,
-        FreezePosition = 3,
-        FreezeRotation = 4,
-        FreezeAll = 7
+        FreezeRotation = 4
     }
 }

@@ -98,9 +98,7 @@ namespace UnityEngine
         }
 
         public void SetBool(int id, bool value) => _bools[id] = value;
-        public bool GetBool(int id) => _bools.TryGetValue(id, out bool value) && value;
         public void SetFloat(int id, float value) => _floats[id] = value;
-        public float GetFloat(int id) => _floats.TryGetValue(id, out float value) ? value : 0f;
         public void SetTrigger(int id) => _bools[id] = true;
     }
 }

@@ -31,13 +31,11 @@ namespace UnityEngine
 
         [SerializeField] private AudioClip _clip;
         [SerializeField] private bool _loop;
-        [SerializeField] private bool _mute;
         [SerializeField] private bool _playOnAwake = true;
         [SerializeField] private AudioMixerGroup _outputAudioMixerGroup;
 
         public AudioClip clip { get => _clip; set => _clip = value; }
         public bool loop { get => _loop; set => _loop = value; }
-        public bool mute { get => _mute; set => _mute = value; }
         public bool playOnAwake { get => _playOnAwake; set => _playOnAwake = value; }
         public AudioMixerGroup outputAudioMixerGroup { get => _outputAudioMixerGroup; set => _outputAudioMixerGroup = value; }
 
@@ -88,12 +86,6 @@ namespace UnityEngine
         {
             _playing = false;
             _startTime = 0f;
-        }
-
-        public void Pause()
-        {
-            _startTime = time;
-            _playing = false;
         }
 
         /// <summary>Fire-and-forget sound: changes no state.</summary>

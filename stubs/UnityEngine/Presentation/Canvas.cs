@@ -4,27 +4,12 @@ using System;
 namespace UnityEngine
 {
     /// <summary>
-    /// How a canvas is placed on screen.
-    /// </summary>
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
-    }
-
-    /// <summary>
     /// The root of a UI hierarchy: render mode, camera and sorting.
     /// </summary>
     public class Canvas : Behaviour
     {
-        [SerializeField] private RenderMode _renderMode;
         [SerializeField] private Camera _worldCamera;
-        [SerializeField] private int _sortingOrder;
-
-        public RenderMode renderMode { get => _renderMode; set => _renderMode = value; }
         public Camera worldCamera { get => _worldCamera; set => _worldCamera = value; }
-        public int sortingOrder { get => _sortingOrder; set => _sortingOrder = value; }
     }
 
     /// <summary>
@@ -58,14 +43,6 @@ namespace UnityEngine
     {
         public RectOffset()
         {
-        }
-
-        public RectOffset(int left, int right, int top, int bottom)
-        {
-            this.left = left;
-            this.right = right;
-            this.top = top;
-            this.bottom = bottom;
         }
 
         [SerializeField] private int _left;

@@ -38,11 +38,6 @@ namespace UnityEngine
     /// </summary>
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
-
         public static int PropertyToID(string name)
         {
             return Animator.StringToHash(name);
@@ -81,7 +76,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
 
         public void SetFloat(int nameID, float value) => _floats[nameID] = value;
-        public float GetFloat(int nameID) => _floats.TryGetValue(nameID, out float value) ? value : 0f;
         public void SetColor(int nameID, Color value) => _colors[nameID] = value;
         public Color GetColor(int nameID) => _colors.TryGetValue(nameID, out Color value) ? value : default;
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);
@@ -99,11 +93,9 @@ namespace UnityEngine
 
         [SerializeField] private bool _enabled = true;
         [SerializeField] private int _sortingOrder;
-        [SerializeField] private string _sortingLayerName = "Default";
 
         public bool enabled { get => _enabled; set => _enabled = value; }
         public int sortingOrder { get => _sortingOrder; set => _sortingOrder = value; }
-        public string sortingLayerName { get => _sortingLayerName; set => _sortingLayerName = value; }
 
         public Material sharedMaterial
         {
@@ -178,15 +170,7 @@ namespace UnityEngine
     /// </summary>
     public enum TextAnchor
     {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
+        MiddleCenter = 4
     }
 
     /// <summary>

@@ -78,8 +78,7 @@ namespace UnityEngine
     /// </summary>
     public enum CursorMode
     {
-        Auto,
-        ForceSoftware
+        Auto = 0
     }
 
     /// <summary>
@@ -117,11 +116,6 @@ namespace UnityEngine
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
             _level = index;
-        }
-
-        public static int GetQualityLevel()
-        {
-            return _level;
         }
     }
 }

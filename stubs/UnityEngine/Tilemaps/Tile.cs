@@ -6,7 +6,6 @@ namespace UnityEngine.Tilemaps
     {
         public enum ColliderType
         {
-            None = 0,
             Sprite = 1,
             Grid = 2
         }

@@ -15,11 +15,7 @@ namespace UnityEngine.Tilemaps
     [System.Flags]
     public enum TileFlags
     {
-        None = 0,
         LockColor = 1,
-        LockTransform = 2,
-        LockAll = 3,
-        InstantiateGameObjectRuntimeOnly = 4,
-        KeepGameObjectRuntimeOnly = 8
+        LockTransform = 2
     }
 }

@@ -10,18 +10,11 @@ namespace UnityEngine.UI
     {
         [SerializeField] private Color _color = Color.white;
         [SerializeField] private Material _material;
-        [SerializeField] private bool _raycastTarget = true;
 
         public virtual Color color
         {
             get => _color;
             set => _color = value;
-        }
-
-        public virtual bool raycastTarget
-        {
-            get => _raycastTarget;
-            set => _raycastTarget = value;
         }
 
         /// <summary>The set material, or a blank one made on first read.</summary>

@@ -11,7 +11,6 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] private RectOffset _padding = new RectOffset();
-        [SerializeField] private TextAnchor _childAlignment = TextAnchor.UpperLeft;
         private Vector2 _totalMinSize;
         private Vector2 _totalPreferredSize;
         private Vector2 _totalFlexibleSize;
@@ -20,12 +19,6 @@ namespace UnityEngine.UI
         {
             get => _padding;
             set => _padding = value;
-        }
-
-        public TextAnchor childAlignment
-        {
-            get => _childAlignment;
-            set => _childAlignment = value;
         }
 
         protected RectTransform rectTransform => GetComponent<RectTransform>();
@@ -48,13 +41,8 @@ namespace UnityEngine.UI
                 return children;
             }
         }
-
-        public virtual float minWidth => _totalMinSize.x;
         public virtual float preferredWidth => _totalPreferredSize.x;
-        public virtual float flexibleWidth => _totalFlexibleSize.x;
-        public virtual float minHeight => _totalMinSize.y;
         public virtual float preferredHeight => _totalPreferredSize.y;
-        public virtual float flexibleHeight => _totalFlexibleSize.y;
 
         public virtual void CalculateLayoutInputHorizontal()
         {

@@ -13,11 +13,6 @@ namespace UnityEngine.Video
             isPlaying = true;
         }
 
-        public void Pause()
-        {
-            isPlaying = false;
-        }
-
         public void Stop()
         {
             isPlaying = false;

@@ -10,8 +10,6 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
     /// <summary>
     /// Listener list of an event: persistent (inspector-bound) calls, stored as target and method
     /// name so Instantiate copies them onto the clone's objects, then runtime listeners, which
@@ -31,8 +29,6 @@ namespace UnityEngine.Events
         public int GetPersistentEventCount() => _persistentCalls.Count;
 
         internal void AddPersistent(Delegate call) => _persistentCalls.Add(new PersistentCall { target = (Object)call.Target, methodName = call.Method.Name });
-
-        public void RemoveAllListeners() => Listeners.Clear();
 
         protected void Add(Delegate call) => Listeners.Add(call);
 
@@ -79,8 +75,6 @@ namespace UnityEngine.Events
     {
         public void AddListener(UnityAction call) => Add(call);
 
-        public void RemoveListener(UnityAction call) => Remove(call);
-
         public void Invoke()
         {
             foreach (UnityAction call in Snapshot(typeof(UnityAction)))
@@ -95,8 +89,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {
@@ -120,23 +112,6 @@ namespace UnityEngine.Events
             foreach (UnityAction<T0, T1> call in Snapshot(typeof(UnityAction<T0, T1>)))
             {
                 call(arg0, arg1);
-            }
-        }
-    }
-
-    /// <summary>An event with three arguments.</summary>
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => Add(call);
-
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => Remove(call);
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (UnityAction<T0, T1, T2> call in Snapshot(typeof(UnityAction<T0, T1, T2>)))
-            {
-                call(arg0, arg1, arg2);
             }
         }
     }

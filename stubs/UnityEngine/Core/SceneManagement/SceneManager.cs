@@ -20,10 +20,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get; }
 
-        public bool isLoaded => IsValid();
-
-        public bool IsValid() => handle != 0;
-
         public GameObject[] GetRootGameObjects()
         {
             var roots = new List<GameObject>();
@@ -36,9 +32,6 @@ namespace UnityEngine.SceneManagement
             }
             return roots.ToArray();
         }
-
-        public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
-        public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public bool Equals(Scene other) => handle == other.handle;
         public override bool Equals(object other) => other is Scene s && handle == s.handle;
         public override int GetHashCode() => handle;
@@ -70,23 +63,13 @@ namespace UnityEngine.SceneManagement
             }
         }
 
-        public static int sceneCountInBuildSettings => Scenes.Count;
-
         public static Scene GetActiveScene() => _active;
 
         public static void LoadScene(string sceneName) => Load(Scenes.FindIndex(s => s.name == sceneName), sceneName);
 
-        public static void LoadScene(int sceneBuildIndex) => Load(sceneBuildIndex, "#" + sceneBuildIndex);
-
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             LoadScene(sceneName);
-            return new AsyncOperation();
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex);
             return new AsyncOperation();
         }
 
