@@ -17,8 +17,6 @@ namespace UnityEngine
         {
             Frame,
             Fixed,
-            EndOfFrame,
-            Seconds,
             Async,
             Other
         }
@@ -29,7 +27,6 @@ namespace UnityEngine
         internal bool Done;
         internal Wait Kind;
         internal int Frame;
-        internal float Until;
         internal AsyncOperation Operation;
         internal Coroutine Child;
 
@@ -40,19 +37,8 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Resumes after the given seconds of game time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-    }
-
     /// <summary>Resumes after the next FixedUpdate.</summary>
     public sealed class WaitForFixedUpdate : YieldInstruction
-    {
-    }
-
-    /// <summary>Resumes at the end of the frame, after LateUpdate.</summary>
-    public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
 
@@ -120,15 +106,8 @@ namespace UnityEngine
                 c.Child = null;
                 switch (c.Routine.Current)
                 {
-                    case WaitForSeconds w:
-                        c.Kind = Coroutine.Wait.Seconds;
-                        c.Until = Time.time + w.Seconds;
-                        return;
                     case WaitForFixedUpdate _:
                         c.Kind = Coroutine.Wait.Fixed;
-                        return;
-                    case WaitForEndOfFrame _:
-                        c.Kind = Coroutine.Wait.EndOfFrame;
                         return;
                     case AsyncOperation op:
                         c.Kind = Coroutine.Wait.Async;
@@ -189,8 +168,6 @@ namespace UnityEngine
                 {
                     Coroutine.Wait.Frame => later,
                     Coroutine.Wait.Fixed => later,
-                    Coroutine.Wait.EndOfFrame => true,
-                    Coroutine.Wait.Seconds => later && Time.time + 1E-05f >= c.Until,
                     Coroutine.Wait.Async => later && c.Operation.isDone,
                     _ => false
                 };

@@ -74,11 +74,8 @@ namespace UnityEngine.EventSystems
     /// </summary>
     public abstract class AbstractEventData
     {
-        private bool _used;
-
         public virtual void Use()
         {
-            _used = true;
         }
     }
 

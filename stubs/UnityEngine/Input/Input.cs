@@ -15,7 +15,6 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
         private static readonly Dictionary<KeyCode, int> DownFrame = new Dictionary<KeyCode, int>();
         private static readonly Dictionary<KeyCode, int> UpFrame = new Dictionary<KeyCode, int>();
-        private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
 
         static Input()
         {
@@ -62,7 +61,6 @@ namespace UnityEngine
             Held.Clear();
             DownFrame.Clear();
             UpFrame.Clear();
-            Axes.Clear();
             mousePosition = Vector3.zero;
             mouseScrollDelta = Vector2.zero;
         }

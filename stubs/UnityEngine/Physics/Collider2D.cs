@@ -2,12 +2,11 @@
 namespace UnityEngine
 {
     /// <summary>
-    /// Base 2D collider. Shapes ignore rotation; offsets and sizes follow the transform's scale.
+    /// Base 2D collider. Shapes ignore rotation; sizes follow the transform's scale.
     /// A bare Collider2D (as added by [RequireComponent(typeof(Collider2D))]) acts as a unit box.
     /// </summary>
     public class Collider2D : Behaviour
     {
-        [SerializeField] private Vector2 _offset;
         [SerializeField] private bool _isTrigger;
 
         public Collider2D()
@@ -40,8 +39,7 @@ namespace UnityEngine
             get
             {
                 Vector3 p = transform.position;
-                Vector3 s = transform.lossyScale;
-                return new Vector2(p.x + _offset.x * s.x, p.y + _offset.y * s.y);
+                return new Vector2(p.x, p.y);
             }
         }
 

@@ -11,9 +11,7 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour
     {
         [SerializeField] private RectOffset _padding = new RectOffset();
-        private Vector2 _totalMinSize;
         private Vector2 _totalPreferredSize;
-        private Vector2 _totalFlexibleSize;
 
         public RectOffset padding
         {
@@ -57,9 +55,7 @@ namespace UnityEngine.UI
         /// <summary>Stores the sizes this group wants along an axis (0 horizontal, 1 vertical).</summary>
         protected void SetLayoutInputForAxis(float totalMin, float totalPreferred, float totalFlexible, int axis)
         {
-            _totalMinSize[axis] = totalMin;
             _totalPreferredSize[axis] = totalPreferred;
-            _totalFlexibleSize[axis] = totalFlexible;
         }
 
         /// <summary>
