@@ -17,6 +17,8 @@ namespace UnityEngine
         {
             Frame,
             Fixed,
+            EndOfFrame,
+            Seconds,
             Async,
             Other
         }
@@ -27,6 +29,7 @@ namespace UnityEngine
         internal bool Done;
         internal Wait Kind;
         internal int Frame;
+        internal float Until;
         internal AsyncOperation Operation;
         internal Coroutine Child;
 
@@ -37,9 +40,52 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Resumes after the given seconds of game time.</summary>
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float Seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            Seconds = seconds;
+        }
+    }
+
     /// <summary>Resumes after the next FixedUpdate.</summary>
     public sealed class WaitForFixedUpdate : YieldInstruction
     {
+    }
+
+    /// <summary>Resumes at the end of the frame, after LateUpdate.</summary>
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    /// <summary>A yield that waits while keepWaiting is true (checked as a nested routine).</summary>
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current => null;
+
+        public bool MoveNext() => keepWaiting;
+
+        public virtual void Reset()
+        {
+        }
+    }
+
+    /// <summary>Waits until the predicate is true.</summary>
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            _predicate = predicate;
+        }
+
+        public override bool keepWaiting => !_predicate();
     }
 
     /// <summary>A background operation (scene loads here finish at once).</summary>
@@ -106,8 +152,15 @@ namespace UnityEngine
                 c.Child = null;
                 switch (c.Routine.Current)
                 {
+                    case WaitForSeconds w:
+                        c.Kind = Coroutine.Wait.Seconds;
+                        c.Until = Time.time + w.Seconds;
+                        return;
                     case WaitForFixedUpdate _:
                         c.Kind = Coroutine.Wait.Fixed;
+                        return;
+                    case WaitForEndOfFrame _:
+                        c.Kind = Coroutine.Wait.EndOfFrame;
                         return;
                     case AsyncOperation op:
                         c.Kind = Coroutine.Wait.Async;
@@ -168,6 +221,8 @@ namespace UnityEngine
                 {
                     Coroutine.Wait.Frame => later,
                     Coroutine.Wait.Fixed => later,
+                    Coroutine.Wait.EndOfFrame => true,
+                    Coroutine.Wait.Seconds => later && Time.time + 1E-05f >= c.Until,
                     Coroutine.Wait.Async => later && c.Operation.isDone,
                     _ => false
                 };

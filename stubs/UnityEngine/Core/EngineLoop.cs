@@ -49,9 +49,11 @@ namespace UnityEngine
             InputStep?.Invoke();
             Each(behaviours, t => t.Update);
             Coroutines.Run(Coroutine.Wait.Frame);
+            Coroutines.Run(Coroutine.Wait.Seconds);
             Coroutines.Run(Coroutine.Wait.Async);
             Updated?.Invoke();
             Each(behaviours, t => t.LateUpdate);
+            Coroutines.Run(Coroutine.Wait.EndOfFrame);
             RunDestroys();
             Time.Advance();
         }
