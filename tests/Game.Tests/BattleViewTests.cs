@@ -62,7 +62,7 @@ namespace Game.Tests
         private static string Lost(BattleFeedbackUnitView view) => Get<System.Collections.Generic.List<BattleFeedbackUnitLostCreatureView>>(view, "battleFeedbackUnitLostCreatureViews")[0].lostText.text;
 
         [Fact]
-        public void BattleQueue_ShowsCurrentUnitThisRoundRoundMarkerAndNextRounds()
+        public void BattleQueue_ShowsCurrentUnitThisRoundRoundMarkerAndFollowsAWait()
         {
             StartBattleAndWaitForFirstTurn();
             var view = UnityEngine.Object.FindObjectOfType<BattleQueueView>();
@@ -76,22 +76,14 @@ namespace Game.Tests
 
             Assert.Equal("1", view.queueItems[expected.Count].roundText.text);
             Assert.False(view.queueItems[expected.Count].icon.gameObject.activeSelf);
-            Assert.Equal("", Errors);
-        }
 
-        [Fact]
-        public void BattleQueue_FollowsTheManagersQueueWhenAUnitWaits()
-        {
-            StartBattleAndWaitForFirstTurn();
-            var view = UnityEngine.Object.FindObjectOfType<BattleQueueView>();
+            // A waiting unit goes to the end of this round.
             var waiting = Battle.current;
-            var next = Battle.CurrentQueue[0];
-
             Battle.Wait();
-
-            Assert.Equal(next.TeamColor, view.current.bgImage.color);
+            Assert.Equal(expected[0].TeamColor, view.current.bgImage.color);
             Assert.Equal(waiting.TeamColor, view.queueItems[Battle.CurrentQueue.Count - 1].bgImage.color);
             Assert.Equal("1", view.queueItems[Battle.CurrentQueue.Count].roundText.text);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -259,38 +251,6 @@ namespace Game.Tests
             var collection = TestWorld.Data<TauntMessageCollection>("Taunts");
             collection.tauntMessages.AddRange(lines);
             return collection;
-        }
-
-        [Fact]
-        public void EndOfGame_WinViewShowsTheWinnerAndLostViewTheLastPersonsDefeat()
-        {
-            var menu = 0;
-            SceneManager.RegisterScene("Menu", () => menu++);
-            var (person, computer) = (GameManager.Instance.players[0], GameManager.Instance.players[1]);
-            computer.playerData.isAi = true;
-            TestWorld.Set(WinView.Instance, "sceneToLoadOnClose", "Menu");
-            TestWorld.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
-
-            GameManager.Instance.Win(person);
-            Assert.True(WinView.Instance.gameObject.activeSelf);
-            Assert.Equal(person.playerData.name, Text(WinView.Instance, "playerName"));
-            Assert.Equal(person.playerData.tintColor, Get<Image>(WinView.Instance, "playerImage").color);
-            WinView.Instance.Close();
-            Assert.Equal(1, menu);
-
-            LoadWorldScene();
-            person = GameManager.Instance.players[0];
-            GameManager.Instance.players.ForEach(x => x.playerData.isAi = x != person);
-            TestWorld.Set(LostView.Instance, "sceneToLoadAfterAllPlayersLost", "Menu");
-            EngineLoop.RunFrame();
-
-            GameManager.Instance.PlayerLost(person);
-            Assert.True(LostView.Instance.gameObject.activeSelf);
-            Assert.True(LostView.Instance.gameLost.activeSelf);
-            Assert.False(LostView.Instance.playerLost.activeSelf);
-            Assert.Equal(person.playerData.name, Text(LostView.Instance, "playerName"));
-            LostView.Instance.Close();
-            Assert.Equal(2, menu);
         }
     }
 }

@@ -150,6 +150,7 @@ namespace Game.Tests
             Assert.True(DefaultManager.Instance.enabled && !WorldManager.Instance.enabled);
             Assert.True(WinView.Instance.gameObject.activeSelf);
             Assert.Equal("Poland", WinView.Instance.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(person.playerData.tintColor, WinView.Instance.GetComponent<UnityEngine.UI.Image>().color);
             EngineLoop.RunFrames(5);
             Assert.Equal("", Errors);
         }
@@ -175,6 +176,12 @@ namespace Game.Tests
             Assert.Equal("Poland", lost.GetComponent<TextMeshProUGUI>().text);
             EngineLoop.RunFrames(5);
             Assert.Equal("", Errors);
+
+            // The last person's defeat closes to the menu.
+            SceneManager.RegisterScene("Menu", () => new GameObject("MenuRoot"));
+            TestWorld.Set(lost, "sceneToLoadAfterAllPlayersLost", "Menu");
+            lost.Close();
+            Assert.Equal("Menu", SceneManager.GetActiveScene().name);
         }
 
         [Fact]
@@ -247,6 +254,9 @@ namespace Game.Tests
             pile.GetComponent<Interactable>().moveUnitIfNotInRange = true;
             EngineLoop.RunFrame();
             float gold = GoldOf(person);
+            var picked = new List<float>();
+            Unit.OnPickupResource += x => picked.Add(x.value);
+            Assert.False(pile.PickUp(hero));
 
             FlowScene.Click(pile.transform.position);
             PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
@@ -257,6 +267,7 @@ namespace Game.Tests
             FlowScene.Click(end.transform.position);
             Assert.True(RunUntil(() => pile == null, 500));
             Assert.Equal(gold + 250, GoldOf(person));
+            Assert.Equal(new[] { 250f }, picked);
             Assert.Equal("", Errors);
         }
     }

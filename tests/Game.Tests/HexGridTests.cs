@@ -4,11 +4,11 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Hex distances and neighbours, which battle movement and attack ranges rest on.</summary>
+    /// <summary>Hex distances, neighbours and positions, which battle movement and attack ranges rest on.</summary>
     public class HexGridTests
     {
         [Fact]
-        public void DistanceAndNeighboursFollowTheHexGrid()
+        public void HexMath_DistancesNeighboursAndPositionsFollowTheGrid()
         {
             var centre = new HexCoordinates(2, -1);
             var neighbours = HexagonMath.GetNeighbours(centre);
@@ -18,16 +18,12 @@ namespace Game.Tests
             Assert.Equal(3, HexCoordinates.Zero.GetDistance(new HexCoordinates(3, -3)));
             Assert.Equal(Direction.E, HexagonMath.GetDirection(centre, HexagonMath.GetRightNeighbour(centre)));
             Assert.Equal(Direction.W, HexagonMath.GetDirection(centre, HexagonMath.GetLeftNeighbour(centre)));
-        }
 
-        [Fact]
-        public void PositionAndCoordinatesRoundTrip()
-        {
+            // A position and its coordinates convert both ways, in either orientation.
             foreach (var orientation in new[] { HexOrientation.PointyTop, HexOrientation.FlatTop })
             {
-                var coords = new HexCoordinates(-3, 5);
-                var position = HexagonMath.ToPosition(0.5f, orientation, coords);
-                Assert.Equal(coords, HexagonMath.ToHexCoordinates(0.5f, orientation, position));
+                var position = HexagonMath.ToPosition(0.5f, orientation, new HexCoordinates(-3, 5));
+                Assert.Equal(new HexCoordinates(-3, 5), HexagonMath.ToHexCoordinates(0.5f, orientation, position));
             }
         }
     }

@@ -64,26 +64,14 @@ namespace Game.Tests
             Enumerable.Range(fromY, toY - fromY + 1).Select(y => new Vector2Int(x, y));
 
         [Fact]
-        public void WorldRouteOnAMapAwayFromTheOriginRunsBetweenTheGivenCells()
+        public void WorldRouteGoesTheShortestWayRoundAnObstacle()
         {
+            // A wall at x = 2 with a gap at its foot only, on a map away from the origin.
             var offset = new Vector3(2, 1, 0);
             var pathFinder = WorldMap(Column(2, 1, 5), offset);
 
-            var path = pathFinder.GetPath(World(0, 3) + offset, World(4, 3) + offset, null);
-
-            Assert.True(path.IsReady && path.IsValid);
-            Assert.Equal(new Vector2Int(0, 3), path.WayPoints.First().gridPosition);
-            Assert.Equal(new Vector2Int(4, 3), path.WayPoints.Last().gridPosition);
-        }
-
-        [Fact]
-        public void WorldRouteGoesTheShortestWayRoundAnObstacle()
-        {
-            // A wall at x = 2 with a gap at its foot only.
-            var pathFinder = WorldMap(Column(2, 1, 5));
-
             // No cell is guarded, so the moving unit is never consulted.
-            var path = pathFinder.GetPath(World(0, 3), World(4, 3), null);
+            var path = pathFinder.GetPath(World(0, 3) + offset, World(4, 3) + offset, null);
 
             Assert.True(path.IsReady && path.IsValid);
             var cells = path.WayPoints.Select(n => n.gridPosition).ToList();

@@ -19,7 +19,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// World armies (Unit): exchanging creature stacks between two armies, an army's death
-    /// reaching its owner and a kill-this-unit win condition, and picking up a resource pile.
+    /// reaching its owner and a kill-this-unit win condition.
     /// </summary>
     public class UnitTests : EngineTest
     {
@@ -102,48 +102,6 @@ namespace Game.Tests
             Assert.Equal(GameState.GameWon, gameManager.currentGameState);
             Assert.True(winView.gameObject.activeSelf);
             Assert.Equal("Blue", winView.GetComponent<TextMeshProUGUI>().text);
-        }
-
-        [Fact]
-        public void PickingUpAResourcePileAddsItToTheOwnersStock()
-        {
-            var gold = TestWorld.Data<ResourceData>("Gold");
-            gold.resourceType = ResourceType.Gold;
-            var player = TestWorld.Player("Red");
-            TestWorld.GameManager(TestWorld.Player("Neutral", true, Fraction.Neutral), player);
-            var unit = _world.SpawnUnit(player, null, (_world.CreatureData("Footman"), 10));
-            player.ResourceInventory.Add(new ResourceValue(100, gold));
-
-            // A pile placed in the scene: its components are all there before it wakes.
-            var pile = new GameObject("Gold");
-            pile.SetActive(false);
-            pile.AddComponent<BoxCollider2D>();
-            pile.AddComponent<Interactable>();
-            var resource = pile.AddComponent<Resource>();
-            resource.resourceValue = new ResourceValue(250, gold);
-            pile.transform.position = new Vector3(3, 2, 0);
-            pile.SetActive(true);
-            EngineLoop.RunFrame();
-
-            var picked = new List<float>();
-            void OnPickup(ResourceValue value) => picked.Add(value.value);
-            Unit.OnPickupResource += OnPickup;
-            try
-            {
-                Assert.False(resource.PickUp(unit));
-                unit.transform.position = pile.transform.position;
-                Assert.True(resource.PickUp(unit));
-            }
-            finally
-            {
-                Unit.OnPickupResource -= OnPickup;
-            }
-
-            Assert.Equal(new[] { 250f }, picked);
-            Assert.Equal(350f, player.ResourceInventory[ResourceType.Gold].value);
-            Assert.False(pile.activeSelf);
-            EngineLoop.RunFrame();
-            Assert.True(resource == null);
         }
     }
 }
