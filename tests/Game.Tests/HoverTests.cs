@@ -40,57 +40,6 @@ namespace Game.Tests
     /// </summary>
     public class HoverTests : EngineTest
     {
-        /// <summary>The scene's tooltip canvas (found by name) holding one wired tooltip of each kind.</summary>
-        private static ToolTipManager Tooltips(params Type[] kinds)
-        {
-            var go = new GameObject("ToolTipCanvas", typeof(RectTransform));
-            go.SetActive(false);
-            var canvas = (RectTransform)go.transform;
-            canvas.sizeDelta = new Vector2(1920, 1080);
-            canvas.position = new Vector3(960, 540, 0);
-            var manager = go.AddComponent<ToolTipManager>();
-            var prefabs = new GameObject("TooltipPrefabs");
-            prefabs.SetActive(false);
-            manager.toolTips = kinds.Select(kind =>
-            {
-                var tip = (ToolTip)new GameObject(kind.Name, typeof(RectTransform)).AddComponent(kind);
-                tip.transform.SetParent(canvas);
-                tip.canvasRectTransform = canvas;
-                if (tip is CastleOnMapTooltip)
-                {
-                    TestWorld.Set(tip, "creatureSlotViews", Enumerable.Range(0, 7).Select(_ => ViewSetup.View<CreatureSlotView>(tip.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList());
-                }
-
-                return Park(TestWorld.Fill(tip), prefabs.transform);
-            }).ToList();
-            go.SetActive(true);
-            return manager;
-        }
-
-        /// <summary>Moves the templates a view clones (its "...Prefab" fields) out of the scene, as prefab assets are.</summary>
-        private static T Park<T>(T view, Transform holder) where T : Component
-        {
-            for (Type type = view.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
-            {
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (field.GetValue(view) is Component part && part != null && part.transform.parent == view.transform)
-                    {
-                        if (field.Name.EndsWith("refab"))
-                        {
-                            part.transform.SetParent(holder);
-                        }
-                        else if (part is MonoBehaviour)
-                        {
-                            Park(part, holder);
-                        }
-                    }
-                }
-            }
-
-            return view;
-        }
-
         private static string Text(object view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
 
         /// <summary>Moves the mouse onto a world point seen by the main camera and runs a frame.</summary>
@@ -173,7 +122,7 @@ namespace Game.Tests
             artifact.artifactData.rarity = Rarity.Epic;
             artifact.artifactData.heroStatistics.values.Add(new StatisticsValue(2, TestWorld.Data<StatisticsData>("Strength")));
             artifact.gameObject.SetActive(true);
-            var manager = Tooltips(typeof(CastleOnMapTooltip), typeof(BuildingOnMapToolTip), typeof(ArtifactOnMapToolTip));
+            var manager = ViewSetup.Tooltips(typeof(CastleOnMapTooltip), typeof(BuildingOnMapToolTip), typeof(ArtifactOnMapToolTip), typeof(ResourceOnMapToolTip));
             var (castleTip, buildingTip, artifactTip) = (manager.toolTips[0], manager.toolTips[1], manager.toolTips[2]);
             var castle = (CastleOnMapTooltip)castleTip;
             castle.powerCompare.Add(new PowerCompare { maxValue = 0.5f, textValue = "Easy" });
@@ -216,6 +165,13 @@ namespace Game.Tests
             Hover(new Vector3(-9, 9, 0));
             Assert.False(artifactTip.gameObject.activeSelf);
             RightClick(false);
+
+            // A gold pile's tooltip shows while the button is held.
+            Hover(UnityEngine.Object.FindObjectsOfType<Game.World.Items.Resources.Resource>().First().transform.position);
+            RightClick(true);
+            Assert.Equal("Gold", Text(manager.toolTips[3], "title"));
+            RightClick(false);
+            Assert.False(manager.toolTips[3].gameObject.activeSelf);
             Assert.Equal("", Errors);
         }
 
@@ -223,7 +179,7 @@ namespace Game.Tests
         public void BattleHexTooltips_RightClickShowsTheCreature_RestingOnAnEnemyPreviewsTheDamage()
         {
             var battle = new BattleSetup();
-            var manager = Tooltips(typeof(CreatureToolTipOnMap), typeof(DamageIndicatorToolTip));
+            var manager = ViewSetup.Tooltips(typeof(CreatureToolTipOnMap), typeof(DamageIndicatorToolTip));
             var (info, damage) = (manager.toolTips[0], (DamageIndicatorToolTip)manager.toolTips[1]);
             BattleUnit current = battle.StartAndWaitFirstTurn();
             Creature enemy = battle.Defender.creatures.First(x => x != null && x.IsEnemyTo(current));
@@ -257,7 +213,7 @@ namespace Game.Tests
         {
             LoadWorldScene();
             ViewSetup.Ui("DragCanvas").AddComponent<DragCanvas>();
-            var manager = Tooltips(typeof(CreatureToolTip), typeof(BuildingInCastleToolTip));
+            var manager = ViewSetup.Tooltips(typeof(CreatureToolTip), typeof(BuildingInCastleToolTip));
             var (creatureTip, buildingTip) = ((CreatureToolTip)manager.toolTips[0], manager.toolTips[1]);
             EngineLoop.RunFrames(3);
             Unit hero = FlowScene.Hero(FlowScene.Player("Poland"));
@@ -366,7 +322,7 @@ namespace Game.Tests
         public void Tooltips_StayInsideTheCanvas_CreatureKindShowsBaseStats_BattleCardOnlyInABattle()
         {
             var world = new TestWorld();
-            var manager = Tooltips(typeof(ToolTip), typeof(CreatureToolTip));
+            var manager = ViewSetup.Tooltips(typeof(ToolTip), typeof(CreatureToolTip));
             var (text, card) = (manager.toolTips[0], (CreatureToolTip)manager.toolTips[1]);
             ((RectTransform)text.transform).sizeDelta = new Vector2(100, 40);
             manager.Show(new Vector3(10, 2000, 0), "Edge");

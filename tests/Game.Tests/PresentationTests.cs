@@ -21,30 +21,11 @@ namespace Game.Tests
     /// </summary>
     public class PresentationTests : EngineTest
     {
-        private static T Tip<T>(Transform canvas, int layer = 0) where T : ToolTip
+        /// <summary>The tooltip canvas with a text tooltip and, on a layer of its own, a resource one.</summary>
+        private static ToolTipManager ToolTipCanvas()
         {
-            var tip = TestWorld.Child<T>(canvas, typeof(T).Name);
-            tip.gameObject.AddComponent<RectTransform>();
-            tip.canvasRectTransform = (RectTransform)canvas;
-            tip.layerIndex = layer;
-            TestWorld.Set(tip, "contentText", TestWorld.Child<TextMeshProUGUI>(tip.transform, "Content"));
-            return tip;
-        }
-
-        /// <summary>The tooltip canvas the scene holds, found by name, with one tooltip per kind.</summary>
-        private static ToolTipManager ToolTipCanvas(params ToolTip[] extra)
-        {
-            var go = new GameObject("ToolTipCanvas");
-            go.SetActive(false);
-            var canvas = go.AddComponent<RectTransform>();
-            canvas.sizeDelta = new Vector2(1920, 1080);
-            var manager = go.AddComponent<ToolTipManager>();
-            manager.toolTips = new List<ToolTip> { Tip<ToolTip>(canvas) };
-            var resource = Tip<ResourceOnMapToolTip>(canvas, 1);
-            TestWorld.Set(resource, "title", TestWorld.Child<TextMeshProUGUI>(resource.transform, "Title"));
-            TestWorld.Set(resource, "image", TestWorld.Child<Image>(resource.transform, "Image"));
-            manager.toolTips.Add(resource);
-            go.SetActive(true);
+            var manager = ViewSetup.Tooltips(typeof(ToolTip), typeof(ResourceOnMapToolTip));
+            manager.toolTips[1].layerIndex = 1;
             return manager;
         }
 
@@ -203,26 +184,6 @@ namespace Game.Tests
             Assert.Equal("Bye", view.textDisplay.text);
             view.Close();
             Assert.False(go.activeSelf);
-        }
-
-        [Fact]
-        public void MapTooltip_RightClickOnAGoldPileShowsItsResourceUntilReleased()
-        {
-            LoadWorldScene();
-            var tip = ToolTipCanvas().toolTips[1];
-            EngineLoop.RunFrame();
-            var pile = Object.FindObjectsOfType<Resource>().First();
-
-            Input.mousePosition = Camera.main.WorldToScreenPoint(pile.transform.position);
-            EngineLoop.RunFrame();
-            Input.SetMouseButton(1, true);
-            EngineLoop.RunFrame();
-            Assert.True(tip.gameObject.activeSelf);
-            Assert.Equal("Gold", TestWorld.Get<TextMeshProUGUI>(tip, "title").text);
-
-            Input.SetMouseButton(1, false);
-            EngineLoop.RunFrame();
-            Assert.False(tip.gameObject.activeSelf);
         }
     }
 }

@@ -1,5 +1,9 @@
 using System;
+using System.Linq;
 using System.Reflection;
+using UI.ToolTips;
+using UI.ToolTips.Buildings;
+using UI.World.PlayerUnits.UnitUI.Info.Creatures;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -71,6 +75,57 @@ namespace Game.Tests
             from.OnDrag(data);
             to.OnDrop(data);
             from.OnEndDrag(data);
+        }
+
+        /// <summary>The scene's tooltip canvas (found by name) holding one wired tooltip of each kind.</summary>
+        public static ToolTipManager Tooltips(params Type[] kinds)
+        {
+            var go = new GameObject("ToolTipCanvas", typeof(RectTransform));
+            go.SetActive(false);
+            var canvas = (RectTransform)go.transform;
+            canvas.sizeDelta = new Vector2(1920, 1080);
+            canvas.position = new Vector3(960, 540, 0);
+            var manager = go.AddComponent<ToolTipManager>();
+            var prefabs = new GameObject("TooltipPrefabs");
+            prefabs.SetActive(false);
+            manager.toolTips = kinds.Select(kind =>
+            {
+                var tip = (ToolTip)new GameObject(kind.Name, typeof(RectTransform)).AddComponent(kind);
+                tip.transform.SetParent(canvas);
+                tip.canvasRectTransform = canvas;
+                if (tip is CastleOnMapTooltip)
+                {
+                    TestWorld.Set(tip, "creatureSlotViews", Enumerable.Range(0, 7).Select(_ => View<CreatureSlotView>(tip.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList());
+                }
+
+                return Park(TestWorld.Fill(tip), prefabs.transform);
+            }).ToList();
+            go.SetActive(true);
+            return manager;
+        }
+
+        /// <summary>Moves the templates a view clones (its "...Prefab" fields) out of the scene, as prefab assets are.</summary>
+        private static T Park<T>(T view, Transform holder) where T : Component
+        {
+            for (Type type = view.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.GetValue(view) is Component part && part != null && part.transform.parent == view.transform)
+                    {
+                        if (field.Name.EndsWith("refab"))
+                        {
+                            part.transform.SetParent(holder);
+                        }
+                        else if (part is MonoBehaviour)
+                        {
+                            Park(part, holder);
+                        }
+                    }
+                }
+            }
+
+            return view;
         }
 
         private static Type FieldType(object target, string field)
