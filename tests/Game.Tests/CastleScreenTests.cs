@@ -10,7 +10,11 @@ using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Rewards;
 using TMPro;
+using UI.RequirementViews;
 using UI.World;
+using UI.World.BuildingsViews;
+using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews;
+using Game.World.Buildings.ResourceBuildings;
 using UI.World.BuildingsViews.CastleViews;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews;
 using UI.World.BuildingsViews.CastleViews.Overview;
@@ -32,7 +36,7 @@ using static Game.Tests.ViewSetup;
 namespace Game.Tests
 {
     /// <summary>
-    /// Map building windows and the castle screen's panels (J25, J26, J28-J37) in the host's World
+    /// Map building windows and the castle screen's panels (J24-J37) in the host's World
     /// scene, wired as the scene's inspector would and driven through their buttons.
     /// </summary>
     public class CastleScreenTests : WorldMapSetup
@@ -65,7 +69,7 @@ namespace Game.Tests
         private static string Text(Component view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
 
         /// <summary>A recruit panel's statistics and skills, with their item templates.</summary>
-        private static void Panels(Component view)
+        private static void RecruitPanels(Component view)
         {
             TestWorld.Set(TestWorld.Get<StatisticsView>(view, "statisticsView"), "prefab", Prefab<StatisticsValueView>("valueText"));
             var skills = TestWorld.Get<RecruitUnitSkillPanelView>(view, "recruitUnitSkillPanelView");
@@ -101,15 +105,21 @@ namespace Game.Tests
 
         private static Transform Screen => CastleView.Instance.transform;
 
-        /// <summary>The castle screen's building panels, holding a dwelling's recruit panel of type.</summary>
+        /// <summary>The castle screen's building panels, as the scene holds them under the CastleView.</summary>
+        private static CastleBuildingsViewsManager BuildingViews()
+        {
+            var panels = Screen.GetComponentInChildren<CastleBuildingsViewsManager>(true);
+            return panels != null ? panels : Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+        }
+
+        /// <summary>A dwelling's recruit panel of type among the building panels.</summary>
         private static CreatureBarracksView Kennel(CastleBuildingType type)
         {
-            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
-            var kennel = View<CreatureBarracksView>(panels.transform, "title", "unitImage", "slider", "toRecruitText",
+            var kennel = View<CreatureBarracksView>(BuildingViews().transform, "title", "unitImage", "slider", "toRecruitText",
                 "availableText", "growthText", "costTarget", "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
             kennel.castleBuildingType = type;
             TestWorld.Set(kennel, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
-            Panels(kennel);
+            RecruitPanels(kennel);
             return kennel;
         }
 
@@ -182,7 +192,7 @@ namespace Game.Tests
             Wire(view, "title", "unitImage", "slider", "toRecruitText", "availableText", "growthText", "costTarget",
                 "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
             TestWorld.Set(view, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
-            Panels(view);
+            RecruitPanels(view);
             var slider = TestWorld.Get<Slider>(view, "slider");
             slider.onValueChanged.AddListener(_ => view.SliderOnValueChange());
             SetGold(35);
@@ -206,7 +216,6 @@ namespace Game.Tests
             Assert.Equal(2, slider.maxValue);
             Assert.Equal("", Errors);
         }
-    
 
         [Fact]
         public void CastleScreen_RightPanelBuildingsOfThisCastleAndButtonsFollowTheDwelling()
@@ -244,6 +253,71 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.True(multi.enabled);
             Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void BuildingVisit_OwnersClickShowsTheDefaultWindow()
+        {
+            var view = Object.FindObjectsOfType<DefaultBuildingView>(true).Single();
+            var mine = Object.FindObjectsOfType<ResourceBuilding>().Single();
+            mine.buildingData.description = "Gives gold";
+
+            mine.Open(null);
+
+            Assert.True(view.gameObject.activeSelf);
+            Assert.Equal("Gold mine", Text(view, "title"));
+            Assert.Equal("Gives gold", Text(view, "description"));
+        }
+
+        [Fact]
+        public void TownHall_BuildsADwellingWhoseCreaturesAreRecruited()
+        {
+            Start(200, Dwelling(CastleBuildingType.CreatureBarracks1, 0));
+            var panels = BuildingViews();
+            var townHall = View<TownHallView>(panels.transform, "targetTransform");
+            townHall.castleBuildingType = CastleBuildingType.TownHall;
+            TestWorld.Set(townHall, "townHallCastleBuildingViewPrefab", Prefab<TownHallCastleBuildingView>("icon", "backGround", "buildingName"));
+            var buy = View<CastleBuildingBuyView>(townHall.transform, "image", "buildingNameText", "buildingDescription",
+                "buildingLevelText", "buyButton", "resourceCostsTransform", "requirementsTransform");
+            TestWorld.Set(buy, "resourceCostItemViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            TestWorld.Set(buy, "requirementViewPrefab", Prefab<RequirementView>("icon", "text"));
+            var kennel = Kennel(CastleBuildingType.CreatureBarracks1);
+            EngineLoop.RunFrame();
+
+            _castle.Open(null);
+            Assert.True(CastleView.Instance.gameObject.activeSelf);
+            Assert.Equal(GameState.Castle, GameManager.Instance.currentGameState);
+
+            // Town hall: a tile per building; the dwelling's tile opens its buy dialog.
+            panels.Open(CastleBuildingType.TownHall);
+            Assert.True(townHall.gameObject.activeSelf);
+            var tiles = townHall.GetComponentsInChildren<TownHallCastleBuildingView>();
+            Assert.Equal(new[] { "Town hall", "CreatureBarracks1" }, tiles.Select(x => Text(x, "buildingName")));
+            panels.Open(CastleBuildingType.CreatureBarracks1);
+            Assert.False(kennel.gameObject.activeSelf);
+            tiles[1].OnPointerClick(Pointer());
+            Assert.Equal("0/1", Text(buy, "buildingLevelText"));
+            Assert.True(TestWorld.Get<Button>(buy, "buyButton").interactable);
+            buy.Build();
+            Assert.False(buy.gameObject.activeSelf);
+            Assert.Equal(100f, GoldOf(Human));
+            Assert.Equal(6, _castle.GetBuildingByBuildingType<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Count());
+
+            // The dwelling now opens; three footmen are recruited into the garrison.
+            panels.Open(CastleBuildingType.CreatureBarracks1);
+            Assert.True(kennel.gameObject.activeSelf);
+            Assert.Equal("6", Text(kennel, "availableText"));
+            var garrison = Garrison;
+            TestWorld.Get<Slider>(kennel, "slider").value = 3;
+            kennel.AddClick();
+            Assert.Equal(garrison + 3, Garrison);
+            Assert.Equal(70f, GoldOf(Human));
+            Assert.Equal("3", Text(kennel, "availableText"));
+
+            CastleView.Instance.Close();
+            Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+            EngineLoop.RunFrame();
+            Assert.DoesNotContain("at UI.", Errors);
         }
 
         [Fact]
@@ -315,7 +389,6 @@ namespace Game.Tests
             Assert.Equal("3", Text(rows[0], "unitsAvailableText"));
             Assert.Equal("", Errors);
         }
-    
 
         [Fact]
         public void HeroBarracks_HumanChoosesAHeroAndHiresIt()
@@ -327,7 +400,7 @@ namespace Game.Tests
             Start(3000, Building<HeroBarracksBuildingData, HeroBarracksBuildingLevelData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
                 new HeroBarracksBuildingLevelData { cost = InGold(0), units = new List<UnitData> { known } }));
             HumanHero.transform.position = Spot;
-            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var panels = BuildingViews();
             var barracks = View<HeroBarracksView>(panels.transform, "heroBarracksSelectionView", "unitsContainer");
             barracks.castleBuildingType = CastleBuildingType.HeroBarracks;
             var selection = TestWorld.Get<HeroBarracksSelectionView>(barracks, "heroBarracksSelectionView");
@@ -361,7 +434,7 @@ namespace Game.Tests
             var info = TestWorld.Data<ResourcesGameInfo>("Resources");
             info.resources.Add(Gold);
             GameData.Instance.resourcesGameInfo = info;
-            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var panels = BuildingViews();
             var market = View<MarketBuildingView>(panels.transform, "fromResource", "toResource", "slider", "playerResourcesContainer", "marketResourcesContainer");
             market.castleBuildingType = CastleBuildingType.Market;
             market.resourceViewPrefab = Prefab<ResourceView>("image", "background", "text");
