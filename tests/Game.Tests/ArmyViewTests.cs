@@ -62,11 +62,15 @@ namespace Game.Tests
         {
             var army = View<UnitCreaturesView>(parent);
             army.slotViews = Enumerable.Range(0, 7)
-                .Select(_ => View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground"))
+                .Select(_ => Slot(army.transform))
                 .ToList();
             army.Init(unit);
             return army.slotViews;
         }
+
+        /// <summary>The hero panel, closed, with its labels and the named parts.</summary>
+        private static UnitInfoView Info(params string[] parts) => View<UnitInfoView>(null, false,
+            new[] { "unitPortrait", "skillPointsAvailable", "levelText", "experienceText", "experienceToNextLevelText" }.Concat(parts).ToArray());
 
         private static string Count(CreatureSlotView slot) => TestWorld.Get<TextMeshProUGUI>(slot, "creaturesCount").text;
 
@@ -76,12 +80,11 @@ namespace Game.Tests
             _hero.hero.statistics[StatisticsType.Strenght].value = 4;
             _hero.hero.level = 3;
             _hero.skillTree.skillPoints = 2;
-            var info = View<UnitInfoView>(null, false, "unitPortrait", "skillPointsAvailable", "levelText",
-                "experienceText", "experienceToNextLevelText", "unitName", "statisticsView", "unitCreaturesView");
+            var info = Info("unitName", "statisticsView", "unitCreaturesView");
             var stats = TestWorld.Get<StatisticsView>(info, "statisticsView");
             TestWorld.Set(stats, "prefab", Prefab<StatisticsValueView>("valueText"));
             var army = TestWorld.Get<UnitCreaturesView>(info, "unitCreaturesView");
-            army.slotViews = new List<CreatureSlotView> { View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground") };
+            army.slotViews = new List<CreatureSlotView> { Slot(army.transform) };
             _hero.unitData.unitName = "Anna's army";
 
             info.OpenUnitInfo(_hero);
@@ -193,8 +196,7 @@ namespace Game.Tests
             helmet.heroStatistics.values.Add(new StatisticsValue(2, _strength));
             _hero.inventory.Add(helmet);
 
-            var info = View<UnitInfoView>(null, false, "unitPortrait", "skillPointsAvailable", "levelText",
-                "experienceText", "experienceToNextLevelText", "unitItemsView");
+            var info = Info("unitItemsView");
             var items = TestWorld.Get<UnitItemsView>(info, "unitItemsView");
             Wire(items, "inventoryView", "equipmentView", "unitImage");
             var backpack = TestWorld.Get<InventoryView>(items, "inventoryView");
@@ -221,7 +223,7 @@ namespace Game.Tests
             Assert.Same(helmet, _hero.inventory.slots[0].item);
             Assert.Equal(0, _hero.hero.statistics[StatisticsType.Strenght].value);
 
-            // Dragged onto the helmet slot, it goes back on; a weapon slot refuses it.
+            // Dragged onto the helmet slot, it goes back on.
             DragOnto(bag[0], head);
             Assert.Same(helmet, _hero.equipment[EquipmentSlotType.Helmet].Item);
         }
@@ -230,8 +232,7 @@ namespace Game.Tests
         public void KillUnit_ConfirmedKillRemovesTheHeroAndClosesItsPanel()
         {
             var popout = View<KillUnitPopout>(null, false);
-            var info = View<UnitInfoView>(null, false, "unitPortrait", "skillPointsAvailable", "levelText",
-                "experienceText", "experienceToNextLevelText");
+            var info = Info();
             info.OpenUnitInfo(_hero);
 
             info.KillUnit();
@@ -271,8 +272,7 @@ namespace Game.Tests
             TestWorld.Set(container, "skillTreeViews", new List<SkillTreeView> { treeView });
             var confirm = View<SkillTreeConfirmationView>(null, false);
 
-            var info = View<UnitInfoView>(null, false, "unitPortrait", "skillPointsAvailable", "levelText",
-                "experienceText", "experienceToNextLevelText");
+            var info = Info();
             info.OpenUnitInfo(_hero);
             info.OpenSkillTree();
             Assert.False(info.gameObject.activeSelf);

@@ -10,11 +10,8 @@ using UI.Battle.Queue;
 using Game.World.Buildings.ResourceBuildings;
 using TauntMessages;
 using UI.TauntMessages;
-using UI.WinLoseViews;
 using UI.World.QuickBattle;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests

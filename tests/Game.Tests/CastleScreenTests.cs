@@ -461,7 +461,7 @@ namespace Game.Tests
                 Wire(army, "castleUnitHeroView");
                 Wire(army.castleUnitHeroView, "heroIcon", "levelText", "movementLeftImg", "manaLeftImg");
                 army.slotViews = Enumerable.Range(0, 7)
-                    .Select(_ => View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList();
+                    .Select(_ => Slot(army.transform)).ToList();
             }
 
             var baseDefender = _castle.DefendingUnit;

@@ -68,15 +68,14 @@ namespace Game.Tests
             heroData.baseStatistics = Stats(_strength, 2);
             heroData.baseStatistics.values.Add(new StatisticsValue(5, Stat(StatisticsType.Mana)));
             heroData.baseStatistics.values.Add(new StatisticsValue(10, Stat(StatisticsType.MaxMana)));
-            if (skillTree == null)
+            var unit = _world.SpawnUnit(_player, heroData, (Kind("Footman", 1, CreatureTier.Tier1), 10));
+            if (skillTree != null)
             {
-                return _world.SpawnUnit(_player, heroData, (Kind("Footman", 1, CreatureTier.Tier1), 10));
+                // SpawnUnit's data, with the skill tree an asset would hold.
+                unit.unitData.skillTree = skillTree;
+                unit.Init(unit.unitData);
             }
 
-            // SpawnUnit's data, with the skill tree an asset would hold.
-            var unit = _world.SpawnUnit(_player, heroData, (Kind("Footman", 1, CreatureTier.Tier1), 10));
-            unit.unitData.skillTree = skillTree;
-            unit.Init(unit.unitData);
             return unit;
         }
 

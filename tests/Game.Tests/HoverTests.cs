@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Game.Battle.BattleUnits;
 using Game.Battle.BattleUnits.Calculations;
 using DradariaSettings;
@@ -218,7 +217,7 @@ namespace Game.Tests
             EngineLoop.RunFrames(3);
             Unit hero = FlowScene.Hero(FlowScene.Player("Poland"));
             var army = ViewSetup.View<UnitCreaturesView>(null);
-            army.slotViews = new List<CreatureSlotView> { ViewSetup.View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground") };
+            army.slotViews = new List<CreatureSlotView> { ViewSetup.Slot(army.transform) };
             army.Init(hero);
             var right = ViewSetup.Pointer(button: PointerEventData.InputButton.Right);
 
@@ -254,25 +253,11 @@ namespace Game.Tests
             var level = TestWorld.Data<LevelData>("Level");
             level.title = "level/title";
             level.description = "level/text";
-            var info = MenuSetup.View<SelectedLevelInfoView>(x =>
-            {
-                foreach (string field in new[] { "title", "description", "mapDifficult" })
-                {
-                    TestWorld.Set(x, field, MenuSetup.Text(x.transform));
-                }
-
-                TestWorld.Set(x, "icon", MenuSetup.Image(x.transform));
-            });
+            var info = MenuSetup.LevelInfo();
             info.Init(level);
             var hidden = new GameObject("ScenarioList", typeof(RectTransform));
-            var row = MenuSetup.Make<LevelSelectionItemView>("Row", hidden.transform);
-            foreach (string field in new[] { "title", "playersCount" })
-            {
-                TestWorld.Set(row, field, MenuSetup.Text(row.transform));
-            }
-
-            TestWorld.Set(row, "icon", MenuSetup.Image(row.transform));
-            TestWorld.Set(row, "background", MenuSetup.Image(row.transform));
+            var row = MenuSetup.LevelRow();
+            row.transform.SetParent(hidden.transform);
             row.Init(level, null);
             hidden.SetActive(false);
             Assert.Equal("level/title", Text(info, "title"));

@@ -187,11 +187,6 @@ namespace Game.Tests
             return UnityEngine.Object.FindObjectOfType<ResourceBuilding>().resourcesPerTurn[0].resourceData;
         }
 
-        private static string[] Texts(Component view)
-        {
-            return view.GetComponentsInChildren<TMPro.TextMeshProUGUI>(true).Select(x => x.text).ToArray();
-        }
-
         private static Image[] Images(Component view)
         {
             return view.GetComponentsInChildren<Image>(true);

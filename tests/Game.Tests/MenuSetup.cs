@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using TMPro;
 using UI.Menu;
 using UnityEngine;
@@ -26,6 +27,33 @@ namespace Game.Tests
         public static TextMeshProUGUI Text(Transform parent) => Make<TextMeshProUGUI>("Text", parent);
 
         public static Image Image(Transform parent) => Make<Image>("Image", parent);
+
+        /// <summary>The selected-level panel: title, description, difficulty and icon.</summary>
+        public static SelectedLevelInfoView LevelInfo()
+        {
+            return View<SelectedLevelInfoView>(x =>
+            {
+                TestWorld.Set(x, "title", Text(x.transform));
+                TestWorld.Set(x, "description", Text(x.transform));
+                TestWorld.Set(x, "mapDifficult", Text(x.transform));
+                TestWorld.Set(x, "icon", Image(x.transform));
+            });
+        }
+
+        /// <summary>A level list row template: icon, background, title and player count.</summary>
+        public static LevelSelectionItemView LevelRow()
+        {
+            GameObject row = Prefab("LevelRow");
+            LevelSelectionItemView view = row.AddComponent<LevelSelectionItemView>();
+            TestWorld.Set(view, "icon", Image(row.transform));
+            TestWorld.Set(view, "background", Image(row.transform));
+            TestWorld.Set(view, "title", Text(row.transform));
+            TestWorld.Set(view, "playersCount", Text(row.transform));
+            return view;
+        }
+
+        /// <summary>Every text under a view, hidden ones too.</summary>
+        public static string[] Texts(Component view) => view.GetComponentsInChildren<TextMeshProUGUI>(true).Select(x => x.text).ToArray();
 
         /// <summary>The loading screen, closed: it wakes (and stays across scene loads) when a load opens it.</summary>
         public static LoadSceneView LoadingScreen() => View<LoadSceneView>(x =>

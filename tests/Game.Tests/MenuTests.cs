@@ -362,28 +362,6 @@ namespace Game.Tests
             };
         }
 
-        private static SelectedLevelInfoView LevelInfo()
-        {
-            return View<SelectedLevelInfoView>(x =>
-            {
-                TestWorld.Set(x, "title", Text(x.transform));
-                TestWorld.Set(x, "description", Text(x.transform));
-                TestWorld.Set(x, "mapDifficult", Text(x.transform));
-                TestWorld.Set(x, "icon", Image(x.transform));
-            });
-        }
-
-        private static LevelSelectionItemView LevelRow()
-        {
-            GameObject row = Prefab("LevelRow");
-            LevelSelectionItemView view = row.AddComponent<LevelSelectionItemView>();
-            TestWorld.Set(view, "icon", Image(row.transform));
-            TestWorld.Set(view, "background", Image(row.transform));
-            TestWorld.Set(view, "title", Text(row.transform));
-            TestWorld.Set(view, "playersCount", Text(row.transform));
-            return view;
-        }
-
         /// <summary>A lobby row whose dropdowns are, in order: type, faction, hero, colour, reward.</summary>
         private static PlayerDataView PlayerRow()
         {
@@ -432,7 +410,5 @@ namespace Game.Tests
         }
 
         private static TMP_Dropdown[] Dropdowns(PlayerDataView row) => row.GetComponentsInChildren<TMP_Dropdown>(true);
-
-        private static string[] Texts(Component view) => view.GetComponentsInChildren<TextMeshProUGUI>(true).Select(x => x.text).ToArray();
     }
 }

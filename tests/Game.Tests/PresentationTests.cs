@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Game.Tips;
 using Game.World.Items.Resources;
 using TMPro;

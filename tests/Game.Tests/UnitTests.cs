@@ -3,8 +3,6 @@ using System.Linq;
 using Game.Battle;
 using Game.WinConditions;
 using Game.World.GameManagers;
-using Game.World.Interactables;
-using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
 using GameSelection;

@@ -39,6 +39,9 @@ namespace Game.Tests
             return view;
         }
 
+        /// <summary>An army panel's creature slot with its icon, background and count.</summary>
+        public static CreatureSlotView Slot(Transform parent) => View<CreatureSlotView>(parent, "icon", "background", "creaturesCount", "creaturesCountBackground");
+
         /// <summary>A template under an inactive holder, cloned by the view with Instantiate.</summary>
         public static T Prefab<T>(params string[] refs) where T : Component
         {
@@ -95,7 +98,7 @@ namespace Game.Tests
                 tip.canvasRectTransform = canvas;
                 if (tip is CastleOnMapTooltip)
                 {
-                    TestWorld.Set(tip, "creatureSlotViews", Enumerable.Range(0, 7).Select(_ => View<CreatureSlotView>(tip.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList());
+                    TestWorld.Set(tip, "creatureSlotViews", Enumerable.Range(0, 7).Select(_ => Slot(tip.transform)).ToList());
                 }
 
                 return Park(TestWorld.Fill(tip), prefabs.transform);
