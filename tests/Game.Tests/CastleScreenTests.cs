@@ -77,21 +77,8 @@ namespace Game.Tests
             TestWorld.Set(skills, "recruitUnitSkillViewPrefab", Prefab<RecruitUnitSkillView>("icon"));
         }
 
-        /// <summary>Castle building data of type T with its one level in field, as the asset holds it.</summary>
-        private static T Building<T, TLevel>(CastleBuildingType type, string field, int startLevel, TLevel level)
-            where T : CastleBuildingData where TLevel : CastleBuildingLevelData
-        {
-            var data = TestWorld.Data<T>(type.ToString());
-            data.CastleBuildingType = type;
-            data.BuildingName = type.ToString();
-            data.Id = (int)type + 1;
-            TestWorld.Set(data, "startLevel", startLevel);
-            TestWorld.Set(data, field, new List<TLevel> { level });
-            return data;
-        }
-
         private CreatureBarracksBuildingData Dwelling(CastleBuildingType type, int startLevel) =>
-            Building<CreatureBarracksBuildingData, CreatureBarracksBuildingLevelData>(type, "creaturesLevelData", startLevel,
+            TestWorld.CastleBuilding<CreatureBarracksBuildingData>(type, "creaturesLevelData", startLevel,
                 new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = InGold(100) });
 
         /// <summary>The castle is set up again with these buildings added, and the owner given gold.</summary>
@@ -324,7 +311,7 @@ namespace Game.Tests
         public void CastleOverview_ShowsIncomeAndDwellingsAndSwitchesToAnotherOwnCastle()
         {
             Start(0, Dwelling(CastleBuildingType.CreatureBarracks1, 1),
-                Building<MineCastleBuildingData, MineCastleBuildingLevelData>(CastleBuildingType.Mine, "mineLevelData", 1,
+                TestWorld.CastleBuilding<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 1,
                     new MineCastleBuildingLevelData { cost = InGold(0), resourcesPerWeek = InGold(1000), resourcesPerDay = InGold(50) }));
             var overview = View<CastleOverview>(Screen, "cityName", "cityImage", "resourceIncomeImage", "resourceIncomeText",
                 "mineIncomeImage1", "mineIncomeText1", "mineIncomeImage2", "mineIncomeText2");
@@ -397,7 +384,7 @@ namespace Game.Tests
             known.id = 7;
             known.unitName = "Anna";
             known.cost = InGold(2500);
-            Start(3000, Building<HeroBarracksBuildingData, HeroBarracksBuildingLevelData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
+            Start(3000, TestWorld.CastleBuilding<HeroBarracksBuildingData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
                 new HeroBarracksBuildingLevelData { cost = InGold(0), units = new List<UnitData> { known } }));
             HumanHero.transform.position = Spot;
             var panels = BuildingViews();
@@ -429,7 +416,7 @@ namespace Game.Tests
         [Fact]
         public void Market_WithGoldTheOnlyResourceHasNothingToTradeFor()
         {
-            Start(100, Building<MarketCastleBuildingData, MarketCastleBuildingLevelData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
+            Start(100, TestWorld.CastleBuilding<MarketCastleBuildingData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
                 new MarketCastleBuildingLevelData { cost = InGold(0), resourceRate = 1 }));
             var info = TestWorld.Data<ResourcesGameInfo>("Resources");
             info.resources.Add(Gold);

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Game.Battle.BattleUnits.Modifiers;
@@ -37,25 +36,6 @@ namespace Game.Tests
             var container = new ResourceContainer();
             TestWorld.Set(container, "values", new List<ResourceValue> { new ResourceValue(gold, _gold) });
             return container;
-        }
-
-        /// <summary>Building data of type T, its typed level list in field, as the asset holds it.</summary>
-        private static T Building<T>(CastleBuildingType type, string field, int startLevel, params CastleBuildingLevelData[] levels)
-            where T : CastleBuildingData
-        {
-            var data = TestWorld.Data<T>(type.ToString());
-            data.CastleBuildingType = type;
-            data.Id = (int)type + 1;
-            TestWorld.Set(data, "startLevel", startLevel);
-            var list = Activator.CreateInstance(TestWorld.Get<object>(data, field)?.GetType()
-                ?? typeof(T).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).FieldType);
-            foreach (var level in levels)
-            {
-                ((System.Collections.IList)list).Add(level);
-            }
-
-            TestWorld.Set(data, field, list);
-            return data;
         }
 
         /// <summary>Loads the World scene, its players made human, before its first frame.</summary>
@@ -114,9 +94,9 @@ namespace Game.Tests
             var lifeSteal = ScriptableObject.CreateInstance<Game.Battle.BattleUnits.Modifiers.Skills.LifeSteal>();
             Load();
             Start(0,
-                Building<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 1,
+                TestWorld.CastleBuilding<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 1,
                     new WallCastleBuildingLevelData { cost = Cost(0), defenceWallModifier = wallModifier }),
-                Building<UnitModifierCastleBuildingData>(CastleBuildingType.UnitModifier, "unitModifierCastleBuildingLevelDatas", 1,
+                TestWorld.CastleBuilding<UnitModifierCastleBuildingData>(CastleBuildingType.UnitModifier, "unitModifierCastleBuildingLevelDatas", 1,
                     new UnitModifierCastleBuildingLevelData { cost = Cost(0), battleUnitModifiers = new List<BattleUnitModifier> { lifeSteal } }));
 
             // The owner clicks the castle with no visitor at it: the castle screen opens.
@@ -144,9 +124,9 @@ namespace Game.Tests
         [Fact]
         public void J23_BuildACastleBuildingOncePerDay()
         {
-            var wall = Building<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 0,
+            var wall = TestWorld.CastleBuilding<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 0,
                 new WallCastleBuildingLevelData { cost = Cost(300) }, new WallCastleBuildingLevelData { cost = Cost(2000) });
-            var market = Building<MarketCastleBuildingData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 0,
+            var market = TestWorld.CastleBuilding<MarketCastleBuildingData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 0,
                 new MarketCastleBuildingLevelData
                 {
                     cost = Cost(100),
@@ -191,9 +171,9 @@ namespace Game.Tests
             pikeman.creatureName = "Pikeman";
             pikeman.cost = Cost(50);
             Start(1000,
-                Building<CreatureBarracksBuildingData>(CastleBuildingType.CreatureBarracks1, "creaturesLevelData", 0,
+                TestWorld.CastleBuilding<CreatureBarracksBuildingData>(CastleBuildingType.CreatureBarracks1, "creaturesLevelData", 0,
                     new CreatureBarracksBuildingLevelData { cost = Cost(100), creatureData = pikeman, unitsPerWeek = 5 }),
-                Building<ExtraCreatureGrowCastleBuildingData>(CastleBuildingType.ExtraCreatureGrow, "creaturesLevelData", 1,
+                TestWorld.CastleBuilding<ExtraCreatureGrowCastleBuildingData>(CastleBuildingType.ExtraCreatureGrow, "creaturesLevelData", 1,
                     new ExtraCreatureGrowCastleBuildingLevelData
                     {
                         cost = Cost(0),
@@ -232,7 +212,7 @@ namespace Game.Tests
             known.cost = Cost(2500);
             var second = Object.Instantiate(known);
             second.id = 8;
-            Start(3000, Building<HeroBarracksBuildingData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
+            Start(3000, TestWorld.CastleBuilding<HeroBarracksBuildingData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
                 new HeroBarracksBuildingLevelData { cost = Cost(0), units = new List<UnitData> { known, second } }));
             WalkHeroInto(Away);
             var barracks = Get<HeroBarracksBuilding>(CastleBuildingType.HeroBarracks);
@@ -290,7 +270,7 @@ namespace Game.Tests
         public void J28_CastleIncomeFromTownHallAndMine()
         {
             Load();
-            Start(200, Building<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 0,
+            Start(200, TestWorld.CastleBuilding<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 0,
                 new MineCastleBuildingLevelData { cost = Cost(200), resourcesPerDay = Cost(50), resourcesPerWeek = Cost(1000) }));
             EndDays(1);
             Assert.Equal(700, Gold);

@@ -150,11 +150,8 @@ namespace Game.Tests
             LoadWorldScene();
             Player a = Player(0);
             UnitData offered = GameObjectManager.Instance.unitData[1];
-            var barracks = TestWorld.Data<HeroBarracksBuildingData>("Tavern");
-            barracks.CastleBuildingType = CastleBuildingType.HeroBarracks;
-            barracks.Id = 7;
-            TestWorld.Set(barracks, "startLevel", 1);
-            TestWorld.Set(barracks, "heroLevelData", new List<HeroBarracksBuildingLevelData> { new HeroBarracksBuildingLevelData { units = new List<UnitData> { offered } } });
+            var barracks = TestWorld.CastleBuilding<HeroBarracksBuildingData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
+                new HeroBarracksBuildingLevelData { units = new List<UnitData> { offered } });
             a.GetComponentInChildren<Castle>().CastleData.buildings.Add(barracks);
             EngineLoop.RunFrame();
             SiSharedData.Instance.unitTurnThresholds = new List<UnitTurnThreshold> { new UnitTurnThreshold { turn = 1, unitsCount = 2 } };

@@ -17,7 +17,6 @@ using Game.World.Players.Units.BattleUnits.Creatures;
 using GameSelection;
 using TMPro;
 using UI;
-using UI.Menu;
 using UI.ToolTips;
 using UI.ToolTips.Artifacts;
 using UI.ToolTips.Buildings;

@@ -1,6 +1,7 @@
 using System.Reflection;
 using Game.World;
 using Game.World.GameManagers;
+using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Interactables;
 using Game.World.Players;
 using Game.World.Players.Units;
@@ -166,6 +167,26 @@ namespace Game.Tests
             }
 
             return view;
+        }
+
+        /// <summary>Castle building data of type T with its levels in its typed level list field, as the asset holds it.</summary>
+        public static T CastleBuilding<T>(CastleBuildingType type, string field, int startLevel, params CastleBuildingLevelData[] levels)
+            where T : CastleBuildingData
+        {
+            var data = TestWorld.Data<T>(type.ToString());
+            data.CastleBuildingType = type;
+            data.BuildingName = type.ToString();
+            data.Id = (int)type + 1;
+            Set(data, "startLevel", startLevel);
+            var list = System.Activator.CreateInstance(Get<object>(data, field)?.GetType()
+                ?? typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).FieldType);
+            foreach (var level in levels)
+            {
+                ((System.Collections.IList)list).Add(level);
+            }
+
+            Set(data, field, list);
+            return data;
         }
 
         /// <summary>Sets a private serialized field, as the scene file would.</summary>
