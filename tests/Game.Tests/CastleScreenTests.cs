@@ -53,12 +53,7 @@ namespace Game.Tests
             _footman.cost = InGold(10);
         }
 
-        private ResourceContainer InGold(float amount)
-        {
-            var cost = new ResourceContainer();
-            TestWorld.Set(cost, "values", new List<ResourceValue> { new ResourceValue(amount, Gold) });
-            return cost;
-        }
+        private ResourceContainer InGold(float amount) => TestWorld.Price(Gold, amount);
 
         private void SetGold(float amount)
         {

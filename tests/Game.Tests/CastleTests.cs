@@ -31,12 +31,7 @@ namespace Game.Tests
 
         private float Gold => _owner.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
 
-        private ResourceContainer Cost(float gold)
-        {
-            var container = new ResourceContainer();
-            TestWorld.Set(container, "values", new List<ResourceValue> { new ResourceValue(gold, _gold) });
-            return container;
-        }
+        private ResourceContainer Cost(float gold) => TestWorld.Price(_gold, gold);
 
         /// <summary>Loads the World scene, its players made human, before its first frame.</summary>
         private void Load()

@@ -30,7 +30,6 @@ namespace Game.Tests
     /// </summary>
     public class GameFlowTests : EngineTest
     {
-
         private static PlayerData Seat(string name, bool isAi, Fraction fraction, bool disabled = false)
         {
             return new PlayerData
@@ -92,6 +91,7 @@ namespace Game.Tests
             Assert.True(agent.GetMovementPointsLeft() < agent.GetMovementPoints());
             Assert.Equal("", Errors);
         }
+
         [Fact]
         public void EndTurn_EveryPlayerInTurnThenTheCalendarRollsDaysWeeksAndMonths()
         {
@@ -202,6 +202,7 @@ namespace Game.Tests
             new GameObject("GameManager").AddComponent<GameManager>().QuitGame();
             Assert.True(Application.quitRequested);
         }
+
         /// <summary>An artifact lying on the map, made as its prefab is, awake and started.</summary>
         private static Artifact ArtifactOnMap(ArtifactData data, Vector3 position)
         {
@@ -244,6 +245,7 @@ namespace Game.Tests
             Assert.Equal(points - 2, hero.turnBasedNavAgent.GetMovementPointsLeft());
             Assert.Equal("", Errors);
         }
+
         [Fact]
         public void UseMapObject_ClickAFarPileWalkThereAndItIsPickedUpOnArrival()
         {

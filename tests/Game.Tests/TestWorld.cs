@@ -3,6 +3,7 @@ using Game.World;
 using Game.World.GameManagers;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Interactables;
+using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
@@ -167,6 +168,14 @@ namespace Game.Tests
             }
 
             return view;
+        }
+
+        /// <summary>A price (or income) of amount of one resource, as an asset holds it.</summary>
+        public static ResourceContainer Price(ResourceData resource, float amount)
+        {
+            var price = new ResourceContainer();
+            Set(price, "values", new System.Collections.Generic.List<ResourceValue> { new ResourceValue(amount, resource) });
+            return price;
         }
 
         /// <summary>Castle building data of type T with its levels in its typed level list field, as the asset holds it.</summary>

@@ -219,9 +219,7 @@ namespace Game.Tests
         {
             LoadWorld();
             var footmen = ComputerHero.creatures[0];
-            var cost = new ResourceContainer();
-            TestWorld.Set(cost, "values", new List<ResourceValue> { new ResourceValue(10, Gold) });
-            footmen.creatureData.cost = cost;
+            footmen.creatureData.cost = TestWorld.Price(Gold, 10);
             var dwelling = Place<CreatureBarracksWorldBuilding>(Spot, x =>
             {
                 TestWorld.Set(x, "unitsPerWeek", 5);
