@@ -10,7 +10,11 @@ using Game.World.Players.Units;
 using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Rewards;
 using TMPro;
+using UI.RequirementViews;
 using UI.World;
+using UI.World.BuildingsViews;
+using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews;
+using Game.World.Buildings.ResourceBuildings;
 using UI.World.BuildingsViews.CastleViews;
 using UI.World.BuildingsViews.CastleViews.CastleBuildingsViews;
 using UI.World.BuildingsViews.CastleViews.Overview;
@@ -32,7 +36,7 @@ using static Game.Tests.ViewSetup;
 namespace Game.Tests
 {
     /// <summary>
-    /// Map building windows and the castle screen's panels (J25, J26, J28-J37) in the host's World
+    /// Map building windows and the castle screen's panels (J24-J37) in the host's World
     /// scene, wired as the scene's inspector would and driven through their buttons.
     /// </summary>
     public class CastleScreenTests : WorldMapSetup
@@ -49,12 +53,7 @@ namespace Game.Tests
             _footman.cost = InGold(10);
         }
 
-        private ResourceContainer InGold(float amount)
-        {
-            var cost = new ResourceContainer();
-            TestWorld.Set(cost, "values", new List<ResourceValue> { new ResourceValue(amount, Gold) });
-            return cost;
-        }
+        private ResourceContainer InGold(float amount) => TestWorld.Price(Gold, amount);
 
         private void SetGold(float amount)
         {
@@ -65,7 +64,7 @@ namespace Game.Tests
         private static string Text(Component view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
 
         /// <summary>A recruit panel's statistics and skills, with their item templates.</summary>
-        private static void Panels(Component view)
+        private static void RecruitPanels(Component view)
         {
             TestWorld.Set(TestWorld.Get<StatisticsView>(view, "statisticsView"), "prefab", Prefab<StatisticsValueView>("valueText"));
             var skills = TestWorld.Get<RecruitUnitSkillPanelView>(view, "recruitUnitSkillPanelView");
@@ -73,21 +72,8 @@ namespace Game.Tests
             TestWorld.Set(skills, "recruitUnitSkillViewPrefab", Prefab<RecruitUnitSkillView>("icon"));
         }
 
-        /// <summary>Castle building data of type T with its one level in field, as the asset holds it.</summary>
-        private static T Building<T, TLevel>(CastleBuildingType type, string field, int startLevel, TLevel level)
-            where T : CastleBuildingData where TLevel : CastleBuildingLevelData
-        {
-            var data = TestWorld.Data<T>(type.ToString());
-            data.CastleBuildingType = type;
-            data.BuildingName = type.ToString();
-            data.Id = (int)type + 1;
-            TestWorld.Set(data, "startLevel", startLevel);
-            TestWorld.Set(data, field, new List<TLevel> { level });
-            return data;
-        }
-
         private CreatureBarracksBuildingData Dwelling(CastleBuildingType type, int startLevel) =>
-            Building<CreatureBarracksBuildingData, CreatureBarracksBuildingLevelData>(type, "creaturesLevelData", startLevel,
+            TestWorld.CastleBuilding<CreatureBarracksBuildingData>(type, "creaturesLevelData", startLevel,
                 new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = InGold(100) });
 
         /// <summary>The castle is set up again with these buildings added, and the owner given gold.</summary>
@@ -101,15 +87,21 @@ namespace Game.Tests
 
         private static Transform Screen => CastleView.Instance.transform;
 
-        /// <summary>The castle screen's building panels, holding a dwelling's recruit panel of type.</summary>
+        /// <summary>The castle screen's building panels, as the scene holds them under the CastleView.</summary>
+        private static CastleBuildingsViewsManager BuildingViews()
+        {
+            var panels = Screen.GetComponentInChildren<CastleBuildingsViewsManager>(true);
+            return panels != null ? panels : Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+        }
+
+        /// <summary>A dwelling's recruit panel of type among the building panels.</summary>
         private static CreatureBarracksView Kennel(CastleBuildingType type)
         {
-            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
-            var kennel = View<CreatureBarracksView>(panels.transform, "title", "unitImage", "slider", "toRecruitText",
+            var kennel = View<CreatureBarracksView>(BuildingViews().transform, "title", "unitImage", "slider", "toRecruitText",
                 "availableText", "growthText", "costTarget", "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
             kennel.castleBuildingType = type;
             TestWorld.Set(kennel, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
-            Panels(kennel);
+            RecruitPanels(kennel);
             return kennel;
         }
 
@@ -182,7 +174,7 @@ namespace Game.Tests
             Wire(view, "title", "unitImage", "slider", "toRecruitText", "availableText", "growthText", "costTarget",
                 "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
             TestWorld.Set(view, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
-            Panels(view);
+            RecruitPanels(view);
             var slider = TestWorld.Get<Slider>(view, "slider");
             slider.onValueChanged.AddListener(_ => view.SliderOnValueChange());
             SetGold(35);
@@ -206,7 +198,6 @@ namespace Game.Tests
             Assert.Equal(2, slider.maxValue);
             Assert.Equal("", Errors);
         }
-    
 
         [Fact]
         public void CastleScreen_RightPanelBuildingsOfThisCastleAndButtonsFollowTheDwelling()
@@ -247,10 +238,75 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void BuildingVisit_OwnersClickShowsTheDefaultWindow()
+        {
+            var view = Object.FindObjectsOfType<DefaultBuildingView>(true).Single();
+            var mine = Object.FindObjectsOfType<ResourceBuilding>().Single();
+            mine.buildingData.description = "Gives gold";
+
+            mine.Open(null);
+
+            Assert.True(view.gameObject.activeSelf);
+            Assert.Equal("Gold mine", Text(view, "title"));
+            Assert.Equal("Gives gold", Text(view, "description"));
+        }
+
+        [Fact]
+        public void TownHall_BuildsADwellingWhoseCreaturesAreRecruited()
+        {
+            Start(200, Dwelling(CastleBuildingType.CreatureBarracks1, 0));
+            var panels = BuildingViews();
+            var townHall = View<TownHallView>(panels.transform, "targetTransform");
+            townHall.castleBuildingType = CastleBuildingType.TownHall;
+            TestWorld.Set(townHall, "townHallCastleBuildingViewPrefab", Prefab<TownHallCastleBuildingView>("icon", "backGround", "buildingName"));
+            var buy = View<CastleBuildingBuyView>(townHall.transform, "image", "buildingNameText", "buildingDescription",
+                "buildingLevelText", "buyButton", "resourceCostsTransform", "requirementsTransform");
+            TestWorld.Set(buy, "resourceCostItemViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            TestWorld.Set(buy, "requirementViewPrefab", Prefab<RequirementView>("icon", "text"));
+            var kennel = Kennel(CastleBuildingType.CreatureBarracks1);
+            EngineLoop.RunFrame();
+
+            _castle.Open(null);
+            Assert.True(CastleView.Instance.gameObject.activeSelf);
+            Assert.Equal(GameState.Castle, GameManager.Instance.currentGameState);
+
+            // Town hall: a tile per building; the dwelling's tile opens its buy dialog.
+            panels.Open(CastleBuildingType.TownHall);
+            Assert.True(townHall.gameObject.activeSelf);
+            var tiles = townHall.GetComponentsInChildren<TownHallCastleBuildingView>();
+            Assert.Equal(new[] { "Town hall", "CreatureBarracks1" }, tiles.Select(x => Text(x, "buildingName")));
+            panels.Open(CastleBuildingType.CreatureBarracks1);
+            Assert.False(kennel.gameObject.activeSelf);
+            tiles[1].OnPointerClick(Pointer());
+            Assert.Equal("0/1", Text(buy, "buildingLevelText"));
+            Assert.True(TestWorld.Get<Button>(buy, "buyButton").interactable);
+            buy.Build();
+            Assert.False(buy.gameObject.activeSelf);
+            Assert.Equal(100f, GoldOf(Human));
+            Assert.Equal(6, _castle.GetBuildingByBuildingType<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Count());
+
+            // The dwelling now opens; three footmen are recruited into the garrison.
+            panels.Open(CastleBuildingType.CreatureBarracks1);
+            Assert.True(kennel.gameObject.activeSelf);
+            Assert.Equal("6", Text(kennel, "availableText"));
+            var garrison = Garrison;
+            TestWorld.Get<Slider>(kennel, "slider").value = 3;
+            kennel.AddClick();
+            Assert.Equal(garrison + 3, Garrison);
+            Assert.Equal(70f, GoldOf(Human));
+            Assert.Equal("3", Text(kennel, "availableText"));
+
+            CastleView.Instance.Close();
+            Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+            EngineLoop.RunFrame();
+            Assert.DoesNotContain("at UI.", Errors);
+        }
+
+        [Fact]
         public void CastleOverview_ShowsIncomeAndDwellingsAndSwitchesToAnotherOwnCastle()
         {
             Start(0, Dwelling(CastleBuildingType.CreatureBarracks1, 1),
-                Building<MineCastleBuildingData, MineCastleBuildingLevelData>(CastleBuildingType.Mine, "mineLevelData", 1,
+                TestWorld.CastleBuilding<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 1,
                     new MineCastleBuildingLevelData { cost = InGold(0), resourcesPerWeek = InGold(1000), resourcesPerDay = InGold(50) }));
             var overview = View<CastleOverview>(Screen, "cityName", "cityImage", "resourceIncomeImage", "resourceIncomeText",
                 "mineIncomeImage1", "mineIncomeText1", "mineIncomeImage2", "mineIncomeText2");
@@ -315,7 +371,6 @@ namespace Game.Tests
             Assert.Equal("3", Text(rows[0], "unitsAvailableText"));
             Assert.Equal("", Errors);
         }
-    
 
         [Fact]
         public void HeroBarracks_HumanChoosesAHeroAndHiresIt()
@@ -324,10 +379,10 @@ namespace Game.Tests
             known.id = 7;
             known.unitName = "Anna";
             known.cost = InGold(2500);
-            Start(3000, Building<HeroBarracksBuildingData, HeroBarracksBuildingLevelData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
+            Start(3000, TestWorld.CastleBuilding<HeroBarracksBuildingData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
                 new HeroBarracksBuildingLevelData { cost = InGold(0), units = new List<UnitData> { known } }));
             HumanHero.transform.position = Spot;
-            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var panels = BuildingViews();
             var barracks = View<HeroBarracksView>(panels.transform, "heroBarracksSelectionView", "unitsContainer");
             barracks.castleBuildingType = CastleBuildingType.HeroBarracks;
             var selection = TestWorld.Get<HeroBarracksSelectionView>(barracks, "heroBarracksSelectionView");
@@ -356,12 +411,12 @@ namespace Game.Tests
         [Fact]
         public void Market_WithGoldTheOnlyResourceHasNothingToTradeFor()
         {
-            Start(100, Building<MarketCastleBuildingData, MarketCastleBuildingLevelData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
+            Start(100, TestWorld.CastleBuilding<MarketCastleBuildingData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
                 new MarketCastleBuildingLevelData { cost = InGold(0), resourceRate = 1 }));
             var info = TestWorld.Data<ResourcesGameInfo>("Resources");
             info.resources.Add(Gold);
             GameData.Instance.resourcesGameInfo = info;
-            var panels = Ui("CastleBuildingViews", Screen).AddComponent<CastleBuildingsViewsManager>();
+            var panels = BuildingViews();
             var market = View<MarketBuildingView>(panels.transform, "fromResource", "toResource", "slider", "playerResourcesContainer", "marketResourcesContainer");
             market.castleBuildingType = CastleBuildingType.Market;
             market.resourceViewPrefab = Prefab<ResourceView>("image", "background", "text");
@@ -388,7 +443,7 @@ namespace Game.Tests
                 Wire(army, "castleUnitHeroView");
                 Wire(army.castleUnitHeroView, "heroIcon", "levelText", "movementLeftImg", "manaLeftImg");
                 army.slotViews = Enumerable.Range(0, 7)
-                    .Select(_ => View<CreatureSlotView>(army.transform, "icon", "background", "creaturesCount", "creaturesCountBackground")).ToList();
+                    .Select(_ => Slot(army.transform)).ToList();
             }
 
             var baseDefender = _castle.DefendingUnit;
