@@ -3,7 +3,7 @@ using Game.Battle.BattleUnits;
 namespace Game.HexGrids
 {
     /// <summary>
-    /// Whether the battle unit may enter a hex; isEndNode is true for the hex a path ends on.
+    /// Whether the battle unit may enter a hex; isEndNode is true for a hex the unit would stop on.
     /// </summary>
     public delegate bool HexIsWalkableFunc(HexCoordinates hexCoordinates, BattleUnit battleUnit,
         bool isEndNode);

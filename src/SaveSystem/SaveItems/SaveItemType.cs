@@ -1,7 +1,7 @@
 namespace SaveSystem.SaveItems
 {
     /// <summary>
-    /// Kind of saved object; it chooses the prefab spawned on load.
+    /// Kind of saved object; SaveItemTypePrefab pairs a kind with a prefab.
     /// </summary>
     public enum SaveItemType
     {

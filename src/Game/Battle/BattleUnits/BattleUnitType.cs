@@ -1,7 +1,7 @@
 namespace Game.Battle.BattleUnits
 {
     /// <summary>
-    /// Kind of battle unit; modifiers and taunts filter by it.
+    /// Kind of battle unit: a creature stack or a hero.
     /// </summary>
     public enum BattleUnitType
     {

@@ -2,7 +2,7 @@ namespace Game.World.Players
 {
     /// <summary>
     /// Faction of a player, building or unit. Starts at 1: the player setup dropdown shows
-    /// (int)fraction - 1, and Neutral, the last value, is not offered there.
+    /// (int)fraction - 1.
     /// </summary>
     public enum Fraction
     {

@@ -115,8 +115,8 @@ namespace Game.World.Players.Units
         }
 
         /// <summary>
-        /// Nothing else refreshes movement points or calls Hero.RegenerateMana, so a new day does
-        /// both.
+        /// Nothing else refreshes movement points or calls Hero.RegenerateMana each day, so a new
+        /// day does both.
         /// </summary>
         private void TurnManagerOnDayEnd()
         {
@@ -134,7 +134,8 @@ namespace Game.World.Players.Units
         /// <summary>
         /// Replaces any hero and stacks with new ones built from the data, copies the skill tree so
         /// the asset is never changed, sets movement points and hands out the starting artifacts
-        /// (equipped where an empty slot takes them, otherwise into the inventory).
+        /// (equipped where the unit has a hero and an empty slot takes them, otherwise into the
+        /// inventory).
         /// </summary>
         public void Init(UnitData data, HeroData heroData, IEnumerable<CreatureCount> creatureCounts)
         {
