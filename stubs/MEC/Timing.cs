@@ -127,7 +127,8 @@ namespace MEC
                 bool alive;
                 try
                 {
-                    alive = !IsCancelled(routine) && routine.Enumerator.MoveNext();
+                    // A cancelled CancelWith enumerator ends itself in MoveNext.
+                    alive = routine.Enumerator.MoveNext();
                 }
                 catch (Exception e)
                 {

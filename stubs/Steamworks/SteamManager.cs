@@ -1,16 +1,9 @@
-// Stand-in for SteamManager (Steamworks.NET): reports whether Steam is up; here always, unless set off.
-using UnityEngine;
-
+// Stand-in for SteamManager (Steamworks.NET): reports whether Steam is up; here always.
 /// <summary>
-/// Steam is "initialized" by default so stats and achievements go to the in-memory
-/// <see cref="Steamworks.SteamUserStats"/>; tests may switch it off. Back on at engine reset.
+/// Steam is "initialized", so stats and achievements go to the in-memory
+/// <see cref="Steamworks.SteamUserStats"/>.
 /// </summary>
 public static class SteamManager
 {
-    static SteamManager()
-    {
-        EngineLoop.Resetting += () => Initialized = true;
-    }
-
-    public static bool Initialized { get; set; } = true;
+    public static bool Initialized => true;
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         internal Wait Kind;
         internal int Frame;
         internal float Until;
-        internal AsyncOperation Operation;
         internal Coroutine Child;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
@@ -91,9 +90,9 @@ namespace UnityEngine
     /// <summary>A background operation (scene loads here finish at once).</summary>
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone { get; internal set; } = true;
+        public bool isDone => true;
 
-        public float progress => isDone ? 1f : 0f;
+        public float progress => 1f;
     }
 
     /// <summary>Runs Unity coroutines with Unity's yield rules on the engine loop.</summary>
@@ -162,9 +161,8 @@ namespace UnityEngine
                     case WaitForEndOfFrame _:
                         c.Kind = Coroutine.Wait.EndOfFrame;
                         return;
-                    case AsyncOperation op:
+                    case AsyncOperation _:
                         c.Kind = Coroutine.Wait.Async;
-                        c.Operation = op;
                         return;
                     case Coroutine other:
                         if (other.Done)
@@ -175,10 +173,7 @@ namespace UnityEngine
                         other.Waiters.Add(c);
                         return;
                     case IEnumerator nested:
-                        var child = new Coroutine(c.Owner, nested);
-                        All.Add(child);
-                        c.Owner._coroutines.Add(child);
-                        Step(child);
+                        var child = Start(c.Owner, nested);
                         if (child.Done)
                         {
                             continue;
@@ -223,7 +218,7 @@ namespace UnityEngine
                     Coroutine.Wait.Fixed => later,
                     Coroutine.Wait.EndOfFrame => true,
                     Coroutine.Wait.Seconds => later && Time.time + 1E-05f >= c.Until,
-                    Coroutine.Wait.Async => later && c.Operation.isDone,
+                    Coroutine.Wait.Async => later,
                     _ => false
                 };
                 if (due)

@@ -81,8 +81,9 @@ namespace UnityEngine
 
         private static void RunDestroys()
         {
-            var due = PendingDestroys.FindAll(p => p.time <= Time.time + 1E-05f);
-            PendingDestroys.RemoveAll(p => p.time <= Time.time + 1E-05f);
+            float now = Time.time + 1E-05f;
+            var due = PendingDestroys.FindAll(p => p.time <= now);
+            PendingDestroys.RemoveAll(p => p.time <= now);
             foreach (var (obj, _) in due)
             {
                 Object.DestroyImmediate(obj);

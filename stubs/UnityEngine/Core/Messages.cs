@@ -37,8 +37,9 @@ namespace UnityEngine
             return t;
         }
 
-        /// <summary>The most derived parameterless instance method of that name, any visibility.</summary>
-        internal static MethodInfo Find(Type type, string name)
+        /// <summary>The most derived instance method of that name and parameters (none by default), any
+        /// visibility.</summary>
+        internal static MethodInfo Find(Type type, string name, Type[] parameters = null)
         {
             if (Cache.TryGetValue((type, name), out var found))
             {
@@ -47,7 +48,7 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var t = type; t != null && t != typeof(Object); t = t.BaseType)
             {
-                found = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
+                found = t.GetMethod(name, flags, null, parameters ?? Type.EmptyTypes, null);
                 if (found != null)
                 {
                     break;
@@ -60,7 +61,7 @@ namespace UnityEngine
         internal static void Call(Object target, string name) => Invoke(target, Find(target.GetType(), name));
 
         /// <summary>Calls the method; an IEnumerator result on a MonoBehaviour is started as a coroutine.</summary>
-        internal static void Invoke(Object target, MethodInfo method)
+        internal static void Invoke(Object target, MethodInfo method, object[] arguments = null)
         {
             if (method == null)
             {
@@ -68,7 +69,7 @@ namespace UnityEngine
             }
             try
             {
-                var result = method.Invoke(target, null);
+                var result = method.Invoke(target, arguments);
                 if (result is IEnumerator routine && target is MonoBehaviour mb)
                 {
                     mb.StartCoroutine(routine);

@@ -35,15 +35,7 @@ namespace UnityEngine.EventSystems
             EngineLoop.Resetting += () => _systems.Clear();
         }
 
-        public static EventSystem current
-        {
-            get => _systems.Count > 0 ? _systems[0] : null;
-            set
-            {
-                _systems.Remove(value);
-                _systems.Insert(0, value);
-            }
-        }
+        public static EventSystem current => _systems.Count > 0 ? _systems[0] : null;
 
         /// <summary>What <see cref="IsPointerOverGameObject"/> answers (set by the host or tests).</summary>
         public bool pointerOverGameObject { get; set; }

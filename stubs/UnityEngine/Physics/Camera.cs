@@ -15,13 +15,6 @@ namespace UnityEngine
         [SerializeField] private float _orthographicSize = 5f;
         [SerializeField] private float _nearClipPlane = 0.3f;
 
-        static Camera()
-        {
-            EngineLoop.Resetting += () => current = null;
-        }
-
-        public static Camera current { get; private set; }
-
         /// <summary>The first enabled camera tagged "MainCamera", else the first enabled camera.</summary>
         public static Camera main
         {
@@ -43,9 +36,9 @@ namespace UnityEngine
             set => _aspect = value;
         }
 
+        /// <summary>Unity points its current camera here; nothing renders, so nothing is kept.</summary>
         public static void SetupCurrent(Camera cam)
         {
-            current = cam;
         }
 
         public Vector3 ViewportToWorldPoint(Vector3 position)

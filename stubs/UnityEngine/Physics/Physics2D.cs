@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -19,7 +18,6 @@ namespace UnityEngine
 
         private static bool _hooked;
         private static HashSet<(Collider2D, Collider2D)> _contacts = new HashSet<(Collider2D, Collider2D)>();
-        private static readonly Dictionary<(Type, string), MethodInfo> Methods = new Dictionary<(Type, string), MethodInfo>();
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
         {
@@ -117,18 +115,20 @@ namespace UnityEngine
         private static void StepTriggers()
         {
             List<Collider2D> all = ActiveColliders();
+            // Bodies and shapes are looked up once a frame, not once a pair.
+            List<Rigidbody2D> bodies = all.ConvertAll(c => c.attachedRigidbody);
+            List<Shape2D> shapes = all.ConvertAll(c => c.GetShape());
             var now = new HashSet<(Collider2D, Collider2D)>();
-            foreach (Collider2D a in all)
+            for (int i = 0; i < all.Count; i++)
             {
-                Rigidbody2D bodyA = a.attachedRigidbody;
-                if (bodyA == null)
+                if (bodies[i] == null)
                 {
                     continue;
                 }
-                Shape2D shapeA = a.GetShape();
-                foreach (Collider2D b in all)
+                for (int j = 0; j < all.Count; j++)
                 {
-                    if ((a.isTrigger || b.isTrigger) && b.attachedRigidbody != bodyA && shapeA.Overlaps(b.GetShape()))
+                    Collider2D a = all[i], b = all[j];
+                    if ((a.isTrigger || b.isTrigger) && bodies[j] != bodies[i] && shapes[i].Overlaps(shapes[j]))
                     {
                         now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                     }
@@ -157,34 +157,11 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour behaviour in receiver.GetComponents<MonoBehaviour>())
             {
-                MethodInfo method = Find(behaviour.GetType(), message);
-                if (behaviour == null || method == null)
+                if (behaviour != null)
                 {
-                    continue;
-                }
-                try
-                {
-                    method.Invoke(behaviour, new object[] { other });
-                }
-                catch (TargetInvocationException e)
-                {
-                    Messages.Log(e.InnerException ?? e);
+                    Messages.Invoke(behaviour, Messages.Find(behaviour.GetType(), message, new[] { typeof(Collider2D) }), new object[] { other });
                 }
             }
-        }
-
-        private static MethodInfo Find(Type type, string name)
-        {
-            if (!Methods.TryGetValue((type, name), out MethodInfo found))
-            {
-                for (Type t = type; t != null && found == null; t = t.BaseType)
-                {
-                    found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
-                        null, new[] { typeof(Collider2D) }, null);
-                }
-                Methods[(type, name)] = found;
-            }
-            return found;
         }
     }
 }

@@ -56,13 +56,9 @@ namespace UnityEngine
         }
 
         /// <summary>The original's clips with the overrides put in their places.</summary>
-        public override AnimationClip[] animationClips
-        {
-            get => runtimeAnimatorController == null
-                ? _overrides.Values.ToArray()
-                : runtimeAnimatorController.animationClips.Select(x => x != null && _overrides.TryGetValue(x.name, out AnimationClip clip) ? clip : x).ToArray();
-            set => base.animationClips = value;
-        }
+        public override AnimationClip[] animationClips => runtimeAnimatorController == null
+            ? _overrides.Values.ToArray()
+            : runtimeAnimatorController.animationClips.Select(x => x != null && _overrides.TryGetValue(x.name, out AnimationClip clip) ? clip : x).ToArray();
 
         private AnimationClip OriginalClip(string name)
         {
@@ -71,13 +67,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Holds the animator parameters (bools, floats, triggers) by hash; triggers read as bools.
+    /// Takes the animator parameters (bools, floats, triggers) by hash; nothing animates, and no
+    /// script reads them back.
     /// </summary>
     public class Animator : Behaviour
     {
-        private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-        private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
-
         [SerializeField] private RuntimeAnimatorController _runtimeAnimatorController;
 
         public RuntimeAnimatorController runtimeAnimatorController { get => _runtimeAnimatorController; set => _runtimeAnimatorController = value; }
@@ -97,8 +91,16 @@ namespace UnityEngine
             }
         }
 
-        public void SetBool(int id, bool value) => _bools[id] = value;
-        public void SetFloat(int id, float value) => _floats[id] = value;
-        public void SetTrigger(int id) => _bools[id] = true;
+        public void SetBool(int id, bool value)
+        {
+        }
+
+        public void SetFloat(int id, float value)
+        {
+        }
+
+        public void SetTrigger(int id)
+        {
+        }
     }
 }

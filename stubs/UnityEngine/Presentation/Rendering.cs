@@ -45,11 +45,11 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A material: its shader, keywords, and the float and colour properties set on it.
+    /// A material: its shader, keywords, and the colour properties set on it (float properties are
+    /// taken and not kept: nothing reads them back).
     /// </summary>
     public class Material : Object
     {
-        private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
         private readonly Dictionary<int, Color> _colors = new Dictionary<int, Color>();
         private readonly HashSet<string> _keywords = new HashSet<string>();
 
@@ -68,14 +68,15 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
-            _floats = new Dictionary<int, float>(source._floats);
             _colors = new Dictionary<int, Color>(source._colors);
             _keywords = new HashSet<string>(source._keywords);
         }
 
         public Shader shader { get; set; }
 
-        public void SetFloat(int nameID, float value) => _floats[nameID] = value;
+        public void SetFloat(int nameID, float value)
+        {
+        }
         public void SetColor(int nameID, Color value) => _colors[nameID] = value;
         public Color GetColor(int nameID) => _colors.TryGetValue(nameID, out Color value) ? value : default;
         public void EnableKeyword(string keyword) => _keywords.Add(keyword);

@@ -102,20 +102,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The graphics quality level.
+    /// The graphics quality level: taken, nothing renders.
     /// </summary>
     public static class QualitySettings
     {
-        private static int _level;
-
-        static QualitySettings()
-        {
-            EngineLoop.Resetting += () => _level = 0;
-        }
-
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
-            _level = index;
         }
     }
 }

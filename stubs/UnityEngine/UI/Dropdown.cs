@@ -103,7 +103,7 @@ namespace UnityEngine.UI
         public int value
         {
             get => _value;
-            set => Set(value, true);
+            set => Set(value);
         }
 
         public void ClearOptions()
@@ -118,7 +118,7 @@ namespace UnityEngine.UI
         {
         }
 
-        private void Set(int input, bool notify)
+        private void Set(int input)
         {
             // As in Unity, a dropdown without options ignores the new value.
             if (input == _value || _options.Count == 0)
@@ -127,10 +127,7 @@ namespace UnityEngine.UI
             }
             _value = Mathf.Clamp(input, 0, _options.Count - 1);
             RefreshShownValue();
-            if (notify)
-            {
-                _onValueChanged.Invoke(_value);
-            }
+            _onValueChanged.Invoke(_value);
         }
     }
 }

@@ -97,11 +97,6 @@ namespace UnityEngine.UI
             DoStateTransition(currentSelectionState, true);
         }
 
-        protected override void OnDisable()
-        {
-            base.OnDisable();
-        }
-
         /// <summary>Unity tints the target graphic here; nothing is drawn in the stand-in.</summary>
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
