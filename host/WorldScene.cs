@@ -484,24 +484,24 @@ namespace Host
 
         private static Unit PlaceHero(Player player, Unit prefab, Vector3 position)
         {
-            Unit unit = Object.Instantiate(prefab, player.transform);
+            Unit unit = Place(prefab, player.transform, position, player);
             unit.name = player.playerData.name + " hero";
-            unit.transform.position = position;
-            Set(unit.BaseWorldObject, "owner", player);
             Set(player, "units", new List<Unit> { unit });
             return unit;
         }
 
         /// <summary>A clone of a map object template under parent, named as the template, owned by owner when given.</summary>
-        private static void Place(Component prefab, Transform parent, Vector3 position, Player owner = null)
+        private static T Place<T>(T prefab, Transform parent, Vector3 position, Player owner = null) where T : Component
         {
-            Component clone = Object.Instantiate(prefab, parent);
+            T clone = Object.Instantiate(prefab, parent);
             clone.name = prefab.name;
             clone.transform.position = position;
             if (owner != null)
             {
                 Set(clone.GetComponent<BaseWorldObject>(), "owner", owner);
             }
+
+            return clone;
         }
 
         /// <summary>
@@ -677,8 +677,8 @@ namespace Host
             HexGrid hexGrid = go.AddComponent<HexGrid>();
             Battlefield battlefield = go.AddComponent<Battlefield>();
             battlefield.hexGrid = hexGrid;
-            battlefield.battlefieldBackground = Make("BattlefieldBackground", go.transform, go.transform.position, true).AddComponent<SpriteRenderer>();
-            battlefield.battlefieldBackgroundOverlay = Make("BattlefieldBackgroundOverlay", go.transform, go.transform.position, true).AddComponent<SpriteRenderer>();
+            battlefield.battlefieldBackground = Child<SpriteRenderer>(battlefield, "BattlefieldBackground");
+            battlefield.battlefieldBackgroundOverlay = Child<SpriteRenderer>(battlefield, "BattlefieldBackgroundOverlay");
             for (int row = 0; row < 6; row++)
             {
                 for (int column = 0; column < 10; column++)
@@ -692,7 +692,7 @@ namespace Host
                     node.isWalkable = true;
                     node.cost = 1;
                     Set(node, "spriteRenderer", hex.GetComponent<SpriteRenderer>());
-                    Set(node, "fillSpriteRenderer", Make("Fill", hex.transform, hex.transform.position, true).AddComponent<SpriteRenderer>());
+                    Set(node, "fillSpriteRenderer", Child<SpriteRenderer>(node, "Fill"));
                     if (column == 0)
                     {
                         battlefield.attackerNodes.Add(node);
