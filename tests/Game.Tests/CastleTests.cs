@@ -29,7 +29,7 @@ namespace Game.Tests
             _gold.resourceType = ResourceType.Gold;
         }
 
-        private float Gold => _owner.ResourceInventory[ResourceType.Gold]?.value ?? 0f;
+        private float Gold => GoldOf(_owner);
 
         private ResourceContainer Cost(float gold) => TestWorld.Price(_gold, gold);
 
@@ -59,15 +59,6 @@ namespace Game.Tests
             return _castle.GetBuildingByBuildingTypeIgnoreLevel<T>(type);
         }
 
-        /// <summary>A whole day: each of the two players ends a turn.</summary>
-        private static void EndDays(int days)
-        {
-            for (var i = 0; i < 2 * days; i++)
-            {
-                TurnManager.Instance.EndTurn();
-            }
-        }
-
         private Vector3 Away => _castle.transform.position + new Vector3(5, 5, 0);
 
         /// <summary>The owner's hero (in the scene it starts at the castle's gate) is moved to position.</summary>
@@ -78,9 +69,6 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             return hero;
         }
-
-        private static int Count(Unit unit, string kind) =>
-            unit.creatures.Where(x => x != null && x.creatureData.creatureName == kind).Sum(x => x.count);
 
         [Fact]
         public void J22_OpenTheCastleScreenAndEntryEffects()
@@ -143,14 +131,14 @@ namespace Game.Tests
             marketBuilding.Build();
             Assert.Equal(0, marketBuilding.GetLevel());
 
-            EndDays(1);
+            PassDays(1);
             Assert.Equal(650, Gold);
             marketBuilding.Build();
             Assert.Equal(1, marketBuilding.GetLevel());
             Assert.Equal(550, Gold);
 
             // Too poor for the wall's next level, and a new day changes nothing else.
-            EndDays(1);
+            PassDays(1);
             _castle.Build(wall);
             Assert.Equal(1, Get<WallCastleBuilding>(CastleBuildingType.Wall).GetLevel());
             Assert.Equal(1050, Gold);
@@ -176,23 +164,23 @@ namespace Game.Tests
                     }));
             var barracks = Get<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1);
             barracks.BuyUnits(1);
-            Assert.Equal(0, Count(_castle.DefendingUnit, "Pikeman"));
+            Assert.Equal(0, TestWorld.Count(_castle.DefendingUnit, "Pikeman"));
 
             // Building it brings a week's stock; a request above the stock is cut to it.
             barracks.Build();
             Assert.Equal(7, barracks.Count());
             barracks.BuyUnits(10);
-            Assert.Equal(7, Count(_castle.DefendingUnit, "Pikeman"));
-            Assert.Equal(3, Count(_castle.DefendingUnit, "Wolf"));
+            Assert.Equal(7, TestWorld.Count(_castle.DefendingUnit, "Pikeman"));
+            Assert.Equal(3, TestWorld.Count(_castle.DefendingUnit, "Wolf"));
             Assert.Equal(900 - 350, Gold);
             Assert.Equal(0, barracks.Count());
 
             // A week later the stock has grown; "as many as possible" is cut to what the gold pays.
-            EndDays(7);
+            PassDays(7);
             Assert.Equal(7, barracks.Count());
             _owner.ResourceInventory.Remove(new ResourceValue(Gold - 120, _gold));
             barracks.BuyUnits(-1);
-            Assert.Equal(9, Count(_castle.DefendingUnit, "Pikeman"));
+            Assert.Equal(9, TestWorld.Count(_castle.DefendingUnit, "Pikeman"));
             Assert.Equal(20, Gold);
             Assert.Equal(5, barracks.Count());
             Assert.Equal("", Errors);
@@ -243,7 +231,7 @@ namespace Game.Tests
             Assert.Null(_castle.EntranceUnit);
             Assert.False(hero.IsActive());
             Assert.Same(_castle.transform, hero.transform.parent);
-            Assert.Equal(new[] { 20, 3 }, new[] { Count(hero, "Footman"), Count(hero, "Wolf") });
+            Assert.Equal(new[] { 20, 3 }, new[] { TestWorld.Count(hero, "Footman"), TestWorld.Count(hero, "Wolf") });
 
             // Out again: shown at the gate; the garrison falls back to the emptied base defender.
             _castle.SwapHeroes();
@@ -253,10 +241,10 @@ namespace Game.Tests
 
             // The garrison takes the visitor's stacks but leaves it one; the visitor takes all back.
             _castle.MoveUintsToDefendingUnit();
-            Assert.Equal(new[] { 20, 0 }, new[] { Count(baseDefender, "Footman"), Count(baseDefender, "Wolf") });
-            Assert.Equal(new[] { 0, 3 }, new[] { Count(hero, "Footman"), Count(hero, "Wolf") });
+            Assert.Equal(new[] { 20, 0 }, new[] { TestWorld.Count(baseDefender, "Footman"), TestWorld.Count(baseDefender, "Wolf") });
+            Assert.Equal(new[] { 0, 3 }, new[] { TestWorld.Count(hero, "Footman"), TestWorld.Count(hero, "Wolf") });
             _castle.MoveUintsToEntranceUnit();
-            Assert.Equal(new[] { 20, 3 }, new[] { Count(hero, "Footman"), Count(hero, "Wolf") });
+            Assert.Equal(new[] { 20, 3 }, new[] { TestWorld.Count(hero, "Footman"), TestWorld.Count(hero, "Wolf") });
             Assert.All(baseDefender.creatures, Assert.Null);
             Assert.Equal("", Errors);
         }
@@ -267,14 +255,14 @@ namespace Game.Tests
             Load();
             Start(200, TestWorld.CastleBuilding<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 0,
                 new MineCastleBuildingLevelData { cost = Cost(200), resourcesPerDay = Cost(50), resourcesPerWeek = Cost(1000) }));
-            EndDays(1);
+            PassDays(1);
             Assert.Equal(700, Gold);
 
             Get<MineCastleBuilding>(CastleBuildingType.Mine).Build();
             Assert.Equal(500, Gold);
-            EndDays(1);
+            PassDays(1);
             Assert.Equal(1050, Gold);
-            EndDays(5);
+            PassDays(5);
             Assert.Equal(1050 + 5 * 550 + 1000, Gold);
             Assert.Equal("", Errors);
         }

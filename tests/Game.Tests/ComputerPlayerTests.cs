@@ -28,7 +28,7 @@ namespace Game.Tests
         [Fact]
         public void ComputerPlayer_TakesItsTurnWithScriptedResources()
         {
-            LoadWorld();
+            StartWorldScene();
             Player a = GameManager.Instance.players[0];
             SiSharedData.Instance.siAddResources = new List<SiAddResources> { Grant(1, 100000), Grant(2, 500000) };
             float goldOfA = 0, goldOfB = 0;
@@ -38,10 +38,7 @@ namespace Game.Tests
                 goldOfB = GoldOf(GameManager.Instance.players[1]);
             };
 
-            for (var frame = 0; TurnManager.Instance.GetCurrentPlayer() == a && frame < Program.FramesPerDayCap; frame++)
-            {
-                EngineLoop.RunFrame();
-            }
+            RunTurnOf(a);
 
             Assert.Equal(GameManager.Instance.players[1], TurnManager.Instance.GetCurrentPlayer());
             Assert.InRange(goldOfA, 100000, 500000);
@@ -82,7 +79,7 @@ namespace Game.Tests
         [Fact]
         public void ComputerHero_AttacksByPowerShareBandsAndOnlyEnemies()
         {
-            LoadWorld();
+            StartWorldScene();
             Unit heroA = Player(0).GetUnits().Single();
             Unit heroB = Player(1).GetUnits().Single();
             Unit guard = GameManager.Instance.neutralPlayer.GetUnits(false).First();
@@ -116,7 +113,7 @@ namespace Game.Tests
             WorldScene.AddDwellings();
             EngineLoop.RunFrame();
             Player a = Player(0);
-            a.ResourceInventory.Add(new ResourceValue(1000, GoldData()));
+            a.ResourceInventory.Add(new ResourceValue(1000, SceneGold));
 
             RunTurnOf(a);
 
@@ -134,7 +131,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Player a = Player(0);
             Stay(a);
-            a.ResourceInventory.Add(new ResourceValue(400, GoldData()));
+            a.ResourceInventory.Add(new ResourceValue(400, SceneGold));
 
             RunTurnOf(a);
 
@@ -167,7 +164,7 @@ namespace Game.Tests
         [Fact]
         public void ComputerHero_TakesCastleUnitsAndScriptedCreatureBonus()
         {
-            LoadWorld();
+            StartWorldScene();
             Player a = Player(0);
             Unit hero = a.GetUnits().Single();
             Castle castle = CastleOf(a);
@@ -182,8 +179,8 @@ namespace Game.Tests
             RunTurnOf(a);
 
             Assert.Equal(0, castle.DefendingUnit.creatures.Where(x => x != null).Sum(x => x.count));
-            Assert.Equal(30, Count(hero, "Footman"));
-            Assert.Equal(wolves, Count(hero, "Wolf"));
+            Assert.Equal(30, TestWorld.Count(hero, "Footman"));
+            Assert.Equal(wolves, TestWorld.Count(hero, "Wolf"));
         }
 
         [Fact]
@@ -212,12 +209,6 @@ namespace Game.Tests
             Assert.Equal(5, hero.skillTree.unitSkillTrees[0].unitSkillBranches[0].unitSkills.Sum(x => x.level));
         }
 
-        private static void LoadWorld()
-        {
-            LoadWorldScene();
-            EngineLoop.RunFrame();
-        }
-
         /// <summary>Runs frames until the turn passes from player.</summary>
         private static void RunTurnOf(Player player)
         {
@@ -232,17 +223,12 @@ namespace Game.Tests
             player.GetUnits().Single().gameObject.SetActive(false);
         }
 
-        private static int Count(Unit unit, string kind) =>
-            unit.creatures.Where(x => x != null && x.creatureData.creatureName == kind).Sum(x => x.count);
-
-        private static ResourceData GoldData() => Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>().resourcesPerTurn[0].resourceData;
-
         private static Player Player(int index) => GameManager.Instance.players[index];
 
         private static SiAddResources Grant(int turn, float gold)
         {
             var inventory = new ResourceInventory();
-            inventory.Set(new ResourceValue(gold, GoldData()));
+            inventory.Set(new ResourceValue(gold, SceneGold));
             return new SiAddResources { turn = turn, resourceInventory = inventory };
         }
     }

@@ -2,6 +2,9 @@ using System;
 using System.IO;
 using System.Reflection;
 using DradariaSettings;
+using Game.World.Buildings.ResourceBuildings;
+using Game.World.GameManagers;
+using Game.World.Items.Resources;
 using Game.World.Players.Units;
 using Host;
 using UnityEngine;
@@ -33,7 +36,7 @@ namespace Game.Tests
             Input.mousePosition = new Vector3(-5000, -5000, 0);
             Empty();
             Application.persistentDataPath = DataPath;
-            typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ForgetSettings();
             typeof(Unit).GetField(nameof(Unit.OnPickupResource), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
@@ -46,11 +49,35 @@ namespace Game.Tests
         /// <summary>The gold in a player's stock.</summary>
         protected static float GoldOf(Game.World.Players.Player player) => player.ResourceInventory[Game.World.Items.Resources.ResourceType.Gold]?.value ?? 0f;
 
+        /// <summary>The gold resource, as the World scene's first mine yields it.</summary>
+        protected static ResourceData SceneGold => UnityEngine.Object.FindObjectOfType<ResourceBuilding>().resourcesPerTurn[0].resourceData;
+
+        /// <summary>SettingsManager drops its cached settings, so the next use reads the file again.</summary>
+        protected static void ForgetSettings() =>
+            typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+
         /// <summary>Loads the host's World scene (its first frame not run yet).</summary>
         protected static void LoadWorldScene()
         {
             SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
             SceneManager.LoadScene(WorldScene.Name);
+        }
+
+        /// <summary>Loads the host's World scene and runs its first frame.</summary>
+        protected static void StartWorldScene()
+        {
+            LoadWorldScene();
+            EngineLoop.RunFrame();
+        }
+
+        /// <summary>Ends turns until the calendar has passed the given number of days.</summary>
+        protected static void PassDays(int days)
+        {
+            var turnManager = TurnManager.Instance;
+            for (var end = turnManager.turn + days; turnManager.turn < end;)
+            {
+                turnManager.EndTurn();
+            }
         }
 
         /// <summary>Runs frames until done holds; false when it does not within max frames.</summary>

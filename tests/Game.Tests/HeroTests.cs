@@ -79,14 +79,6 @@ namespace Game.Tests
             return unit;
         }
 
-        private static void EndDays(int days)
-        {
-            for (var i = 0; i < days; i++)
-            {
-                TurnManager.Instance.EndTurn();
-            }
-        }
-
         private static float Value(Statistics statistics, StatisticsType type) => statistics[type].value;
 
         [Fact]
@@ -153,7 +145,7 @@ namespace Game.Tests
 
             // The estates pay the owner each day end once learnt.
             skills[2].LevelUp();
-            EndDays(2);
+            PassDays(2);
             Assert.Equal(250, _player.ResourceInventory[ResourceType.Gold].value);
         }
 
@@ -217,13 +209,13 @@ namespace Game.Tests
             Assert.Equal(2, _player.PlayerModifiersContainer.modifiers.Count);
 
             // The short one lasts two day ends; a month ends after 28.
-            EndDays(1);
+            PassDays(1);
             Assert.Equal(2, _player.PlayerModifiersContainer.modifiers.Count);
-            EndDays(1);
+            PassDays(1);
             Assert.Equal(new[] { growth }, _player.PlayerModifiersContainer.modifiers);
-            EndDays(25);
+            PassDays(25);
             Assert.Equal(new[] { 10, 4, 3 }, unit.creatures.Take(3).Select(x => x.count));
-            EndDays(1);
+            PassDays(1);
             Assert.Equal(new[] { 13, 7, 4 }, unit.creatures.Take(3).Select(x => x.count));
         }
     }

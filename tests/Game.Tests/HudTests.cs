@@ -41,7 +41,7 @@ namespace Game.Tests
             GameObject window = new GameObject("Window");
             Make<CloseWindowOnEndTurn>("Closer").close.AddListener(() => window.SetActive(false));
             ResourceInventoryView bar = ResourceBar();
-            _human.ResourceInventory.Add(new ResourceValue(750, Gold()));
+            _human.ResourceInventory.Add(new ResourceValue(750, SceneGold));
             EngineLoop.RunFrames(2);
 
             Assert.Same(_human, TurnManager.Instance.GetCurrentPlayer());
@@ -180,11 +180,6 @@ namespace Game.Tests
             ResourceInventoryView bar = Make<ResourceInventoryView>("Resources");
             TestWorld.Set(bar, "resourceViewPrefab", template);
             return bar;
-        }
-
-        private static ResourceData Gold()
-        {
-            return UnityEngine.Object.FindObjectOfType<ResourceBuilding>().resourcesPerTurn[0].resourceData;
         }
 
         private static Image[] Images(Component view)

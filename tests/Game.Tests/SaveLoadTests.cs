@@ -27,7 +27,7 @@ namespace Game.Tests
         [Fact]
         public void SaveGame_WritesNumberedSlotsAndIndex()
         {
-            LoadWorld();
+            StartWorldScene();
             TurnManager.Instance.day = 3;
 
             SaveManager.Instance.Save();
@@ -48,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void LoadGame_BringsBackWhatWasSaved()
         {
-            LoadWorld();
+            StartWorldScene();
             Player a = GameManager.Instance.players[0];
             Player b = GameManager.Instance.players[1];
             Unit hero = a.GetUnits().Single();
@@ -57,7 +57,7 @@ namespace Game.Tests
             mine.BaseWorldObject.SetOwner(a);
             hero.transform.position = new Vector3(2, 2, 0);
             hero.creatures[0].count = 7;
-            a.ResourceInventory.Set(new ResourceValue(1234, mine.resourcesPerTurn[0].resourceData));
+            a.ResourceInventory.Set(new ResourceValue(1234, SceneGold));
             byte[] fog = null;
             a.GetComponent<FoW.FogOfWarTeam>().GetTotalFogValues(ref fog);
             TurnManager.Instance.turn = 5;
@@ -100,7 +100,7 @@ namespace Game.Tests
                 MenuSetup.View<SaveMenuView>(_ => { });
                 MenuSetup.LoadingScreen();
             });
-            LoadWorld();
+            StartWorldScene();
             Unit saved = GameManager.Instance.players[0].GetUnits().Single();
             System.Guid heroId = saved.Id;
             Vector3 savedAt = saved.transform.position;
@@ -125,7 +125,7 @@ namespace Game.Tests
         [Fact]
         public void SaveIndex_ListsAndDeletesSaves()
         {
-            LoadWorld();
+            StartWorldScene();
             SaveManager.Instance.Save("One");
             SaveManager.Instance.Save("Two");
             string path = SaveManager.Instance.gameSaves[0].savePath;
@@ -177,12 +177,6 @@ namespace Game.Tests
             };
             go.SetActive(true);
             return campaign;
-        }
-
-        private static void LoadWorld()
-        {
-            LoadWorldScene();
-            EngineLoop.RunFrame();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using DradariaSettings;
 using Game.World.Players;
 using Steamworks;
@@ -18,14 +17,12 @@ namespace Game.Tests
         [Fact]
         public void Settings_PersistAndApply()
         {
-            FieldInfo cached = typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static);
-
             Assert.Equal(2f, SettingsManager.Settings.GetSpeed("worldSpeed"));
             Assert.True(File.Exists(SettingsFile));
             SettingsManager.Settings.battleSpeed = 3f;
             SettingsManager.Settings.dradariaAudioSettings.musicAudio = 0.25f;
             SettingsManager.Save();
-            cached.SetValue(null, null);
+            ForgetSettings();
 
             Assert.Equal(3f, SettingsManager.Settings.GetSpeed("battleSpeed"));
             Assert.Equal(0.25f, SettingsManager.Settings.dradariaAudioSettings.musicAudio);

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using Game.World;
 using Game.World.GameManagers;
@@ -197,6 +198,10 @@ namespace Game.Tests
             Set(data, field, list);
             return data;
         }
+
+        /// <summary>How many creatures of the named kind an army holds, over all its stacks.</summary>
+        public static int Count(Unit unit, string kind) =>
+            unit.creatures.Where(x => x != null && x.creatureData.creatureName == kind).Sum(x => x.count);
 
         /// <summary>Sets a private serialized field, as the scene file would.</summary>
         public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);

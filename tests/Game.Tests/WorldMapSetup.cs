@@ -31,7 +31,7 @@ namespace Game.Tests
             Human.playerData.isAi = false;
             HumanHero = Human.GetUnits().Single();
             ComputerHero = Computer.GetUnits().Single();
-            Gold = UnityEngine.Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>().resourcesPerTurn[0].resourceData;
+            Gold = SceneGold;
             EngineLoop.RunFrame();
         }
 
@@ -74,16 +74,6 @@ namespace Game.Tests
             for (var i = 0; i < maxFrames && handle.IsRunning; i++)
             {
                 EngineLoop.RunFrame();
-            }
-        }
-
-        /// <summary>Ends turns until the calendar has passed the given number of days.</summary>
-        protected static void PassDays(int days)
-        {
-            var turnManager = TurnManager.Instance;
-            for (var end = turnManager.turn + days; turnManager.turn < end;)
-            {
-                turnManager.EndTurn();
             }
         }
     }
