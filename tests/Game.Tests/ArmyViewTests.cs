@@ -24,6 +24,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Game.Tests.ViewSetup;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
@@ -56,8 +57,6 @@ namespace Game.Tests
             EngineLoop.RunFrames(10);
         }
 
-        private static int[] Counts(Unit unit) => unit.creatures.Select(x => x == null ? 0 : x.count).ToArray();
-
         private static List<CreatureSlotView> Slots(Unit unit, Transform parent = null)
         {
             var army = View<UnitCreaturesView>(parent);
@@ -72,7 +71,7 @@ namespace Game.Tests
         private static UnitInfoView Info(params string[] parts) => View<UnitInfoView>(null, false,
             new[] { "unitPortrait", "skillPointsAvailable", "levelText", "experienceText", "experienceToNextLevelText" }.Concat(parts).ToArray());
 
-        private static string Count(CreatureSlotView slot) => TestWorld.Get<TextMeshProUGUI>(slot, "creaturesCount").text;
+        private static string Count(CreatureSlotView slot) => Text(slot, "creaturesCount");
 
         [Fact]
         public void UnitInfo_OpensWithTheHerosLabelsStatisticsAndArmy()
@@ -90,11 +89,11 @@ namespace Game.Tests
             info.OpenUnitInfo(_hero);
 
             Assert.True(info.gameObject.activeSelf);
-            Assert.Equal("Anna's army", TestWorld.Get<TextMeshProUGUI>(info, "unitName").text);
-            Assert.Equal("3", TestWorld.Get<TextMeshProUGUI>(info, "levelText").text);
-            Assert.Equal("2", TestWorld.Get<TextMeshProUGUI>(info, "skillPointsAvailable").text);
+            Assert.Equal("Anna's army", Text(info, "unitName"));
+            Assert.Equal("3", Text(info, "levelText"));
+            Assert.Equal("2", Text(info, "skillPointsAvailable"));
             var rows = stats.GetComponentsInChildren<StatisticsValueView>();
-            Assert.Equal("4", TestWorld.Get<TextMeshProUGUI>(rows.Single(x => x.statisticsValue.statisticsData == _strength), "valueText").text);
+            Assert.Equal("4", Text(rows.Single(x => x.statisticsValue.statisticsData == _strength), "valueText"));
             Assert.Equal("10", Count(army.slotViews[0]));
         }
 
@@ -142,8 +141,8 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             view.Inc();
             view.Inc();
-            Assert.Equal("7", TestWorld.Get<TextMeshProUGUI>(view, "leftCount").text);
-            Assert.Equal("3", TestWorld.Get<TextMeshProUGUI>(view, "splitCount").text);
+            Assert.Equal("7", Text(view, "leftCount"));
+            Assert.Equal("3", Text(view, "splitCount"));
 
             view.Split();
             Assert.False(view.gameObject.activeSelf);
@@ -175,7 +174,7 @@ namespace Game.Tests
             Assert.Same(container.creatureSlotViews[1], container.selectedCreatureSlotView);
 
             button.DeleteUnits();
-            Assert.Equal("3", TestWorld.Get<TextMeshProUGUI>(view, "count").text);
+            Assert.Equal("3", Text(view, "count"));
             view.Delete();
             Assert.False(view.gameObject.activeSelf);
             Assert.Equal(new[] { 10, 0, 0, 0, 0, 0, 0 }, Counts(_hero));
@@ -288,8 +287,8 @@ namespace Game.Tests
 
             Assert.Equal(1, _hero.skillTree.skillPoints);
             Assert.Equal(3, _hero.hero.statistics[StatisticsType.Strenght].value);
-            Assert.Equal("1", TestWorld.Get<TextMeshProUGUI>(container, "availablePoints").text);
-            Assert.Equal("1", TestWorld.Get<TextMeshProUGUI>(treeView, "level").text);
+            Assert.Equal("1", Text(container, "availablePoints"));
+            Assert.Equal("1", Text(treeView, "level"));
             Assert.Equal("1/2", learn.level.text);
             Assert.False(learn.GetComponent<MultiImageButton>().interactable);
         }

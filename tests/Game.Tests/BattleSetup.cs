@@ -13,8 +13,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// The host's World scene made ready for a battle between its two heroes (20 footmen each):
-    /// player A's hero attacks and is human unless told otherwise, player B's hero defends for the
-    /// computer. Taunts are off.
+    /// player A's hero attacks for a human, player B's hero defends for the computer. Taunts are off.
     /// </summary>
     public sealed class BattleSetup
     {
@@ -22,12 +21,12 @@ namespace Game.Tests
         public readonly Unit Defender;
         public bool? AttackerWon;
 
-        public BattleSetup(bool humanAttacker = true)
+        public BattleSetup()
         {
             SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
             SceneManager.LoadScene(WorldScene.Name);
             var players = GameManager.Instance.players;
-            players[0].playerData.isAi = !humanAttacker;
+            players[0].playerData.isAi = false;
             Attacker = players[0].GetUnits().Single();
             Defender = players[1].GetUnits().Single();
             DradariaSettings.SettingsManager.Settings.showTaunts = false;

@@ -33,21 +33,19 @@ namespace Game.Tests
             Stat(_a, StatisticsType.Priority, 5);
         }
 
-        private static BattleManager M => Manager;
-
         [Fact]
         public void StartBattle_PlacesBothArmiesAndStartsTheFirstTurn()
         {
             BattleUnit first = _b.StartAndWaitFirstTurn();
 
             Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);
-            Assert.True(M.BattleCamera.gameObject.activeSelf);
-            Assert.Same(M.BattleCamera, GameManager.Instance.CurrentCamera);
-            Assert.Equal(new BattleUnit[] { _a, _d }, M.Queue.Take(2));
-            Assert.Equal(4, M.Queue.Count);
+            Assert.True(Manager.BattleCamera.gameObject.activeSelf);
+            Assert.Same(Manager.BattleCamera, GameManager.Instance.CurrentCamera);
+            Assert.Equal(new BattleUnit[] { _a, _d }, Manager.Queue.Take(2));
+            Assert.Equal(4, Manager.Queue.Count);
             Assert.Same(_a, first);
-            Assert.Contains(_a.HexNode, M.battlefield.attackerNodes);
-            Assert.Contains(_d.HexNode, M.battlefield.defenderNodes);
+            Assert.Contains(_a.HexNode, Manager.battlefield.attackerNodes);
+            Assert.Contains(_d.HexNode, Manager.battlefield.defenderNodes);
             foreach (Creature c in new[] { _a, _d })
             {
                 Assert.Same(c, c.HexNode.battleUnit);
@@ -73,12 +71,12 @@ namespace Game.Tests
             // A hex out of reach is not marked: clicking it does nothing.
             Click(_d.HexNode.GetNeighbours().First(x => x.isWalkable).transform.position);
             RunBattleUntil(() => false, 20);
-            Assert.Same(_a, M.current);
+            Assert.Same(_a, Manager.current);
             Assert.Same(start, _a.HexNode);
 
             HexNode target = Grid.hexes.Values.Where(x => x.isMarkedAsWalkable).OrderByDescending(x => x.hexCoordinates.GetDistance(start.hexCoordinates)).First();
             Click(target.transform.position);
-            Assert.True(RunBattleUntil(() => M.current != _a));
+            Assert.True(RunBattleUntil(() => Manager.current != _a));
 
             // The turn passes once the creature stands on the hex.
             Assert.Equal(target.transform.position, _a.transform.position);
@@ -86,7 +84,7 @@ namespace Game.Tests
             Assert.Same(_a, target.battleUnit);
             Assert.True(start.isWalkable);
             Assert.Null(start.battleUnit);
-            Assert.Same(_d, M.current);
+            Assert.Same(_d, Manager.current);
             Assert.Equal("", Errors);
         }
 
@@ -122,7 +120,7 @@ namespace Game.Tests
             _b.StartAndWaitFirstTurn();
 
             Click(_d.transform.position);
-            Assert.True(RunBattleUntil(() => M.current != _a));
+            Assert.True(RunBattleUntil(() => Manager.current != _a));
 
             Assert.Equal(1, Distance(_a, _d));
             Assert.InRange(_d.count, 1, 19);
@@ -149,7 +147,7 @@ namespace Game.Tests
             HexNode hex = _d.HexNode;
             _d.TakeDamage(10000f);
             Assert.False(_d.IsAlive);
-            Assert.DoesNotContain(_d, M.Queue);
+            Assert.DoesNotContain(_d, Manager.Queue);
             Assert.True(hex.isWalkable);
             Assert.Null(hex.battleUnit);
         }
@@ -159,26 +157,26 @@ namespace Game.Tests
         {
             _b.StartAndWaitFirstTurn();
 
-            M.Wait();
-            Assert.Same(_d, M.current);
-            Assert.Same(_a, M.CurrentQueue.Last());
+            Manager.Wait();
+            Assert.Same(_d, Manager.current);
+            Assert.Same(_a, Manager.CurrentQueue.Last());
             Assert.False(_a.canWait);
 
             // The player cannot end a computer unit's turn.
-            M.EndTurn();
-            Assert.Same(_d, M.current);
+            Manager.EndTurn();
+            Assert.Same(_d, Manager.current);
 
-            Assert.True(RunBattleUntil(() => M.current == _b.Attacker.hero));
-            M.EndTurn();
+            Assert.True(RunBattleUntil(() => Manager.current == _b.Attacker.hero));
+            Manager.EndTurn();
             RunBattleUntil(() => false, 2);
-            Assert.Same(_a, M.current);
-            Assert.Equal(1, M.Round);
+            Assert.Same(_a, Manager.current);
+            Assert.Equal(1, Manager.Round);
 
             HexNode hex = Grid.hexes.Values.First(x => !x.isMarkedAsWalkable);
             hex.outlineAlpha = 0.5f;
-            M.ShowDefaultShowGrid();
+            Manager.ShowDefaultShowGrid();
             Assert.Equal(0.5f, hex.GetComponent<SpriteRenderer>().color.a);
-            M.ChangeGridOpacity();
+            Manager.ChangeGridOpacity();
             Assert.Equal(0f, hex.GetComponent<SpriteRenderer>().color.a);
             Assert.Equal("", Errors);
         }
@@ -191,13 +189,13 @@ namespace Game.Tests
 
             _d.TakeDamage(10000f);
             Assert.True(RunBattleUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
-            Assert.Equal(BattleManagerState.EndBattle, M.battleManagerState);
+            Assert.Equal(BattleManagerState.EndBattle, Manager.battleManagerState);
             BattleFeedbackView.Instance.Close();
             EngineLoop.RunFrame();
 
             Assert.True(_b.AttackerWon);
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
-            Assert.False(M.BattleCamera.gameObject.activeSelf);
+            Assert.False(Manager.BattleCamera.gameObject.activeSelf);
             Assert.True(_b.Defender == null);
             Assert.DoesNotContain(_b.Defender, GameManager.Instance.players[1].GetUnits());
             Assert.True(_b.Attacker.hero.experience > experience);
@@ -212,7 +210,7 @@ namespace Game.Tests
         public void EndBattle_SurrenderingAttackerLosesTheFight()
         {
             _b.StartAndWaitFirstTurn();
-            M.Surrender();
+            Manager.Surrender();
             Assert.True(RunBattleUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
             BattleFeedbackView.Instance.Close();
             EngineLoop.RunFrame();
@@ -229,7 +227,7 @@ namespace Game.Tests
         public void EndBattle_DrawReturnsToTheWorldWithBothArmies()
         {
             _b.StartAndWaitFirstTurn();
-            M.EndBattleDraw();
+            Manager.EndBattleDraw();
             EngineLoop.RunFrame();
 
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
@@ -261,19 +259,19 @@ namespace Game.Tests
         {
             Stat(_b.Defender.hero, StatisticsType.Priority, 1);
             _b.StartAndWaitFirstTurn();
-            M.EndTurn();
+            Manager.EndTurn();
 
             // The computer's footmen walk their 4 hexes towards the nearest enemy.
-            Assert.True(RunBattleUntil(() => M.current != _d));
+            Assert.True(RunBattleUntil(() => Manager.current != _d));
             Assert.Equal(5, Distance(_a, _d));
 
             // Its hero shoots at the footmen; then the human hero's turn waits for the player.
-            Assert.True(RunBattleUntil(() => M.current == _b.Attacker.hero));
+            Assert.True(RunBattleUntil(() => Manager.current == _b.Attacker.hero));
             Assert.True(_a.health < 240);
 
             // Handing the human side to the computer plays its turns too.
             BattleUnitSi.Instance.SetPlayerSi();
-            Assert.True(RunBattleUntil(() => M.current == _d));
+            Assert.True(RunBattleUntil(() => Manager.current == _d));
             Assert.True(_d.count < 20);
             Assert.Equal("", Errors);
         }
@@ -320,7 +318,7 @@ namespace Game.Tests
 
             Click(_d.transform.position);
             RunBattleUntil(() => false, 50);
-            Assert.Same(_a, M.current);
+            Assert.Same(_a, Manager.current);
             Assert.Equal(20, _d.count);
 
             Grid.ClearSpell();

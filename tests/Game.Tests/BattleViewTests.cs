@@ -13,6 +13,7 @@ using UI.TauntMessages;
 using UI.World.QuickBattle;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
@@ -40,19 +41,12 @@ namespace Game.Tests
         private void StartBattleAndWaitForFirstTurn()
         {
             GameManager.Instance.StartBattle(_attacker, _defender, won => Won = won);
-            for (var i = 0; i < 400 && Battle.current == null; i++)
-            {
-                EngineLoop.RunFrame();
-            }
-
-            Assert.NotNull(Battle.current);
+            Assert.True(RunUntil(() => Battle.current != null, 400));
         }
 
         private bool? Won { get; set; }
 
         private static T Get<T>(object view, string field) => TestWorld.Get<T>(view, field);
-
-        private static string Text(Component view, string field) => Get<TextMeshProUGUI>(view, field).text;
 
         private static bool Shown(object view, string field) => Get<Transform>(view, field).gameObject.activeSelf;
 
@@ -157,13 +151,8 @@ namespace Game.Tests
 
             prompt.QuickBattle();
             Assert.True(quick.gameObject.activeSelf);
-            for (var i = 0; i < 500 && Shown(quick, "simulatingTransform"); i++)
-            {
-                EngineLoop.RunFrame();
-            }
-
+            Assert.True(RunUntil(() => !Shown(quick, "simulatingTransform"), 500));
             var defenderView = Get<BattleFeedbackUnitView>(quick, "defenderUnitView");
-            Assert.False(Shown(quick, "simulatingTransform"));
             Assert.True(Shown(Get<BattleFeedbackUnitView>(quick, "attackerUnitView"), "winFeedbackTransform"));
             Assert.Equal("-3", Lost(defenderView));
             Assert.NotEmpty(Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
@@ -207,8 +196,8 @@ namespace Game.Tests
             var attack = Line(1, "Turn back!", Fraction.Poland, x => x.tauntMessageEvents.Add(TauntMessageEvent.Attack));
             var wrongSide = Line(2, "Not for you", Fraction.USA, x => x.tauntMessageEvents.Add(TauntMessageEvent.Attack));
             var reply = Line(3, "Never!", Fraction.USA, x => x.responseToIds.Add(1));
-            _defender.unitData.tauntMessageCollection = Collection(attack, wrongSide);
-            _attacker.unitData.tauntMessageCollection = Collection(reply);
+            _defender.unitData.tauntMessageCollection = Taunts(attack, wrongSide);
+            _attacker.unitData.tauntMessageCollection = Taunts(reply);
             var view = TauntMessageStartBattleView.Instance;
 
             view.Show(_attacker, _defender);
@@ -241,13 +230,6 @@ namespace Game.Tests
             line.toFractions.Add(to);
             fill(line);
             return line;
-        }
-
-        private static TauntMessageCollection Collection(params TauntMessage[] lines)
-        {
-            var collection = TestWorld.Data<TauntMessageCollection>("Taunts");
-            collection.tauntMessages.AddRange(lines);
-            return collection;
         }
     }
 }

@@ -32,6 +32,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 using static Game.Tests.ViewSetup;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
@@ -41,13 +42,11 @@ namespace Game.Tests
     /// </summary>
     public class CastleScreenTests : WorldMapSetup
     {
-        private static readonly Vector3 Spot = new Vector3(-5, -4, 0);
         private readonly Castle _castle;
         private readonly CreatureData _footman;
 
         public CastleScreenTests()
         {
-            LoadWorld();
             _castle = Human.GetComponentInChildren<Castle>();
             _footman = HumanHero.creatures[0].creatureData;
             _footman.cost = InGold(10);
@@ -55,17 +54,10 @@ namespace Game.Tests
 
         private ResourceContainer InGold(float amount) => TestWorld.Price(Gold, amount);
 
-        private void SetGold(float amount)
-        {
-            Human.ResourceInventory.Clear();
-            Human.ResourceInventory.Add(new ResourceValue(amount, Gold));
-        }
-
-        private static string Text(Component view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
-
-        /// <summary>A recruit panel's statistics and skills, with their item templates.</summary>
+        /// <summary>A recruit panel's cost, statistics and skills, with their item templates.</summary>
         private static void RecruitPanels(Component view)
         {
+            TestWorld.Set(view, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
             TestWorld.Set(TestWorld.Get<StatisticsView>(view, "statisticsView"), "prefab", Prefab<StatisticsValueView>("valueText"));
             var skills = TestWorld.Get<RecruitUnitSkillPanelView>(view, "recruitUnitSkillPanelView");
             Wire(skills, "targetTransform");
@@ -81,7 +73,7 @@ namespace Game.Tests
         {
             _castle.CastleData.buildings.AddRange(buildings);
             _castle.Init(_castle.CastleData);
-            SetGold(gold);
+            SetGold(Human, gold);
             EngineLoop.RunFrame();
         }
 
@@ -100,7 +92,6 @@ namespace Game.Tests
             var kennel = View<CreatureBarracksView>(BuildingViews().transform, "title", "unitImage", "slider", "toRecruitText",
                 "availableText", "growthText", "costTarget", "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
             kennel.castleBuildingType = type;
-            TestWorld.Set(kennel, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
             RecruitPanels(kennel);
             return kennel;
         }
@@ -173,11 +164,10 @@ namespace Game.Tests
             var view = UnityEngine.Object.FindObjectsOfType<CreatureBarracksWorldBuildingView>(true).Single();
             Wire(view, "title", "unitImage", "slider", "toRecruitText", "availableText", "growthText", "costTarget",
                 "totalCostTarget", "statisticsView", "recruitUnitSkillPanelView");
-            TestWorld.Set(view, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
             RecruitPanels(view);
             var slider = TestWorld.Get<Slider>(view, "slider");
             slider.onValueChanged.AddListener(_ => view.SliderOnValueChange());
-            SetGold(35);
+            SetGold(Human, 35);
             var footmen = HumanHero.creatures[0].count;
 
             Click(HumanHero, dwelling);

@@ -247,13 +247,6 @@ namespace Game.Tests
             return line;
         }
 
-        private static TauntMessageCollection Taunts(params TauntMessage[] lines)
-        {
-            var collection = TestWorld.Data<TauntMessageCollection>("Taunts");
-            collection.tauntMessages.AddRange(lines);
-            return collection;
-        }
-
         /// <summary>The speech bubble prefab (a template under an inactive parent), shown half a second a line.</summary>
         private static TauntMessagePopout Bubble(float chance)
         {
@@ -276,8 +269,8 @@ namespace Game.Tests
             Stat(a, StatisticsType.Priority, 5);
             Stat(a, StatisticsType.MovmentRange, 10);
             d.battleUnitData = Object.Instantiate(d.creatureData);
-            a.battleUnitData.tauntMessageCollection = Taunts(Line(1, "Charge!", TauntMessageEvent.Attack));
-            d.battleUnitData.tauntMessageCollection = Taunts(Line(3, "Ouch", TauntMessageEvent.Defend));
+            a.battleUnitData.tauntMessageCollection = TestWorld.Taunts(Line(1, "Charge!", TauntMessageEvent.Attack));
+            d.battleUnitData.tauntMessageCollection = TestWorld.Taunts(Line(3, "Ouch", TauntMessageEvent.Defend));
             var bubble = Bubble(1f);
             foreach (BattleUnit unit in Units(b.Attacker).Concat(Units(b.Defender)))
             {
@@ -308,8 +301,8 @@ namespace Game.Tests
             var b = new BattleSetup();
             Creature a = b.Attacker.creatures[0];
             Creature d = b.Defender.creatures[0];
-            var inner = Taunts(Line(2, "Hold!", TauntMessageEvent.Defend));
-            var outer = Taunts(Line(1, "Go!", TauntMessageEvent.Attack));
+            var inner = TestWorld.Taunts(Line(2, "Hold!", TauntMessageEvent.Defend));
+            var outer = TestWorld.Taunts(Line(1, "Go!", TauntMessageEvent.Attack));
             outer.subCollections.Add(inner);
             Assert.Equal(new[] { "Go!", "Hold!" }, outer.GetMessages().Select(x => x.message));
             a.battleUnitData.tauntMessageCollection = outer;

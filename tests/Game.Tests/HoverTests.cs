@@ -29,6 +29,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.TestWorld;
 
 namespace Game.Tests
 {
@@ -38,8 +39,6 @@ namespace Game.Tests
     /// </summary>
     public class HoverTests : EngineTest
     {
-        private static string Text(object view, string field) => TestWorld.Get<TextMeshProUGUI>(view, field).text;
-
         /// <summary>Moves the mouse onto a world point seen by the main camera and runs a frame.</summary>
         private static void Hover(Vector3 world)
         {

@@ -1,5 +1,4 @@
 using System.Linq;
-using Game.World.Buildings.ResourceBuildings;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;

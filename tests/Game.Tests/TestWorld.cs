@@ -203,6 +203,20 @@ namespace Game.Tests
         public static int Count(Unit unit, string kind) =>
             unit.creatures.Where(x => x != null && x.creatureData.creatureName == kind).Sum(x => x.count);
 
+        /// <summary>The creature counts of an army's seven slots, 0 for an empty one.</summary>
+        public static int[] Counts(Unit unit) => unit.creatures.Select(x => x == null ? 0 : x.count).ToArray();
+
+        /// <summary>The text of a view's label field.</summary>
+        public static string Text(object view, string field) => Get<TMPro.TextMeshProUGUI>(view, field).text;
+
+        /// <summary>A taunt collection asset holding these lines.</summary>
+        public static TauntMessages.TauntMessageCollection Taunts(params TauntMessages.TauntMessage[] lines)
+        {
+            var collection = Data<TauntMessages.TauntMessageCollection>("Taunts");
+            collection.tauntMessages.AddRange(lines);
+            return collection;
+        }
+
         /// <summary>Sets a private serialized field, as the scene file would.</summary>
         public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
 

@@ -28,8 +28,6 @@ namespace Game.Tests
             _world = new TestWorld();
         }
 
-        private static int[] Counts(Unit unit) => unit.creatures.Select(x => x == null ? 0 : x.count).ToArray();
-
         [Fact]
         public void MovingCreaturesIntoAnotherArmyStacksSameKindsAndKeepsTheMinimum()
         {
@@ -42,11 +40,11 @@ namespace Game.Tests
 
             // The garrison must keep one living stack: its footmen join the hero's, the archers stay.
             hero.MoveCreaturesFrom(garrison, true, 1);
-            Assert.Equal(new[] { 15, 3, 0, 0, 0, 0, 0 }, Counts(hero));
-            Assert.Equal(new[] { 0, 2, 0, 0, 0, 0, 0 }, Counts(garrison));
+            Assert.Equal(new[] { 15, 3, 0, 0, 0, 0, 0 }, TestWorld.Counts(hero));
+            Assert.Equal(new[] { 0, 2, 0, 0, 0, 0, 0 }, TestWorld.Counts(garrison));
 
             hero.MoveCreaturesFrom(garrison, true);
-            Assert.Equal(new[] { 15, 3, 2, 0, 0, 0, 0 }, Counts(hero));
+            Assert.Equal(new[] { 15, 3, 2, 0, 0, 0, 0 }, TestWorld.Counts(hero));
             Assert.All(garrison.creatures, Assert.Null);
             Assert.Same(hero, hero.creatures[2].unit);
             Assert.Same(hero.transform, hero.creatures[2].transform.parent);
@@ -65,8 +63,8 @@ namespace Game.Tests
             Assert.True(full.AddCreature(kinds[0], 5, false));
 
             full.SwapUnitsWith(small);
-            Assert.Equal(new[] { 20, 0, 0, 0, 0, 0, 0 }, Counts(full));
-            Assert.Equal(new[] { 6, 2, 3, 4, 5, 6, 7 }, Counts(small));
+            Assert.Equal(new[] { 20, 0, 0, 0, 0, 0, 0 }, TestWorld.Counts(full));
+            Assert.Equal(new[] { 6, 2, 3, 4, 5, 6, 7 }, TestWorld.Counts(small));
             Assert.All(small.creatures, c => Assert.Same(small, c.unit));
         }
 

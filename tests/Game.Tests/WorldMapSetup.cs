@@ -23,7 +23,10 @@ namespace Game.Tests
         protected Unit ComputerHero;
         protected ResourceData Gold;
 
-        protected void LoadWorld()
+        /// <summary>A free map spot near the human's castle, where tests place buildings.</summary>
+        protected static readonly Vector3 Spot = new Vector3(-5, -4, 0);
+
+        protected WorldMapSetup()
         {
             LoadWorldScene();
             Human = GameManager.Instance.players[0];
@@ -35,23 +38,27 @@ namespace Game.Tests
             EngineLoop.RunFrame();
         }
 
+        /// <summary>The player's stock is only this much gold.</summary>
+        protected void SetGold(Player player, float amount)
+        {
+            player.ResourceInventory.Clear();
+            player.ResourceInventory.Add(new ResourceValue(amount, Gold));
+        }
+
         /// <summary>
         /// A map building at position: made inactive with its map-object parts, filled by setup,
-        /// then woken; one frame runs its Start. A building without a garrison of its own gets an
-        /// empty one, so it opens without a fight.
+        /// then woken; one frame runs its Start. It gets an empty garrison, so it opens without a
+        /// fight.
         /// </summary>
-        protected T Place<T>(Vector3 position, Action<T> setup = null, bool garrison = false) where T : Building
+        protected T Place<T>(Vector3 position, Action<T> setup = null) where T : Building
         {
             var building = TestWorld.MapObject<T>(typeof(T).Name, position);
             building.buildingData = TestWorld.Data<BuildingData>(typeof(T).Name);
             building.buildingData.buildingName = typeof(T).Name;
             building.buildingData.description = "Got {experience}{level}{mana}";
             building.buildingData.emptyDescription = "Empty";
-            if (!garrison)
-            {
-                building.startingUnits = new List<UnitData> { TestWorld.Data<UnitData>("Nobody") };
-                building.startingUnits[0].prefab = GameData.Instance.buildingBaseUnitPrefab;
-            }
+            building.startingUnits = new List<UnitData> { TestWorld.Data<UnitData>("Nobody") };
+            building.startingUnits[0].prefab = GameData.Instance.buildingBaseUnitPrefab;
 
             setup?.Invoke(building);
             building.gameObject.SetActive(true);
@@ -71,10 +78,7 @@ namespace Game.Tests
         protected static void RunToEnd(IEnumerator<float> routine, int maxFrames = 3000)
         {
             var handle = MEC.Timing.RunCoroutine(routine);
-            for (var i = 0; i < maxFrames && handle.IsRunning; i++)
-            {
-                EngineLoop.RunFrame();
-            }
+            Xunit.Assert.True(RunUntil(() => !handle.IsRunning, maxFrames));
         }
     }
 }

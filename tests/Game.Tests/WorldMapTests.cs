@@ -39,8 +39,6 @@ namespace Game.Tests
     /// </summary>
     public class WorldMapTests : WorldMapSetup
     {
-        private static readonly Vector3 Spot = new Vector3(-5, -4, 0);
-
         private ResourceBuilding Mine => Object.FindObjectOfType<ResourceBuilding>();
 
         private static T View<T>(params string[] texts) where T : Component
@@ -68,7 +66,6 @@ namespace Game.Tests
         [Fact]
         public void CaptureBuilding_ComputerHeroBeatsTheGarrisonAndTakesTheMine()
         {
-            LoadWorld();
             var mine = Mine;
             var owners = new List<string>();
             mine.BaseWorldObject.ownerChanged.AddListener((_, owner) => owners.Add(owner.name));
@@ -80,13 +77,12 @@ namespace Game.Tests
             Assert.Same(Computer, mine.DefendingUnit.Player);
             Assert.Same(ComputerHero, mine.EntranceUnit);
             Assert.True(ComputerHero.isAlive);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void CaptureBuilding_HumanClickOnAGuardedMineStartsABattleAndKeepsTheOwner()
         {
-            LoadWorld();
             var mine = Mine;
             var neutral = mine.owner;
 
@@ -100,7 +96,6 @@ namespace Game.Tests
         [Fact]
         public void ResourceBuilding_PaysOnCaptureAndAtEveryDayEnd()
         {
-            LoadWorld();
             var mine = Mine;
             var random = Place<RandomResourceBuilding>(Spot, x => x.resourcesPerTurn = new List<ResourceValue> { new ResourceValue(10, Gold), new ResourceValue(20, Gold) });
             // Both castles pay alike, so the mine's part is the human's lead over the computer.
@@ -124,7 +119,6 @@ namespace Game.Tests
         [Fact]
         public void OneShotBuilding_GivesEachHeroExperienceOncePerWeek()
         {
-            LoadWorld();
             var shrine = Place<ExperienceBuilding>(Spot, x => { x.experienceToAdd = 50; x.clearOnWeekEnd = true; });
 
             Click(HumanHero, shrine);
@@ -140,13 +134,12 @@ namespace Game.Tests
             PassDays(1);
             Click(HumanHero, shrine);
             Assert.Equal(100f, HumanHero.hero.experience);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void OneShotBuildings_RaiseALevelAndFillManaForHumansAndComputers()
         {
-            LoadWorld();
             var school = Place<LevelBuilding>(Spot);
             var well = Place<ManaRegenBuilding>(Spot + new Vector3(4, 0, 0));
             HumanHero.hero.statistics[StatisticsType.Mana].value = 3;
@@ -171,7 +164,6 @@ namespace Game.Tests
         [Fact]
         public void BuffBuilding_GivesTheVisitorAModifierForItsDays()
         {
-            LoadWorld();
             var lifeSteal = ScriptableObject.CreateInstance<LifeSteal>();
             var buff = new GameObject("BuffPrefab").AddComponent<UnitBuff>();
             buff.unitsModifier = lifeSteal;
@@ -188,7 +180,6 @@ namespace Game.Tests
         [Fact]
         public void RewardBuilding_ComputerTakesTheRewardsAndTheBuildingEmpties()
         {
-            LoadWorld();
             var rewards = new RewardsContainer
             {
                 expRewards = new List<ExpReward> { new ExpReward { experience = 30 } },
@@ -217,7 +208,6 @@ namespace Game.Tests
         [Fact]
         public void MapDwelling_ComputerBuysWhatItCanAffordAndStockRefillsWeekly()
         {
-            LoadWorld();
             var footmen = ComputerHero.creatures[0];
             footmen.creatureData.cost = TestWorld.Price(Gold, 10);
             var dwelling = Place<CreatureBarracksWorldBuilding>(Spot, x =>
@@ -225,8 +215,7 @@ namespace Game.Tests
                 TestWorld.Set(x, "unitsPerWeek", 5);
                 TestWorld.Set(x, "creatureData", footmen.creatureData);
             });
-            Computer.ResourceInventory.Clear();
-            Computer.ResourceInventory.Add(new ResourceValue(35, Gold));
+            SetGold(Computer, 35);
             ComputersTurn();
             ComputerHero.transform.position = dwelling.transform.position;
 
@@ -243,7 +232,6 @@ namespace Game.Tests
         [Fact]
         public void QuestGiver_OffersTheNextQuestAndAcceptingGivesItToThePlayer()
         {
-            LoadWorld();
             var view = View<AcceptQuestView>("titleText", "descriptionText");
             TestWorld.Set(view, "objectivesTransform", new GameObject("Objectives").transform);
             TestWorld.Set(view, "rewardsTransform", new GameObject("Rewards").transform);
@@ -273,7 +261,6 @@ namespace Game.Tests
         [Fact]
         public void Quest_CapturingTheTargetAndReturningToTheGiverPaysTheReward()
         {
-            LoadWorld();
             var mine = Mine;
             var objective = new GameObject("Objective").AddComponent<CaptureBuildingObjective>();
             objective.target = mine.gameObject;
@@ -297,7 +284,6 @@ namespace Game.Tests
         [Fact]
         public void Quest_FailsWhenTimeRunsOutOrAnotherPlayerTakesTheItem()
         {
-            LoadWorld();
             var timed = new Quest { maxDuration = 1, questTasks = new List<QuestTask> { Task() } };
             Human.questContainer.Add(timed);
             PassDays(1);
@@ -319,7 +305,6 @@ namespace Game.Tests
         [Fact]
         public void GameEvent_AHeroWalkingInGrowsItsCreaturesOnceAndTheEventGoes()
         {
-            LoadWorld();
             var popup = View<EventPopoutMsgView>("text");
             var footmen = HumanHero.creatures[0];
             var go = new GameObject("Event");
@@ -345,7 +330,6 @@ namespace Game.Tests
         [Fact]
         public void GameEvents_CalendarFiresOnePendingEventPerDayAndRegisteredOnesThemselves()
         {
-            LoadWorld();
             View<EventPopoutMsgView>("text");
             ResourceGameEvent Gift(bool registered)
             {
@@ -377,7 +361,6 @@ namespace Game.Tests
         [Fact]
         public void ScriptedActions_ActivateTargetsWhenEveryListedUnitDiesOrTheItemIsTaken()
         {
-            LoadWorld();
             var guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
             var garrison = Mine.DefendingUnit;
             var gate = new GameObject("Gate");
@@ -406,13 +389,12 @@ namespace Game.Tests
             Assert.True(bridge.activeSelf);
             EngineLoop.RunFrame();
             Assert.True(picked == null);
-            Assert.Equal("", Errors.ToString());
+            Assert.Equal("", Errors);
         }
 
         [Fact]
         public void GuardSpawner_PlacesANeutralArmyThatGuardsItsObjects()
         {
-            LoadWorld();
             var guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
             Assert.Equal(new Vector2(0, 4), (Vector2)guard.transform.position);
             Assert.InRange(guard.creatures[0].count, 3, 4);
@@ -441,7 +423,6 @@ namespace Game.Tests
         [Fact]
         public void WorldCamera_PansWithKeysInsideItsBoundsAndFocusesATarget()
         {
-            LoadWorld();
             var go = WorldManager.Instance.WorldCamera.gameObject;
             var movement = go.GetComponent<CameraMovement>();
             Input.mousePosition = new Vector3(960, 540, 0);
