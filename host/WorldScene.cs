@@ -49,6 +49,7 @@ using SaveSystem.SaveItems.Buildings;
 using SI;
 using SI.SIScriptedActions;
 using Steamworks.NET;
+using TauntMessages;
 using TMPro;
 using UI.Save;
 using UI.WinLoseViews;
@@ -103,6 +104,13 @@ namespace Host
             EntitySpeed battleSpeed = creatureObject.AddComponent<EntitySpeed>();
             battleSpeed.eventName = "battleSpeed";
             UnityEventTools.AddPersistentListener(battleSpeed.entitySpeedEvent, creaturePrefab.SetSpeed);
+            // The taunt bubble the battle units' prefabs show over a speaker's head.
+            TauntMessagePopout popout = Make("TauntPopout", prefabs, Vector3.zero, true).AddComponent<TauntMessagePopout>();
+            Set(popout, "textMeshPro", popout.gameObject.AddComponent<TextMeshPro>());
+            Set(popout, "disappearsAfter", 1f);
+            Set(popout, "offset", Vector3.up);
+            Set(popout, "tauntMessagePopoutPrefab", popout);
+            heroPrefab.tauntMessagePopoutPrefab = creaturePrefab.tauntMessagePopoutPrefab = popout;
 
             CreatureData footman = MakeCreatureData("Footman", 1, creaturePrefab, CreatureTier.Tier1, 12, 4, 3);
             CreatureData wolf = MakeCreatureData("Wolf", 2, creaturePrefab, CreatureTier.Tier1, 6, 2, 5);
@@ -110,7 +118,11 @@ namespace Host
             HeroData boris = MakeHeroData("Boris", 2, heroPrefab);
             UnitData heroA = MakeUnitData("Hero A", 1, anna, unitPrefab, new CreatureCount { creatureData = footman, count = 20 });
             UnitData heroB = MakeUnitData("Hero B", 2, boris, unitPrefab, new CreatureCount { creatureData = footman, count = 20 });
-            UnitData guard = MakeUnitData("Guard", 3, null, unitPrefab);
+            // A guard prefab: the unit template whose node blocker guards the cells around it.
+            Unit guardPrefab = Object.Instantiate(unitPrefab, prefabs);
+            guardPrefab.name = "GuardPrefab";
+            guardPrefab.GetComponent<Game.Pathfinding.SingleNodeBlocker>().guard = true;
+            UnitData guard = MakeUnitData("Guard", 3, null, guardPrefab);
             UnitData garrison = MakeUnitData("Garrison", 4, null, unitPrefab, new CreatureCount { creatureData = wolf, count = 3 });
             LevelData level = Data<LevelData>("Skirmish", x => { x.title = "Skirmish"; x.sceneName = Name; x.id = 1; });
             Castle krakow = CastleTemplate(prefabs, "Krakow", 1);
@@ -226,7 +238,7 @@ namespace Host
             battle.AddComponent<BattleUnitSi>();
             battle.AddComponent<BiomeManager>();
             battleManager.battlefield = BuildBattlefield(managers.transform);
-            GameManager gameManager = Make("GameManager", managers.transform, Vector3.zero, true).AddComponent<GameManager>();
+            GameManager gameManager = Make("GameManager", managers.transform, Vector3.zero).AddComponent<GameManager>();
             gameManager.levelData = level;
 
             // Players: two computer players and the neutral one.
@@ -234,24 +246,30 @@ namespace Host
             Player neutral = Make("NeutralPlayer", playersRoot.transform, Vector3.zero, true).AddComponent<Player>();
             neutral.playerData.name = "Neutral";
             neutral.playerData.fraction = Fraction.Neutral;
-            Make("Modifiers", neutral.transform, Vector3.zero, true).AddComponent<PlayerModifiersContainer>();
+            neutral.playerData.isAi = true;
+            PlayerModifiersContainer neutralModifiers = Make("Modifiers", neutral.transform, Vector3.zero, true).AddComponent<PlayerModifiersContainer>();
+            // Neutral armies' monthly growth, for the whole game; a chosen difficulty sets its values.
+            Make("UnitGrowth", neutralModifiers.transform, Vector3.zero, true).AddComponent<UnitGrowthPlayerModifier>().duration = int.MaxValue;
             Player playerA = MakePlayer("Poland", Fraction.Poland, 1, 0, Color.red, playersRoot.transform);
             Player playerB = MakePlayer("USA", Fraction.USA, 2, 1, Color.blue, playersRoot.transform);
             gameManager.neutralPlayer = neutral;
             gameManager.players = new List<Player> { playerA, playerB };
             Unit unitA = PlaceHero(playerA, unitPrefab, new Vector3(-5, -7, 0));
             Unit unitB = PlaceHero(playerB, unitPrefab, new Vector3(5, 7, 0));
-            Place(krakow, playerA.transform, new Vector3(-7, -7, 0), playerA);
-            Place(boston, playerB.transform, new Vector3(7, 7, 0), playerB);
+            // The scene file holds each hero's army, there before any Awake (a menu's choice replaces it then).
+            unitA.Init(heroA);
+            unitB.Init(heroB);
 
-            // Neutral map objects: a mine, two gold piles, a guard spawned by the game's spawner.
+            // Map objects: the players' castles, a neutral mine, two gold piles, a guard spawned by the game's spawner.
             GameObject world = Make("WorldObjects", null, Vector3.zero);
             saveManager.buildingsTransform = saveManager.resourceParentTransform = saveManager.artifactParentTransform = world.transform;
+            Place(krakow, world.transform, new Vector3(-7, -7, 0), playerA);
+            Place(boston, world.transform, new Vector3(7, 7, 0), playerB);
             Place(minePrefab, world.transform, new Vector3(0, -6, 0));
             Place(goldPrefab, world.transform, new Vector3(-3, 0, 0));
             Place(goldPrefab, world.transform, new Vector3(3, 0, 0));
             UnitSpanner spawner = Make("GuardSpawner", world.transform, new Vector3(0, 4, 0), true).AddComponent<UnitSpanner>();
-            spawner.unitPrefab = unitPrefab;
+            spawner.unitPrefab = guardPrefab;
             spawner.unitData = new List<UnitData> { guard };
             spawner.unitCreatureSlots = new[]
             {
@@ -264,13 +282,15 @@ namespace Host
                 }
             };
 
-            // Waypoints the computer heroes roam between.
+            // Waypoints the computer heroes roam between, none in the cells the guard guards.
             WayPointContainer wayPoints = Make("WayPoints", world.transform, Vector3.zero, true).AddComponent<WayPointContainer>();
-            foreach (Vector3 position in new[] { new Vector3(-3, 1, 0), new Vector3(3, 1, 0), new Vector3(0, -5, 0), new Vector3(0, 3, 0), new Vector3(-6, 5, 0), new Vector3(6, -5, 0) })
+            foreach (Vector3 position in new[] { new Vector3(-3, 1, 0), new Vector3(3, 1, 0), new Vector3(0, -5, 0), new Vector3(0, 2, 0), new Vector3(-6, 5, 0), new Vector3(6, -5, 0) })
             {
                 WayPoint wayPoint = Make("WayPoint", wayPoints.transform, position, true).AddComponent<WayPoint>();
                 wayPoint.searchRange = 3;
                 wayPoint.ignoreFilter = true;
+                // Ignore Raycast, as the camera collider: a map click goes through its trigger circle.
+                wayPoint.gameObject.layer = 2;
             }
 
             siSharedData.wayPointContainers = new List<WayPointContainer> { wayPoints };
@@ -278,15 +298,11 @@ namespace Host
             siSharedData.siGetUnitsFromCastles = new List<SiGetUnitsFromCastle> { new SiGetUnitsFromCastle { turn = 3 }, new SiGetUnitsFromCastle { turn = 8 } };
 
             // Activation, in the order Awake/OnEnable read each other: cameras, services and UI, then
-            // managers (GameManager last), then players and map objects.
-            foreach (GameObject go in new[] { cameraCollider, eventSystem, worldCamera.gameObject, miniMapCamera, mapCanvas, castleCamera, defaultCamera, battleCamera, services, ui, managers, playersRoot, world })
+            // managers, then players, GameManager (it reads the players' parts) and map objects.
+            foreach (GameObject go in new[] { cameraCollider, eventSystem, worldCamera.gameObject, miniMapCamera, mapCanvas, castleCamera, defaultCamera, battleCamera, services, ui, managers, playersRoot, gameManager.gameObject, world })
             {
                 go.SetActive(true);
             }
-
-            // The scene file holds each hero's army; here the unit data builds it.
-            unitA.Init(heroA);
-            unitB.Init(heroB);
         }
 
         /// <summary>
@@ -463,7 +479,8 @@ namespace Host
             go.AddComponent<SpriteRenderer>();
             go.AddComponent<BoxCollider2D>().size = new Vector2(2.2f, 2.2f);
             go.AddComponent<Game.World.Indicators.SpriteOutline>();
-            go.AddComponent<BaseWorldObject>();
+            // The engine sends clicks to the Interactable itself, so the object does not pass them on again.
+            go.AddComponent<BaseWorldObject>().passMouseClickToInteractable = false;
             go.AddComponent<Interactable>();
         }
 
@@ -525,7 +542,7 @@ namespace Host
             }
         }
 
-        /// <summary>A castle with its data (a town hall giving 500 gold a week) and save item.</summary>
+        /// <summary>A castle with its data (a town hall giving 500 gold a day) and save item.</summary>
         private static Castle CastleTemplate(Transform prefabs, string name, int id)
         {
             TownHallBuildingData townHall = Data<TownHallBuildingData>("Town hall", x =>

@@ -47,7 +47,7 @@ namespace Game.Tests
 
         public CastleScreenTests()
         {
-            _castle = Human.GetComponentInChildren<Castle>();
+            _castle = TestWorld.CastleOf(Human);
             _footman = HumanHero.creatures[0].creatureData;
             _footman.cost = InGold(10);
         }
@@ -304,7 +304,7 @@ namespace Game.Tests
             var kennel = Kennel(CastleBuildingType.CreatureBarracks1);
             var list = View<CastleOverviewListView>(Screen, "targetTransform");
             list.prefab = Prefab<CastleOverviewListViewItem>("icon", "castleName");
-            var boston = Computer.GetComponentInChildren<Castle>();
+            var boston = TestWorld.CastleOf(Computer);
             Human.AddCastle(boston);
 
             _castle.Open(null);

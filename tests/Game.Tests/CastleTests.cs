@@ -43,7 +43,7 @@ namespace Game.Tests
             }
 
             _owner = GameManager.Instance.players[0];
-            _castle = _owner.GetComponentInChildren<Castle>();
+            _castle = TestWorld.CastleOf(_owner);
         }
 
         /// <summary>The castle holds these buildings besides its town hall; the first frame starts it.</summary>

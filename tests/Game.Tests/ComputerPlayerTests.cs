@@ -149,7 +149,7 @@ namespace Game.Tests
             UnitData offered = GameObjectManager.Instance.unitData[1];
             var barracks = TestWorld.CastleBuilding<HeroBarracksBuildingData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
                 new HeroBarracksBuildingLevelData { units = new List<UnitData> { offered } });
-            a.GetComponentInChildren<Castle>().CastleData.buildings.Add(barracks);
+            TestWorld.CastleOf(a).CastleData.buildings.Add(barracks);
             EngineLoop.RunFrame();
             SiSharedData.Instance.unitTurnThresholds = new List<UnitTurnThreshold> { new UnitTurnThreshold { turn = 1, unitsCount = 2 } };
 

@@ -7,9 +7,11 @@ using Game.World.Interactables;
 using Game.World.Items.Artifacts;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
+using Game.World.Modifiers.Player;
 using Game.World.Players;
 using Game.World.Players.LoseConditions;
 using Game.World.Players.Units;
+using Game.World.Players.Units.BattleUnits.Creatures;
 using Game.World.Players.Units.Inventories.Artifacts;
 using Game.World.Players.Units.PathFinders;
 using GameSelection;
@@ -40,15 +42,25 @@ namespace Game.Tests
             };
         }
 
-        [Fact]
-        public void StartLevel_FromTheMenu_PersonTakesTheFirstTurnAndDisabledSeatsGo()
+        /// <summary>Starts the World scene from the menu's loading screen with these seats; the level, once the scene woke.</summary>
+        private static LevelData StartFromMenu(DifficultyData difficulty, params PlayerData[] seats)
         {
-            var menu = MenuSetup.LoadingScreen();
             var level = TestWorld.Data<LevelData>("Level");
             level.endGameIfOtherPlayersLost = false;
             SceneManager.RegisterScene(WorldScene.Name, WorldScene.Build);
-            menu.Load(WorldScene.Name, new List<PlayerData> { Seat("Pat", false, Fraction.Poland), Seat("Off", true, Fraction.USA, true) }, null, level);
+            MenuSetup.LoadingScreen().Load(WorldScene.Name, seats.ToList(), difficulty, level);
             Assert.True(RunUntil(() => GameManager.Instance != null, 100));
+            return level;
+        }
+
+        [Fact]
+        public void StartLevel_FromTheMenu_PersonTakesTheFirstTurnWithTheChosenArmyAndDisabledSeatsGo()
+        {
+            var world = new TestWorld();
+            PlayerData seat = Seat("Pat", false, Fraction.Poland);
+            seat.startingUnit.hero = world.HeroData("Jan");
+            seat.startingUnit.creatures[0] = new CreatureCount { creatureData = world.CreatureData("Pikeman"), count = 7 };
+            LevelData level = StartFromMenu(null, seat, Seat("Off", true, Fraction.USA, true));
             Player pat = GameManager.Instance.players[0];
 
             EngineLoop.RunFrame();
@@ -57,6 +69,10 @@ namespace Game.Tests
             Assert.Equal(new[] { pat }, GameManager.Instance.players);
             Assert.Null(GameObject.Find("USA"));
             Assert.Equal("Pat", pat.playerData.name);
+            Assert.Equal("Jan", FlowScene.Hero(pat).hero.heroData.heroName);
+            Assert.Equal(new[] { 7, 0, 0, 0, 0, 0, 0 }, TestWorld.Counts(FlowScene.Hero(pat)));
+            // The closed seat's castle stays on the map, neutral.
+            Assert.Equal("Boston", TestWorld.CastleOf(GameManager.Instance.neutralPlayer).buildingName);
             Assert.Same(pat, TurnManager.Instance.GetCurrentPlayer());
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
             Assert.True(WorldManager.Instance.enabled && WorldManager.Instance.playerUnitHandler.enabled);
@@ -65,6 +81,24 @@ namespace Game.Tests
             Assert.Contains(camera, new[] { (Vector2)FlowScene.Hero(pat).transform.position, (Vector2)pat.castles.Single().transform.position });
             EngineLoop.RunFrames(50);
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void StartLevel_WithADifficulty_SeatsGetItsGoldAndTheNeutralsItsGrowth()
+        {
+            var difficulty = TestWorld.Data<DifficultyData>("Hard");
+            var gold = TestWorld.Data<ResourceData>("Gold");
+            gold.resourceType = ResourceType.Gold;
+            difficulty.resourcesForPlayer.Add(new ResourceValue(400, gold));
+            difficulty.unitGrowthModifierValues = new List<UnitGrowthModifierValue>();
+
+            StartFromMenu(difficulty, Seat("Pat", false, Fraction.Poland), Seat("Sam", true, Fraction.USA));
+            EngineLoop.RunFrame();
+
+            Assert.Equal(new[] { 400f, 400f }, GameManager.Instance.players.Select(GoldOf));
+            Assert.Same(difficulty.unitGrowthModifierValues, GameManager.Instance.neutralPlayer.PlayerModifiersContainer.modifiers.OfType<UnitGrowthPlayerModifier>().Single().unitGrowthModifierValues);
+            Assert.Equal("Pat", TurnManager.Instance.GetCurrentPlayer().playerData.name);
             Assert.Equal("", Errors);
         }
 

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using Game.World;
 using Game.World.GameManagers;
+using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Interactables;
 using Game.World.Items.Resources;
@@ -202,6 +203,9 @@ namespace Game.Tests
         /// <summary>How many creatures of the named kind an army holds, over all its stacks.</summary>
         public static int Count(Unit unit, string kind) =>
             unit.creatures.Where(x => x != null && x.creatureData.creatureName == kind).Sum(x => x.count);
+
+        /// <summary>A player's castle on the map, by its owner (set in the scene file, so also before its Start).</summary>
+        public static Castle CastleOf(Player owner) => Object.FindObjectsOfType<Castle>().Single(x => x.owner == owner);
 
         /// <summary>The creature counts of an army's seven slots, 0 for an empty one.</summary>
         public static int[] Counts(Unit unit) => unit.creatures.Select(x => x == null ? 0 : x.count).ToArray();
