@@ -171,7 +171,7 @@ namespace Host
             castleCamera.AddComponent<AudioSource>();
             GameObject defaultCamera = Make("DefaultCamera", null, Vector3.zero);
             defaultCamera.AddComponent<Camera>();
-            GameObject battleCamera = Make("BattleCamera", null, new Vector3(8, 4, -10));
+            GameObject battleCamera = Make("BattleCamera", null, new Vector3(108, 4, -10));
             battleCamera.AddComponent<Camera>();
 
             // Scene-wide singletons.
@@ -686,11 +686,12 @@ namespace Host
 
         /// <summary>
         /// The hex board battles (and the simulation of computer fights) are set on: 10 x 6 hexes,
-        /// the attacker's start hexes in the first column, the defender's in the last.
+        /// the attacker's start hexes in the first column, the defender's in the last; off the map, so
+        /// its hexes' colliders take no map clicks.
         /// </summary>
         private static Battlefield BuildBattlefield(Transform parent)
         {
-            GameObject go = Make("Battlefield", parent, Vector3.zero, true);
+            GameObject go = Make("Battlefield", parent, new Vector3(100, 0, 0), true);
             HexGrid hexGrid = go.AddComponent<HexGrid>();
             Battlefield battlefield = go.AddComponent<Battlefield>();
             battlefield.hexGrid = hexGrid;
