@@ -100,6 +100,9 @@ namespace Host
             heroObject.AddComponent<SpellCaster>();
             GameObject creatureObject = Make("CreaturePrefab", prefabs, Vector3.zero, true);
             Creature creaturePrefab = creatureObject.AddComponent<Creature>();
+            // The battle units' controller: the attack trigger plays the attack clip.
+            heroObject.GetComponent<Animator>().runtimeAnimatorController = creatureObject.GetComponent<Animator>().runtimeAnimatorController =
+                new RuntimeAnimatorController { triggers = { ["Attack"] = "AttackEast" } };
             EntitySpeed battleSpeed = creatureObject.AddComponent<EntitySpeed>();
             battleSpeed.eventName = "battleSpeed";
             UnityEventTools.AddPersistentListener(battleSpeed.entitySpeedEvent, creaturePrefab.SetSpeed);
@@ -393,13 +396,16 @@ namespace Host
             });
         }
 
-        /// <summary>The animation clips the art supplies: walk and idle 0.5 s, hit and death 0.2 s, attacks 0.3 s.</summary>
+        /// <summary>
+        /// The animation clips the art supplies: walk and idle 0.5 s, hit and death 0.2 s, attacks
+        /// 0.3 s whose strike (DealDamage) lands at 0.2 s.
+        /// </summary>
         private static void Clips(BattleUnitData data)
         {
             BattleUnitAnimations a = data.animations;
             a.idleEast = a.idleWest = a.moveEast = a.moveWest = new AnimationClip { length = 0.5f };
             a.hitEast = a.hitWest = a.deathEast = a.deathWest = new AnimationClip { length = 0.2f };
-            var attack = new AnimationClip { length = 0.3f };
+            var attack = new AnimationClip { length = 0.3f, events = new[] { new AnimationEvent { time = 0.2f, functionName = "DealDamage" } } };
             data.meleeAttack.attackEast = data.meleeAttack.attackWest = data.rangedAttack.attackEast = data.rangedAttack.attackWest = attack;
         }
 

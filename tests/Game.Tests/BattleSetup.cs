@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Game.Battle;
 using Game.Battle.BattleUnits;
@@ -48,31 +47,8 @@ namespace Game.Tests
         public BattleUnit StartAndWaitFirstTurn()
         {
             Start();
-            RunBattleUntil(() => Manager.current != null);
+            EngineTest.RunUntil(() => Manager.current != null);
             return Manager.current;
-        }
-
-        /// <summary>
-        /// Runs frames until the condition holds (at most max frames). Stands in for the attack
-        /// clips' animation event too: a unit whose attack has not struck yet deals its damage.
-        /// </summary>
-        public static bool RunBattleUntil(Func<bool> done, int max = 3000)
-        {
-            for (var i = 0; i < max && !done(); i++)
-            {
-                foreach (BattleUnit unit in UnityEngine.Object.FindObjectsOfType<BattleUnit>())
-                {
-                    var attack = TestWorld.Get<Game.Battle.BattleUnits.BattleUnitEvents.AttackEvent>(unit, "AttackEvent");
-                    if (attack != null && attack.Source == unit && !attack.AttackEnded)
-                    {
-                        unit.DealDamage();
-                    }
-                }
-
-                EngineLoop.RunFrame();
-            }
-
-            return done();
         }
 
         /// <summary>Clicks a world position with the left button, as seen by the battle camera.</summary>

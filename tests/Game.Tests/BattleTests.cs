@@ -70,13 +70,13 @@ namespace Game.Tests
 
             // A hex out of reach is not marked: clicking it does nothing.
             Click(_d.HexNode.GetNeighbours().First(x => x.isWalkable).transform.position);
-            RunBattleUntil(() => false, 20);
+            RunUntil(() => false, 20);
             Assert.Same(_a, Manager.current);
             Assert.Same(start, _a.HexNode);
 
             HexNode target = Grid.hexes.Values.Where(x => x.isMarkedAsWalkable).OrderByDescending(x => x.hexCoordinates.GetDistance(start.hexCoordinates)).First();
             Click(target.transform.position);
-            Assert.True(RunBattleUntil(() => Manager.current != _a));
+            Assert.True(RunUntil(() => Manager.current != _a));
 
             // The turn passes once the creature stands on the hex.
             Assert.Equal(target.transform.position, _a.transform.position);
@@ -111,23 +111,6 @@ namespace Game.Tests
             _a.hexNavAgent.MarkMovableNodes();
             Assert.True(beyond.isMarkedAsWalkable);
             Assert.DoesNotContain(wall, x => x.isMarkedAsWalkable);
-        }
-
-        [Fact]
-        public void AttackEnemyStack_ClickOnEnemyWalksUpStrikesAndTakesTheStrikeBack()
-        {
-            Stat(_a, StatisticsType.MovmentRange, 10);
-            _b.StartAndWaitFirstTurn();
-
-            Click(_d.transform.position);
-            Assert.True(RunBattleUntil(() => Manager.current != _a));
-
-            Assert.Equal(1, Distance(_a, _d));
-            Assert.InRange(_d.count, 1, 19);
-            Assert.InRange(_a.count, 1, 19);
-            Assert.Equal(Mathf.CeilToInt(_d.health / 12), _d.count);
-            Assert.Contains(CombatLogView.Instance.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), x => x.text.Contains("dealt"));
-            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -166,9 +149,9 @@ namespace Game.Tests
             Manager.EndTurn();
             Assert.Same(_d, Manager.current);
 
-            Assert.True(RunBattleUntil(() => Manager.current == _b.Attacker.hero));
+            Assert.True(RunUntil(() => Manager.current == _b.Attacker.hero));
             Manager.EndTurn();
-            RunBattleUntil(() => false, 2);
+            RunUntil(() => false, 2);
             Assert.Same(_a, Manager.current);
             Assert.Equal(1, Manager.Round);
 
@@ -182,13 +165,26 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void EndBattle_DefenderDiesResultsAreAppliedAndTheWorldReturns()
+        public void AttackEnemyStack_ClicksAndFramesAloneStrikeStrikeBackKillAndReturnToTheMap()
         {
+            Stat(_a, StatisticsType.MovmentRange, 10);
+            Stat(_a, StatisticsType.Strenght, 8);
             _b.StartAndWaitFirstTurn();
             float experience = _b.Attacker.hero.experience;
 
-            _d.TakeDamage(10000f);
-            Assert.True(RunBattleUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
+            // The footmen walk up and strike (the attack clip's event); the enemy stack strikes back.
+            Click(_d.transform.position);
+            Assert.True(RunUntil(() => Manager.current != _a));
+            Assert.Equal(1, Distance(_a, _d));
+            Assert.InRange(_d.count, 1, 19);
+            Assert.InRange(_a.count, 1, 19);
+            Assert.Equal(Mathf.CeilToInt(_d.health / 12), _d.count);
+            Assert.Contains(CombatLogView.Instance.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), x => x.text.Contains("dealt"));
+            int left = _a.count;
+
+            // The computer's stack strikes on its own turn and falls to the footmen's strike back.
+            Assert.True(RunUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
+            Assert.True(_a.count < left);
             Assert.Equal(BattleManagerState.EndBattle, Manager.battleManagerState);
             BattleFeedbackView.Instance.Close();
             EngineLoop.RunFrame();
@@ -201,7 +197,6 @@ namespace Game.Tests
             Assert.True(_b.Attacker.hero.experience > experience);
             Assert.False(_b.Attacker.inBattle);
             Assert.Same(_b.Attacker.transform, _a.transform.parent);
-            Assert.Equal(20, _a.count);
             Assert.Equal(1, KilledUnitsStat());
             Assert.Equal("", Errors);
         }
@@ -211,7 +206,7 @@ namespace Game.Tests
         {
             _b.StartAndWaitFirstTurn();
             Manager.Surrender();
-            Assert.True(RunBattleUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
+            Assert.True(RunUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
             BattleFeedbackView.Instance.Close();
             EngineLoop.RunFrame();
 
@@ -245,7 +240,7 @@ namespace Game.Tests
             float experience = _b.Attacker.hero.experience;
 
             Timing.RunCoroutine(_b.Attacker.SiStartBattle(_b.Defender));
-            Assert.True(RunBattleUntil(() => _b.Defender == null));
+            Assert.True(RunUntil(() => _b.Defender == null));
 
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
             Assert.True(_b.Attacker.isAlive);
@@ -262,16 +257,16 @@ namespace Game.Tests
             Manager.EndTurn();
 
             // The computer's footmen walk their 4 hexes towards the nearest enemy.
-            Assert.True(RunBattleUntil(() => Manager.current != _d));
+            Assert.True(RunUntil(() => Manager.current != _d));
             Assert.Equal(5, Distance(_a, _d));
 
             // Its hero shoots at the footmen; then the human hero's turn waits for the player.
-            Assert.True(RunBattleUntil(() => Manager.current == _b.Attacker.hero));
+            Assert.True(RunUntil(() => Manager.current == _b.Attacker.hero));
             Assert.True(_a.health < 240);
 
             // Handing the human side to the computer plays its turns too.
             BattleUnitSi.Instance.SetPlayerSi();
-            Assert.True(RunBattleUntil(() => Manager.current == _d));
+            Assert.True(RunUntil(() => Manager.current == _d));
             Assert.True(_d.count < 20);
             Assert.Equal("", Errors);
         }
@@ -317,7 +312,7 @@ namespace Game.Tests
             Assert.All(inRange, x => Assert.True(x.hexCoordinates.GetDistance(_d.HexNode.hexCoordinates) <= 1));
 
             Click(_d.transform.position);
-            RunBattleUntil(() => false, 50);
+            RunUntil(() => false, 50);
             Assert.Same(_a, Manager.current);
             Assert.Equal(20, _d.count);
 

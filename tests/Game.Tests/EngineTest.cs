@@ -81,7 +81,7 @@ namespace Game.Tests
         }
 
         /// <summary>Runs frames until done holds; false when it does not within max frames.</summary>
-        protected static bool RunUntil(Func<bool> done, int max = 3000)
+        public static bool RunUntil(Func<bool> done, int max = 3000)
         {
             for (var i = 0; i < max && !done(); i++)
             {

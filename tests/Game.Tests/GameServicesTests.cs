@@ -125,7 +125,7 @@ namespace Game.Tests
             Assert.All(Tiles(book), x => Assert.False(x.GetComponent<Button>().interactable));
             book.Close();
             Manager.EndTurn();
-            Assert.True(RunBattleUntil(() => Manager.current == hero));
+            Assert.True(RunUntil(() => Manager.current == hero));
             float health = mine.health;
 
             // An enemy spell is refused on the caster's own stack; Escape cancels without cost.
@@ -136,7 +136,7 @@ namespace Game.Tests
             Input.SetKey(KeyCode.Escape, true);
             EngineLoop.RunFrame();
             Input.SetKey(KeyCode.Escape, false);
-            RunBattleUntil(() => !caster.IsCasting, 100);
+            RunUntil(() => !caster.IsCasting, 100);
             Assert.Equal(health, mine.health);
             Assert.Equal(10f, Mana(hero));
             Assert.False(caster.spellCasted);
@@ -224,7 +224,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.False(world.isPlaying);
             Assert.NotNull(GameObject.Find("startAudio"));
-            Assert.True(RunBattleUntil(() => battle.isPlaying, 200));
+            Assert.True(RunUntil(() => battle.isPlaying, 200));
             Assert.Null(GameObject.Find("startAudio"));
             Assert.Equal("Battle", battle.clip.name);
 
@@ -289,7 +289,7 @@ namespace Game.Tests
             }
 
             Click(d.transform.position);
-            Assert.True(RunBattleUntil(Listen));
+            Assert.True(RunUntil(Listen));
             // The struck side keeps quiet: one line an attack.
             Assert.Equal(new[] { ("Charge!", a.transform.position + Vector3.up) }, seen.Distinct());
             Assert.Equal("", Errors);
@@ -315,7 +315,7 @@ namespace Game.Tests
             Assert.True(TauntMessagePopout.ShowMessage(sure, a, d, TauntMessageEvent.Defend));
             EngineLoop.RunFrames(2);
             Assert.Equal("Hold!", Object.FindObjectsOfType<TauntMessagePopout>().Single().GetComponent<TMPro.TextMeshPro>().text);
-            Assert.True(RunBattleUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Length == 0, 100));
+            Assert.True(RunUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Length == 0, 100));
         }
 
         [Fact]

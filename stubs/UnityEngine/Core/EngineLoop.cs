@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     /// <summary>
     /// Runs frames as Unity's player loop does: Start for new enabled behaviours, FixedUpdate,
-    /// WaitForFixedUpdate coroutines, Update, coroutines, <see cref="Updated"/> (MEC), LateUpdate,
+    /// WaitForFixedUpdate coroutines, Update, coroutines, <see cref="Updated"/> (MEC, animators), LateUpdate,
     /// end-of-frame coroutines, deferred destroys; then advances <see cref="Time"/>. Time.frameCount
     /// counts the frames run (it is 1 in the first frame); code run between frames belongs to the last one.
     /// </summary>

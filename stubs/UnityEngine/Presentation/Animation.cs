@@ -1,4 +1,6 @@
-// Stand-in for UnityEngine.Animator, RuntimeAnimatorController, AnimatorOverrideController, Motion and AnimationClip (Unity engine): parameters and clips held; nothing animates.
+// Stand-in for UnityEngine.Animator, RuntimeAnimatorController, AnimatorOverrideController, Motion, AnimationClip and
+// AnimationEvent (Unity engine): parameters and clips held; nothing animates, but a trigger plays the clip its controller
+// gives it and the clip's animation events are sent to the scripts at their times.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,19 +14,43 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// An animation; only its length (seconds) matters here.
+    /// A call a clip makes at its time (seconds): the named method of the scripts on the animator's object.
+    /// </summary>
+    public class AnimationEvent
+    {
+        public float time { get; set; }
+        public string functionName { get; set; }
+    }
+
+    /// <summary>
+    /// An animation: its length (seconds) and its events.
     /// </summary>
     public class AnimationClip : Motion
     {
         public float length { get; set; }
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
     }
 
     /// <summary>
-    /// An animator controller: the clips it uses.
+    /// An animator controller: the clips it uses, and its state machine in its plainest form: the
+    /// name of the clip each trigger plays.
     /// </summary>
     public class RuntimeAnimatorController : Object
     {
         private AnimationClip[] _animationClips = new AnimationClip[0];
+
+        public Dictionary<string, string> triggers = new Dictionary<string, string>();
+
+        /// <summary>The clip a trigger (by hash) plays, or null.</summary>
+        internal AnimationClip ClipFor(int trigger)
+        {
+            string name = Triggers.FirstOrDefault(x => Animator.StringToHash(x.Key) == trigger).Value;
+            return name == null ? null : Clip(name);
+        }
+
+        internal virtual Dictionary<string, string> Triggers => triggers;
+
+        internal virtual AnimationClip Clip(string name) => animationClips.FirstOrDefault(x => x != null && x.name == name);
 
         public virtual AnimationClip[] animationClips
         {
@@ -60,6 +86,11 @@ namespace UnityEngine
             ? _overrides.Values.ToArray()
             : runtimeAnimatorController.animationClips.Select(x => x != null && _overrides.TryGetValue(x.name, out AnimationClip clip) ? clip : x).ToArray();
 
+        /// <summary>The original's state machine.</summary>
+        internal override Dictionary<string, string> Triggers => runtimeAnimatorController == null ? triggers : runtimeAnimatorController.Triggers;
+
+        internal override AnimationClip Clip(string name) => this[name];
+
         private AnimationClip OriginalClip(string name)
         {
             return runtimeAnimatorController == null ? null : runtimeAnimatorController.animationClips.FirstOrDefault(x => x != null && x.name == name);
@@ -67,11 +98,24 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Takes the animator parameters (bools, floats, triggers) by hash; nothing animates, and no
-    /// script reads them back.
+    /// Takes the animator parameters (bools, floats) by hash; nothing animates, and no script reads
+    /// them back. A trigger plays the clip its controller gives it: each frame, after Update and the
+    /// coroutines, the clip advances by the frame's time times speed, and each event it passes is
+    /// sent to the scripts on this object.
     /// </summary>
     public class Animator : Behaviour
     {
+        private static readonly List<Animator> Playing = new List<Animator>();
+
+        private AnimationClip _clip;
+        private float _time;
+
+        static Animator()
+        {
+            EngineLoop.Updated += Step;
+            EngineLoop.Resetting += Playing.Clear;
+        }
+
         [SerializeField] private RuntimeAnimatorController _runtimeAnimatorController;
 
         public RuntimeAnimatorController runtimeAnimatorController { get => _runtimeAnimatorController; set => _runtimeAnimatorController = value; }
@@ -101,6 +145,53 @@ namespace UnityEngine
 
         public void SetTrigger(int id)
         {
+            AnimationClip clip = runtimeAnimatorController == null ? null : runtimeAnimatorController.ClipFor(id);
+            if (clip == null)
+            {
+                return;
+            }
+            _clip = clip;
+            _time = 0f;
+            if (!Playing.Contains(this))
+            {
+                Playing.Add(this);
+            }
+        }
+
+        private static void Step()
+        {
+            foreach (Animator animator in Playing.ToArray())
+            {
+                animator.Advance();
+            }
+        }
+
+        /// <summary>Sends the events between the last frame's clip time and this one's; an inactive
+        /// animator stops its clip.</summary>
+        private void Advance()
+        {
+            if (!isActiveAndEnabled)
+            {
+                Playing.Remove(this);
+                return;
+            }
+            float from = _time;
+            _time += Time.deltaTime * speed;
+            bool ended = _time >= _clip.length;
+            foreach (AnimationEvent animationEvent in _clip.events)
+            {
+                if (animationEvent.time >= from && (animationEvent.time < _time || ended))
+                {
+                    foreach (MonoBehaviour behaviour in GetComponents<MonoBehaviour>())
+                    {
+                        Messages.Call(behaviour, animationEvent.functionName);
+                    }
+                }
+            }
+            if (ended)
+            {
+                Playing.Remove(this);
+            }
         }
     }
 }
