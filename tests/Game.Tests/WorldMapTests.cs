@@ -81,16 +81,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CaptureBuilding_HumanClickOnAGuardedMineStartsABattleAndKeepsTheOwner()
+        public void CaptureBuilding_HumanClickOnAGuardedMineStartsABattleAndADrawKeepsOwnerAndGarrison()
         {
             var mine = Mine;
             var neutral = mine.owner;
+            var garrison = mine.DefendingUnit;
+            var counts = TestWorld.Counts(garrison);
 
             Click(HumanHero, mine);
-
             Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);
             Assert.True(HumanHero.inBattle);
             Assert.Same(neutral, mine.owner);
+
+            // A draw (as the Brexit spell ends a battle) is no win: the mine keeps its owner and garrison.
+            Assert.True(RunUntil(() => Game.Battle.BattleManager.Instance.current != null));
+            Game.Battle.BattleManager.Instance.EndBattleDraw();
+            EngineLoop.RunFrame();
+            Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+            Assert.Same(neutral, mine.owner);
+            Assert.Same(garrison, mine.DefendingUnit);
+            Assert.Equal(counts, TestWorld.Counts(garrison));
+            Assert.Equal("", Errors);
         }
 
         [Fact]

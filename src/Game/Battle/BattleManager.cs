@@ -190,8 +190,7 @@ namespace Game.Battle
         }
 
         /// <summary>
-        /// Sets up a new battle; battleEnd is later called with true when the attacker did not
-        /// lose.
+        /// Sets up a new battle; battleEnd is later called with true when the attacker won.
         /// </summary>
         public void InitBattle(Unit attackerUnit, Unit defenderUnit, OnBattleEndDelegate battleEnd)
         {
@@ -588,6 +587,8 @@ namespace Game.Battle
         /// </summary>
         public void EndBattleDraw()
         {
+            // A draw is no win for the attacker.
+            _attackerLost = true;
             CurrentQueue.Clear();
             Queue.Clear();
             OnEndBattle?.Invoke();
