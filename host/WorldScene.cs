@@ -66,7 +66,7 @@ namespace Host
     /// <summary>
     /// Builds the World scene in code, as the Unity scene file would hold it: the objects the
     /// managers look up by name, the managers, the UI they call, a 20 x 20 map with two computer
-    /// players (a hero and a castle each), a neutral guard, a mine, two gold piles and the
+    /// players (a hero and a castle each), a neutral guard, a mine, gold, wood and stone piles and the
     /// waypoints the computer heroes roam. Map objects are clones of templates ("prefabs", kept
     /// out of the scene with DontDestroyOnLoad) that the save registry spawns from on loading.
     /// Every object is made inactive, filled in, then activated in dependency order.
@@ -83,7 +83,9 @@ namespace Host
         public static void Build()
         {
             _stats.Clear();
-            _gold = Data<ResourceData>("Gold", x => { x.resourceType = ResourceType.Gold; x.resourceName = "Gold"; x.id = 1; });
+            _gold = ResourceKind(ResourceType.Gold, 1);
+            ResourceData wood = ResourceKind(ResourceType.Wood, 2);
+            ResourceData stone = ResourceKind(ResourceType.Stone, 3);
 
             // Templates ("prefabs"): never active, outside the scene; a new build replaces them.
             if (_prefabs != null)
@@ -117,6 +119,8 @@ namespace Host
             Castle boston = CastleTemplate(prefabs, "Boston", 2);
             ResourceBuilding minePrefab = MineTemplate(prefabs);
             Resource goldPrefab = GoldPileTemplate(prefabs);
+            Resource woodPrefab = PileTemplate(goldPrefab, wood, 10);
+            Resource stonePrefab = PileTemplate(goldPrefab, stone, 10);
 
             // Map: ground tiles on every cell, the graph built from them by the game's PathFinder.
             GameObject map = Make("Map", null, Vector3.zero);
@@ -173,6 +177,8 @@ namespace Host
             registry.creatureData.AddRange(new[] { footman, wolf });
             registry.resourceData.Add(_gold);
             registry.resourcePrefabs.Add(goldPrefab);
+            registry.resourceData.AddRange(new[] { wood, stone });
+            registry.resourcePrefabs.AddRange(new[] { woodPrefab, stonePrefab });
             registry.castleData.AddRange(new[] { krakow.CastleData, boston.CastleData });
             registry.castles.AddRange(new[] { krakow, boston });
             registry.resourceBuildings.Add(minePrefab);
@@ -181,6 +187,7 @@ namespace Host
             GameData gameData = services.AddComponent<GameData>();
             gameData.buildingBaseUnitPrefab = unitPrefab;
             gameData.buildingBaseUnitData = garrison;
+            gameData.resourcesGameInfo = Data<ResourcesGameInfo>("Resources", x => x.resources.AddRange(new[] { _gold, wood, stone }));
             SiSharedData siSharedData = services.AddComponent<SiSharedData>();
 
             // UI the managers call without checks; views stay inactive (only humans open them).
@@ -244,12 +251,14 @@ namespace Host
             Place(krakow, playerA.transform, new Vector3(-7, -7, 0), playerA);
             Place(boston, playerB.transform, new Vector3(7, 7, 0), playerB);
 
-            // Neutral map objects: a mine, two gold piles, a guard spawned by the game's spawner.
+            // Neutral map objects: a mine, gold, wood and stone piles, a guard spawned by the game's spawner.
             GameObject world = Make("WorldObjects", null, Vector3.zero);
             saveManager.buildingsTransform = saveManager.resourceParentTransform = saveManager.artifactParentTransform = world.transform;
             Place(minePrefab, world.transform, new Vector3(0, -6, 0));
             Place(goldPrefab, world.transform, new Vector3(-3, 0, 0));
             Place(goldPrefab, world.transform, new Vector3(3, 0, 0));
+            Place(woodPrefab, world.transform, new Vector3(-3, 3, 0));
+            Place(stonePrefab, world.transform, new Vector3(3, -3, 0));
             UnitSpanner spawner = Make("GuardSpawner", world.transform, new Vector3(0, 4, 0), true).AddComponent<UnitSpanner>();
             spawner.unitPrefab = unitPrefab;
             spawner.unitData = new List<UnitData> { guard };
@@ -573,6 +582,21 @@ namespace Host
             pile.resourceValue = new ResourceValue(250, _gold);
             go.AddComponent<ResourceOnMapSaveItem>();
             return pile;
+        }
+
+        /// <summary>A pile template of another kind of resource, made as the gold pile is.</summary>
+        private static Resource PileTemplate(Resource goldPile, ResourceData kind, float amount)
+        {
+            Resource pile = Object.Instantiate(goldPile, goldPile.transform.parent);
+            pile.name = kind.resourceName;
+            pile.resourceValue = new ResourceValue(amount, kind);
+            return pile;
+        }
+
+        /// <summary>A kind of resource, named after its type.</summary>
+        private static ResourceData ResourceKind(ResourceType type, int id)
+        {
+            return Data<ResourceData>(type.ToString(), x => { x.resourceType = type; x.resourceName = type.ToString(); x.id = id; });
         }
 
         /// <summary>A component on a new active child object.</summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Game.Battle.BattleUnits.Modifiers;
 using Game.World.Buildings.Castles;
 using Game.World.Buildings.Castles.CastleBuildings;
 using Game.World.Buildings.CreatureBarracksBuildings;
@@ -399,33 +400,61 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void Market_WithGoldTheOnlyResourceHasNothingToTradeFor()
+        public void Market_TradesGoldForWoodAtItsRateAndWoodBack()
         {
+            var wood = GameData.Instance.resourcesGameInfo[ResourceType.Wood];
             Start(100, TestWorld.CastleBuilding<MarketCastleBuildingData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
-                new MarketCastleBuildingLevelData { cost = InGold(0), resourceRate = 1 }));
-            var info = TestWorld.Data<ResourcesGameInfo>("Resources");
-            info.resources.Add(Gold);
-            GameData.Instance.resourcesGameInfo = info;
+                new MarketCastleBuildingLevelData
+                {
+                    cost = InGold(0), resourceRate = 0.1f,
+                    resourceTradeRates = new List<ResourceTradeRate> { new ResourceTradeRate { fromResource = wood, to = Gold, rate = 5 } }
+                }));
             var panels = BuildingViews();
             var market = View<MarketBuildingView>(panels.transform, "fromResource", "toResource", "slider", "playerResourcesContainer", "marketResourcesContainer");
             market.castleBuildingType = CastleBuildingType.Market;
             market.resourceViewPrefab = Prefab<ResourceView>("image", "background", "text");
             Wire(market.fromResource, "image", "background", "text");
             Wire(market.toResource, "image", "background", "text");
+            var slider = TestWorld.Get<Slider>(market, "slider");
+            slider.onValueChanged.AddListener(_ => market.SliderOnValueChange());
 
-            // The player's gold and the market's gold are listed; no second resource exists to buy.
+            // Gold for wood at the level's rate 0.1: a notch is 10 gold for 1 wood; a trade of 0 changes nothing.
             _castle.Open(null);
-            Assert.Throws<System.InvalidOperationException>(() => panels.Open(CastleBuildingType.Market));
-            Assert.Single(market.marketResourcesContainer.GetComponentsInChildren<ResourceView>(true));
-            Assert.Single(market.playerResourcesContainer.GetComponentsInChildren<ResourceView>(true));
-            Assert.False(market.gameObject.activeSelf);
-            Assert.Equal(100f, GoldOf(Human));
+            panels.Open(CastleBuildingType.Market);
+            Assert.True(market.gameObject.activeSelf);
+            Assert.Equal(10, slider.maxValue);
+            market.Trade();
+            Assert.Null(Human.ResourceInventory[ResourceType.Wood]);
+            slider.value = 3;
+            market.Trade();
+            Assert.Equal(70f, GoldOf(Human));
+            Assert.Equal(3f, Human.ResourceInventory[ResourceType.Wood].value);
+
+            // Reopened, the wood is listed; stone as the target frees wood as the source, then gold at the pair's rate 5.
+            market.Close();
+            panels.Open(CastleBuildingType.Market);
+            EngineLoop.RunFrame();
+            Pick(market.marketResourcesContainer, ResourceType.Stone);
+            Pick(market.playerResourcesContainer, ResourceType.Wood);
+            Pick(market.marketResourcesContainer, ResourceType.Gold);
+            Assert.Equal(3, slider.maxValue);
+            slider.value = 2;
+            market.Trade();
+            Assert.Equal(80f, GoldOf(Human));
+            Assert.Equal(1f, Human.ResourceInventory[ResourceType.Wood].value);
+            Assert.Equal("", Errors);
         }
+
+        /// <summary>A person clicks the resource of that kind in a market list.</summary>
+        private static void Pick(Transform list, ResourceType kind) =>
+            list.GetComponentsInChildren<ResourceView>().Single(x => x.GetResourceValue().resourceData.resourceType == kind).OnPointerClick(Pointer());
 
         [Fact]
         public void Garrison_HeroDraggedInAndOutAndArmiesMoved()
         {
-            Start(0);
+            var wall = ScriptableObject.CreateInstance<DefenceWallModifier>();
+            Start(0, TestWorld.CastleBuilding<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 1,
+                new WallCastleBuildingLevelData { cost = InGold(0), defenceWallModifier = wall }));
             Ui("DragCanvas").AddComponent<DragCanvas>();
             var units = View<CastleUnitsView>(Screen, "castleUnitView", "entranceUnitView");
             foreach (var army in new[] { units.castleUnitView, units.entranceUnitView })
@@ -445,9 +474,10 @@ namespace Game.Tests
             Assert.Equal(HumanHero.hero.level.ToString(), Text(units.entranceUnitView.castleUnitHeroView, "levelText"));
             Assert.False(TestWorld.Get<Image>(units.castleUnitView.castleUnitHeroView, "heroIcon").gameObject.activeSelf);
 
-            // The visitor's icon dropped on the garrison's: the hero moves in with the garrison's creatures.
+            // The visitor's icon dropped on the garrison's: the hero moves in with the garrison's creatures, keeping the wall once.
             DragOnto(units.entranceUnitView.castleUnitHeroView, units.castleUnitView.castleUnitHeroView);
             Assert.Same(HumanHero, _castle.DefendingUnit);
+            Assert.Single(HumanHero.battleUnitModifiers, wall);
             Assert.Null(_castle.EntranceUnit);
             Assert.Equal(HumanHero.hero.level.ToString(), Text(units.castleUnitView.castleUnitHeroView, "levelText"));
             Assert.Equal(Counts(HumanHero), Slots(units.castleUnitView));

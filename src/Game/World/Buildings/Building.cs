@@ -611,8 +611,9 @@ namespace Game.World.Buildings
             // A garrison with no hero and no creatures is replaced by the visitor outright.
             if (DefendingUnit.hero == null && DefendingUnit.creatures.Count(x => x != null) == 0)
             {
-                DefendingUnit = EntranceUnit;
+                Unit unit = EntranceUnit;
                 EntranceUnit = null;
+                DefendingUnit = unit;
                 return;
             }
 
@@ -620,8 +621,9 @@ namespace Game.World.Buildings
                 DefendingUnit.creatures.Count(x => x != null) <= 7 - EntranceUnit.creatures.Count(x => x != null))
             {
                 EntranceUnit.MoveCreaturesFrom(DefendingUnit, true, 0);
-                DefendingUnit = EntranceUnit;
+                Unit unit = EntranceUnit;
                 EntranceUnit = null;
+                DefendingUnit = unit;
                 return;
             }
 

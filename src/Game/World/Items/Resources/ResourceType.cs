@@ -6,5 +6,7 @@ namespace Game.World.Items.Resources
     public enum ResourceType
     {
         Gold,
+        Wood,
+        Stone,
     }
 }
