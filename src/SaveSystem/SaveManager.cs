@@ -71,8 +71,7 @@ namespace SaveSystem
 
         /// <summary>
         /// Only paths recorded in the index are deleted; an unknown path leaves both the index and
-        /// disk untouched. The index file is not rewritten here, so the removal persists only after
-        /// the next save.
+        /// disk untouched. The index file is rewritten, so the removal persists.
         /// </summary>
         public void Delete(string savePath)
         {
@@ -82,6 +81,7 @@ namespace SaveSystem
             {
                 gameSaves.Remove(gameSave);
                 System.IO.File.Delete(savePath);
+                System.IO.File.WriteAllText(GetGameSavesPath(), JsonConvert.SerializeObject(gameSaves, Formatting.Indented));
             }
         }
         
@@ -104,6 +104,7 @@ namespace SaveSystem
                 units = GetSaveData<UnitSaveItem, UnitSaveItemData>(),
                 castles = GetSaveData<CastleSaveItem, CastleSaveItemData>(),
                 creatureBarracksWorldBuilding = GetSaveData<CreatureBarracksWorldBuildingSaveItem, CreatureBarracksWorldBuildingSaveItemData>(),
+                levelBuildings = GetSaveData<LevelBuildingSaveItem, LevelBuildingSaveItemData>(),
                 experienceBuildingSaveItem = GetSaveData<ExperienceBuildingSaveItem, ExperienceBuildingSaveItemData>(),
                 manaRegenBuildings = GetSaveData<ManaRegenBuildingSaveItem, ManaRegenBuildingSaveItemData>(),
                 movementBuildings = GetSaveData<MovementRegenBuildingSaveItem, MovementRegenBuildingSaveItemData>(),

@@ -50,6 +50,7 @@ namespace Game.Tests
             _strength = TestWorld.Data<StatisticsData>("Strength");
             _strength.statisticsType = StatisticsType.Strenght;
             var anna = _world.HeroData("Anna");
+            anna.levelTable = new[] { 100f, 300f, 600f };
             anna.baseStatistics.values.Add(new StatisticsValue(0, _strength));
             _hero = _world.SpawnUnit(_player, anna, (_footman, 10), (_wolf, 3));
             new GameObject("Tips").AddComponent<TipsManager>();
@@ -77,7 +78,8 @@ namespace Game.Tests
         public void UnitInfo_OpensWithTheHerosLabelsStatisticsAndArmy()
         {
             _hero.hero.statistics[StatisticsType.Strenght].value = 4;
-            _hero.hero.level = 3;
+            _hero.hero.level = 2;
+            _hero.hero.experience = 130;
             _hero.skillTree.skillPoints = 2;
             var info = Info("unitName", "statisticsView", "unitCreaturesView");
             var stats = TestWorld.Get<StatisticsView>(info, "statisticsView");
@@ -90,7 +92,9 @@ namespace Game.Tests
 
             Assert.True(info.gameObject.activeSelf);
             Assert.Equal("Anna's army", Text(info, "unitName"));
-            Assert.Equal("3", Text(info, "levelText"));
+            Assert.Equal("2", Text(info, "levelText"));
+            Assert.Equal("130", Text(info, "experienceText"));
+            Assert.Equal("300", Text(info, "experienceToNextLevelText"));
             Assert.Equal("2", Text(info, "skillPointsAvailable"));
             var rows = stats.GetComponentsInChildren<StatisticsValueView>();
             Assert.Equal("4", Text(rows.Single(x => x.statisticsValue.statisticsData == _strength), "valueText"));

@@ -255,6 +255,9 @@ namespace Game.Tests
                 x.resolutionDropdown = Make<Dropdown>("Resolution", x.transform);
                 x.fullscreenDropdown = Make<Dropdown>("FullScreen", x.transform);
             });
+            Dropdown quality = Make<Dropdown>("Quality", graphics.transform);
+            quality.AddOptions(new List<string> { "Low", "Medium", "High" });
+            quality.onValueChanged.AddListener(graphics.SetQuality);
             EngineLoop.RunFrame();
 
             audio.Open();
@@ -275,6 +278,8 @@ namespace Game.Tests
             graphics.Apply();
             Assert.Equal(1280, Screen.width);
             Assert.Equal(FullScreenMode.Windowed, Screen.fullScreenMode);
+            quality.value = 2;
+            Assert.Equal(2, QualitySettings.GetQualityLevel());
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Game.World.Buildings.LevelBuildings;
 using Game.World.Buildings.ResourceBuildings;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
@@ -10,6 +11,7 @@ using GameSelection;
 using Host;
 using SaveSystem;
 using SaveSystem.SaveItems;
+using SaveSystem.SaveItems.Buildings;
 using UI.Save;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -92,6 +94,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void LoadGame_BringsBackALevelBuilding()
+        {
+            StartWorldScene();
+            var template = TestWorld.MapObject<LevelBuilding>("Shrine", Vector3.zero);
+            template.buildingData = TestWorld.Data<LevelBuildingData>("Shrine");
+            template.gameObject.AddComponent<LevelBuildingSaveItem>();
+            // Beside the mine's template, in the scene's registry, as a prefab is.
+            template.transform.SetParent(GameObjectManager.Instance.resourceBuildings[0].transform.parent);
+            template.gameObject.SetActive(true);
+            GameObjectManager.Instance.levelBuildings.Add(template);
+            LevelBuilding shrine = Object.Instantiate(template, SaveManager.Instance.buildingsTransform);
+            shrine.transform.position = new Vector3(-5, -4, 0);
+            EngineLoop.RunFrame();
+            Unit hero = GameManager.Instance.players[0].GetUnits().Single();
+            System.Guid heroId = hero.Id;
+            shrine.unitsEntered.Add(hero);
+            System.Guid shrineId = shrine.GetComponent<LevelBuildingSaveItem>().id;
+            SaveManager.Instance.Save("Slot");
+
+            SaveManager.Instance.Load("Slot");
+
+            LevelBuilding loaded = ObjectFinder.FindObjectInScene<LevelBuilding>().Single();
+            Assert.Equal(new Vector3(-5, -4, 0), loaded.transform.position);
+            Assert.Equal(shrineId, loaded.GetComponent<LevelBuildingSaveItem>().id);
+            Assert.Equal(heroId, loaded.unitsEntered.Single().Id);
+        }
+
+        [Fact]
         public void StartLevel_FromASavedGame_TheComputerPlaysOnWithItsLoadedHero()
         {
             SceneManager.RegisterScene("Menu", () =>
@@ -136,7 +166,7 @@ namespace Game.Tests
             Assert.False(File.Exists(path));
             Assert.Equal(new[] { "Two" }, SaveManager.Instance.gameSaves.Select(x => x.name));
             var restarted = new GameObject("Saves").AddComponent<SaveManager>();
-            Assert.Equal(new[] { "One", "Two" }, restarted.gameSaves.Select(x => x.name));
+            Assert.Equal(new[] { "Two" }, restarted.gameSaves.Select(x => x.name));
             SaveManager.Instance.Load("One");
             Assert.False(SaveManager.Instance.IsLoading());
         }

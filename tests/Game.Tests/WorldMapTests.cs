@@ -328,7 +328,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GameEvents_CalendarFiresOnePendingEventPerDayAndRegisteredOnesThemselves()
+        public void GameEvents_CalendarFiresOnePendingEventPerDayAndRegisteredOnesThemselvesOnce()
         {
             View<EventPopoutMsgView>("text");
             ResourceGameEvent Gift(bool registered)
@@ -353,9 +353,12 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.True(own == null);
             Assert.Single(pending, x => x == null);
+            float gold = GoldOf(Human);
             PassDays(1);
             EngineLoop.RunFrame();
             Assert.All(pending, x => Assert.True(x == null));
+            // The town hall's 500 and the last pending gift; the used-up registered one pays no more.
+            Assert.Equal(gold + 500 + 7, GoldOf(Human));
         }
 
         [Fact]

@@ -74,6 +74,20 @@ namespace Game.GameEvents
             }
         }
         
+        /// <summary>
+        /// A destroyed event, such as one that paid out, no longer fires on calendar ends.
+        /// </summary>
+        private void OnDestroy()
+        {
+            var turnManager = MonoBehaviourSingleton<TurnManager>.Instance;
+            if (turnManager != null)
+            {
+                turnManager.OnDayEnd -= Trigger;
+                turnManager.OnWeekEnd -= Trigger;
+                turnManager.OnMonthEnd -= Trigger;
+            }
+        }
+
         protected virtual void OnEnable()
         {
             if (fireOnEnabled)

@@ -102,12 +102,22 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The graphics quality level: taken, nothing renders.
+    /// The graphics quality level: held, nothing renders. Set back to 0 on engine reset.
     /// </summary>
     public static class QualitySettings
     {
+        private static int _level;
+
+        static QualitySettings()
+        {
+            EngineLoop.Resetting += () => _level = 0;
+        }
+
+        public static int GetQualityLevel() => _level;
+
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true)
         {
+            _level = index;
         }
     }
 }

@@ -83,7 +83,7 @@ namespace UI.World.PlayerUnits.UnitUI.Info {
                 levelText.text = _unit.hero.level.ToString();
                 // Experience is floored for display, so 149.9 shows as 149.
                 experienceText.text = Mathf.FloorToInt(_unit.hero.GetExperience()).ToString();
-                experienceToNextLevelText.text = Mathf.FloorToInt(_unit.hero.GetExperience()).ToString();
+                experienceToNextLevelText.text = Mathf.FloorToInt(_unit.hero.GetExperienceToNextLevel()).ToString();
             }
 
             if (unit.skillTree != null) {
