@@ -1,10 +1,12 @@
 using System.Linq;
 using Game.Battle;
 using Game.Battle.BattleUnits;
+using Game.Battle.BattleUnits.Spells;
 using Game.HexGrids;
 using Game.World.Players.Units;
 using Game.World.GameObjectStatistics;
 using Host;
+using Prefabs.Spells.Scripts;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -68,6 +70,29 @@ namespace Game.Tests
         {
             Input.mousePosition = Manager.BattleCamera.WorldToScreenPoint(position);
             EngineLoop.RunFrame();
+        }
+
+        /// <summary>A spell asset as the designer fills it.</summary>
+        public static T NewSpell<T>(int id, SpellCastTarget target, SpellTeamTarget team, int cost, float damage = 0, int range = 0) where T : Spell
+        {
+            var spell = TestWorld.Data<T>("Spell" + id);
+            spell.id = id;
+            spell.spellName = "Spell" + id;
+            spell.spellCastTarget = target;
+            spell.spellTeamTarget = team;
+            spell.manaCost = cost;
+            spell.damage = damage;
+            spell.tilesRange = range;
+            return spell;
+        }
+
+        /// <summary>The battle hexes on the layer the spell caster's cursor ray looks at, as the battlefield prefab holds them.</summary>
+        public static void SpellLayer()
+        {
+            foreach (HexNode hex in Grid.hexes.Values)
+            {
+                hex.gameObject.layer = 29;
+            }
         }
 
         /// <summary>The hero and creature stacks of an army.</summary>

@@ -1,13 +1,20 @@
 using System.Linq;
 using Game.Battle;
 using Game.Battle.BattleUnits;
+using Game.Battle.BattleUnits.Modifiers;
+using Game.Battle.BattleUnits.Modifiers.Skills;
+using Game.Battle.BattleUnits.Spells;
 using Game.HexGrids;
 using Game.World.GameObjectStatistics;
 using Game.World.Players.Units.BattleUnits.Creatures;
+using Game.World.Players.Units.BattleUnits.Heroes;
 using MEC;
+using Prefabs.Spells.Scripts;
 using SI;
+using Testowe.Spele;
 using UI.Battle;
 using UI.Battle.BattleFeedbackViews;
+using UI.ToolTips.Units;
 using UnityEngine;
 using Xunit;
 using static Game.Tests.BattleSetup;
@@ -133,6 +140,59 @@ namespace Game.Tests
             Assert.DoesNotContain(_d, Manager.Queue);
             Assert.True(hex.isWalkable);
             Assert.Null(hex.battleUnit);
+        }
+
+        [Fact]
+        public void AttackEnemyStack_DefenceSkillsWidenThePreviewAndRollByTheirChance()
+        {
+            Stat(_a, StatisticsType.MovmentRange, 10);
+            Stat(_a, StatisticsType.DamageRange, 0);
+            var sure = Skill<ExtraBattleUnitDamageReductionModifierSkill>(("armor", -10f), ("damageReduction", 0.5f), ("chance", 1f));
+            _b.Defender.AddBattleUnitModifier(sure);
+            _b.StartAndWaitFirstTurn();
+
+            // 20 footmen of strength 4 against armour 0 (-10 only lowers its floor) and a reduction
+            // of 0 to 0.5: 80 x 0.5 = 40 to 80 damage, killing 3 to 6 of 20 x 12 health.
+            Assert.Equal("40-80, kills 3-6", Preview(_d));
+
+            // A reduction of 0.9 with chance 0 never comes: the strike deals the whole 80, 6 killed.
+            _b.Defender.RemoveBattleUnitModifier(sure);
+            _b.Defender.AddBattleUnitModifier(Skill<ExtraBattleUnitDamageReductionModifierSkill>(("damageReduction", 0.9f)));
+            StrikeEnemy();
+            Assert.Equal(160f, _d.health);
+            Assert.Equal(14, _d.count);
+        }
+
+        [Fact]
+        public void AttackEnemyStack_TheCastleWallCutsTheStrike()
+        {
+            Stat(_a, StatisticsType.MovmentRange, 10);
+            Stat(_a, StatisticsType.DamageRange, 0);
+            _b.Defender.AddBattleUnitModifier(Skill<DefenceWallModifier>(("value", 0.5f)));
+            _b.StartAndWaitFirstTurn();
+
+            // 80 damage less the wall's certain reduction, rolled between 0 and 0.5: 40 to 80 dealt
+            // (160 to 200 health left), and not the whole 80 a strike past the wall would deal.
+            StrikeEnemy();
+            Assert.InRange(_d.health, 160.01f, 200f);
+        }
+
+        [Fact]
+        public void AttackEnemyStack_ClawsAlsoHitTheEnemyNextToBoth()
+        {
+            Stat(_a, StatisticsType.MovmentRange, 10);
+            Stat(_a, StatisticsType.DamageRange, 0);
+            _b.Attacker.AddBattleUnitModifier(Skill<ClawSkill>());
+            _b.Defender.AddCreature(_d.creatureData, 20, true);
+            Creature next = _b.Defender.creatures[1];
+            _b.StartAndWaitFirstTurn();
+
+            // The footmen strike from the one free hex next to both stacks: each takes 80, 6 killed.
+            StrikeEnemy();
+            Assert.Equal(1, Distance(_a, next));
+            Assert.Equal(160f, _d.health);
+            Assert.Equal(160f, next.health);
+            Assert.Equal(14, next.count);
         }
 
         [Fact]
@@ -318,6 +378,80 @@ namespace Game.Tests
 
             Grid.ClearSpell();
             Assert.DoesNotContain(Grid.hexes.Values, x => x.isMarkedAsInSpellRange);
+        }
+
+        [Fact]
+        public void CastSpell_ABuffsModifierCountsInTheDamagePreview()
+        {
+            Hero hero = _b.Attacker.hero;
+            Stat(hero, StatisticsType.Priority, 10);
+            var buff = new GameObject("BuffPrefab").AddComponent<Buff>();
+            TestWorld.Set(buff, "roundToLive", 2);
+            TestWorld.Set(buff, "battleUnitModifier", Skill<ExtraBattleUnitDamageModifierSkill>(("damage", 2f), ("chance", 1f)));
+            var spell = NewSpell<BuffSpell>(1, SpellCastTarget.Unit, SpellTeamTarget.Player, 1);
+            TestWorld.Set(spell, "buff", buff.gameObject);
+            SpellLayer();
+            _b.StartAndWaitFirstTurn();
+
+            hero.SpellCaster.Cast(spell, () => true);
+            Click(_a.transform.position);
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == _a));
+
+            // Strength 4 +- 1 and the buff's certain +2: 3 to 7 a footman, 60 to 140 for 20,
+            // killing 5 to 11 of 20 x 12 health.
+            Assert.Equal("60-140, kills 5-11", Preview(_d));
+        }
+
+        [Fact]
+        public void CastSpell_TheSameSpellHitsTheSameStackAgainNextRound()
+        {
+            Hero hero = _b.Attacker.hero;
+            Stat(hero, StatisticsType.Priority, 10);
+            var bolt = NewSpell<Spell>(1, SpellCastTarget.Unit, SpellTeamTarget.Enemy, 1, 10);
+            SpellLayer();
+            _b.StartAndWaitFirstTurn();
+            hero.SpellCaster.Cast(bolt, () => true);
+            Click(_d.transform.position);
+            Assert.Equal(230f, _d.health);
+
+            // The footmen wait, the enemy side acts; in round 2 the bolt hits the same stack again.
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == _a));
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == hero));
+            Assert.Equal(2, Manager.Round);
+            hero.SpellCaster.Cast(bolt, () => true);
+            Click(_d.transform.position);
+            Assert.Equal(220f, _d.health);
+        }
+
+        /// <summary>The footmen walk up to the enemy stack and strike it (the attack clip's event).</summary>
+        private void StrikeEnemy()
+        {
+            Click(_d.transform.position);
+            Assert.True(RunUntil(() => _d.health < 240));
+        }
+
+        /// <summary>A modifier asset of kind T with its serialized fields set, as the designer fills it.</summary>
+        private static T Skill<T>(params (string Field, object Value)[] fields) where T : BattleUnitModifier
+        {
+            var skill = TestWorld.Data<T>(typeof(T).Name);
+            foreach (var (field, value) in fields)
+            {
+                TestWorld.Set(skill, field, value);
+            }
+
+            return skill;
+        }
+
+        /// <summary>The damage preview the tooltip shows while the mouse rests on an enemy stack.</summary>
+        private static string Preview(Creature enemy)
+        {
+            var tip = (DamageIndicatorToolTip)ViewSetup.Tooltips(typeof(DamageIndicatorToolTip)).toolTips[0];
+            Hover(enemy.transform.position);
+            EngineLoop.RunFrames(30);
+            return $"{tip.minDmgText.text}-{tip.maxDmgText.text}, kills {tip.minToKillText.text}-{tip.maxToKillText.text}";
         }
 
         private static int KilledUnitsStat()

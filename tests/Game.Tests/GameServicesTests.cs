@@ -28,23 +28,9 @@ namespace Game.Tests
     /// </summary>
     public class GameServicesTests : EngineTest
     {
-        /// <summary>A spell asset as the designer fills it.</summary>
-        private static T NewSpell<T>(int id, SpellCastTarget target, SpellTeamTarget team, int cost, float damage = 0, int range = 0) where T : Spell
-        {
-            var spell = TestWorld.Data<T>("Spell" + id);
-            spell.id = id;
-            spell.spellName = "Spell" + id;
-            spell.spellCastTarget = target;
-            spell.spellTeamTarget = team;
-            spell.manaCost = cost;
-            spell.damage = damage;
-            spell.tilesRange = range;
-            return spell;
-        }
-
         /// <summary>
         /// The battle UI's spell book (one spell a side), its spell tile prefab with a button, the
-        /// tooltip canvas, and the hexes on the layer the caster's cursor ray looks at.
+        /// tooltip canvas, and the hexes on the spell layer.
         /// </summary>
         private static SpellBookView BookView()
         {
@@ -54,11 +40,7 @@ namespace Game.Tests
             book.spellsPerPage = 1;
             TestWorld.Fill(TestWorld.Get<SpellView>(book, "spellViewPrefab")).gameObject.AddComponent<Button>();
             new GameObject("ToolTipCanvas").AddComponent<ToolTipManager>();
-            foreach (HexNode hex in Grid.hexes.Values)
-            {
-                hex.gameObject.layer = 29;
-            }
-
+            SpellLayer();
             return book;
         }
 

@@ -96,6 +96,8 @@ public class SpellCaster : MonoBehaviour
                 return;
             }
             spell.Cast(this, null);
+            // A fresh cast-on list: the next cast may hit the same units again.
+            spell.OnCast();
             Hero.statistics[StatisticsType.Mana].value -= spell.manaCost;
             HexGrid.ClearSpell();
             spellCasted = true;
@@ -132,6 +134,7 @@ public class SpellCaster : MonoBehaviour
         IsCasting = true;
         CastingSpell = spell;
         spell.Cast(this, target.HexNode);
+        spell.OnCast();
         Hero.statistics[StatisticsType.Mana].value -= spell.manaCost;
         HexGrid.ClearSpell();
         spellCasted = true;
@@ -175,6 +178,7 @@ public class SpellCaster : MonoBehaviour
                 target = cursorTarget;
                 ClearMarkedTargets(prevTargets);
                 spell.Cast(this, target);
+                spell.OnCast();
                 Hero.statistics[StatisticsType.Mana].value -= spell.manaCost;
                 HexGrid.ClearSpell();
                 spellCasted = true;

@@ -139,9 +139,10 @@ namespace Game.Battle.BattleUnits
                 return stack;
             }
 
-            // Own modifiers come first, without nulls, followed by those from the current hex
-            // node.
+            // Own modifiers and buffs come first, without nulls, followed by those from the
+            // current hex node.
             return Modifiers
+                .Concat(battleUnitModifiers)
                 .Where(x => x != null)
                 .Concat(stack)
                 .ToList();

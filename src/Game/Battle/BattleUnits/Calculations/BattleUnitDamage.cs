@@ -93,7 +93,6 @@ namespace Game.Battle.BattleUnits.Calculations
 
         public float GetArmor()
         {
-            // Each modifier's own value is used as its roll probability, not its Chance property.
             var armor = _extraBattleUnitDamageReductions.Where(x => HasChance(x.Chance)).Sum(x => x.Armor);
             var armorMin = Mathf.Max(0, _baseArmor.min + armor);
             var armorMax = Mathf.Max(0, _baseArmor.max + armor);
@@ -104,7 +103,7 @@ namespace Game.Battle.BattleUnits.Calculations
 
         public float GetBlockChance()
         {
-            var blockChance = _extraBattleUnitDamageReductions.Where(x => HasChance(x.BlockChance))
+            var blockChance = _extraBattleUnitDamageReductions.Where(x => HasChance(x.Chance))
                 .Sum(x => x.BlockChance);
             var blockChanceMin = Mathf.Max(0, _baseBlockChance.min + blockChance);
             var blockChanceMax = Mathf.Max(0, _baseBlockChance.max + blockChance);
@@ -113,7 +112,7 @@ namespace Game.Battle.BattleUnits.Calculations
 
         public float GetDamageReduction()
         {
-            var damageReduction = _extraBattleUnitDamageReductions.Where(x => HasChance(x.DamageReduction))
+            var damageReduction = _extraBattleUnitDamageReductions.Where(x => HasChance(x.Chance))
                 .Sum(x => x.DamageReduction);
             var damageReductionMin = Mathf.Max(0, _baseDamageReduction.min + damageReduction);
             var damageReductionMax = Mathf.Max(0, _baseDamageReduction.max + damageReduction);
@@ -146,8 +145,7 @@ namespace Game.Battle.BattleUnits.Calculations
 
         private void SetBlockChance(ExtraBattleUnitDamageReduction extraBattleUnitDamageReduction)
         {
-            // Sign of Armor, not BlockChance, decides which bound is moved.
-            if (extraBattleUnitDamageReduction.Armor < 0)
+            if (extraBattleUnitDamageReduction.BlockChance < 0)
             {
                 _baseBlockChance.min += extraBattleUnitDamageReduction.BlockChance;
             }
@@ -159,8 +157,7 @@ namespace Game.Battle.BattleUnits.Calculations
 
         private void SetDamageReduction(ExtraBattleUnitDamageReduction extraBattleUnitDamageReduction)
         {
-            // Sign of Armor, not DamageReduction, decides which bound is moved.
-            if (extraBattleUnitDamageReduction.Armor < 0)
+            if (extraBattleUnitDamageReduction.DamageReduction < 0)
             {
                 _baseDamageReduction.min += extraBattleUnitDamageReduction.DamageReduction;
             }

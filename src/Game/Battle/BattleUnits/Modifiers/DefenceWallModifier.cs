@@ -18,13 +18,14 @@ namespace Game.Battle.BattleUnits.Modifiers
         #region methods
 
         /// <summary>
-        /// Only DamageReduction is set; other fields keep their defaults.
+        /// A certain DamageReduction (Chance 1); other fields keep their defaults.
         /// </summary>
         public override ExtraBattleUnitDamageReduction GetExtraBattleUnitDamageReduction()
         {
             return new ExtraBattleUnitDamageReduction
             {
-                DamageReduction = value
+                DamageReduction = value,
+                Chance = 1
             };
         }
 

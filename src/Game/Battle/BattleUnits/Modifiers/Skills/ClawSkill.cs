@@ -22,7 +22,7 @@ namespace Game.Battle.BattleUnits.Modifiers.Skills
                 return;
             // Checks that the attacker itself carries a ClawSkill, so only the owner's events
             // spread damage.
-            var canTrigger = attackEvent.Source.battleUnitModifiers.Any(x => x as ClawSkill);
+            var canTrigger = attackEvent.Source.GetModifiers().Any(x => x as ClawSkill);
             if (!canTrigger)
                 return;
             // Lazy query that is re-run for every candidate in the Any check below.
