@@ -458,6 +458,8 @@ namespace Host
         {
             GameObject go = Make("UnitPrefab", prefabs, Vector3.zero, true);
             MapObject(go);
+            // A unit's clickable area is its own cell, so it hides no neighbour from clicks.
+            go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
             // Armies treat neutrals as enemies, so neutral guards and garrisons can be fought.
             go.GetComponent<BaseWorldObject>().neutralIsEnemy = true;
             go.AddComponent<Rigidbody2D>().isKinematic = true;

@@ -5,7 +5,6 @@ using DradariaSettings;
 using Game.World.Buildings.ResourceBuildings;
 using Game.World.GameManagers;
 using Game.World.Items.Resources;
-using Game.World.Players.Units;
 using Host;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -37,7 +36,6 @@ namespace Game.Tests
             Empty();
             Application.persistentDataPath = DataPath;
             ForgetSettings();
-            typeof(Unit).GetField(nameof(Unit.OnPickupResource), BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         /// <summary>The settings file, where SettingsManager keeps it.</summary>

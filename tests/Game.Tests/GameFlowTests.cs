@@ -262,14 +262,13 @@ namespace Game.Tests
             sword.type = ArtifactType.Weapon;
             sword.heroStatistics.values.Add(new StatisticsValue(3, strength.statisticsData));
             float points = hero.turnBasedNavAgent.GetMovementPointsLeft();
-            // Beside the hero, its collider reaching over him; clicked on its far side.
+            // Beside the hero, whose own cell is all he covers.
             Vector3 near = hero.transform.position + new Vector3(1, 0, 0);
-            Vector3 click = near + new Vector3(0.9f, 0, 0);
 
             Artifact first = ArtifactOnMap(sword, near);
-            FlowScene.Click(click);
+            FlowScene.Click(near);
             Artifact second = ArtifactOnMap(sword, near);
-            FlowScene.Click(click);
+            FlowScene.Click(near);
 
             Assert.Same(sword, hero.equipment[EquipmentSlotType.Weapon].Item);
             Assert.Equal(before + 3, strength.value);
@@ -291,7 +290,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             float gold = GoldOf(person);
             var picked = new List<float>();
-            Unit.OnPickupResource += x => picked.Add(x.value);
+            hero.OnPickupResource += x => picked.Add(x.value);
             Assert.False(pile.PickUp(hero));
 
             FlowScene.Click(pile.transform.position);
@@ -304,6 +303,31 @@ namespace Game.Tests
             Assert.True(RunUntil(() => pile == null, 500));
             Assert.Equal(gold + 250, GoldOf(person));
             Assert.Equal(new[] { 250f }, picked);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void AttackGuard_ClickACellItGuardsThenThePathEndAndTheTauntLeadsToTheBattle()
+        {
+            LoadWorldScene();
+            Unit hero = FlowScene.Hero(FlowScene.Human("Poland"));
+            EngineLoop.RunFrame();
+            Unit guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
+            Vector3 guarded = guard.transform.position + new Vector3(1, 0, 0);
+            hero.transform.position = guarded + new Vector3(2, -2, 0);
+            EngineLoop.RunFrame();
+
+            FlowScene.Click(guarded);
+            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
+            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
+            Assert.Equal((Vector2)guarded, (Vector2)end.transform.position);
+            FlowScene.Click(guarded);
+
+            var taunt = UI.TauntMessages.TauntMessageStartBattleView.Instance;
+            Assert.True(RunUntil(() => taunt.gameObject.activeSelf, 500));
+            Assert.Equal((Vector2)guarded, (Vector2)hero.transform.position);
+            taunt.StartBattle();
+            Assert.Same(guard, Game.Battle.BattleManager.Instance.defender);
             Assert.Equal("", Errors);
         }
     }

@@ -24,6 +24,8 @@ using Game.World.Quests.QuestTasks.QuestTaskObjectives;
 using Game.World.Quests.Ui;
 using Game.World.Rewards;
 using Game.World.Players.Units;
+using Game.World.Players.Units.UnitSkills;
+using Game.World.Players.Units.UnitSkills.UtilUnitSkills;
 using Game.World.Spawners;
 using TMPro;
 using UI.World.BuildingsViews;
@@ -125,6 +127,19 @@ namespace Game.Tests
             TurnManager.Instance.day = 7;
             PassDays(1);
             Assert.Contains(Lead() - lead - 400 - paid, new[] { 10f, 20f });
+        }
+
+        [Fact]
+        public void OwnedBuilding_TheOwnersClickFromAfarOpensIt()
+        {
+            var random = Place<RandomResourceBuilding>(Spot);
+            random.SetOwner(Human);
+
+            FlowScene.Click(random.transform.position);
+
+            Assert.True(DefaultBuildingView.Instance.gameObject.activeSelf);
+            Assert.Equal(nameof(RandomResourceBuilding), TestWorld.Text(DefaultBuildingView.Instance, "title"));
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -241,8 +256,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void QuestGiver_OffersTheNextQuestAndAcceptingGivesItToThePlayer()
+        public void QuestGiver_OffersTheNextQuestAndAcceptingGivesItToThePlayerWhoseLogShowsItNextTurn()
         {
+            var log = TestWorld.Fill(new GameObject("QuestLog").AddComponent<QuestLogView>());
+            TestWorld.Fill(TestWorld.Get<QuestLogTaskView>(log, "questLogTaskViewPrefab"));
             var view = View<AcceptQuestView>("titleText", "descriptionText");
             TestWorld.Set(view, "objectivesTransform", new GameObject("Objectives").transform);
             TestWorld.Set(view, "rewardsTransform", new GameObject("Rewards").transform);
@@ -267,6 +284,12 @@ namespace Game.Tests
             Assert.Equal(QuestTaskStatus.Active, task.QuestTaskStatus);
             Assert.True(bridge.activeSelf);
             Assert.Equal(new[] { later }, giver.availableQuests);
+
+            // The log, hidden while the player had no quest, shows it when the player's turn comes again.
+            Assert.False(log.gameObject.activeSelf);
+            PassDays(1);
+            Assert.True(log.gameObject.activeSelf);
+            Assert.Equal("Bridge", TestWorld.Text(log, "titleText"));
         }
 
         [Fact]
@@ -404,6 +427,52 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Assert.True(picked == null);
             Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void ScriptedWalk_TheUnitWalksEveryWayPointThenTheActionAndItsWayPointsGo()
+        {
+            var points = new[] { new Vector3(-5, -5, 0), new Vector3(-3, -5, 0), new Vector3(-3, -3, 0) }.Select(x =>
+            {
+                var point = new GameObject("WayPoint");
+                point.transform.position = x;
+                return point.AddComponent<WayPoint>();
+            }).ToList();
+            var last = points[2].transform.position;
+            var go = new GameObject("Walk");
+            go.SetActive(false);
+            var walk = go.AddComponent<MoveToWayPointAction>();
+            TestWorld.Set(walk, "unit", HumanHero);
+            TestWorld.Set(walk, "wayPoints", points);
+            go.SetActive(true);
+
+            Assert.True(RunUntil(() => walk == null, 1000));
+            Assert.All(points, x => Assert.True(x == null));
+            Assert.True(Vector2.Distance(last, HumanHero.transform.position) < 1);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void PickupSkill_RaisesOnlyItsOwnHerosPickups()
+        {
+            var collector = ScriptableObject.CreateInstance<ResourceCollectorUnitSkill>();
+            collector.level = 1;
+            collector.resourceTypes = new List<ResourceType> { ResourceType.Gold };
+            collector.pickUpExtraPercentage = new List<float> { 1f };
+            var tree = new UnitSkillTree();
+            tree.unitSkillBranches.Add(new UnitSkillBranch { unitSkills = new List<UnitSkill> { collector } });
+            // The human hero's data with the skill learnt, as an asset would hold it.
+            HumanHero.unitData.skillTree = new UnitSkillContainer { unitSkillTrees = new List<UnitSkillTree> { tree } };
+            HumanHero.Init(HumanHero.unitData);
+            var piles = Object.FindObjectsOfType<Resource>().Where(x => x.resourceValue.resourceData == Gold).ToArray();
+            float human = GoldOf(Human), computer = GoldOf(Computer);
+
+            ComputerHero.transform.position = piles[0].transform.position;
+            Assert.True(piles[0].PickUp(ComputerHero));
+            Click(HumanHero, piles[1]);
+
+            Assert.Equal(computer + 250, GoldOf(Computer));
+            Assert.Equal(human + 500, GoldOf(Human));
         }
 
         [Fact]

@@ -48,7 +48,7 @@ namespace Game.Actions
             
             // The wait comes before the IsMoving check, so the agent has time to start.
             yield return Timing.WaitForSeconds(1f);
-            yield return Timing.WaitUntilTrue(()=> unit.turnBasedNavAgent.IsMoving);
+            yield return Timing.WaitUntilFalse(()=> unit.turnBasedNavAgent.IsMoving);
 
             _index++;
             // The next step runs as a new coroutine, so this one ends here.

@@ -29,8 +29,8 @@ namespace Game.World.Buildings.RandomResourceBuildings
 
         public override void Open(Unit unit)
         {
-            if (WorldManager.ActiveUnit == null ||
-                unit.gameObject.GetInstanceID() != WorldManager.ActiveUnit.gameObject.GetInstanceID())
+            if (unit != null && (WorldManager.ActiveUnit == null ||
+                unit.gameObject.GetInstanceID() != WorldManager.ActiveUnit.gameObject.GetInstanceID()))
             {
                 return;
             }

@@ -49,7 +49,7 @@ namespace Game.World.Players.Units
         private Animator _animator;
         private AudioSource _audioSource;
 
-        public static event Action<ResourceValue> OnPickupResource;
+        public event Action<ResourceValue> OnPickupResource;
         public event Action<Unit> OnDeath;
         public event Action<Unit> OnEndBattle;
         public event Action<Unit> OnUnitsChanged;

@@ -29,7 +29,6 @@ namespace Game.World.Quests.Ui
 
         [SerializeField]
         private RewardView rewardPrefab;
-        private int _currentPlayerId;
 
         /// <summary>
         /// Shows the player whose turn it is now, then follows every turn change.
@@ -51,13 +50,12 @@ namespace Game.World.Quests.Ui
         }
 
         /// <summary>
-        /// Null is ignored, and so is a player whose GameObject instance id is already displayed.
-        /// Switching between AI turns therefore keeps the last human's log on screen.
+        /// Null is ignored; a player already displayed is shown again, so quests accepted since
+        /// appear.
         /// </summary>
         public void Show(Players.Player player)
         {
-            if (player == null || _currentPlayerId == player.gameObject.GetInstanceID()) return;
-            _currentPlayerId = player.gameObject.GetInstanceID();
+            if (player == null) return;
             Show(player.questContainer);
         }
 
