@@ -280,6 +280,7 @@ namespace Host
             Place(goldPrefab, world.transform, new Vector3(3, 0, 0));
             Place(woodPrefab, world.transform, new Vector3(-3, 3, 0));
             Place(stonePrefab, world.transform, new Vector3(3, -3, 0));
+            // 8 to 10 wolves: a computer hero's power rule takes them on, and they cost it footmen.
             UnitSpanner spawner = Make("GuardSpawner", world.transform, new Vector3(0, 4, 0), true).AddComponent<UnitSpanner>();
             spawner.unitPrefab = guardPrefab;
             spawner.unitData = new List<UnitData> { guard };
@@ -289,7 +290,7 @@ namespace Host
                 {
                     unitCreatureSpawns = new List<UnitCreatureSpawn>
                     {
-                        new UnitCreatureSpawn { creatureData = wolf, range = new MinMaxValueI(3, 5) }
+                        new UnitCreatureSpawn { creatureData = wolf, range = new MinMaxValueI(8, 11) }
                     }
                 }
             };
@@ -308,6 +309,8 @@ namespace Host
             siSharedData.wayPointContainers = new List<WayPointContainer> { wayPoints };
             // Computer heroes fetch their castle's creatures from turns 3 and 8.
             siSharedData.siGetUnitsFromCastles = new List<SiGetUnitsFromCastle> { new SiGetUnitsFromCastle { turn = 3 }, new SiGetUnitsFromCastle { turn = 8 } };
+            // A computer hero attacks an army only with 0.7 or more of their summed power: the guard, not the other hero.
+            siSharedData.unitAttackChance = new List<UnitAttackChance> { new UnitAttackChance(new MinMaxValue(-1, 0.7f), 0), new UnitAttackChance(new MinMaxValue(0.7f, 20), 1) };
 
             // Activation, in the order Awake/OnEnable read each other: cameras, services and UI, then
             // managers, then players, GameManager (it reads the players' parts) and map objects.
@@ -463,8 +466,8 @@ namespace Host
             go.AddComponent<Rigidbody2D>().isKinematic = true;
             Unit unit = go.AddComponent<Unit>();
             go.AddComponent<TurnBasedNavAgent>().speed = 5;
-            // Computer heroes seek out no armies (they would attack an enemy hero in range whatever its power).
-            go.AddComponent<HeroUnitSI>().enemyHeroSearch = 0;
+            // Computer heroes attack the armies within 5 of them that their power rule accepts.
+            go.AddComponent<HeroUnitSI>().enemyHeroSearch = 5;
             go.AddComponent<FogOfWarUnit>();
             go.AddComponent<UnitSaveItem>();
             EquipmentSlot[] slots = unit.equipment.Slots;

@@ -367,10 +367,10 @@ namespace SI
 
             yield return float.NegativeInfinity;
 
-            // An unfinished previous action is resumed while it is still reachable. This replaces
-            // any reinforcement or attack choice made above, but that reinforcement entry has
-            // already been marked as used.
-            if (_siTurnAction != null && !_siTurnAction.completed)
+            // An unfinished previous action is resumed while it is still reachable, unless castle
+            // units are due (their entry is already marked as used). It replaces an attack choice
+            // made above.
+            if (getUnitsFromCastle == null && _siTurnAction != null && !_siTurnAction.completed)
             {
                 var canMoveTo = new CanMoveToResult();
                 yield return Timing.WaitUntilDone(CanMoveToTarget(_siTurnAction, canMoveTo));
@@ -1071,7 +1071,7 @@ namespace SI
                     distance = Vector3.Distance(x.transform.position, transform.position)
                 })
                 .OrderBy(x => x.distance)
-                .Where(x => x.distance <= enemyHeroSearch && CanMoveTo(x.x.BaseWorldObject))
+                .Where(x => x.distance <= enemyHeroSearch && CanDefeatUnit(x.x) && CanMoveTo(x.x.BaseWorldObject))
                 .OrderBy(x => x.distance)
                 .Select(x => x.x)
                 .FirstOrDefault();
@@ -1105,7 +1105,7 @@ namespace SI
                     distance = Vector3.Distance(x.transform.position, transform.position)
                 })
                 .OrderBy(x => x.distance)
-                .Where(x => x.distance <= enemyHeroSearch && CanMoveTo(x.x.BaseWorldObject))
+                .Where(x => x.distance <= enemyHeroSearch && CanDefeatUnit(x.x) && CanMoveTo(x.x.BaseWorldObject))
                 .OrderBy(x => x.distance)
                 .Select(x => x.x)
                 .FirstOrDefault();

@@ -106,6 +106,23 @@ namespace Game.Tests
             Assert.Equal(1, SiSharedData.Instance.GetUnitTurnThreshold().unitsCount);
         }
 
+        [Theory]
+        [InlineData(300, false)]
+        [InlineData(10, true)]
+        public void ComputerHero_AttacksOnlyAnArmyItsPowerRuleAccepts(int wolves, bool attacked)
+        {
+            StartWorldScene();
+            Unit guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
+            guard.creatures[0].count = wolves;
+
+            RunTurnOf(Player(0));
+            RunTurnOf(Player(1));
+
+            Assert.Equal(attacked, guard == null || !guard.isAlive);
+            Assert.All(GameManager.Instance.players, x => Assert.True(x.GetUnits().Single().isAlive));
+            Assert.Equal("", Errors);
+        }
+
         [Fact]
         public void ComputerPlayer_BuildsFromItsCastleQueue()
         {
@@ -180,6 +197,26 @@ namespace Game.Tests
 
             Assert.Equal(0, castle.DefendingUnit.creatures.Where(x => x != null).Sum(x => x.count));
             Assert.Equal(30, TestWorld.Count(hero, "Footman"));
+            Assert.Equal(wolves, TestWorld.Count(hero, "Wolf"));
+        }
+
+        [Fact]
+        public void ComputerHero_FetchesCastleUnitsOnTheTurnTheyAreDue()
+        {
+            StartWorldScene();
+            Player a = Player(0);
+            Unit hero = a.GetUnits().Single();
+            Unit garrison = CastleOf(a).DefendingUnit;
+            int wolves = TestWorld.Count(garrison, "Wolf");
+            SiSharedData.Instance.siGetUnitsFromCastles = new List<SiGetUnitsFromCastle> { new SiGetUnitsFromCastle { turn = 2 } };
+            // Six points on turn 1: its walk to a pickup is still unfinished when the units fall due.
+            hero.turnBasedNavAgent.SetMovementPointsLeft(6);
+            RunTurnOf(a);
+            RunTurnOf(Player(1));
+
+            RunTurnOf(a);
+
+            Assert.Equal(0, TestWorld.Count(garrison, "Wolf"));
             Assert.Equal(wolves, TestWorld.Count(hero, "Wolf"));
         }
 

@@ -411,7 +411,7 @@ namespace Game.Tests
         {
             var guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
             Assert.Equal(new Vector2(0, 4), (Vector2)guard.transform.position);
-            Assert.InRange(guard.creatures[0].count, 3, 4);
+            Assert.InRange(guard.creatures[0].count, 8, 10);
             Assert.Null(GameObject.Find("GuardSpawner"));
 
             var pile = Object.FindObjectOfType<Resource>().BaseWorldObject;
