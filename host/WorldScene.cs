@@ -460,11 +460,18 @@ namespace Host
         private static Unit UnitTemplate(Transform prefabs)
         {
             GameObject go = Make("UnitPrefab", prefabs, Vector3.zero, true);
-            MapObject(go);
-            // A unit's clickable area is its own cell, so it hides no neighbour from clicks.
-            go.GetComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+            go.AddComponent<SpriteRenderer>();
+            // A unit's body (clicks, walk-in) is its own cell, so it hides no neighbour from clicks.
+            go.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+            go.AddComponent<Game.World.Indicators.SpriteOutline>();
+            BaseWorldObject baseWorldObject = go.AddComponent<BaseWorldObject>();
             // Armies treat neutrals as enemies, so neutral guards and garrisons can be fought.
-            go.GetComponent<BaseWorldObject>().neutralIsEnemy = true;
+            baseWorldObject.neutralIsEnemy = true;
+            // Its reach, one node around (an attacker next to it is in range), on a child that raycasts ignore.
+            BoxCollider2D reach = Child<BoxCollider2D>(go.transform, "Reach");
+            reach.size = new Vector2(2.2f, 2.2f);
+            reach.gameObject.layer = 2;
+            Set(baseWorldObject, "interactable", reach.gameObject.AddComponent<Interactable>());
             go.AddComponent<Rigidbody2D>().isKinematic = true;
             Unit unit = go.AddComponent<Unit>();
             go.AddComponent<TurnBasedNavAgent>().speed = 5;

@@ -25,13 +25,18 @@ namespace Game.Tests
             var turns = new List<Player>();
             TurnManager.Instance.OnPlayerChanged += turns.Add;
 
-            Assert.True(RunUntil(() => TurnManager.Instance.turn == 4, 3 * Program.FramesPerDayCap));
+            // Heroes have left their start by day 3 (on day 3 one fetches its castle's units there).
+            Assert.True(RunUntil(() => TurnManager.Instance.turn == 3, 2 * Program.FramesPerDayCap));
+            for (var i = 0; i < players.Count; i++)
+            {
+                Assert.NotEqual(start[i], players[i].GetUnits().Single().transform.position);
+            }
 
+            Assert.True(RunUntil(() => TurnManager.Instance.turn == 4, Program.FramesPerDayCap));
             Assert.Equal(4, TurnManager.Instance.day);
             for (var i = 0; i < players.Count; i++)
             {
                 Assert.True(turns.Count(x => x == players[i]) >= 3, players[i].name + " took no turns");
-                Assert.NotEqual(start[i], players[i].GetUnits().Single().transform.position);
                 Assert.NotEqual(gold[i], GoldOf(players[i]));
             }
 
