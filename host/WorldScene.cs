@@ -745,6 +745,8 @@ namespace Host
                 {
                     var coordinates = new HexCoordinates(column - row / 2, row);
                     GameObject hex = Make("Hex", go.transform, Vector3.zero, true);
+                    // The layer the spell caster's cursor ray looks at.
+                    hex.layer = 29;
                     hex.transform.localPosition = HexagonMath.ToPosition(1, HexOrientation.PointyTop, coordinates);
                     hex.AddComponent<SpriteRenderer>();
                     hex.AddComponent<CircleCollider2D>().radius = 0.85f;

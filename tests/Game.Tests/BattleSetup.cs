@@ -86,15 +86,6 @@ namespace Game.Tests
             return spell;
         }
 
-        /// <summary>The battle hexes on the layer the spell caster's cursor ray looks at, as the battlefield prefab holds them.</summary>
-        public static void SpellLayer()
-        {
-            foreach (HexNode hex in Grid.hexes.Values)
-            {
-                hex.gameObject.layer = 29;
-            }
-        }
-
         /// <summary>The hero and creature stacks of an army.</summary>
         public static BattleUnit[] Units(Unit unit) => new BattleUnit[] { unit.hero }.Concat(unit.creatures).Where(x => x != null).ToArray();
     }

@@ -390,7 +390,6 @@ namespace Game.Tests
             TestWorld.Set(buff, "battleUnitModifier", Skill<ExtraBattleUnitDamageModifierSkill>(("damage", 2f), ("chance", 1f)));
             var spell = NewSpell<BuffSpell>(1, SpellCastTarget.Unit, SpellTeamTarget.Player, 1);
             TestWorld.Set(spell, "buff", buff.gameObject);
-            SpellLayer();
             _b.StartAndWaitFirstTurn();
 
             hero.SpellCaster.Cast(spell, () => true);
@@ -409,7 +408,6 @@ namespace Game.Tests
             Hero hero = _b.Attacker.hero;
             Stat(hero, StatisticsType.Priority, 10);
             var bolt = NewSpell<Spell>(1, SpellCastTarget.Unit, SpellTeamTarget.Enemy, 1, 10);
-            SpellLayer();
             _b.StartAndWaitFirstTurn();
             hero.SpellCaster.Cast(bolt, () => true);
             Click(_d.transform.position);

@@ -307,7 +307,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AttackGuard_ClickACellItGuardsThenThePathEndAndTheTauntLeadsToTheBattle()
+        public void AttackGuard_ClickACellItGuardsThenThePathEndAndTheTauntLeadsToTheBattleWhereTheNeutralsAct()
         {
             LoadWorldScene();
             Unit hero = FlowScene.Hero(FlowScene.Human("Poland"));
@@ -327,7 +327,11 @@ namespace Game.Tests
             Assert.True(RunUntil(() => taunt.gameObject.activeSelf, 500));
             Assert.Equal((Vector2)guarded, (Vector2)hero.transform.position);
             taunt.StartBattle();
-            Assert.Same(guard, Game.Battle.BattleManager.Instance.defender);
+            var battle = Game.Battle.BattleManager.Instance;
+            Assert.Same(guard, battle.defender);
+
+            // The neutral wolves move first and act on their own, then the person's stack has its turn.
+            Assert.True(RunUntil(() => battle.current != null && battle.current.Player == hero.Player));
             Assert.Equal("", Errors);
         }
     }

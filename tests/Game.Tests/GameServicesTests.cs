@@ -40,7 +40,6 @@ namespace Game.Tests
             book.spellsPerPage = 1;
             TestWorld.Fill(TestWorld.Get<SpellView>(book, "spellViewPrefab")).gameObject.AddComponent<Button>();
             new GameObject("ToolTipCanvas").AddComponent<ToolTipManager>();
-            SpellLayer();
             return book;
         }
 
