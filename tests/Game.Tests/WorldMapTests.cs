@@ -89,17 +89,19 @@ namespace Game.Tests
             var neutral = mine.owner;
             var garrison = mine.DefendingUnit;
             var counts = TestWorld.Counts(garrison);
+            var hero = HumanHero.hero;
+            BattleSetup.Stat(hero, Game.World.GameObjectStatistics.StatisticsType.Priority, 10);
 
             Click(HumanHero, mine);
             Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);
             Assert.True(HumanHero.inBattle);
             Assert.Same(neutral, mine.owner);
 
-            // A draw (as the Brexit spell ends a battle) is no win: the mine keeps its owner and garrison.
-            Assert.True(RunUntil(() => Game.Battle.BattleManager.Instance.current != null));
-            Game.Battle.BattleManager.Instance.EndBattleDraw();
-            EngineLoop.RunFrame();
-            Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
+            // The hero's Brexit spell ends the battle in a draw, which is no win: the mine keeps its owner and garrison.
+            var brexit = BattleSetup.NewSpell<Prefabs.Spells.Scripts.BrexitSpell>(1, Game.Battle.BattleUnits.Spells.SpellCastTarget.None, Game.Battle.BattleUnits.Spells.SpellTeamTarget.Player, 0);
+            Assert.True(RunUntil(() => Game.Battle.BattleManager.Instance.current == hero));
+            hero.SpellCaster.Cast(brexit, () => true);
+            Assert.True(RunUntil(() => GameManager.Instance.currentGameState == GameState.World));
             Assert.Same(neutral, mine.owner);
             Assert.Same(garrison, mine.DefendingUnit);
             Assert.Equal(counts, TestWorld.Counts(garrison));
