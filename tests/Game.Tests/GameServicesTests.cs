@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.Battle.BattleUnits;
 using Game.Battle.BattleUnits.Spells;
-using Game.HexGrids;
 using Game.World.GameManagers;
 using Game.World.GameObjectStatistics;
 using Music;
@@ -29,8 +28,8 @@ namespace Game.Tests
     public class GameServicesTests : EngineTest
     {
         /// <summary>
-        /// The battle UI's spell book (one spell a side), its spell tile prefab with a button, the
-        /// tooltip canvas, and the hexes on the spell layer.
+        /// The battle UI's spell book (one spell a side), its spell tile prefab with a button, and the
+        /// tooltip canvas.
         /// </summary>
         private static SpellBookView BookView()
         {
