@@ -134,10 +134,10 @@ namespace Game.Tests
 
             RunTurnOf(a);
 
-            CastleBuilding dwelling = CastleOf(a).GetBuilding(CastleBuildingType.CreatureBarracks1);
+            CastleBuilding dwelling = TestWorld.CastleOf(a).GetBuilding(CastleBuildingType.CreatureBarracks1);
             Assert.Equal(1, dwelling?.GetLevel());
-            Assert.False(CastleOf(a).CanBuildBuilding());
-            Assert.Equal(1, CastleOf(Player(1)).Level);
+            Assert.False(TestWorld.CastleOf(a).CanBuildBuilding());
+            Assert.Equal(1, TestWorld.CastleOf(Player(1)).Level);
         }
 
         [Fact]
@@ -152,8 +152,8 @@ namespace Game.Tests
 
             RunTurnOf(a);
 
-            var dwelling = (CreatureBarracksBuilding)CastleOf(a).GetBuilding(CastleBuildingType.CreatureBarracks1);
-            Assert.Equal(5, CastleOf(a).DefendingUnit.creatures.Where(x => x != null && x.creatureData == dwelling.GetCreatureData()).Sum(x => x.count));
+            var dwelling = (CreatureBarracksBuilding)TestWorld.CastleOf(a).GetBuilding(CastleBuildingType.CreatureBarracks1);
+            Assert.Equal(5, TestWorld.CastleOf(a).DefendingUnit.creatures.Where(x => x != null && x.creatureData == dwelling.GetCreatureData()).Sum(x => x.count));
             Assert.Equal(1, dwelling.Count());
             Assert.Equal(0, GoldOf(a));
         }
@@ -184,7 +184,7 @@ namespace Game.Tests
             StartWorldScene();
             Player a = Player(0);
             Unit hero = a.GetUnits().Single();
-            Castle castle = CastleOf(a);
+            Castle castle = TestWorld.CastleOf(a);
             SiSharedData.Instance.siGetUnitsFromCastles = new List<SiGetUnitsFromCastle> { new SiGetUnitsFromCastle { turn = 1 } };
             SiSharedData.Instance.siMultiplyUnits = new List<SiMultiplyUnits>
             {
@@ -206,7 +206,7 @@ namespace Game.Tests
             StartWorldScene();
             Player a = Player(0);
             Unit hero = a.GetUnits().Single();
-            Unit garrison = CastleOf(a).DefendingUnit;
+            Unit garrison = TestWorld.CastleOf(a).DefendingUnit;
             int wolves = TestWorld.Count(garrison, "Wolf");
             SiSharedData.Instance.siGetUnitsFromCastles = new List<SiGetUnitsFromCastle> { new SiGetUnitsFromCastle { turn = 2 } };
             // Six points on turn 1: its walk to a pickup is still unfinished when the units fall due.
@@ -251,8 +251,6 @@ namespace Game.Tests
         {
             Assert.True(RunUntil(() => TurnManager.Instance.GetCurrentPlayer() != player, Program.FramesPerDayCap));
         }
-
-        private static Castle CastleOf(Player player) => player.castles.Single();
 
         /// <summary>The player's heroes keep out of this turn (no pickups, mines or battles).</summary>
         private static void Stay(Player player)
