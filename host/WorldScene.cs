@@ -103,6 +103,13 @@ namespace Host
             heroObject.AddComponent<SpellCaster>();
             GameObject creatureObject = Make("CreaturePrefab", prefabs, Vector3.zero, true);
             Creature creaturePrefab = creatureObject.AddComponent<Creature>();
+            // The battle units' body (an arrow's trigger finds its target by it) within its own hex, on the layer clicks ignore.
+            foreach (GameObject battleUnit in new[] { heroObject, creatureObject })
+            {
+                battleUnit.AddComponent<BoxCollider2D>().size = new Vector2(0.8f, 0.8f);
+                battleUnit.layer = 2;
+            }
+
             // The battle units' controller: the attack trigger plays the attack clip.
             heroObject.GetComponent<Animator>().runtimeAnimatorController = creatureObject.GetComponent<Animator>().runtimeAnimatorController =
                 new RuntimeAnimatorController { triggers = { ["Attack"] = "AttackEast" } };
@@ -162,7 +169,8 @@ namespace Host
 
             // Cameras and canvases the managers find by name.
             Camera worldCamera = Make("WorldCamera", null, new Vector3(0, 0, -10)).AddComponent<Camera>();
-            worldCamera.gameObject.AddComponent<FogOfWarLegacy>();
+            // The camera shows the fog of the first seat's team.
+            worldCamera.gameObject.AddComponent<FogOfWarLegacy>().team = 1;
             worldCamera.gameObject.AddComponent<CameraMovement>();
             GameObject cameraCollider = Make("CameraCollider", null, Vector3.zero);
             cameraCollider.layer = 2;
@@ -508,7 +516,8 @@ namespace Host
             go.AddComponent<Game.World.Indicators.SpriteOutline>();
             // The engine sends clicks to the Interactable itself, so the object does not pass them on again.
             go.AddComponent<BaseWorldObject>().passMouseClickToInteractable = false;
-            go.AddComponent<Interactable>();
+            // A click from afar walks the active hero next to it.
+            go.AddComponent<Interactable>().moveUnitIfNotInRange = true;
         }
 
         /// <summary>A player as its prefab holds it: fog team and save item.</summary>

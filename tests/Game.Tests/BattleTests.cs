@@ -3,6 +3,7 @@ using Game.Battle;
 using Game.Battle.BattleUnits;
 using Game.Battle.BattleUnits.Modifiers;
 using Game.Battle.BattleUnits.Modifiers.Skills;
+using Game.Battle.BattleUnits.Projectiles;
 using Game.Battle.BattleUnits.Spells;
 using Game.HexGrids;
 using Game.World.GameObjectStatistics;
@@ -11,7 +12,9 @@ using Game.World.Players.Units.BattleUnits.Heroes;
 using MEC;
 using Prefabs.Spells.Scripts;
 using SI;
+using Testowe;
 using Testowe.Spele;
+using Testowe.Spells.Scripts;
 using UI.Battle;
 using UI.Battle.BattleFeedbackViews;
 using UI.ToolTips.Units;
@@ -193,6 +196,35 @@ namespace Game.Tests
             Assert.Equal(160f, _d.health);
             Assert.Equal(160f, next.health);
             Assert.Equal(14, next.count);
+        }
+
+        [Fact]
+        public void AttackEnemyStack_AShootersArrowLandsHurtsTheTargetAndTheTurnPasses()
+        {
+            Stat(_a, StatisticsType.AttackRange, 12);
+            // The art: an attack clip that looses the arrow at 0.2 s, an arrow (trigger, kinematic body) kept off the field.
+            var shot = new AnimationClip { length = 0.3f, events = new[] { new AnimationEvent { time = 0.2f, functionName = "ShootProjectile" } } };
+            _a.battleUnitData.rangedAttack.attackEast = _a.battleUnitData.rangedAttack.attackWest = shot;
+            var arrow = new GameObject("Arrow");
+            arrow.transform.position = new Vector3(-500, -500, 0);
+            arrow.AddComponent<BoxCollider2D>().isTrigger = true;
+            arrow.AddComponent<Rigidbody2D>().isKinematic = true;
+            var projectile = TestWorld.Data<ProjectileData>("Arrow");
+            projectile.speed = 10;
+            projectile.hitClip = new AnimationClip { length = 0.1f };
+            projectile.prefab = arrow.AddComponent<Projectile>();
+            _a.battleUnitData.rangedAttack.projectileData = projectile;
+            _b.StartAndWaitFirstTurn();
+            Assert.True(Distance(_a, _d) > 1);
+
+            Click(_d.transform.position);
+            Assert.True(RunUntil(() => Manager.current != _a));
+
+            Assert.True(_d.health < 240);
+            Assert.Equal(Mathf.CeilToInt(_d.health / 12), _d.count);
+            Assert.True(Distance(_a, _d) > 1);
+            Assert.Empty(Object.FindObjectsOfType<Projectile>().Where(x => x != projectile.prefab));
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -422,6 +454,40 @@ namespace Game.Tests
             hero.SpellCaster.Cast(bolt, () => true);
             Click(_d.transform.position);
             Assert.Equal(220f, _d.health);
+        }
+
+        [Fact]
+        public void CastSpell_ASummonThroughItsEffectsClipAddsItsStack()
+        {
+            Hero hero = _b.Attacker.hero;
+            Stat(hero, StatisticsType.Priority, 10);
+            // The effect's prefab: its controller's default state plays a clip that calls Spawn at 0.15 s.
+            var clip = new AnimationClip { name = "Summon", length = 0.3f, events = new[] { new AnimationEvent { time = 0.15f, functionName = "Spawn" } } };
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var effect = TestWorld.Child<SpellEffectOnUnit>(prefabs.transform, "SummonEffect");
+            TestWorld.Set(effect, "animationClip", clip);
+            effect.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip }, defaultState = "Summon" };
+            var summon = NewSpell<SpawnSpell>(1, SpellCastTarget.Hex, SpellTeamTarget.Player, 1);
+            summon.effectPrefab = effect.gameObject;
+            summon.isSpawnedFromAnimation = true;
+            var footman = (CreatureData)_a.battleUnitData;
+            TestWorld.Set(summon, "spawnPrefab", footman.prefab.gameObject);
+            TestWorld.Set(summon, "creatureData", footman);
+            TestWorld.Set(summon, "count", 3);
+            _b.StartAndWaitFirstTurn();
+            HexNode hex = Manager.battlefield.attackerNodes.First(x => x.isWalkable);
+
+            hero.SpellCaster.Cast(summon, () => true);
+            Click(hex.transform.position);
+            Assert.True(RunUntil(() => hex.battleUnit != null, 100));
+
+            var summoned = (Creature)hex.battleUnit;
+            Assert.Equal(3, summoned.count);
+            Assert.Same(_b.Attacker, summoned.unit);
+            Assert.Contains(summoned, Manager.Queue);
+            Assert.Equal(9f, hero.statistics[StatisticsType.Mana].value);
+            Assert.Equal("", Errors);
         }
 
         /// <summary>The footmen walk up to the enemy stack and strike it (the attack clip's event).</summary>

@@ -120,9 +120,12 @@ namespace Game.Tests
             Assert.Equal(start, hero.transform.position);
 
             FlowScene.Click(target);
-            Assert.True(RunUntil(() => !agent.IsMoving && hero.transform.position != start, 500));
+            var frames = 0;
+            Assert.True(RunUntil(() => frames++ >= 0 && !agent.IsMoving && hero.transform.position != start, 500));
             Assert.Equal((Vector2)target, (Vector2)hero.transform.position);
-            Assert.True(agent.GetMovementPointsLeft() < agent.GetMovementPoints());
+            // In the person's sight each cell (a point each) is walked over several frames, not hopped in one.
+            float cells = agent.GetMovementPoints() - agent.GetMovementPointsLeft();
+            Assert.True(cells > 0 && frames > 5 * cells);
             Assert.Equal("", Errors);
         }
 
@@ -286,7 +289,6 @@ namespace Game.Tests
             Player person = FlowScene.Human("Poland");
             Unit hero = FlowScene.Hero(person);
             Resource pile = Object.FindObjectsOfType<Resource>().OrderBy(x => x.transform.position.x).First();
-            pile.GetComponent<Interactable>().moveUnitIfNotInRange = true;
             EngineLoop.RunFrame();
             float gold = GoldOf(person);
             var picked = new List<float>();
@@ -303,6 +305,26 @@ namespace Game.Tests
             Assert.True(RunUntil(() => pile == null, 500));
             Assert.Equal(gold + 250, GoldOf(person));
             Assert.Equal(new[] { 250f }, picked);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void UseMapObject_ClickTheGuardedMineFromAfarWalkThereAndItsGarrisonIsFought()
+        {
+            LoadWorldScene();
+            Unit hero = FlowScene.Hero(FlowScene.Human("Poland"));
+            EngineLoop.RunFrame();
+            var mine = Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>();
+
+            FlowScene.Click(mine.transform.position);
+            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
+            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
+            Assert.Same(mine.GetComponent<Interactable>(), end.interact.interactable);
+            FlowScene.Click(mine.transform.position);
+
+            Assert.True(RunUntil(() => GameManager.Instance.currentGameState == GameState.Battle, 500));
+            Assert.Same(hero, Game.Battle.BattleManager.Instance.attacker);
+            Assert.Same(mine.DefendingUnit, Game.Battle.BattleManager.Instance.defender);
             Assert.Equal("", Errors);
         }
 
@@ -325,7 +347,8 @@ namespace Game.Tests
 
             var taunt = UI.TauntMessages.TauntMessageStartBattleView.Instance;
             Assert.True(RunUntil(() => taunt.gameObject.activeSelf, 500));
-            Assert.Equal((Vector2)guarded, (Vector2)hero.transform.position);
+            // A walk in sight ends within 0.1 of the cell.
+            Assert.True(Vector2.Distance(guarded, hero.transform.position) <= 0.1f);
             taunt.StartBattle();
             var battle = Game.Battle.BattleManager.Instance;
             Assert.Same(guard, battle.defender);

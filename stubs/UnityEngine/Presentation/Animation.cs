@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Animator, RuntimeAnimatorController, AnimatorOverrideController, Motion, AnimationClip and
 // AnimationEvent (Unity engine): parameters and clips held; nothing animates, but a trigger plays the clip its controller
-// gives it and the clip's animation events are sent to the scripts at their times.
+// gives it (as an enabled animator plays its default state) and the clip's animation events are sent to the scripts at
+// their times.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -33,13 +34,14 @@ namespace UnityEngine
 
     /// <summary>
     /// An animator controller: the clips it uses, and its state machine in its plainest form: the
-    /// name of the clip each trigger plays.
+    /// name of the clip each trigger plays, and of the clip its default state plays (none when null).
     /// </summary>
     public class RuntimeAnimatorController : Object
     {
         private AnimationClip[] _animationClips = new AnimationClip[0];
 
         public Dictionary<string, string> triggers = new Dictionary<string, string>();
+        public string defaultState;
 
         /// <summary>The clip a trigger (by hash) plays, or null.</summary>
         internal AnimationClip ClipFor(int trigger)
@@ -49,6 +51,8 @@ namespace UnityEngine
         }
 
         internal virtual Dictionary<string, string> Triggers => triggers;
+
+        internal virtual string DefaultState => defaultState;
 
         internal virtual AnimationClip Clip(string name) => animationClips.FirstOrDefault(x => x != null && x.name == name);
 
@@ -89,6 +93,8 @@ namespace UnityEngine
         /// <summary>The original's state machine.</summary>
         internal override Dictionary<string, string> Triggers => runtimeAnimatorController == null ? triggers : runtimeAnimatorController.Triggers;
 
+        internal override string DefaultState => runtimeAnimatorController == null ? defaultState : runtimeAnimatorController.DefaultState;
+
         internal override AnimationClip Clip(string name) => this[name];
 
         private AnimationClip OriginalClip(string name)
@@ -99,7 +105,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Takes the animator parameters (bools, floats) by hash; nothing animates, and no script reads
-    /// them back. A trigger plays the clip its controller gives it: each frame, after Update and the
+    /// them back. Being enabled plays the controller's default state, a trigger the clip its controller
+    /// gives it: each frame, after Update and the
     /// coroutines, the clip advances by the frame's time times speed, and each event it passes is
     /// sent to the scripts on this object.
     /// </summary>
@@ -145,7 +152,17 @@ namespace UnityEngine
 
         public void SetTrigger(int id)
         {
-            AnimationClip clip = runtimeAnimatorController == null ? null : runtimeAnimatorController.ClipFor(id);
+            Play(runtimeAnimatorController == null ? null : runtimeAnimatorController.ClipFor(id));
+        }
+
+        private void OnEnable()
+        {
+            string state = runtimeAnimatorController == null ? null : runtimeAnimatorController.DefaultState;
+            Play(state == null ? null : runtimeAnimatorController.Clip(state));
+        }
+
+        private void Play(AnimationClip clip)
+        {
             if (clip == null)
             {
                 return;
