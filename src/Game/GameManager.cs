@@ -37,6 +37,7 @@ namespace Game
         public GameState currentGameState;
         private Dictionary<GameState, MonoBehaviour> managers;
         private bool _isLoading;
+        private bool _isWinCounted;
         public Camera CurrentCamera { get; set; }
         
         protected override void Awake()
@@ -404,8 +405,10 @@ namespace Game
 
         public void Win(Player player)
         {
-            if (player != null)
+            // A won game counts once, however often Win is called for it.
+            if (player != null && !_isWinCounted)
             {
+                _isWinCounted = true;
                 if (player.IsValidForAchievements)
                 {
                     SteamAchievementsManager.Instance.WinGame(player.playerData.fraction);
@@ -468,7 +471,7 @@ namespace Game
         private void FixedUpdate()
         {
             // Runs every physics step, so Win is called again on each step while one non-neutral
-            // player is left.
+            // player is left; it keeps the end state (a battle's end sets World) and counts the win once.
             if (levelData.endGameIfOtherPlayersLost)
             {
                 if (!singlePlayer)

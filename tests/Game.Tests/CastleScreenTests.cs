@@ -482,9 +482,10 @@ namespace Game.Tests
             Assert.Equal(HumanHero.hero.level.ToString(), Text(units.castleUnitView.castleUnitHeroView, "levelText"));
             Assert.Equal(Counts(HumanHero), Slots(units.castleUnitView));
 
-            // Back out; then the garrison takes the visitor's army but one stack.
+            // Back out to the gate, still behind the wall; then the garrison takes the visitor's army but one stack.
             DragOnto(units.castleUnitView.castleUnitHeroView, units.entranceUnitView.castleUnitHeroView);
             Assert.Same(HumanHero, _castle.EntranceUnit);
+            Assert.Single(HumanHero.battleUnitModifiers, wall);
             EngineLoop.RunFrames(5);
             units.MoveUnitsUp();
             Assert.Single(HumanHero.creatures, x => x != null);

@@ -188,7 +188,10 @@ namespace Game.Tests
             Assert.True(WinView.Instance.gameObject.activeSelf);
             Assert.Equal("Poland", WinView.Instance.GetComponent<TextMeshProUGUI>().text);
             Assert.Equal(person.playerData.tintColor, WinView.Instance.GetComponent<UnityEngine.UI.Image>().color);
-            EngineLoop.RunFrames(5);
+            // The win screen stays up a while: the game is won once.
+            EngineLoop.RunFrames(50);
+            Steamworks.SteamUserStats.GetStat("STAT_WIN", out int wins);
+            Assert.Equal(1, wins);
             Assert.Equal("", Errors);
         }
 

@@ -149,7 +149,10 @@ namespace Game.Tests
         {
             var shrine = Place<ExperienceBuilding>(Spot, x => { x.experienceToAdd = 50; x.clearOnWeekEnd = true; });
 
-            Click(HumanHero, shrine);
+            // The hero in its reach clicks it once: one visit.
+            HumanHero.transform.position = Spot + new Vector3(1, 0, 0);
+            EngineLoop.RunFrame();
+            FlowScene.Click(Spot);
             Assert.Equal(50f, HumanHero.hero.experience);
             Assert.True(DefaultBuildingView.Instance.gameObject.activeSelf);
             Assert.Equal("Got 50{level}{mana}", Description());

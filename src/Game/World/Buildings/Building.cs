@@ -193,6 +193,7 @@ namespace Game.World.Buildings
 
         public Player owner => BaseWorldObject?.GetOwner();
         private bool tooltipShowed;
+        private int clickOpenFrame = -1;
         
 
         protected virtual void Awake()
@@ -209,7 +210,8 @@ namespace Game.World.Buildings
 
             
             // Clicks are subscribed on both the object and its Interactable, and they go to
-            // different OnClick overloads depending on which event fires.
+            // different OnClick overloads depending on which event fires; one click raises both,
+            // and the first that opens the building opens it (OpenOnClick).
             this.BaseWorldObject.mouseUp.AddListener(OnClick);
         }
 
@@ -300,7 +302,7 @@ namespace Game.World.Buildings
             // Out of range, the building still opens when canOpenIfNotInRange is set and the
             // clicking unit shares its owner.
             if (isInRange || (canOpenIfNotInRange && owner.gameObject.GetInstanceID() == source.BaseWorldObject.GetOwner().gameObject.GetInstanceID()))
-                Open(source);
+                OpenOnClick(source);
         }
 
         protected virtual void OnClick(Player player)
@@ -310,11 +312,23 @@ namespace Game.World.Buildings
             if (EntranceUnit != null && this.BaseWorldObject.Interactable.IsInRange(EntranceUnit))
             {
                 if (this.BaseWorldObject.guardedBy == null)
-                    Open(entranceUnit);
+                    OpenOnClick(entranceUnit);
             }
             else
             if (owner.gameObject.GetInstanceID() == player.gameObject.GetInstanceID())
-                Open(null);
+                OpenOnClick(null);
+        }
+
+        /// <summary>
+        /// Opens the building once a frame, so the two click events of one click visit it once.
+        /// </summary>
+        private void OpenOnClick(Unit unit)
+        {
+            if (clickOpenFrame == Time.frameCount)
+                return;
+
+            clickOpenFrame = Time.frameCount;
+            Open(unit);
         }
         
         public virtual void Open(Unit unit)
@@ -598,13 +612,12 @@ namespace Game.World.Buildings
         
         public void SwapHeroes()
         {
-            // With no visitor, the garrison is moved out to the entrance and the garrison slot is
-            // emptied.
+            // With no visitor, the garrison slot is emptied and its unit moved out to the entrance.
             if (EntranceUnit == null)
             {
-                Unit unit = EntranceUnit;
-                EntranceUnit = defendingUnit;
-                DefendingUnit = unit;
+                Unit unit = defendingUnit;
+                DefendingUnit = EntranceUnit;
+                EntranceUnit = unit;
                 return;
             }
 
