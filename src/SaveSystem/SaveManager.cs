@@ -81,7 +81,7 @@ namespace SaveSystem
             {
                 gameSaves.Remove(gameSave);
                 System.IO.File.Delete(savePath);
-                System.IO.File.WriteAllText(GetGameSavesPath(), JsonConvert.SerializeObject(gameSaves, Formatting.Indented));
+                WriteGameSaves();
             }
         }
         
@@ -157,9 +157,11 @@ namespace SaveSystem
 
             // The whole index is rewritten after every save, so it always lists the file just
             // written.
-            var gameSavesJsonString = JsonConvert.SerializeObject(gameSaves, Formatting.Indented);
-            System.IO.File.WriteAllText(GetGameSavesPath(), gameSavesJsonString);
+            WriteGameSaves();
         }
+
+        /// <summary>Rewrites the save index with the saves listed now.</summary>
+        private void WriteGameSaves() => System.IO.File.WriteAllText(GetGameSavesPath(), JsonConvert.SerializeObject(gameSaves, Formatting.Indented));
 
         /// <summary>
         /// Each save item must return the data type paired with it, or the cast throws an

@@ -2,6 +2,7 @@ using System.Linq;
 using Game.World.GameManagers;
 using Game.World.Players;
 using Game.World.Players.Units;
+using Game.World.Players.Units.PathFinders;
 using UnityEngine;
 
 namespace Game.Tests
@@ -33,6 +34,15 @@ namespace Game.Tests
             Input.SetMouseButton(0, false);
             EngineLoop.RunFrame();
             Input.mousePosition = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+        }
+
+        /// <summary>A first click on a world position: the hero's path there is planned; its end marker, shown.</summary>
+        public static PathEndIndicator PlanPath(Unit hero, Vector3 world)
+        {
+            Click(world);
+            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
+            Xunit.Assert.True(Game.Tests.EngineTest.RunUntil(() => end.gameObject.activeSelf, 50));
+            return end;
         }
     }
 }

@@ -113,9 +113,7 @@ namespace Game.Tests
             Vector3 start = hero.transform.position;
             Vector3 target = start + new Vector3(-3, 3, 0);
 
-            FlowScene.Click(target);
-            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
-            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
+            PathEndIndicator end = FlowScene.PlanPath(hero, target);
             Assert.Equal((Vector2)target, (Vector2)end.transform.position);
             Assert.Equal(start, hero.transform.position);
 
@@ -298,9 +296,7 @@ namespace Game.Tests
             hero.OnPickupResource += x => picked.Add(x.value);
             Assert.False(pile.PickUp(hero));
 
-            FlowScene.Click(pile.transform.position);
-            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
-            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
+            PathEndIndicator end = FlowScene.PlanPath(hero, pile.transform.position);
             Assert.Same(pile.GetComponent<Interactable>(), end.interact.interactable);
             Assert.Equal(gold, GoldOf(person));
 
@@ -319,9 +315,7 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             var mine = Object.FindObjectOfType<Game.World.Buildings.ResourceBuildings.ResourceBuilding>();
 
-            FlowScene.Click(mine.transform.position);
-            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
-            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
+            PathEndIndicator end = FlowScene.PlanPath(hero, mine.transform.position);
             Assert.Same(mine.GetComponent<Interactable>(), end.interact.interactable);
             FlowScene.Click(mine.transform.position);
 
@@ -342,9 +336,7 @@ namespace Game.Tests
             hero.transform.position = guarded + new Vector3(2, -2, 0);
             EngineLoop.RunFrame();
 
-            FlowScene.Click(guarded);
-            PathEndIndicator end = hero.PathIndicator.pathEndIndicator;
-            Assert.True(RunUntil(() => end.gameObject.activeSelf, 50));
+            PathEndIndicator end = FlowScene.PlanPath(hero, guarded);
             Assert.Equal((Vector2)guarded, (Vector2)end.transform.position);
             FlowScene.Click(guarded);
 

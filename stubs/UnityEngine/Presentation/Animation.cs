@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator, RuntimeAnimatorController, AnimatorOverrideController, Motion, AnimationClip and
-// AnimationEvent (Unity engine): parameters and clips held; nothing animates, but a trigger plays the clip its controller
-// gives it (as an enabled animator plays its default state) and the clip's animation events are sent to the scripts at
+// AnimationEvent (Unity engine): parameters and clips held; nothing animates, but an enabled animator plays its controller's
+// default state and a trigger the clip the controller gives it, and the clip's animation events are sent to the scripts at
 // their times.
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +49,9 @@ namespace UnityEngine
             string name = Triggers.FirstOrDefault(x => Animator.StringToHash(x.Key) == trigger).Value;
             return name == null ? null : Clip(name);
         }
+
+        /// <summary>The clip the default state plays, or null.</summary>
+        internal AnimationClip DefaultClip => DefaultState == null ? null : Clip(DefaultState);
 
         internal virtual Dictionary<string, string> Triggers => triggers;
 
@@ -105,10 +108,9 @@ namespace UnityEngine
 
     /// <summary>
     /// Takes the animator parameters (bools, floats) by hash; nothing animates, and no script reads
-    /// them back. Being enabled plays the controller's default state, a trigger the clip its controller
-    /// gives it: each frame, after Update and the
-    /// coroutines, the clip advances by the frame's time times speed, and each event it passes is
-    /// sent to the scripts on this object.
+    /// them back. Being enabled plays the controller's default state, a trigger the clip the controller
+    /// gives it: each frame, after Update and the coroutines, the clip advances by the frame's time
+    /// times speed, and each event it passes is sent to the scripts on this object.
     /// </summary>
     public class Animator : Behaviour
     {
@@ -157,8 +159,7 @@ namespace UnityEngine
 
         private void OnEnable()
         {
-            string state = runtimeAnimatorController == null ? null : runtimeAnimatorController.DefaultState;
-            Play(state == null ? null : runtimeAnimatorController.Clip(state));
+            Play(runtimeAnimatorController == null ? null : runtimeAnimatorController.DefaultClip);
         }
 
         private void Play(AnimationClip clip)
