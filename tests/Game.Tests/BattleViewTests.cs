@@ -155,7 +155,10 @@ namespace Game.Tests
             var defenderView = Get<BattleFeedbackUnitView>(quick, "defenderUnitView");
             Assert.True(Shown(Get<BattleFeedbackUnitView>(quick, "attackerUnitView"), "winFeedbackTransform"));
             Assert.Equal("-3", Lost(defenderView));
-            Assert.NotEmpty(Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>());
+            // The log's deaths are the ones shown: no footman, the three wolves.
+            Assert.Equal("0", Lost(Get<BattleFeedbackUnitView>(quick, "attackerUnitView")));
+            Assert.Equal(new[] { "Footman [1] -  Units died: 0", "Wolf [0] -  Units died: 3" },
+                Get<Transform>(quick, "logTransform").GetComponentsInChildren<TextMeshProUGUI>().Select(x => x.text).Where(x => x.Contains("Units died")).OrderBy(x => x));
             Assert.True(guard.isAlive);
 
             quick.Accept();

@@ -453,17 +453,8 @@ namespace Game.Tests
         public void Garrison_HeroDraggedInAndOutAndArmiesMoved()
         {
             var wall = ScriptableObject.CreateInstance<DefenceWallModifier>();
-            Start(0, TestWorld.CastleBuilding<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 1,
-                new WallCastleBuildingLevelData { cost = InGold(0), defenceWallModifier = wall }));
-            Ui("DragCanvas").AddComponent<DragCanvas>();
-            var units = View<CastleUnitsView>(Screen, "castleUnitView", "entranceUnitView");
-            foreach (var army in new[] { units.castleUnitView, units.entranceUnitView })
-            {
-                Wire(army, "castleUnitHeroView");
-                Wire(army.castleUnitHeroView, "heroIcon", "levelText", "movementLeftImg", "manaLeftImg");
-                army.slotViews = Enumerable.Range(0, 7)
-                    .Select(_ => Slot(army.transform)).ToList();
-            }
+            Start(0, Wall(wall));
+            var units = ArmiesPanel();
 
             var baseDefender = _castle.DefendingUnit;
             HumanHero.transform.position = _castle.transform.position;
@@ -492,6 +483,70 @@ namespace Game.Tests
             Assert.Equal(Counts(baseDefender), Slots(units.castleUnitView));
             Assert.Equal(Counts(HumanHero), Slots(units.entranceUnitView));
             Assert.DoesNotContain("at UI.", Errors);
+        }
+
+        [Fact]
+        public void Garrison_TwoHeroesTradeGarrisonAndGateByButtonAndByPortrait()
+        {
+            var wall = ScriptableObject.CreateInstance<DefenceWallModifier>();
+            var kazimierz = Object.Instantiate(HumanHero.unitData);
+            kazimierz.id = 7;
+            kazimierz.cost = InGold(0);
+            Start(0, Wall(wall), TestWorld.CastleBuilding<HeroBarracksBuildingData>(CastleBuildingType.HeroBarracks, "heroLevelData", 1,
+                new HeroBarracksBuildingLevelData { cost = InGold(0), units = new List<UnitData> { kazimierz } }));
+            var units = ArmiesPanel();
+            HumanHero.transform.position = _castle.transform.position;
+            EngineLoop.RunFrames(10);
+            _castle.Open(null);
+            DragOnto(units.entranceUnitView.castleUnitHeroView, units.castleUnitView.castleUnitHeroView);
+            _castle.GetBuildingByBuildingTypeIgnoreLevel<HeroBarracksBuilding>(CastleBuildingType.HeroBarracks).Recruit(kazimierz);
+            var hired = _castle.EntranceUnit;
+            EngineLoop.RunFrames(10);
+
+            // The swap button: the garrison's hero (footmen and wolves) goes to the gate, the hired one (footmen) in.
+            units.SwapUnits();
+            EngineLoop.RunFrames(10);
+            AssertTraded(wall, hired, HumanHero);
+            Assert.Equal(new[] { "20", "3" }, Counts(HumanHero));
+            Assert.Equal(new[] { "20" }, Counts(hired));
+
+            // The gate's portrait dropped on the garrison's: back again, and the hired hero keeps its only stack.
+            DragOnto(units.entranceUnitView.castleUnitHeroView, units.castleUnitView.castleUnitHeroView);
+            EngineLoop.RunFrames(10);
+            AssertTraded(wall, HumanHero, hired);
+            Assert.Equal(new[] { "20" }, Counts(hired));
+            Assert.Equal(new[] { "20", "3" }, Counts(HumanHero));
+            Assert.Equal(new[] { HumanHero, hired }, Human.GetUnits(false));
+            Assert.DoesNotContain("at UI.", Errors);
+        }
+
+        /// <summary>The garrison and the gate hold these heroes, the gate's shown, each behind the wall once.</summary>
+        private void AssertTraded(DefenceWallModifier wall, Unit garrison, Unit gate)
+        {
+            Assert.Same(garrison, _castle.DefendingUnit);
+            Assert.Same(gate, _castle.EntranceUnit);
+            Assert.True(gate.IsActive());
+            Assert.Single(garrison.battleUnitModifiers, wall);
+            Assert.Single(gate.battleUnitModifiers, wall);
+        }
+
+        private CastleBuildingData Wall(DefenceWallModifier wall) =>
+            TestWorld.CastleBuilding<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 1,
+                new WallCastleBuildingLevelData { cost = InGold(0), defenceWallModifier = wall });
+
+        /// <summary>The castle screen's armies panel: the garrison's and the gate's hero and seven slots each.</summary>
+        private static CastleUnitsView ArmiesPanel()
+        {
+            Ui("DragCanvas").AddComponent<DragCanvas>();
+            var units = View<CastleUnitsView>(Screen, "castleUnitView", "entranceUnitView");
+            foreach (var army in new[] { units.castleUnitView, units.entranceUnitView })
+            {
+                Wire(army, "castleUnitHeroView");
+                Wire(army.castleUnitHeroView, "heroIcon", "levelText", "movementLeftImg", "manaLeftImg");
+                army.slotViews = Enumerable.Range(0, 7)
+                    .Select(_ => Slot(army.transform)).ToList();
+            }
+            return units;
         }
 
         private static string[] Counts(Unit unit) => unit.creatures.Where(x => x != null).Select(x => x.count.ToString()).ToArray();

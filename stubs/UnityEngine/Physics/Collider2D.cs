@@ -16,6 +16,12 @@ namespace UnityEngine
 
         public bool isTrigger { get => _isTrigger; set => _isTrigger = value; }
 
+        /// <summary>Disabled, deactivated or destroyed: its trigger contacts end at once.</summary>
+        private void OnDisable()
+        {
+            Physics2D.EndContacts(this);
+        }
+
         public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 
         /// <summary>World bounds of the shape; z is the transform's, with no depth.</summary>

@@ -10,7 +10,8 @@ namespace UnityEngine
     /// mask (triggers included, as Unity's default). Once a frame (before Update) the trigger pairs
     /// are found: two overlapping colliders, at least one a trigger and at least one on a simulated
     /// Rigidbody2D, not on the same body. New pairs get OnTriggerEnter2D, vanished ones
-    /// OnTriggerExit2D, sent to the MonoBehaviours of both GameObjects.
+    /// OnTriggerExit2D, sent to the MonoBehaviours of both GameObjects; a collider's pairs end as
+    /// soon as it is disabled.
     /// </summary>
     public static class Physics2D
     {
@@ -143,6 +144,20 @@ namespace UnityEngine
             }
             foreach (var pair in before.Where(p => !now.Contains(p)).ToList())
             {
+                Send(pair.Item1, "OnTriggerExit2D", pair.Item2);
+                Send(pair.Item2, "OnTriggerExit2D", pair.Item1);
+            }
+        }
+
+        /// <summary>
+        /// The pairs of a collider being disabled end now, with OnTriggerExit2D to both sides, as
+        /// Unity's Physics2D.callbacksOnDisable (on by default) sends them, not at the next step.
+        /// </summary>
+        internal static void EndContacts(Collider2D collider)
+        {
+            foreach (var pair in _contacts.Where(p => ReferenceEquals(p.Item1, collider) || ReferenceEquals(p.Item2, collider)).ToList())
+            {
+                _contacts.Remove(pair);
                 Send(pair.Item1, "OnTriggerExit2D", pair.Item2);
                 Send(pair.Item2, "OnTriggerExit2D", pair.Item1);
             }

@@ -190,7 +190,10 @@ namespace Game.Battle.Simulator
 
             var attackResult = DealDamageCalculation.GetAttackResult(BattleUnit, target.BattleUnit);
 
+            var targetCount = target._count;
             target.TakeDamage(attackResult.Damage);
+            // The deaths of this hit come from the simulated pool, not the battle unit's own health.
+            attackResult.UnitsDied = targetCount - target._count;
           
             return attackResult;
         }

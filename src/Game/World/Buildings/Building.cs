@@ -640,13 +640,14 @@ namespace Game.World.Buildings
                 return;
             }
 
-            // Two heroes trade places, and then one creature stack is moved back across.
+            // Two heroes trade places, and then one creature stack is moved back across, the
+            // visitor keeping its last one.
             if (DefendingUnit.hero != null && EntranceUnit != null)
             {
                 Unit previousDefendingUnit = DefendingUnit;
                 DefendingUnit = EntranceUnit;
                 EntranceUnit = previousDefendingUnit;
-                EntranceUnit.SwapUnitsWith(DefendingUnit, 1, 0);
+                EntranceUnit.SwapUnitsWith(DefendingUnit, 1, 1);
             }
         }
 
