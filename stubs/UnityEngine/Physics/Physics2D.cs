@@ -139,13 +139,11 @@ namespace UnityEngine
             _contacts = now;
             foreach (var pair in now.Where(p => !before.Contains(p)).ToList())
             {
-                Send(pair.Item1, "OnTriggerEnter2D", pair.Item2);
-                Send(pair.Item2, "OnTriggerEnter2D", pair.Item1);
+                SendBoth(pair, "OnTriggerEnter2D");
             }
             foreach (var pair in before.Where(p => !now.Contains(p)).ToList())
             {
-                Send(pair.Item1, "OnTriggerExit2D", pair.Item2);
-                Send(pair.Item2, "OnTriggerExit2D", pair.Item1);
+                SendBoth(pair, "OnTriggerExit2D");
             }
         }
 
@@ -158,9 +156,15 @@ namespace UnityEngine
             foreach (var pair in _contacts.Where(p => ReferenceEquals(p.Item1, collider) || ReferenceEquals(p.Item2, collider)).ToList())
             {
                 _contacts.Remove(pair);
-                Send(pair.Item1, "OnTriggerExit2D", pair.Item2);
-                Send(pair.Item2, "OnTriggerExit2D", pair.Item1);
+                SendBoth(pair, "OnTriggerExit2D");
             }
+        }
+
+        /// <summary>Each collider of the pair gets the message, with the other as its argument.</summary>
+        private static void SendBoth((Collider2D, Collider2D) pair, string message)
+        {
+            Send(pair.Item1, message, pair.Item2);
+            Send(pair.Item2, message, pair.Item1);
         }
 
         /// <summary>Calls the named one-argument method on every live MonoBehaviour of the receiver's GameObject.</summary>
