@@ -52,9 +52,11 @@ namespace Game.Actions
                     activateOnComplete.SetActive(true);
                 }
             }
-            // Runs on any death, even while units remain. After that, further deaths find no
-            // handler object.
-            Destroy(gameObject);
+            // Runs only once the last listed unit has died.
+            if (unitsToKill.Count == 0)
+            {
+                Destroy(gameObject);
+            }
         }
     }
 }
