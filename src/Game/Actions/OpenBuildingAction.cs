@@ -41,6 +41,7 @@ namespace Game.Actions
         {
             // The list shrinks as buildings open.
             buildings.Remove(building);
+            building.OnOpenDelegate -= BuildingOnOpenDelegate;
             if (activateOnCompletes != null && buildings.Count == 0)
             {
                 foreach (GameObject activateOnComplete in activateOnCompletes.Where(x=> x!=null))
@@ -48,8 +49,9 @@ namespace Game.Actions
                     activateOnComplete.SetActive(true);
                 }
             }
-            // Runs on every open, not only when the last building opens.
-            Destroy(gameObject);
+            // Runs only when the last building opens.
+            if (buildings.Count == 0)
+                Destroy(gameObject);
         }
     }
 }
