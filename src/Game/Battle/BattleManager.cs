@@ -267,7 +267,7 @@ namespace Game.Battle
         /// </summary>
         public void EndTurn()
         {
-            if (current.Player.playerData.isAi)
+            if (current == null || current.Player.playerData.isAi)
             {
                 return;
             }
@@ -305,7 +305,7 @@ namespace Game.Battle
         /// </summary>
         public void Wait()
         {
-            if (CurrentQueue.Any() == false || !current.canWait)
+            if (current == null || CurrentQueue.Any() == false || !current.canWait)
             {
                 return;
             }
@@ -539,6 +539,8 @@ namespace Game.Battle
         /// </summary>
         public void EndBattle(bool attackerLost, bool defenderLost)
         {
+            battleManagerState = BattleManagerState.EndBattle;
+            _attackerLost = attackerLost;
             CurrentQueue.Clear();
             Queue.Clear();
             OnEndBattle?.Invoke();
