@@ -55,8 +55,11 @@ namespace Game.Battle.BattleUnits.Spells
                     return true;
                 case SpellCastTarget.Unit:
                     // Friend or foe is decided by comparing the instance ids of the target unit's
-                    // player and the hero's owner; a target hex without a battleUnit is not
-                    // guarded here.
+                    // player and the hero's owner; a target hex without a battleUnit is refused.
+                    if (target.battleUnit == null)
+                    {
+                        return false;
+                    }
                     bool friend =target.battleUnit.Player.gameObject.GetInstanceID()==hero.unit.BaseWorldObject.GetOwner().gameObject.GetInstanceID();
                     switch (spellData.spellTeamTarget)
                     {
