@@ -111,6 +111,10 @@ namespace Game.Battle.Simulator
                 foreach (var removeBattleSimulationUnit in battleSimulationUnits.Where(x => !x.IsAlive() && !x.IsHero).ToList())
                 {
                     battleSimulationUnits.Remove(removeBattleSimulationUnit);
+                    foreach (var occupiedHex in hexUnits.Where(x => x.Value == removeBattleSimulationUnit).Select(x => x.Key).ToList())
+                    {
+                        hexUnits[occupiedHex] = null;
+                    }
                 }
                 
                 attackerIsAlive = battleSimulationUnits.Any(x => x.IsAttacker && !x.IsHero);
