@@ -28,7 +28,7 @@ namespace Game.Cursors
             baseWorldObject.mouseEnter.AddListener(OnMouseEnter); 
             baseWorldObject.mouseExit.AddListener(OnMouseExit);
             baseWorldObject.Interactable.mouseEnterEvent.AddListener(OnMouseEnter);
-            baseWorldObject.Interactable.mouseEnterEvent.AddListener(OnMouseExit);
+            baseWorldObject.Interactable.mouseLeaveEvent.AddListener(OnMouseExit);
         }
 
         private Texture2D OverrideTexture()
