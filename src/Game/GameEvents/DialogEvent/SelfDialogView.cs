@@ -86,6 +86,7 @@ namespace Game.GameEvents.DialogEvent
         /// </summary>
         public void Open(SelfDialogEvent selfDialogEvent)
         {
+            if (gameObject.activeSelf) return;
             _selfDialogEvent = selfDialogEvent;
             Open(null, selfDialogEvent.selfDialogEventMessages, selfDialogEvent.icon, selfDialogEvent.enableObjectOnClose);
         }
@@ -145,6 +146,7 @@ namespace Game.GameEvents.DialogEvent
 
         public void Open(Unit unit, SelfDialogEvent selfDialogEvent)
         {
+            if (gameObject.activeSelf) return;
             _selfDialogEvent = selfDialogEvent;
             // A speaking unit's own icon takes the place of the event icon.
             Open(unit, selfDialogEvent.selfDialogEventMessages, unit != null ? unit.unitData.icon : selfDialogEvent.icon, selfDialogEvent.enableObjectOnClose);
@@ -240,13 +242,13 @@ namespace Game.GameEvents.DialogEvent
                 dialog.text += msg[i];
             }
             yield return Timing.WaitForSeconds(nextMsgDelay);
+            // Cleared when typing ends, so a later Next does not reset the text of a finished
+            // message.
+            _coroutineHandle = null;
             if (autoNextMessage)
             {
                 Next();
             }
-            // Cleared when typing ends, so a later Next does not reset the text of a finished
-            // message.
-            _coroutineHandle = null;
         }
         #endregion
 
