@@ -255,6 +255,11 @@ namespace Game.HexGrids
             }
             if (battleUnit != null) battleUnit.Higlight(true);
 
+            if (attackNode != null) {
+                attackNode.MarkMove(false);
+                attackNode = null;
+            }
+
             if (battleUnit != null && currentCreature != null && currentCreature.IsEnemyTo(battleUnit)) {
                 // Attack tiles are marked only for melee, or when the target is out of ranged
                 // reach and the attacker must walk up.
