@@ -154,9 +154,9 @@ namespace Game.HexGrids
             var frontier = new PriorityQueue<Node>((a, b) => a.Cost.CompareTo(b.Cost), 32);
             var costTable = new Dictionary<HexCoordinates, float>();
 
-            // The start's parent is default; FilterNotWalkable uses this to leave the start out of
+            // The start is its own parent; FilterNotWalkable uses this to leave the start out of
             // the result.
-            cameFrom.Add(start, default);
+            cameFrom.Add(start, start);
             frontier.Enqueue(new Node(start, 0f));
             costTable.Add(start, 0f);
 
@@ -200,8 +200,8 @@ namespace Game.HexGrids
 
         private List<HexCoordinates> FilterNotWalkable(Dictionary<HexCoordinates, HexCoordinates> cameFrom, BattleUnit battleUnit)
         {
-            // Entries whose parent has no entry of its own; in practice this is the start's
-            // default parent. The entry is dropped if the unit cannot stand there.
+            // Entries whose parent has no entry of its own. The entry is dropped if the unit
+            // cannot stand there.
             foreach (var kvp in cameFrom.Where(x => !cameFrom.ContainsKey(x.Value)).ToList())
             {
                 if (!IsWalkable(kvp.Value, battleUnit, battleUnit.xFaceDir > 0 ? Direction.E : Direction.W, true))
@@ -210,9 +210,9 @@ namespace Game.HexGrids
                 }
             }
             
-            // Excludes the start (its parent is default) and any hex the unit cannot end on while
+            // Excludes the start (it is its own parent) and any hex the unit cannot end on while
             // facing its current x direction.
-            return cameFrom.Where(x => x.Value != default && IsWalkable(x.Key, battleUnit, battleUnit.xFaceDir > 0 ? Direction.E : Direction.W, true)).Select(x => x.Key).ToList();
+            return cameFrom.Where(x => x.Value != x.Key && IsWalkable(x.Key, battleUnit, battleUnit.xFaceDir > 0 ? Direction.E : Direction.W, true)).Select(x => x.Key).ToList();
         }
 
         private bool IsWalkable(HexCoordinates hexCoordinates, BattleUnit battleUnit, Direction dir, bool isEndNode)
