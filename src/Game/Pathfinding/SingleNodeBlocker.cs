@@ -61,12 +61,14 @@ namespace Game.Pathfinding
                 return;
             
             lockedNode.Walkable = true;
-            // Guard marks are cleared whether or not they were set, so a unit in battle also
-            // clears neighbours marked by others.
+            // Guard marks are cleared only where this object set them, so neighbours marked by
+            // others stay guarded.
             if (guard)
             {
                 foreach (var neigh in PathFinder.Instance.GetNeighbours(lockedNode))
                 {
+                    if (neigh.GuardedBy != gameObject)
+                        continue;
                     neigh.isGuarded = false;
                     neigh.GuardedBy = null;
                 }
