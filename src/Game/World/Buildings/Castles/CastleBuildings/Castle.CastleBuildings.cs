@@ -426,7 +426,7 @@ namespace Game.World.Buildings.Castles.CastleBuildings
                 toResource.value = max;
             }
 
-            fromResource.value = Mathf.FloorToInt(toResource.value / rate);
+            fromResource.value = Mathf.CeilToInt(toResource.value / rate);
 
             if (fromResource.value == 0)
             {
@@ -491,8 +491,8 @@ namespace Game.World.Buildings.Castles.CastleBuildings
         public override void Init(Castle castle, CastleBuildingData castleBuildingData)
         {
             base.Init(castle, castleBuildingData);
-            // Covers a mine loaded already built at level 1.
-            if (level == 1)
+            // Covers a mine loaded already built at level 1 or higher.
+            if (level >= 1)
             {
                 MonoBehaviourSingleton<Game.World.GameManagers.TurnManager>.Instance.OnDayEnd += TurnManagerOnDayEnd;
                 MonoBehaviourSingleton<Game.World.GameManagers.TurnManager>.Instance.OnWeekEnd +=
