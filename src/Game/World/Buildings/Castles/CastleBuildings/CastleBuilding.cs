@@ -177,11 +177,11 @@ namespace Game.World.Buildings.Castles.CastleBuildings
         }
 
         /// <summary>
-        /// Requirements come from the current level's data, not the next, and are empty once maxed.
+        /// Requirements come from the next level's data, and are empty once maxed.
         /// </summary>
         public System.Collections.Generic.List<CastleBuildingRequirementProgress> Requirements()
         {
-            var levelData = GetLevelData();
+            var levelData = GetNextLevelData();
             if (level >= castleBuildingData.MaxLevel || levelData.castleBuildingRequirements == null)
             {
                 return new System.Collections.Generic.List<CastleBuildingRequirementProgress>();
