@@ -38,9 +38,9 @@ namespace Game.World.Items.Resources
         {
             if (minResource > -1 && maxResource > -1)
             {
-                // Float overload of Random.Range, so both bounds are inclusive and the amount may
-                // be fractional: 2 and 5 can give 3.7.
-                resourceValue.value = UnityEngine.Random.Range(minResource, maxResource);
+                // Integer overload of Random.Range excludes the upper bound, so one is added to
+                // keep both bounds inclusive: 2 and 5 can give 2, 3, 4 or 5.
+                resourceValue.value = UnityEngine.Random.Range(minResource, maxResource + 1);
             }
 
             unit.PickupResource(resourceValue);
