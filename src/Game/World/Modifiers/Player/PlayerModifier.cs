@@ -41,6 +41,7 @@ namespace Game.World.Modifiers.Player
         {
             // Listeners hear of the removal before the GameObject is destroyed.
             playerModifierDestroy?.Invoke(this);
+            MonoBehaviourSingleton<TurnManager>.Instance.OnDayEnd -= OnDayEnd;
             Destroy(gameObject);
         }
     }
