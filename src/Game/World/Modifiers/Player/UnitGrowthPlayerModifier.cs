@@ -13,10 +13,21 @@ namespace Game.World.Modifiers.Player
     {
         public List<UnitGrowthModifierValue> unitGrowthModifierValues;
 
+        private TurnManager _turnManager;
+
         protected override void Awake()
         {
             base.Awake();
-            MonoBehaviourSingleton<TurnManager>.Instance.OnMonthEnd += OnMonthEnd;
+            _turnManager = MonoBehaviourSingleton<TurnManager>.Instance;
+            _turnManager.OnMonthEnd += OnMonthEnd;
+        }
+
+        private void OnDestroy()
+        {
+            if (_turnManager != null)
+            {
+                _turnManager.OnMonthEnd -= OnMonthEnd;
+            }
         }
 
         private void OnMonthEnd()
