@@ -328,17 +328,17 @@ namespace Game.World.Players
         }
 
         /// <summary>
-        /// Removes only the first match. A null entry found before the unit is removed in its
-        /// place.
+        /// Removes only the first match. Null entries are removed as well.
         /// </summary>
         public void RemoveUnit(Unit unit)
         {
             if (units == null)
                 units = new List<Unit>();
+            units.RemoveAll(x => x == null);
             var j = units.Count;
             for (int i = 0; i < j; i++)
             {
-                if (units[i] == null || (unit != null && units[i].gameObject.GetInstanceID() == unit.gameObject.GetInstanceID()))
+                if (unit != null && units[i].gameObject.GetInstanceID() == unit.gameObject.GetInstanceID())
                 {
                     units.RemoveAt(i);
                     return;
