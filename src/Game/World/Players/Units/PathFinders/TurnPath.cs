@@ -68,6 +68,15 @@ namespace Game.World.Players.Units.PathFinders
             {
                 var nodes = GetSubPath(path, maxCostPerTurn, ref index);
 
+                // A node costing more than a full turn gets a segment of its own.
+                if (nodes.Count == 0)
+                {
+                    var node = path.WayPoints[index];
+                    float nodeCost = node.penalty;
+                    nodes.Add(new PathNode(node.worldPosition, nodeCost));
+                    index++;
+                }
+
                 notWalkablePaths.Add(nodes);
             }
         }
@@ -94,7 +103,7 @@ namespace Game.World.Players.Units.PathFinders
                 // A node that would exceed the budget is not added and index stays on it, so it
                 // starts the next segment. Example: costs 1,2,3 with budget 3 give segments [1,2]
                 // and [3]. A single node costing more than maxCost makes an empty segment without
-                // advancing, so the while in SplitPath never ends.
+                // advancing, so SplitPath places such a node in a segment of its own.
                 if (cost > maxCost)
                 {
                     break;
