@@ -17,6 +17,17 @@ namespace Game.World.Players.Units.UnitSkills
         [SerializeField]
         public List<ResourceValue> resourcesPerWeek = new List<ResourceValue>();
 
+        public override void Init(UnitSkillBranch ownerUnitSkillBranch)
+        {
+            base.Init(ownerUnitSkillBranch);
+            // Skills whose asset already starts above level 0 subscribe at once.
+            if (level > 0)
+            {
+                TurnManager.Instance.OnDayEnd  += InstanceOnDayEnd;
+                TurnManager.Instance.OnWeekEnd += InstanceOnWeekEnd;
+            }
+        }
+
         public override void OnUnitDeath(Unit unit)
         {
             Clear();
