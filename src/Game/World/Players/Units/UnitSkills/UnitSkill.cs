@@ -58,9 +58,9 @@ namespace Game.World.Players.Units.UnitSkills
 
         public virtual bool CanLearn(int availablePoints)
         {
-            // Every required skill must be at exactly the stated level in the same branch; a
-            // higher level does not satisfy it.
-            return (level < maxLevel && availablePoints >= upgradeCost[level]) && (requiredSkills == null || !requiredSkills.Any() || unitSkillBranch.unitSkills.Count(x => requiredSkills.Any(z => z.id == x.id && z.level == x.level)) == requiredSkills.Count);
+            // Every required skill must be at least at the stated level in the same branch; a
+            // higher level also satisfies it.
+            return (level < maxLevel && availablePoints >= upgradeCost[level]) && (requiredSkills == null || !requiredSkills.Any() || unitSkillBranch.unitSkills.Count(x => requiredSkills.Any(z => z.id == x.id && x.level >= z.level)) == requiredSkills.Count);
         }
         public virtual string GetDescription()
         {
