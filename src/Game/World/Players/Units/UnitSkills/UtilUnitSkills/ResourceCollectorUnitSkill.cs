@@ -45,9 +45,9 @@ namespace Game.World.Players.Units.UnitSkills.UtilUnitSkills
             {
                 return;
             }
-            // Chance comes from entry level-1 only when Count > level, so the top level always
+            // Chance comes from entry level-1 when the list has one; otherwise it
             // falls back to 1, which always succeeds.
-            var chance = chancePercentage.Any() && chancePercentage.Count > level ? chancePercentage[level - 1] : 1;
+            var chance = chancePercentage.Any() && chancePercentage.Count >= level ? chancePercentage[level - 1] : 1;
             if (resourceTypes.Contains(resourceValue.resourceData.resourceType) && UnityEngine.Random.Range(0f, 1f) <= chance)
             {
                 // Rounds the bonus up: 10 at 0.25 gives +3. pickUpExtraPercentage needs an entry
