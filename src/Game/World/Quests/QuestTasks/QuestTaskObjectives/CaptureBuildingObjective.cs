@@ -50,7 +50,7 @@ namespace Game.World.Quests.QuestTasks.QuestTaskObjectives
         /// </summary>
         private void OwnerChanged(Players.Player oldOwner, Players.Player newOwner)
         {
-            if (newOwner == null || Owner == null)
+            if (newOwner == null || QuestTask == null || Owner == null)
             {
                 return;
             }
