@@ -27,6 +27,11 @@ namespace Game.World.Quests.QuestTasks.QuestTaskObjectives
         /// </summary>
         private void OnPickUpItem(PickUpItem item, Players.Units.Unit unit)
         {
+            if (QuestTask == null)
+            {
+                return;
+            }
+
             if (unit.BaseWorldObject.GetOwner().gameObject.GetInstanceID() ==
                QuestTask.quest.questContainer.owner.gameObject.GetInstanceID())
             {
