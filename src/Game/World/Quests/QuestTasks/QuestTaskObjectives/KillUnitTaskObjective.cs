@@ -42,6 +42,11 @@ namespace Game.World.Quests.QuestTasks.QuestTaskObjectives
 
         private void UnitOnOnDeath(Unit unit)
         {
+            if (QuestTask == null)
+            {
+                return;
+            }
+
             Complete();
         }
 
