@@ -46,6 +46,11 @@ namespace Game.World.Quests.Ui
 
             descriptionText.text = quest.description.Translate();
 
+            foreach (Transform child in objectivesTransform)
+            {
+                Destroy(child.gameObject);
+            }
+
             foreach (var task in quest.questTasks)
             {
                 // Each task title gets a bare GameObject under the objectives container, with a
@@ -73,7 +78,7 @@ namespace Game.World.Quests.Ui
 
         private void Clear()
         {
-            var objects = rewardsTransform.gameObject.GetComponentsInChildren<RewardView>();
+            var objects = rewardsTransform.gameObject.GetComponentsInChildren<RewardView>(true);
             foreach (var item in objects)
             {
                 Destroy(item.gameObject);
