@@ -119,6 +119,7 @@ namespace Game.World.Quests.Ui
 
         private void ClearQuestRewardItems()
         {
+            if (rewardsTransform == null) return;
             var objects = rewardsTransform.gameObject.GetComponentsInChildren<RewardView>();
             foreach (var item in objects)
             {
