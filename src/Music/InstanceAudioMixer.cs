@@ -203,6 +203,7 @@ namespace Music
             audioSource.time = 0;
             waitForNextTrack = true;
             currentClip = audioClip;
+            _isPaused = false;
         }
 
         public void Play()
