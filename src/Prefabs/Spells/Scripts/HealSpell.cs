@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Game.Battle;
 using Game.HexGrids;
 using Game.World.GameObjectStatistics;
@@ -27,9 +28,13 @@ namespace Prefabs.Spells.Scripts
             var heal = GetHeal(spellCaster);
             if (hex != null)
             {
+                var healedUnits = new HashSet<GameObject>();
                 foreach (var targetNode in GetTargetNodes(spellCaster, hex))
                 {
-                    CastOnHex(heal, targetNode);
+                    if (targetNode.battleUnit == null || healedUnits.Add(targetNode.battleUnit.gameObject))
+                    {
+                        CastOnHex(heal, targetNode);
+                    }
                 }
             }
             else
