@@ -150,6 +150,11 @@ namespace Prefabs.Spells.Scripts
                 // who is hit.
                 foreach (var target in GetTargets(spellCaster, hex))
                 {
+                    if (_castedOn.Contains(target.gameObject.GetInstanceID()))
+                    {
+                        continue;
+                    }
+
                     CastedOn(target.gameObject);
                     DealDamage(spellCaster, target, damage);
                 }
