@@ -88,7 +88,8 @@ namespace Prefabs.Spells.Scripts
         }
 
         /// <summary>
-        /// Prefers the current hero if it is human, then the attacker's, else the defender's hero.
+        /// Prefers the current hero if it is human, then the hero of the current unit's human side,
+        /// then the attacker's, else the defender's hero.
         /// </summary>
         private SpellCaster GetSpellCaster()
         {
@@ -108,8 +109,12 @@ namespace Prefabs.Spells.Scripts
                     second = MonoBehaviourSingleton<BattleManager>.Instance.defender.hero;
                 }
             }
+            else if (player != MonoBehaviourSingleton<BattleManager>.Instance.attacker.Player)
+            {
+                second = MonoBehaviourSingleton<BattleManager>.Instance.defender.hero;
+            }
 
-            return second.SpellCaster;
+            return second != null ? second.SpellCaster : null;
         }
 
         private void CreateSpellsViews()
