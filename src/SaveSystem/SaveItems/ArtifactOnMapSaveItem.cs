@@ -22,7 +22,7 @@ namespace SaveSystem.SaveItems
         /// <summary>
         /// Data of any other type is ignored.
         /// </summary>
-        public virtual void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
+        public override void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
         {
             if (saveItemData is ArtifactOnMapSaveItemData data) data.Load(Artifact, units);
         }
