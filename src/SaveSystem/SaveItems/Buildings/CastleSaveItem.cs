@@ -34,8 +34,8 @@ namespace SaveSystem.SaveItems.Buildings
 
             // CastleSaveItemData does not override the base Load, so the base building links are
             // loaded a second time here before castle state is restored.
-            if (saveItemData is BuildingSaveItemData buildingSaveItemData)
-                buildingSaveItemData.Load(Castle, units);
+            if (saveItemData is CastleSaveItemData castleSaveItemData)
+                castleSaveItemData.Load(Castle, units);
         }
 
         public override SaveItemData Save()
