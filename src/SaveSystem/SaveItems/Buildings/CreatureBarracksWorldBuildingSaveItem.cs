@@ -33,10 +33,9 @@ namespace SaveSystem.SaveItems.Buildings
         }
 
         /// <summary>
-        /// Declared virtual rather than override, so a call through a base-class reference does not
-        /// reach this method.
+        /// Declared override, so a call through a base-class reference reaches this method.
         /// </summary>
-        public virtual void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
+        public override void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
         {
             // Data of any other type is ignored, leaving the building unchanged.
             if (saveItemData is CreatureBarracksWorldBuildingSaveItemData creatureBarracksWorldBuildingSaveItemData)
