@@ -68,9 +68,14 @@ namespace SaveSystem.SaveItems.Buildings
 
         public override GameObject Spawn(Dictionary<Guid, Unit> units)
         {
-            // No null check here: if no prefab matches buildingDataId, Instantiate receives null
-            // and Spawn does not return null as the barracks and reward versions do.
-            ExperienceBuilding experienceBuilding = UnityEngine.Object.Instantiate(MonoBehaviourSingleton<GameObjectManager>.Instance.experienceBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId), MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
+            // If no prefab matches buildingDataId, Spawn returns null as the barracks and reward
+            // versions do.
+            ExperienceBuilding prefab = MonoBehaviourSingleton<GameObjectManager>.Instance.experienceBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId);
+            if (prefab == null)
+            {
+                return null;
+            }
+            ExperienceBuilding experienceBuilding = UnityEngine.Object.Instantiate(prefab, MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
             Load(experienceBuilding, units);
             return experienceBuilding.gameObject;
         }
