@@ -64,9 +64,15 @@ namespace SaveSystem.SaveItems.Buildings
 
         public override GameObject Spawn(Dictionary<Guid, Unit> units)
         {
-            // Looks up the prefab by buildingDataId and takes the first match; a missing match is
-            // not guarded before Instantiate.
-            LevelBuilding levelBuilding = UnityEngine.Object.Instantiate(MonoBehaviourSingleton<GameObjectManager>.Instance.levelBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId), MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
+            // Looks up the prefab by buildingDataId and takes the first match; a missing match
+            // spawns nothing.
+            LevelBuilding prefab = MonoBehaviourSingleton<GameObjectManager>.Instance.levelBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId);
+            if (prefab == null)
+            {
+                return null;
+            }
+
+            LevelBuilding levelBuilding = UnityEngine.Object.Instantiate(prefab, MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
             Load(levelBuilding, units);
             return levelBuilding.gameObject;
         }
