@@ -65,9 +65,14 @@ namespace SaveSystem.SaveItems.Buildings
 
         public override GameObject Spawn(Dictionary<Guid, Unit> units)
         {
-            // Searches the manaBuildings list by buildingDataId; with no match, Instantiate is
-            // called with null.
-            ManaRegenBuilding manaRegenBuilding = UnityEngine.Object.Instantiate(MonoBehaviourSingleton<GameObjectManager>.Instance.manaBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId), MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
+            // Searches the manaBuildings list by buildingDataId; with no match, nothing is
+            // spawned and null is returned.
+            ManaRegenBuilding prefab = MonoBehaviourSingleton<GameObjectManager>.Instance.manaBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId);
+            if (prefab == null)
+            {
+                return null;
+            }
+            ManaRegenBuilding manaRegenBuilding = UnityEngine.Object.Instantiate(prefab, MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
             Load(manaRegenBuilding, units);
             return manaRegenBuilding.gameObject;
         }
