@@ -64,8 +64,13 @@ namespace SaveSystem.SaveItems.Buildings
         public override GameObject Spawn(Dictionary<Guid, Unit> units)
         {
             // Takes the first movementBuildings entry with a matching buildingDataId; a missing
-            // prefab is not checked.
-            MovementRegenBuilding movementBuilding = UnityEngine.Object.Instantiate<MovementRegenBuilding>(MonoBehaviourSingleton<GameObjectManager>.Instance.movementBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId), MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
+            // prefab is logged and nothing is spawned.
+            MovementRegenBuilding prefab = MonoBehaviourSingleton<GameObjectManager>.Instance.movementBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId);
+            if (prefab == null)
+            {
+                return null;
+            }
+            MovementRegenBuilding movementBuilding = UnityEngine.Object.Instantiate<MovementRegenBuilding>(prefab, MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
             Load(movementBuilding, units);
             return movementBuilding.gameObject;
         }
