@@ -29,10 +29,10 @@ namespace SaveSystem.SaveItems.Buildings
         }
 
         /// <summary>
-        /// Declared virtual rather than override, so this typed Load is reached only through this
-        /// class.
+        /// Overrides the base Load, so this typed Load is reached through a base save item reference
+        /// too.
         /// </summary>
-        public virtual void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
+        public override void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
         {
             if (saveItemData is RandomResourceBuildingSaveItemData randomResourceBuildingSaveItemData)
             {
