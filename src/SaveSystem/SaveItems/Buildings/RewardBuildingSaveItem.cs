@@ -28,7 +28,7 @@ namespace SaveSystem.SaveItems.Buildings
             }
         }
 
-        public virtual void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
+        public override void Load(SaveItemData saveItemData, Dictionary<Guid, Unit> units)
         {
             if (saveItemData is RewardBuildingSaveItemData rewardBuildingSaveItemData)
             {
