@@ -253,7 +253,7 @@ namespace SaveSystem.SaveItems
             questTask.QuestTaskStatus = questTaskStatus;
             foreach (var item in questTask.questTaskObjectives)
             {
-                UnityEngine.Object.Destroy(item);
+                UnityEngine.Object.DestroyImmediate(item);
             }
             questTask.questTaskObjectives = new global::System.Collections.Generic.List<QuestTaskObjective>();
             
@@ -279,6 +279,7 @@ namespace SaveSystem.SaveItems
         {
             // The id stored is the owning task's id, not an id of the objective itself.
             id = questTaskObjective.QuestTask.id;
+            questTaskObjectiveType = questTaskObjective.QuestTaskObjectiveType;
             
             if (questTaskObjective.target != null)
             {
@@ -302,8 +303,7 @@ namespace SaveSystem.SaveItems
                 var objective = obj.GetComponent<QuestTaskObjective>();
                 if (objective == null)
                 {
-                    // questTaskObjectiveType is not written by Save, so it holds its default value
-                    // here unless set elsewhere.
+                    // questTaskObjectiveType is written by Save from the objective's component type.
                     switch (questTaskObjectiveType)
                     {
                         case QuestTaskObjectiveType.CaptureBuilding:
