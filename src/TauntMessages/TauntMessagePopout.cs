@@ -124,6 +124,7 @@ namespace TauntMessages
 	        transform.position = position + offset;
 
 			textMeshPro.text = tauntMessage.message.Translate();
+			textMeshPro.enabled = true;
 			gameObject.SetActive(true);
 
 			if (audioSource != null && tauntMessage.audioClip != null)
@@ -133,7 +134,7 @@ namespace TauntMessages
 			
 			yield return Timing.WaitForSeconds(disappearsAfter);
 
-			gameObject.SetActive(false);
+			textMeshPro.enabled = false;
 		}
 	}
 }
