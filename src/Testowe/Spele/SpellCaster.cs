@@ -163,6 +163,9 @@ public class SpellCaster : MonoBehaviour
         {
             if (!CanCast(spell) || !canCast.Invoke())
             {
+                ClearMarkedTargets(prevTargets);
+                HexGrid.ClearSpell();
+                IsCasting = false;
                 yield break;
             }
             var cursorTarget = GetCursorTarget(spell);
