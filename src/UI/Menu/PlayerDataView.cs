@@ -140,6 +140,7 @@ namespace UI.Menu
             {
                 if (!AllowedFractions.Contains(playerData.fraction) && AllowedFractions.Count > 0)
                 {
+                    playerData.fraction = AllowedFractions.First();
                     fractionDropdown.value = (int)AllowedFractions.First();
                 }
 
@@ -292,6 +293,8 @@ namespace UI.Menu
                 image = x.hero.icon,
                 text = x.hero.heroName.ToString()
             }).ToList();
+            heroDropdown.value = 0;
+            heroDropdown.RefreshShownValue();
         }
 
         private void UpdateCastleSelection()
