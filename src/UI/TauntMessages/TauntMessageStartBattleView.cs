@@ -110,6 +110,7 @@ namespace UI.TauntMessages
             defenderImage.sprite = defender.unitData.icons.dialogIcon;
             gameObject.SetActive(true);
             canClickNext = true;
+            nextBtn.interactable = true;
             dialog.text = string.Empty;
             unitName.text = string.Empty;
 
@@ -135,6 +136,7 @@ namespace UI.TauntMessages
                 dialog.text += msg[i].ToString();
             }
             yield return Timing.WaitForSeconds(nextMsgDelay);
+            _coroutineHandle = null;
 
             // Advances on its own after nextMsgDelay, unless the exchange has already run out of
             // lines.
@@ -146,7 +148,6 @@ namespace UI.TauntMessages
             {
                 nextBtn.interactable = false;
             }
-            _coroutineHandle = null;
         }
 
         public void Next()
