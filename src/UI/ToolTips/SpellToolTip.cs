@@ -45,8 +45,8 @@ namespace UI.ToolTips
         }
 
         /// <summary>
-        /// Prefers a human caster. That is the current unit's hero if it belongs to a human player,
-        /// else the attacker's hero, or the defender's when the attacker is AI or neutral too.
+        /// Prefers a human caster. That is the current unit's hero, or its side's hero, if it belongs
+        /// to a human player, else the attacker's hero, or the defender's when the attacker is AI or neutral too.
         /// </summary>
         private SpellCaster GetSpellCaster()
         {
@@ -67,6 +67,10 @@ namespace UI.ToolTips
                 {
                     attackerHero = BattleManager.Instance.defender.hero;
                 }
+            }
+            else if (currentPlayer != BattleManager.Instance.attacker.Player)
+            {
+                attackerHero = BattleManager.Instance.defender.hero;
             }
 
             // A side with no hero would make this throw.
