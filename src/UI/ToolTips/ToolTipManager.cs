@@ -94,7 +94,10 @@ namespace UI.ToolTips
 
                 if (toolTip.layerIndex == oldToolTip.layerIndex)
                 {
-                    oldToolTip.Hide();
+                    if (oldToolTip != toolTip)
+                    {
+                        oldToolTip.Hide();
+                    }
                 }
                 else
                 {
