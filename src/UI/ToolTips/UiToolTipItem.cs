@@ -53,7 +53,7 @@ namespace UI.ToolTips
 
         private bool BreakShow()
         {
-            if (!pointerOver || this.gameObject.activeSelf == false)
+            if (!pointerOver || this.gameObject.activeInHierarchy == false)
             {
                 return true;
             }
