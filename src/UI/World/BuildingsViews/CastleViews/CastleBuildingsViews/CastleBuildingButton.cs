@@ -33,7 +33,17 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews
 
         private void Awake()
         {
-            _material = GetComponent<Image>().material;
+            var image = GetComponent<Image>();
+            _material = new Material(image.material);
+            image.material = _material;
+        }
+
+        private void OnDestroy()
+        {
+            if (_material != null)
+            {
+                Destroy(_material);
+            }
         }
 
         public void Init(Castle castle)
