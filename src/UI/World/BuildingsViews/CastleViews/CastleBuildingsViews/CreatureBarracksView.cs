@@ -111,7 +111,7 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews
 
             // Per-unit cost views are not tracked, so they are found and removed from costTarget
             // directly.
-            foreach (var castleBarracksChild in costTarget.GetComponentsInChildren<ResourceCostItemView>())
+            foreach (var castleBarracksChild in costTarget.GetComponentsInChildren<ResourceCostItemView>(true))
             {
                 Destroy(castleBarracksChild.gameObject);
             }
