@@ -90,6 +90,7 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.RecruitUnitsV
                 gameObject.SetActive(true);
             }
 
+            CreateUnitCostViews();
             UpdateView();
         }
 
