@@ -192,7 +192,10 @@ namespace UI.World.BuildingsViews.CastleViews.Overview
             // The town hall runs before the mine, so the mine's own values win the shared first
             // mine row when both have data.
             TownHallBuildingOnUpdated(TownHallBuilding);
-            MineOnUpdated(Mine);
+            if (Mine != null && Mine.GetLevel() >= 1)
+            {
+                MineOnUpdated(Mine);
+            }
             cityName.text = _castle.buildingName.Translate();
             cityImage.sprite = _castle.buildingData.icon;
 
