@@ -65,7 +65,7 @@ namespace UI.World.BuildingsViews.CastleViews.Overview
 
             foreach (var viewCastleListItem in _viewCastleListItems)
             {
-                Destroy(viewCastleListItem.gameObject);
+                if (viewCastleListItem != null) Destroy(viewCastleListItem.gameObject);
             }
 
             // Emptied after destroying, so the next Clear does not destroy the same objects again.
