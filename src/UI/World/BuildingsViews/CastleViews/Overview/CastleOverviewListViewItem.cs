@@ -17,7 +17,7 @@ namespace UI.World.BuildingsViews.CastleViews.Overview
         public void Init(Castle castle)
         {
             _castle = castle;
-            // The handler is never removed, so a destroyed item can still receive this event.
+            // The handler is removed when this item is destroyed.
             castle.OnCastleDestroy += OnCastleDestroy;
             icon.sprite = castle.buildingData.icon;
             castleName.text = castle.buildingData.buildingName.Translate();
@@ -26,6 +26,12 @@ namespace UI.World.BuildingsViews.CastleViews.Overview
         public void OnCastleDestroy()
         {
             Destroy(gameObject);
+        }
+
+        private void OnDestroy()
+        {
+            if (_castle != null)
+                _castle.OnCastleDestroy -= OnCastleDestroy;
         }
 
         public void OpenCastle()
