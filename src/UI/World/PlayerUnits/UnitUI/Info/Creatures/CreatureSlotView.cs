@@ -41,6 +41,7 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Creatures
         private HasEmptySlotDelegate _hasEmptySlot;
         private AddCreatureDelegate _addCreatureDelegate;
         private GetOwnerDelegate _getOwner;
+        private Unit _subscribedOwner;
 
         
         [SerializeField] private Image background;
@@ -85,11 +86,17 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Creatures
             _hasEmptySlot = hasEmptySlot;
             _addCreatureDelegate = addCreatureDelegate;
             var owner = _getOwner?.Invoke();
+            if (_subscribedOwner != null)
+            {
+                _subscribedOwner.OnUnitsChanged -= OnUnitsChanged;
+                _subscribedOwner = null;
+            }
             if (owner != null)
             {
-                // The subscription is never removed here, so calling Init twice registers the
-                // handler twice.
+                // Any earlier subscription is removed above, so calling Init twice registers the
+                // handler once.
                 owner.OnUnitsChanged += OnUnitsChanged;
+                _subscribedOwner = owner;
             }
             UpdateView();
         }
@@ -97,6 +104,15 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Creatures
         private void OnUnitsChanged(Unit unit)
         {
             UpdateView();
+        }
+
+        private void OnDestroy()
+        {
+            if (_subscribedOwner != null)
+            {
+                _subscribedOwner.OnUnitsChanged -= OnUnitsChanged;
+                _subscribedOwner = null;
+            }
         }
 
         private void UpdateView()
