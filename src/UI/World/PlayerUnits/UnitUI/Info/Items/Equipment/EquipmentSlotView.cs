@@ -126,12 +126,12 @@ MonoBehaviour,
         }
 
         public bool CanAdd(ArtifactData artifactData) {
-            // Needs a non-null artifact, because its type is read without a null check.
-            return IsEmpty() && Slot.IsItemTypeValid(artifactData.type);
+            // A null artifact cannot be added.
+            return artifactData != null && IsEmpty() && Slot.IsItemTypeValid(artifactData.type);
         }
 
         public bool CanSwap(ArtifactData artifactData) {
-            return Slot.IsItemTypeValid(artifactData.type);
+            return artifactData != null && Slot.IsItemTypeValid(artifactData.type);
         }
 
         public bool IsEmpty() {
