@@ -155,9 +155,8 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Items.Inventory {
         }
         
         public void Swap(IArtifactSlotView other) {
-            // A swap happens only if each side can take the other's item. Here that means this
-            // slot must be empty or stackable.
-            if (!CanAdd(other.Item) || !other.CanAdd(Item)) {
+            // A swap happens only if each side can take the other's item.
+            if (!CanSwap(other.Item) || !other.CanSwap(Item)) {
                 return;
             }
 

@@ -13,5 +13,6 @@ namespace UI.World.PlayerUnits.UnitUI.Info.Items.Inventory
         void Add(IArtifactSlotView other);
         void Remove();
         bool CanAdd(ArtifactData artifactData);
+        bool CanSwap(ArtifactData artifactData);
     }
 }
