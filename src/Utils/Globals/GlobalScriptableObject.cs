@@ -19,7 +19,7 @@ namespace Utils.Globals {
                 if (config == null) {
                     // Falls back to a default attribute with no path, so UseAsset is false when
                     // none is declared.
-                    config = typeof(GlobalScriptableObject<T>).GetCustomAttribute(typeof(GlobalAttribute)) as GlobalAttribute ?? new GlobalAttribute();
+                    config = typeof(T).GetCustomAttribute(typeof(GlobalAttribute)) as GlobalAttribute ?? new GlobalAttribute();
                 }
                 return config;
             }
