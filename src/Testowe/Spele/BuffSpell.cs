@@ -20,7 +20,11 @@ public class BuffSpell : Prefabs.Spells.Scripts.Spell
         {
             foreach (var node in GetTargetNodes(spellCaster, hex))
             {
-                CastOnHex(node);
+                // Checked again, so a unit on two hexes in range is buffed once.
+                if (CanCastOn(spellCaster, node))
+                {
+                    CastOnHex(node);
+                }
             }
         }
         else
