@@ -61,9 +61,14 @@ namespace SaveSystem.SaveItems.Buildings
 
         public override GameObject Spawn(Dictionary<Guid, Unit> units)
         {
-            // Takes the first skillPointsBuildings prefab whose id matches; a missing match
-            // reaches Instantiate as null.
-            SkillPointsBuilding skillPointsBuilding = UnityEngine.Object.Instantiate(MonoBehaviourSingleton<GameObjectManager>.Instance.skillPointsBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId), MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
+            // Takes the first skillPointsBuildings prefab whose id matches; a missing match spawns
+            // nothing.
+            SkillPointsBuilding prefab = MonoBehaviourSingleton<GameObjectManager>.Instance.skillPointsBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId);
+            if (prefab == null)
+            {
+                return null;
+            }
+            SkillPointsBuilding skillPointsBuilding = UnityEngine.Object.Instantiate(prefab, MonoBehaviourSingleton<SaveManager>.Instance.buildingsTransform);
             Load(skillPointsBuilding, units);
             return skillPointsBuilding.gameObject;
         }
