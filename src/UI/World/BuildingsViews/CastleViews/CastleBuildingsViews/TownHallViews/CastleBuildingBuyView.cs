@@ -59,7 +59,7 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews
         /// </summary>
         private void CreateCostViews()
         {
-            var ccitems = resourceCostsTransform.GetComponentsInChildren<ResourceCostItemView>();
+            var ccitems = resourceCostsTransform.GetComponentsInChildren<ResourceCostItemView>(true);
             foreach (var resourceCostItemView in ccitems)
             {
                 Destroy(resourceCostItemView.gameObject);
@@ -75,7 +75,7 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews
 
         private void CreateRequirementViews()
         {
-            var ccitems = requirementsTransform.GetComponentsInChildren<RequirementView>();
+            var ccitems = requirementsTransform.GetComponentsInChildren<RequirementView>(true);
             foreach (var resourceCostItemView in ccitems)
             {
                 Destroy(resourceCostItemView.gameObject);
