@@ -11,10 +11,11 @@ namespace Game.World.Quests.QuestTasks.QuestTaskObjectives
 
         /// <summary>
         /// Binds the target assigned in the Inspector. Init replaces this binding with a new
-        /// target.
+        /// target; a target Init bound before Start (a loaded quest) is not bound twice.
         /// </summary>
         private void Start()
         {
+            if (_building != null) return;
             _building = target.GetComponent<Building>();
 
             if(_building != null)

@@ -14,6 +14,8 @@ namespace Game.World.Quests.QuestTasks.QuestTaskObjectives
 
         private void Start()
         {
+            // A target Init bound before Start (a loaded quest) is not bound twice.
+            if (_pickUpItem != null) return;
             _pickUpItem = target.GetComponent<PickUpItem>();
             if (_pickUpItem != null)
             {

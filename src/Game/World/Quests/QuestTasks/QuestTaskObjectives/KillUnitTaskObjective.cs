@@ -12,6 +12,8 @@ namespace Game.World.Quests.QuestTasks.QuestTaskObjectives
 
         private void Start()
         {
+            // A target Init bound before Start (a loaded quest) is not bound twice.
+            if (_unit != null) return;
             _unit = target.GetComponent<Unit>();
             if (_unit != null)
             {
