@@ -7,6 +7,9 @@ using Game.World.GameManagers;
 using Game.World.Items.Resources;
 using Game.World.Players;
 using Game.World.Players.Units;
+using Game.World.Quests;
+using Game.World.Quests.QuestTasks;
+using Game.World.Quests.QuestTasks.QuestTaskObjectives;
 using GameSelection;
 using Host;
 using SaveSystem;
@@ -119,6 +122,33 @@ namespace Game.Tests
             Assert.Equal(new Vector3(-5, -4, 0), loaded.transform.position);
             Assert.Equal(shrineId, loaded.GetComponent<LevelBuildingSaveItem>().id);
             Assert.Equal(heroId, loaded.unitsEntered.Single().Id);
+        }
+
+        [Fact]
+        public void LoadGame_BringsBackAQuestsKillObjectiveThatOneKillCompletesOnce()
+        {
+            StartWorldScene();
+            Player a = GameManager.Instance.players[0];
+            Unit guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
+            System.Guid guardId = guard.Id;
+            var objective = new GameObject("Objective").AddComponent<KillUnitTaskObjective>();
+            objective.target = guard.gameObject;
+            var task = new QuestTask { questTaskObjectives = new List<QuestTaskObjective> { objective }, questDependentItems = new List<QuestDependentItem>() };
+            var quest = new Quest { questTasks = new List<QuestTask> { task } };
+            a.questContainer.Add(quest);
+            var completions = 0;
+            quest.QuestStatusChanged += (_, status) => completions += status == QuestStatus.Completed ? 1 : 0;
+            EngineLoop.RunFrame();
+            SaveManager.Instance.Save("Slot");
+
+            SaveManager.Instance.Load("Slot");
+            EngineLoop.RunFrame();
+
+            Assert.IsType<KillUnitTaskObjective>(task.questTaskObjectives.Single());
+            ObjectFinder.FindObjectInScene<Unit>().Single(x => x.Id == guardId).Die();
+            Assert.Equal(QuestTaskStatus.Completed, task.QuestTaskStatus);
+            Assert.Equal(1, completions);
+            Assert.Equal("", Errors);
         }
 
         [Fact]

@@ -298,6 +298,31 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void QuestGiver_TheDialogForTheNextQuestShowsOnlyThatQuestsTasksAndRewards()
+        {
+            var go = new GameObject("AcceptQuest");
+            go.SetActive(false);
+            var view = TestWorld.Fill(go.AddComponent<AcceptQuestView>());
+            TestWorld.Fill(TestWorld.Get<RewardView>(view, "rewardPrefab"));
+            Quest Offer(string title, float experience)
+            {
+                var quest = new Quest { questTasks = new List<QuestTask> { Task() } };
+                quest.questTasks[0].title = title;
+                quest.expRewards.Add(new ExpReward { experience = experience });
+                return quest;
+            }
+            var giver = Place<QuestGiver>(Spot, x => x.availableQuests = new List<Quest> { Offer("Hunt", 10), Offer("Fetch", 20) });
+
+            Click(HumanHero, giver);
+            view.Accept();
+            Click(HumanHero, giver);
+            EngineLoop.RunFrame();
+
+            Assert.Equal(new[] { "Fetch" }, TestWorld.Get<Transform>(view, "objectivesTransform").GetComponentsInChildren<TextMeshProUGUI>().Select(x => x.text));
+            Assert.Equal(new[] { "20" }, TestWorld.Get<Transform>(view, "rewardsTransform").GetComponentsInChildren<RewardView>().Select(x => TestWorld.Text(x, "rewardCount")));
+        }
+
+        [Fact]
         public void Quest_CapturingTheTargetAndReturningToTheGiverPaysTheReward()
         {
             var mine = Mine;
@@ -339,6 +364,36 @@ namespace Game.Tests
             ComputerHero.transform.position = pile.transform.position;
             Assert.True(pile.PickUp(ComputerHero));
             Assert.Equal(QuestStatus.Failed, collect.QuestStatus);
+        }
+
+        [Fact]
+        public void Quest_ObjectivesOfAnUnacceptedQuestLetTheirTargetsBeTakenAndAKillAfterAcceptingCompletes()
+        {
+            var mine = Mine;
+            var guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
+            var pile = Object.FindObjectsOfType<Resource>().First(x => x.resourceValue.resourceData == Gold);
+            T Objective<T>(Component target) where T : QuestTaskObjective
+            {
+                var objective = new GameObject("Objective").AddComponent<T>();
+                objective.target = target.gameObject;
+                return objective;
+            }
+            var garrison = mine.DefendingUnit;
+            var hunt = Task(Objective<KillUnitTaskObjective>(garrison));
+            var quest = new Quest { questTasks = new List<QuestTask> { Task(Objective<KillUnitTaskObjective>(guard)), Task(Objective<CaptureBuildingObjective>(mine)), Task(Objective<CollectItemObjective>(pile)), hunt } };
+            Place<QuestGiver>(Spot, x => x.availableQuests = new List<Quest> { quest });
+            float gold = GoldOf(Human);
+
+            guard.Die();
+            mine.SetOwner(Human);
+            Click(HumanHero, pile);
+            Assert.Same(Human, mine.owner);
+            Assert.Equal(gold + 100 + 250, GoldOf(Human));
+
+            Human.questContainer.Add(quest);
+            garrison.Die();
+            Assert.Equal(QuestTaskStatus.Completed, hunt.QuestTaskStatus);
+            Assert.Equal("", Errors);
         }
 
         [Fact]
@@ -401,8 +456,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ScriptedActions_ActivateTargetsWhenEveryListedUnitDiesOrTheItemIsTaken()
+        public void ScriptedActions_ActivateTargetsWhenEveryListedUnitDiesOrBuildingOpensOrTheItemIsTaken()
         {
+            var school = Place<LevelBuilding>(Spot);
+            var well = Place<ManaRegenBuilding>(Spot + new Vector3(4, 0, 0));
+            var road = new GameObject("Road");
+            road.SetActive(false);
+            var opened = new GameObject("Open").AddComponent<OpenBuildingAction>();
+            TestWorld.Set(opened, "activateOnCompletes", new List<GameObject> { road });
+            TestWorld.Set(opened, "buildings", new List<Game.World.Buildings.Building> { school, well });
             var guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
             var garrison = Mine.DefendingUnit;
             var gate = new GameObject("Gate");
@@ -424,8 +486,16 @@ namespace Game.Tests
             guard.Die();
             EngineLoop.RunFrame();
             Assert.False(gate.activeSelf);
+            Assert.True(killed != null);
             garrison.Die();
             Assert.True(gate.activeSelf);
+
+            Click(HumanHero, school);
+            EngineLoop.RunFrame();
+            Assert.False(road.activeSelf);
+            Assert.True(opened != null);
+            Click(HumanHero, well);
+            Assert.True(road.activeSelf);
 
             Click(HumanHero, pile);
             Assert.True(bridge.activeSelf);
@@ -478,6 +548,25 @@ namespace Game.Tests
 
             Assert.Equal(computer + 250, GoldOf(Computer));
             Assert.Equal(human + 500, GoldOf(Human));
+        }
+
+        [Fact]
+        public void PickupSkill_AtItsTopLevelWithNoChanceGivesNoBonus()
+        {
+            var collector = ScriptableObject.CreateInstance<ResourceCollectorUnitSkill>();
+            collector.level = collector.maxLevel = 1;
+            collector.resourceTypes = new List<ResourceType> { ResourceType.Gold };
+            collector.pickUpExtraPercentage = new List<float> { 1f };
+            collector.chancePercentage = new List<float> { 0f };
+            var tree = new UnitSkillTree();
+            tree.unitSkillBranches.Add(new UnitSkillBranch { unitSkills = new List<UnitSkill> { collector } });
+            HumanHero.unitData.skillTree = new UnitSkillContainer { unitSkillTrees = new List<UnitSkillTree> { tree } };
+            HumanHero.Init(HumanHero.unitData);
+            float gold = GoldOf(Human);
+
+            Click(HumanHero, Object.FindObjectsOfType<Resource>().First(x => x.resourceValue.resourceData == Gold));
+
+            Assert.Equal(gold + 250, GoldOf(Human));
         }
 
         [Fact]
