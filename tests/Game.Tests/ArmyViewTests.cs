@@ -198,6 +198,8 @@ namespace Game.Tests
             helmet.type = ArtifactType.Helmet;
             helmet.heroStatistics.values.Add(new StatisticsValue(2, _strength));
             _hero.inventory.Add(helmet);
+            var ring = TestWorld.Data<ArtifactData>("Ring");
+            _hero.inventory.Add(ring);
 
             var info = Info("unitItemsView");
             var items = TestWorld.Get<UnitItemsView>(info, "unitItemsView");
@@ -226,8 +228,15 @@ namespace Game.Tests
             Assert.Same(helmet, _hero.inventory.slots[0].item);
             Assert.Equal(0, _hero.hero.statistics[StatisticsType.Strenght].value);
 
-            // Dragged onto the helmet slot, it goes back on.
-            DragOnto(bag[0], head);
+            // Two backpack items dropped on each other trade places.
+            DragOnto(bag[1], bag[0]);
+            Assert.Same(ring, _hero.inventory.slots[0].item);
+            Assert.Same(helmet, _hero.inventory.slots[1].item);
+
+            // Dragged onto the helmet slot, it goes back on; an empty slot dragged there changes nothing.
+            DragOnto(bag[1], head);
+            Assert.Same(helmet, _hero.equipment[EquipmentSlotType.Helmet].Item);
+            DragOnto(bag[1], head);
             Assert.Same(helmet, _hero.equipment[EquipmentSlotType.Helmet].Item);
         }
 

@@ -218,6 +218,11 @@ namespace Game.Tests
             view.Next();
             Assert.False(view.nextBtn.interactable);
 
+            // Closed and shown again, the new exchange can be advanced by hand.
+            view.Close();
+            view.Show(_attacker, _defender);
+            Assert.True(view.nextBtn.interactable);
+
             view.StartBattle();
             Assert.False(view.gameObject.activeSelf);
             Assert.Equal(GameState.Battle, GameManager.Instance.currentGameState);

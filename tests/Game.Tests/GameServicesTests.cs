@@ -218,6 +218,30 @@ namespace Game.Tests
             Assert.Equal("", Errors);
         }
 
+        [Fact]
+        public void Music_PausedInItsIntroThenPlayedAgain_GoesOnToTheNextTrack()
+        {
+            var mixer = new GameObject("Music").AddComponent<InstanceAudioMixer>();
+            var source = mixer.gameObject.AddComponent<AudioSource>();
+            var queue = new MusicQueue();
+            TestWorld.Set(queue, "audioClips", new List<AudioClip> { new AudioClip { name = "First", length = 1 }, new AudioClip { name = "Second", length = 1 } });
+            mixer.Init(new List<MusicQueue> { queue }, 0.5f);
+            mixer.SetAudioSource(source);
+            TestWorld.Set(mixer.master, "startClip", new AudioClip());
+            EngineLoop.RunFrame();
+
+            // Paused in its intro and played again, it plays its queue in order.
+            mixer.Play();
+            EngineLoop.RunFrames(3);
+            mixer.Pause();
+            mixer.Play();
+            Assert.True(RunUntil(() => source.isPlaying, 200));
+            Assert.Equal("First", source.clip.name);
+            Assert.True(RunUntil(() => !source.isPlaying, 200));
+            Assert.True(RunUntil(() => source.isPlaying, 200));
+            Assert.Equal("Second", source.clip.name);
+        }
+
         private static TauntMessage Line(int id, string text, TauntMessageEvent when)
         {
             var line = TestWorld.Data<TauntMessage>(text);
@@ -292,10 +316,16 @@ namespace Game.Tests
             DradariaSettings.SettingsManager.Settings.showTaunts = true;
             Assert.False(TauntMessagePopout.ShowMessage(Bubble(0f), a, d, TauntMessageEvent.Attack));
             Assert.False(TauntMessagePopout.ShowMessage(sure, b.Attacker.hero, d, TauntMessageEvent.Attack));
+            // The other side answers the line; then no bubble is left, hidden ones neither.
+            d.battleUnitData = Object.Instantiate(d.creatureData);
+            var reply = Line(4, "Never!", TauntMessageEvent.Attack);
+            reply.responseToIds.Add(2);
+            d.battleUnitData.tauntMessageCollection = TestWorld.Taunts(reply);
             Assert.True(TauntMessagePopout.ShowMessage(sure, a, d, TauntMessageEvent.Defend));
             EngineLoop.RunFrames(2);
             Assert.Equal("Hold!", Object.FindObjectsOfType<TauntMessagePopout>().Single().GetComponent<TMPro.TextMeshPro>().text);
-            Assert.True(RunUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Length == 0, 100));
+            Assert.True(RunUntil(() => Object.FindObjectsOfType<TauntMessagePopout>().Any(x => x.GetComponent<TMPro.TextMeshPro>().text == "Never!"), 100));
+            Assert.True(RunUntil(() => !Object.FindObjectsOfType<TauntMessagePopout>(true).Any(x => x.transform.parent == null), 100));
         }
 
         [Fact]

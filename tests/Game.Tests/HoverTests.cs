@@ -237,6 +237,9 @@ namespace Game.Tests
             button.Init(GameObject.Find("Krakow").GetComponent<Castle>());
             button.OnPointerClick(right);
             Assert.True(buildingTip.gameObject.activeSelf);
+            // A second right click on the same button keeps it shown.
+            button.OnPointerClick(right);
+            Assert.True(buildingTip.gameObject.activeSelf);
             Assert.Equal("Town hall", Text(buildingTip, "title"));
             Assert.Equal("TownHall", Text(buildingTip, "type"));
             button.OnPointerExit(right);

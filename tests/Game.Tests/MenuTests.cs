@@ -118,8 +118,17 @@ namespace Game.Tests
                 x.cantStartGame.gameObject.SetActive(false);
             }, false);
 
+            // A level allowing one faction, not the player's stored one: the row offers that faction's heroes.
+            LevelData duel = Level(8, "Duel");
+            duel.playerData.Add(new PlayerData { name = "Green", fraction = Fraction.Poland });
+            duel.factions = new List<FactionData> { Faction(Fraction.USA, "Bob") };
+            duel.colors = level.colors;
+            lobby.Open(duel);
+            Assert.Equal(new[] { "Bob" }, Dropdowns(lobby.GetComponentInChildren<PlayerDataView>())[2].options.Select(x => x.text));
+
             scenarios.Open();
             info.SelectLevel(lobby);
+            EngineLoop.RunFrame(); // the Duel row is destroyed at the frame's end
             PlayerDataView[] rows = lobby.GetComponentsInChildren<PlayerDataView>();
             Assert.True(lobby.gameObject.activeSelf);
             Assert.Equal(new[] { Color.red, Color.blue }, level.playerData.Select(x => x.tintColor));
@@ -132,7 +141,10 @@ namespace Game.Tests
             Dropdowns(rows[0])[0].value = 0;
             Dropdowns(rows[0])[2].value = 1;
             Dropdowns(rows[0])[3].value = 1;
+            // A hero picked, then another faction: the first hero of that faction is shown again.
+            Dropdowns(rows[1])[2].value = 1;
             Dropdowns(rows[1])[1].value = 1;
+            Assert.Equal(0, Dropdowns(rows[1])[2].value);
             Dropdowns(rows[1])[4].value = 2;
             PlayerData human = level.playerData[0];
             PlayerData computer = level.playerData[1];
