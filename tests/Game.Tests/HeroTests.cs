@@ -126,8 +126,15 @@ namespace Game.Tests
             estates.maxLevel = 1;
             estates.upgradeCost = new List<int> { 1 };
             estates.resourcesPerDay = new List<ResourceValue> { new ResourceValue(125, gold) };
+            // An asset that already holds level 1 pays from the start.
+            var rents = ScriptableObject.CreateInstance<ResourceGeneratorUnitSkill>();
+            rents.id = 4;
+            rents.level = 1;
+            rents.maxLevel = 1;
+            rents.upgradeCost = new List<int> { 1 };
+            rents.resourcesPerDay = new List<ResourceValue> { new ResourceValue(50, gold) };
             var tree = new UnitSkillTree();
-            tree.unitSkillBranches.Add(new UnitSkillBranch { unitSkills = new List<UnitSkill> { might, toughness, estates } });
+            tree.unitSkillBranches.Add(new UnitSkillBranch { unitSkills = new List<UnitSkill> { might, toughness, estates, rents } });
             var unit = Army(new UnitSkillContainer { skillPoints = 3, unitSkillTrees = new List<UnitSkillTree> { tree } });
             var skills = unit.skillTree.unitSkillTrees[0].unitSkillBranches[0].unitSkills;
 
@@ -143,10 +150,17 @@ namespace Game.Tests
             Assert.False(skills[0].CanLearn(unit.skillTree.skillPoints));
             Assert.Equal(0, might.level);
 
-            // The estates pay the owner each day end once learnt.
+            // The estates pay the owner each day end once learnt, the rents (50) from the start.
             skills[2].LevelUp();
             PassDays(2);
-            Assert.Equal(250, _player.ResourceInventory[ResourceType.Gold].value);
+            Assert.Equal(350, _player.ResourceInventory[ResourceType.Gold].value);
+
+            // Might beyond the level toughness asks for still unlocks it.
+            var second = Army(new UnitSkillContainer { skillPoints = 4, unitSkillTrees = new List<UnitSkillTree> { tree } }).skillTree;
+            var secondSkills = second.unitSkillTrees[0].unitSkillBranches[0].unitSkills;
+            secondSkills[0].LevelUp();
+            secondSkills[0].LevelUp();
+            Assert.True(secondSkills[1].CanLearn(second.skillPoints));
         }
 
         [Fact]
@@ -203,20 +217,26 @@ namespace Game.Tests
             };
             var blessing = new GameObject("Blessing").AddComponent<UnitGrowthPlayerModifier>();
             blessing.duration = 1;
+            blessing.unitGrowthModifierValues = new List<UnitGrowthModifierValue> { new UnitGrowthModifierValue { creatureTier = CreatureTier.Tier2, growth = 2 } };
             growth.transform.SetParent(container.transform);
             blessing.transform.SetParent(container.transform);
             container.SetActive(true);
             Assert.Equal(2, _player.PlayerModifiersContainer.modifiers.Count);
+            var removals = 0;
+            blessing.playerModifierDestroy.AddListener(_ => removals++);
 
             // The short one lasts two day ends; a month ends after 28.
             PassDays(1);
             Assert.Equal(2, _player.PlayerModifiersContainer.modifiers.Count);
             PassDays(1);
             Assert.Equal(new[] { growth }, _player.PlayerModifiersContainer.modifiers);
+            // The frame end destroys it; it neither grows creatures nor is removed again.
+            EngineLoop.RunFrame();
             PassDays(25);
             Assert.Equal(new[] { 10, 4, 3 }, unit.creatures.Take(3).Select(x => x.count));
             PassDays(1);
             Assert.Equal(new[] { 13, 7, 4 }, unit.creatures.Take(3).Select(x => x.count));
+            Assert.Equal(1, removals);
         }
     }
 }
