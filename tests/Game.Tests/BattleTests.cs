@@ -99,6 +99,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MoveCreature_OnHexZeroItsNeighboursAreReachable()
+        {
+            // The host battlefield's hexes lie off (0,0), so the footmen are searched on an open field of cost 1.
+            var finder = new HexPathFinder((hex, unit) => 1f, (hex, unit, isEnd) => true);
+            var reach = finder.GetPossiblePaths(HexCoordinates.Zero, 1, _a);
+            Assert.Equal(HexagonMath.GetNeighbours(HexCoordinates.Zero).OrderBy(x => x.ToString()), reach.OrderBy(x => x.ToString()));
+        }
+
+        [Fact]
         public void MoveCreature_FlyersCrossObstaclesButCannotStopOnThem()
         {
             _b.StartAndWaitFirstTurn();
@@ -296,9 +305,19 @@ namespace Game.Tests
         [Fact]
         public void EndBattle_SurrenderingAttackerLosesTheFight()
         {
-            _b.StartAndWaitFirstTurn();
+            // End turn and wait, pressed while the battle loads, before any unit has the turn, do nothing.
+            _b.Start();
+            Manager.EndTurn();
+            Manager.Wait();
+            Assert.True(RunUntil(() => Manager.current != null));
+            Assert.Same(_a, Manager.current);
+
+            // The battle ends once, not again on the next physics steps.
+            int ends = 0;
+            Manager.OnEndBattle += () => ends++;
             Manager.Surrender();
             Assert.True(RunUntil(() => BattleFeedbackView.Instance.gameObject.activeSelf));
+            Assert.Equal(1, ends);
             BattleFeedbackView.Instance.Close();
             EngineLoop.RunFrame();
 
@@ -339,6 +358,30 @@ namespace Game.Tests
             Assert.False(_b.Attacker.inBattle);
             Assert.True(_b.Attacker.hero.experience > experience);
             Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void AutoResolve_AFallenStacksHexLetsTheNextStackThrough()
+        {
+            GameManager.Instance.players[0].playerData.isAi = true;
+            // The enemy footmen shoot from their corner, which has three free hexes next to it; three
+            // single footmen take them first, so the strong footmen can only strike once one has fallen.
+            for (var i = 0; i < 3; i++)
+            {
+                _b.Attacker.AddCreature(_a.creatureData, 1, true);
+            }
+
+            foreach (Creature one in _b.Attacker.creatures.Skip(1).Where(x => x != null))
+            {
+                Stat(one, StatisticsType.Priority, 9);
+            }
+
+            Stat(_a, StatisticsType.Strenght, 40);
+            Stat(_d, StatisticsType.AttackRange, 12);
+
+            Timing.RunCoroutine(_b.Attacker.SiStartBattle(_b.Defender));
+            Assert.True(RunUntil(() => _b.Defender == null || _b.Attacker == null));
+            Assert.True(_b.Defender == null);
         }
 
         [Fact]
@@ -454,6 +497,40 @@ namespace Game.Tests
             hero.SpellCaster.Cast(bolt, () => true);
             Click(_d.transform.position);
             Assert.Equal(220f, _d.health);
+        }
+
+        [Fact]
+        public void CastSpell_ABoltOverBothHexesOfAWideStackHitsItOnce()
+        {
+            Hero hero = _b.Attacker.hero;
+            Stat(hero, StatisticsType.Priority, 10);
+            // The hero summons 10 footmen of a two-hex kind, and next round bolts them with a range of 1.
+            var wide = Object.Instantiate((CreatureData)_a.battleUnitData);
+            wide.size = 2;
+            var summon = NewSpell<SpawnSpell>(1, SpellCastTarget.Hex, SpellTeamTarget.Player, 1);
+            TestWorld.Set(summon, "spawnPrefab", wide.prefab.gameObject);
+            TestWorld.Set(summon, "creatureData", wide);
+            TestWorld.Set(summon, "count", 10);
+            var bolt = NewSpell<Spell>(2, SpellCastTarget.Hex, SpellTeamTarget.Player, 1, 10, 1);
+            _b.StartAndWaitFirstTurn();
+            HexNode hex = Manager.battlefield.attackerNodes.First(x => x.isWalkable);
+            hero.SpellCaster.Cast(summon, () => true);
+            Click(hex.transform.position);
+            Assert.True(RunUntil(() => hex.battleUnit != null, 100));
+            var big = (Creature)hex.battleUnit;
+            Assert.Equal(2, Grid.hexes.Values.Count(x => x.battleUnit == big));
+
+            // The footmen and the summoned stack pass; the computer's side acts; in round 2 the bolt hits the wide stack.
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == _a));
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == big));
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == hero));
+            float health = big.health;
+            hero.SpellCaster.Cast(bolt, () => true);
+            Click(hex.transform.position);
+            Assert.Equal(health - 10, big.health);
         }
 
         [Fact]
