@@ -128,6 +128,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void MoveHero_ACellCostingMoreThanAWholeTurnIsPlannedAsALaterTurnOfItsOwn()
+        {
+            PlayerData seat = Seat("Pat", false, Fraction.Poland);
+            var world = new TestWorld();
+            seat.startingUnit.hero = world.HeroData("Jan");
+            seat.startingUnit.creatures[0] = new CreatureCount { creatureData = world.CreatureData("Pikeman"), count = 7 };
+            // Every cell costs 1, twice the hero's points for a whole turn.
+            seat.startingUnit.movementPoints = 0.5f;
+            StartFromMenu(null, seat, Seat("Sam", true, Fraction.USA));
+            EngineLoop.RunFrame();
+            Unit hero = FlowScene.Hero(GameManager.Instance.players[0]);
+            Vector3 start = hero.transform.position;
+            Vector3 target = start + new Vector3(-2, 2, 0);
+
+            // Planned off the test thread, so a planner that never ends fails the test instead of hanging it.
+            var plan = System.Threading.Tasks.Task.Run(() => FlowScene.PlanPath(hero, target));
+            Assert.True(plan.Wait(System.TimeSpan.FromSeconds(5)), "planning the path never ended");
+            PathEndIndicator end = plan.Result;
+            // Nothing is reachable this turn: the marker is red, at the target, one cell a turn.
+            Assert.Equal((Vector2)target, (Vector2)end.transform.position);
+            Assert.Equal(end.notWalkableColor, end.GetComponent<SpriteRenderer>().color);
+            Assert.Equal(start, hero.transform.position);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
         public void EndTurn_EveryPlayerInTurnThenTheCalendarRollsDaysWeeksAndMonths()
         {
             LoadWorldScene();

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Linq;
+using Game.GameEvents.DialogEvent;
 using Game.Tips;
 using Game.World.Items.Resources;
 using TMPro;
@@ -16,7 +18,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// Help and presentation: tooltips over UI items and map objects, start and event tips, the
-    /// intro video and the narrated text panel.
+    /// intro video, the narrated text panel and the map's dialog events.
     /// </summary>
     public class PresentationTests : EngineTest
     {
@@ -183,6 +185,45 @@ namespace Game.Tests
             Assert.Equal("Bye", view.textDisplay.text);
             view.Close();
             Assert.False(go.activeSelf);
+        }
+
+        [Fact]
+        public void SelfDialog_NextStopsTheAutoAdvancedMessagesTypingAndCloseEndsTheEventThatOpenedIt()
+        {
+            LoadWorldScene();
+            FlowScene.Human("Poland");
+            EngineLoop.RunFrame();
+            var view = ViewSetup.View<SelfDialogView>(null, false, "icon", "unitName", "dialog");
+            TestWorld.Set(view, "scrollSpeed", 0.02f);
+            TestWorld.Set(view, "nextMsgDelay", 0.1f);
+            var text = TestWorld.Get<TextMeshProUGUI>(view, "dialog");
+            SelfDialogEvent Talk(params string[] lines)
+            {
+                var go = new GameObject("Talk");
+                go.SetActive(false);
+                var talk = go.AddComponent<SelfDialogEvent>();
+                talk.title = "Jan";
+                talk.selfDialogEventMessages = lines.Select(x => new SelfDialogEventMessage { message = x, audioClips = new List<AudioClip>() }).ToList();
+                TestWorld.Set(talk, "fireOnEnabled", true);
+                go.SetActive(true);
+                return talk;
+            }
+
+            SelfDialogEvent first = Talk("Hi", "Second line", "Bye");
+            // The first message moves on by itself; Next while the second types starts the last,
+            // and only its letters come in.
+            Assert.True(RunUntil(() => text.text == "Sec", 50));
+            view.Next();
+            Assert.True(RunUntil(() => text.text.Length >= 3, 10));
+            Assert.Equal("Bye", text.text);
+
+            SelfDialogEvent second = Talk("Later");
+            view.Close();
+            EngineLoop.RunFrame();
+            // Closing ends the event that opened the dialog; the dropped one is left alone.
+            Assert.True(first == null);
+            Assert.True(second != null);
+            Assert.Equal("", Errors);
         }
     }
 }
