@@ -271,6 +271,11 @@ namespace Game.Tests
             tiles[1].OnPointerClick(Pointer());
             Assert.Equal("0/1", Text(buy, "buildingLevelText"));
             Assert.True(TestWorld.Get<Button>(buy, "buyButton").interactable);
+            // Closed and opened again, the dialog lists the dwelling's cost once.
+            buy.Close();
+            tiles[1].OnPointerClick(Pointer());
+            EngineLoop.RunFrame();
+            Assert.Single(TestWorld.Get<RectTransform>(buy, "resourceCostsTransform").GetComponentsInChildren<ResourceCostItemView>());
             buy.Build();
             Assert.False(buy.gameObject.activeSelf);
             Assert.Equal(100f, GoldOf(Human));
@@ -286,6 +291,12 @@ namespace Game.Tests
             Assert.Equal(garrison + 3, Garrison);
             Assert.Equal(70f, GoldOf(Human));
             Assert.Equal("3", Text(kennel, "availableText"));
+
+            // Closed and opened again, the panel lists the footman's cost once.
+            kennel.Close();
+            panels.Open(CastleBuildingType.CreatureBarracks1);
+            EngineLoop.RunFrame();
+            Assert.Single(TestWorld.Get<RectTransform>(kennel, "costTarget").GetComponentsInChildren<ResourceCostItemView>());
 
             CastleView.Instance.Close();
             Assert.Equal(GameState.World, GameManager.Instance.currentGameState);
@@ -327,6 +338,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CastleOverview_ShowsTheTownHallsSecondIncomeWithoutAMine()
+        {
+            var income = InGold(500);
+            TestWorld.Get<List<ResourceValue>>(income, "values").Add(new ResourceValue(5, GameData.Instance.resourcesGameInfo[ResourceType.Wood]));
+            _castle.CastleData.buildings.RemoveAll(x => x.CastleBuildingType == CastleBuildingType.TownHall);
+            Start(0, TestWorld.CastleBuilding<TownHallBuildingData>(CastleBuildingType.TownHall, "townHallLevelData", 1,
+                new TownHallBuildingLevelData { resourcesPerWeek = income }));
+            var overview = View<CastleOverview>(Screen, "cityName", "cityImage", "resourceIncomeImage", "resourceIncomeText",
+                "mineIncomeImage1", "mineIncomeText1", "mineIncomeImage2", "mineIncomeText2");
+            overview.buyUnitViews = new List<BuyUnitView> { View<BuyUnitView>(overview.transform, "bgImg", "icon", "unitsCountText") };
+
+            _castle.Open(null);
+            Assert.Equal("+500", overview.resourceIncomeText.text);
+            Assert.True(overview.mineIncomeText1.gameObject.activeSelf);
+            Assert.Equal("+5/week", overview.mineIncomeText1.text);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
         public void RecruitAllAndCreatureInfo_ShowEveryDwellingAndBuyFromOne()
         {
             Start(135, Dwelling(CastleBuildingType.CreatureBarracks1, 0), Dwelling(CastleBuildingType.CreatureBarracks2, 0));
@@ -360,6 +390,29 @@ namespace Game.Tests
             Assert.Equal(garrison + 3, Garrison);
             Assert.Equal(5f, GoldOf(Human));
             Assert.Equal("3", Text(rows[0], "unitsAvailableText"));
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void RecruitAll_RowCostFollowsTheDwellingsNextCreature()
+        {
+            var knight = Object.Instantiate(_footman);
+            knight.cost = InGold(25);
+            Start(100, TestWorld.CastleBuilding<CreatureBarracksBuildingData>(CastleBuildingType.CreatureBarracks1, "creaturesLevelData", 1,
+                new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = InGold(0) },
+                new CreatureBarracksBuildingLevelData { creatureData = knight, unitsPerWeek = 6, cost = InGold(0) }));
+            var all = View<RecruitUnitViews>(Screen);
+            var row = View<RecruitUnitView>(all.transform, "icon", "unitName", "slider", "unitsCountText", "unitsAvailableText", "totalCostTarget");
+            TestWorld.Set(row, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            TestWorld.Set(all, "recruitUnitViews", new List<RecruitUnitView> { row });
+            _castle.Open(null);
+            all.Open();
+
+            // Upgraded to knights at 25 gold: the 100 gold pays four, and the total shows their price.
+            _castle.GetBuildingByBuildingTypeIgnoreLevel<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Build();
+            EngineLoop.RunFrame();
+            row.SetMax();
+            Assert.Equal("100", Text(TestWorld.Get<RectTransform>(row, "totalCostTarget").GetComponentInChildren<ResourceCostItemView>(), "count"));
             Assert.Equal("", Errors);
         }
 

@@ -146,6 +146,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J23_AnUpgradeWaitsForTheNextLevelsRequirements()
+        {
+            var market = TestWorld.CastleBuilding<MarketCastleBuildingData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
+                new MarketCastleBuildingLevelData { cost = Cost(0) },
+                new MarketCastleBuildingLevelData
+                {
+                    cost = Cost(0),
+                    castleBuildingRequirements = new List<CastleBuildingRequirement> { new CastleBuildingRequirement { castleBuildingType = CastleBuildingType.Wall, level = 1 } }
+                });
+            var wall = TestWorld.CastleBuilding<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 0,
+                new WallCastleBuildingLevelData { cost = Cost(0) });
+            Load();
+            Start(0, market, wall);
+
+            // Level 2 needs the wall, which level 1 did not.
+            var marketBuilding = Get<MarketCastleBuilding>(CastleBuildingType.Market);
+            marketBuilding.Build();
+            Assert.Equal(1, marketBuilding.GetLevel());
+            _castle.Build(wall);
+            PassDays(1);
+            marketBuilding.Build();
+            Assert.Equal(2, marketBuilding.GetLevel());
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
         public void J24_RecruitCreaturesInACastleAndWeeklyGrowth()
         {
             Load();
@@ -264,6 +290,18 @@ namespace Game.Tests
             Assert.Equal(1050, Gold);
             PassDays(5);
             Assert.Equal(1050 + 5 * 550 + 1000, Gold);
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void J28_AMineStartingAtLevelTwoPaysAtTheDayEnd()
+        {
+            Load();
+            Start(0, TestWorld.CastleBuilding<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 2,
+                new MineCastleBuildingLevelData { cost = Cost(0), resourcesPerDay = Cost(10), resourcesPerWeek = Cost(0) },
+                new MineCastleBuildingLevelData { cost = Cost(0), resourcesPerDay = Cost(50), resourcesPerWeek = Cost(0) }));
+            PassDays(1);
+            Assert.Equal(550, Gold);
             Assert.Equal("", Errors);
         }
 
