@@ -309,7 +309,7 @@ namespace Game
             yield return Timing.WaitForSeconds(1);
             while (SaveManager.Instance.IsLoading())
             {
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
 
             _isLoading = false;

@@ -196,7 +196,7 @@ namespace SI
             // passed can be chosen again this turn.
             CleanUpWayPoints();
             yield return Timing.WaitUntilDone(AddSkillPoints());
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
 
             do
@@ -207,7 +207,7 @@ namespace SI
 
                 var turnActionResult = new GetSiTurnActionResult();
                 yield return Timing.WaitUntilDone(GetNextAction(turnActionResult));
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
                 _siTurnAction = turnActionResult.siTurnAction;
 
                 if (_siTurnAction == null)
@@ -281,7 +281,7 @@ namespace SI
                 skillToLevelUp.LevelUp();
                 skillToLevelUp = GetSkillToLevelUp();
                 levelUps++;
-                yield return Single.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
         }
 
@@ -319,7 +319,7 @@ namespace SI
                 getSiTurnActionResult.siTurnAction = extraUnits;
                 yield break;
             }
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             // A player with no castle heads for the nearest castle in the scene, wherever it is
             // and whoever owns it.
@@ -347,7 +347,7 @@ namespace SI
                 currentBestAction = getUnitsFromCastle;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
 
             var potentialBattleActionAttackPlayer = GetBattleActionAttackPlayer();
@@ -365,7 +365,7 @@ namespace SI
             }
 
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             // An unfinished previous action is resumed while it is still reachable, unless castle
             // units are due (their entry is already marked as used). It replaces an attack choice
@@ -387,18 +387,18 @@ namespace SI
                 yield break;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             yield return Timing.WaitUntilDone(GetWayPointAction(getSiTurnActionResult));
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             if (getSiTurnActionResult.siTurnAction != null)
             {
                 yield break;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             {
                 yield return Timing.WaitUntilDone(GetNextWaypointAction(getSiTurnActionResult));
@@ -522,7 +522,7 @@ namespace SI
 
             while (!path.IsReady)
             {
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
 
             canMoveToResult.Result = path.IsValid;
@@ -666,7 +666,7 @@ namespace SI
                     CanMoveToResult canMoveToResult = new CanMoveToResult();
                     yield return Timing.WaitUntilDone(CanMoveTo(nextWayPoint, canMoveToResult));
 
-                    yield return float.NegativeInfinity;
+                    yield return Timing.WaitForOneFrame;
 
                     if (!canMoveToResult.Result)
                     {
@@ -704,7 +704,7 @@ namespace SI
                 // this point, not nextWayPoint.
                 yield return Timing.WaitUntilDone(GetWayPointAction(getSiTurnActionResult));
 
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
 
                 // With nothing to do nearby, the hero travels to this waypoint and records it as
                 // searched so it will not be picked again until it is refreshed.
@@ -718,7 +718,7 @@ namespace SI
                     break;
                 }
 
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
 
             // When the hero moves away from its waypoint, that waypoint's search entry starts its
@@ -751,7 +751,7 @@ namespace SI
             getSiTurnActionResult.siTurnAction = null;
 
             yield return Timing.WaitUntilDone(GetBuildingAction(getSiTurnActionResult));
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var currentBestAction = getSiTurnActionResult.siTurnAction;
 
@@ -760,13 +760,13 @@ namespace SI
             var potentialPickupItemAction = GetPickupItemAction();
             yield return Timing.WaitUntilDone(GetBestAction(currentBestAction, potentialPickupItemAction, selectedSiTurnAction));
             currentBestAction = selectedSiTurnAction.SiTurnAction;
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var potentialBattleAction = GetBattleAction();
             yield return Timing.WaitUntilDone(GetBestAction(currentBestAction, potentialBattleAction, selectedSiTurnAction));
             currentBestAction = selectedSiTurnAction.SiTurnAction;
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             getSiTurnActionResult.siTurnAction = currentBestAction;
 
@@ -817,7 +817,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             // Reward buildings are only considered while they still hold rewards.
             var rewardBuilding = currentWayPoint.GetBuildings<RewardBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && !x.isEmpty)
@@ -846,7 +846,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var resourceBuilding = currentWayPoint.GetBuildings<ResourceBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && !(x.owner != null && x.owner.gameObject.GetInstanceID() == unit.Player.gameObject.GetInstanceID()))
                 .OrderBy(x => Vector2.Distance(x.transform.position, unit.transform.position))
@@ -874,7 +874,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var statisticsBuilding = currentWayPoint.GetBuildings<StatisticsBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && x.ValidUnit(unit))
                 .OrderBy(x => Vector2.Distance(x.transform.position, unit.transform.position))
@@ -903,7 +903,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var skillPointsBuilding = currentWayPoint.GetBuildings<SkillPointsBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && x.ValidUnit(unit))
                 .OrderBy(x => Vector2.Distance(x.transform.position, unit.transform.position))
@@ -932,7 +932,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var experienceBuilding = currentWayPoint.GetBuildings<ExperienceBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && x.ValidUnit(unit))
                 .OrderBy(x => Vector2.Distance(x.transform.position, unit.transform.position))
@@ -961,7 +961,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var unitBarracksBuilding = currentWayPoint.GetBuildings<CreatureBarracksWorldBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && x.SiShouldEnter(unit))
                 .OrderBy(x => Vector2.Distance(x.transform.position, unit.transform.position))
@@ -988,7 +988,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             var movementRegenBuilding = currentWayPoint.GetBuildings<MovementRegenBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && x.ValidUnit(unit))
                 .OrderBy(x => Vector2.Distance(x.transform.position, unit.transform.position))
@@ -1017,7 +1017,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
             
-            yield return Single.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
             
             var manaRegenBuilding = currentWayPoint.GetBuildings<ManaRegenBuilding>().Where(x => SiTurnAction.CanRunAction(x.BaseWorldObject, CanDefeatUnit) && x.ValidUnit(unit))
                 .OrderBy(x => Vector2.Distance(x.transform.position, unit.transform.position))
@@ -1046,7 +1046,7 @@ namespace SI
                 currentBestAction = selectedSiTurnAction.SiTurnAction;
             }
 
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
 
             getSiTurnActionResult.siTurnAction = currentBestAction;
         }

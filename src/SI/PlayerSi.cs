@@ -85,7 +85,7 @@ namespace SI
             // Waits for loading, then one more frame, before reading whose turn it is.
             yield return Timing.WaitUntilTrue(() => GameManager.Instance.IsLoaded);
   
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
             
             var currentPlayer = TurnManager.Instance.GetCurrentPlayer();
             if(Player != null)

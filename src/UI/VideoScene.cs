@@ -32,7 +32,7 @@ namespace UI {
                     break;
                 }
                 
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
             
             // Reached both when the video ends and when it is skipped.

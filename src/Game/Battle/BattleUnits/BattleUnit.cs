@@ -377,14 +377,14 @@ namespace Game.Battle.BattleUnits
         private IEnumerator<float> _EndTurnAfterAttack(AttackEvent attackEvent)
         {
             // wait for attack results popout
-            yield return float.NegativeInfinity;
+            yield return Timing.WaitForOneFrame;
             yield return Timing.WaitForSeconds(Math.Max(0.05f, 0.2f / Math.Max(SettingsManager.Settings.battleSpeed, 1f)));
 
             // Polls every frame until the attack has dealt its damage and its animation end time
             // has passed.
             while (CanEndTurn() == false)
             {
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
 
             // A true result means a reply may follow, so the same one-frame wait, delay and poll
@@ -392,12 +392,12 @@ namespace Game.Battle.BattleUnits
             // true.
             if (AttackBack(attackEvent))
             {
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
                 yield return Timing.WaitForSeconds(Math.Max(0.05f, 0.2f / Math.Max(SettingsManager.Settings.battleSpeed, 1f)));
 
                 while (CanEndTurn() == false)
                 {
-                    yield return float.NegativeInfinity;
+                    yield return Timing.WaitForOneFrame;
                 }
             }
 

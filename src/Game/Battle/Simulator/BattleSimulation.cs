@@ -132,7 +132,7 @@ namespace Game.Battle.Simulator
                 }
 
                 // Yields one frame between rounds.
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             } while (attackerIsAlive && defenderIsAlive);
             
             battleSimulationResult.Init(attacker, _attackerUnits, defender, _defenderUnits, attackerWon);

@@ -43,8 +43,7 @@ namespace Game.Battle.UI
                 if (System.Math.Abs(f) < Mathf.Epsilon) break;
                 var a = f / BattleManager.Instance.fightLoadTime;
                 image.color = new Color(image.color.r, image.color.g, image.color.b, a);
-                // NegativeInfinity makes MEC resume on the next frame.
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
             gameObject.SetActive(false);
         }

@@ -39,8 +39,7 @@ namespace Game.World.Indicators
             {
                 timePassed = Time.time - startTime;
                 sr.color = new Color(1, 1, 1, 1 - (timePassed / duration) );
-                // float.NegativeInfinity tells MEC to resume on the next frame.
-                yield return float.NegativeInfinity;
+                yield return MEC.Timing.WaitForOneFrame;
             }
             Destroy(gameObject);
         }

@@ -56,7 +56,7 @@ namespace Prefabs.Spells.Scripts
             // mid-walk.
             while (handles.Any(x => x.IsRunning))
             {
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
 
             if (BattleUIBlocker.Instance != null)

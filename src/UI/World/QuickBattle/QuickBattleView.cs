@@ -119,7 +119,7 @@ namespace UI.World.QuickBattle {
             _battleResult = BattleSimulation.Instance.SimulateFight(attackerUnit, defenderUnit, LogAction);
             // Waits one frame at a time until the simulator marks the result ready.
             while (_battleResult != null && !_battleResult.Ready) {
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
 
             // A null result hides the view without calling the battle-end callback.

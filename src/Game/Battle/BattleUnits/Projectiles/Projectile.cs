@@ -85,7 +85,7 @@ namespace Game.Battle.BattleUnits.Projectiles
                 prevDistance = Vector3.Distance(newPos, target.Position);
 
                 // MEC treats negative infinity as waiting a single frame.
-                yield return float.NegativeInfinity;
+                yield return Timing.WaitForOneFrame;
             }
         }
 
