@@ -1,7 +1,7 @@
 namespace Game.Battle.BattleUnits.Spells
 {
     /// <summary>
-    /// Whose units a spell may target. Spell uses Player, Enemy and Both; SpellXXX uses Friend
+    /// Whose units a spell may target. Spell uses Player, Enemy and Both; HeroSpell uses Friend
     /// and Enemy.
     /// </summary>
     public enum SpellTeamTarget

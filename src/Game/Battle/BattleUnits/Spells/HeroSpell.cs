@@ -9,7 +9,7 @@ namespace Game.Battle.BattleUnits.Spells
     /// Base for hero spells: subclasses supply the effect in CastOn, while Cast gates it through
     /// CanCastOn first.
     /// </summary>
-    public abstract class SpellXXX : MonoBehaviour
+    public abstract class HeroSpell : MonoBehaviour
     {
         #region fields
 
