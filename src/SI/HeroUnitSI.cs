@@ -190,7 +190,7 @@ namespace SI
         public IEnumerator<float> RunSi()
         {
             var tries = 0;
-            var broker = 0;
+            var actionCount = 0;
 
             // Expired search entries are dropped before planning so waypoints whose wait has
             // passed can be chosen again this turn.
@@ -240,10 +240,10 @@ namespace SI
                     tries++;
                 }
                 // Hard cap of 50 actions per turn, applied whether or not progress was made.
-                broker++;
+                actionCount++;
 
                 yield return Timing.WaitForSeconds(Time.fixedDeltaTime);
-            } while (unit != null && tries < 2 && unit.turnBasedNavAgent.GetMovementPointsLeft() > 0 && broker < 50);
+            } while (unit != null && tries < 2 && unit.turnBasedNavAgent.GetMovementPointsLeft() > 0 && actionCount < 50);
         }
 
         private void CleanUpWayPoints()

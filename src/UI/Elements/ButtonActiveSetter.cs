@@ -27,15 +27,15 @@ namespace UI.Elements
             if (_interactable == _button.interactable) return;
             _interactable = _button.interactable;
 
-            var childds = GetChildlds<Image>();
+            var images = GetChildComponents<Image>();
             var newColor = _interactable ? _button.colors.normalColor : _button.colors.disabledColor;
-            foreach (var childd in childds)
+            foreach (var image in images)
             {
-                childd.color = newColor;
+                image.color = newColor;
             }
         }
 
-        private List<T> GetChildlds<T>()
+        private List<T> GetChildComponents<T>()
         {
             return GetAllChilds(transform).Select(x => x.GetComponent<T>()).Where(x => x != null).ToList();
         }
@@ -46,14 +46,14 @@ namespace UI.Elements
         /// </summary>
         private List<Transform> GetAllChilds(Transform _t)
         {
-            List<Transform> childds = new List<Transform>();
+            List<Transform> children = new List<Transform>();
             foreach (Transform _child in _t)
             {
-                childds.Add(_child);
-                if (_child.childCount > 0) childds.AddRange(GetAllChilds(_child));
+                children.Add(_child);
+                if (_child.childCount > 0) children.AddRange(GetAllChilds(_child));
             }
 
-            return childds;
+            return children;
         }
     }
 }

@@ -28,10 +28,10 @@ namespace Game.GameEvents.DialogEvent
         /// One-shot guard: once cleared, the dialog never opens again from this instance, even if
         /// the object is re-enabled.
         /// </summary>
-        private bool _fuckUnity = true;
+        private bool _canOpen = true;
         protected override void Awake()
         {
-            _fuckUnity = true;
+            _canOpen = true;
         }
         protected override void EventTriggered(Unit targetUnit)
         {
@@ -43,14 +43,14 @@ namespace Game.GameEvents.DialogEvent
                     return;
                 }
             }
-            if (gameObject.activeSelf && _fuckUnity)
+            if (gameObject.activeSelf && _canOpen)
             {
                 if (targetUnit != null)
                 {
                     // The unit's movement is stopped so it halts while the dialog is open.
                     targetUnit.turnBasedNavAgent.Stop();
                 }
-                _fuckUnity = false;
+                _canOpen = false;
                 // The object is deactivated before opening the view, so a second trigger in the
                 // same frame fails the activeSelf check.
                 gameObject.SetActive(false);
@@ -60,9 +60,9 @@ namespace Game.GameEvents.DialogEvent
 
         protected override void EventTriggered()
         {
-            if (gameObject.activeSelf && _fuckUnity)
+            if (gameObject.activeSelf && _canOpen)
             {
-                _fuckUnity = false;
+                _canOpen = false;
                 gameObject.SetActive(false);
                 MonoBehaviourSingleton<SelfDialogView>.Instance.Open(this);
             }

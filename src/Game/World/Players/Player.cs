@@ -363,9 +363,9 @@ namespace Game.World.Players
         private void FixedUpdate()
         {
             if (!GameManager.Instance.IsLoaded) return;
-            var cs = this.castles == null || !this.castles.Any();
-            var us = this.units == null || !this.units.Any();
-            if (cs && us)
+            var noCastles = this.castles == null || !this.castles.Any();
+            var noUnits = this.units == null || !this.units.Any();
+            if (noCastles && noUnits)
             {
                 Lost();
                 return;

@@ -59,8 +59,8 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews
         /// </summary>
         private void CreateCostViews()
         {
-            var ccitems = resourceCostsTransform.GetComponentsInChildren<ResourceCostItemView>(true);
-            foreach (var resourceCostItemView in ccitems)
+            var oldCostViews = resourceCostsTransform.GetComponentsInChildren<ResourceCostItemView>(true);
+            foreach (var resourceCostItemView in oldCostViews)
             {
                 Destroy(resourceCostItemView.gameObject);
             }
@@ -75,10 +75,10 @@ namespace UI.World.BuildingsViews.CastleViews.CastleBuildingsViews.TownHallViews
 
         private void CreateRequirementViews()
         {
-            var ccitems = requirementsTransform.GetComponentsInChildren<RequirementView>(true);
-            foreach (var resourceCostItemView in ccitems)
+            var oldRequirementViews = requirementsTransform.GetComponentsInChildren<RequirementView>(true);
+            foreach (var requirementView in oldRequirementViews)
             {
-                Destroy(resourceCostItemView.gameObject);
+                Destroy(requirementView.gameObject);
             }
 
             var requirements = _castleBuilding.Requirements();
