@@ -209,12 +209,12 @@ namespace Game.HexGrids
 
         public static HexCoordinates GetLeftNeighbour(HexCoordinates coords)
         {
-            return coords + Directions[4]; // W
+            return coords + Directions[(int)Direction.W];
         }
 
         public static HexCoordinates GetRightNeighbour(HexCoordinates coords)
         {
-            return coords + Directions[1]; // E
+            return coords + Directions[(int)Direction.E];
         }
 
         /// <summary>

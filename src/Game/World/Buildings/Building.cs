@@ -631,7 +631,7 @@ namespace Game.World.Buildings
             }
 
             if (EntranceUnit != null && DefendingUnit.hero == null &&
-                DefendingUnit.creatures.Count(x => x != null) <= 7 - EntranceUnit.creatures.Count(x => x != null))
+                DefendingUnit.creatures.Count(x => x != null) <= EntranceUnit.creatures.Length - EntranceUnit.creatures.Count(x => x != null))
             {
                 EntranceUnit.MoveCreaturesFrom(DefendingUnit, true, 0);
                 Unit unit = EntranceUnit;
