@@ -109,7 +109,7 @@ namespace SI
             }
             
             // Process Units
-            var units = Player.GetUnits(true).Select(x => x).ToList();
+            var units = Player.GetUnits(true).ToList();
             foreach (var aiUnit in units.Where(x =>
                      {
                          if (x == null) return false;

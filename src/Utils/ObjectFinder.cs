@@ -28,33 +28,29 @@ namespace Utils {
         /// Only the first T on each object is returned.
         /// </summary>
         public static List<T> FindObjectInScene<T>() where T : MonoBehaviour {
-            var list = FindAllObjectsInScene()
+            return FindAllObjectsInScene()
                 .Select(x => x.GetComponent<T>())
                 .Where(x => x != null)
                 .ToList();
-            return list;
         }
         
         public static List<T> FindObjectInSceneImplements<T>() {
-            var list = FindAllObjectsInScene()
+            return FindAllObjectsInScene()
                 .Select(x => x.GetComponent<T>())
                 .Where(x => x != null)
                 .ToList();
-            return list;
         }
         
         public static List<T> FindObjectInScene<T>(Vector3 position, float distance) where T : MonoBehaviour {
-            var list = FindAllObjectsInScene()
+            return FindAllObjectsInScene()
                 .Where(x => Vector2.Distance(position, x.transform.position) <= distance)
                 .Select(x => x.GetComponent<T>())
                 .Where(x => x != null)
                 .ToList();
-            return list;
         }
         
         public static GameObject FindObjectInScene(string name) {
-            var gameObject = FindAllObjectsInScene().FirstOrDefault(x => x.name == name);
-            return gameObject;
+            return FindAllObjectsInScene().FirstOrDefault(x => x.name == name);
         }
     }
 }

@@ -250,7 +250,7 @@ namespace Game.Battle
                 .ThenBy(x => UnityEngine.Random.Range(0f, 1f))
                 .ToList();
 
-            CurrentQueue = Queue.Select(x => x).ToList();
+            CurrentQueue = Queue.ToList();
             OnQueueChange?.Invoke(current, CurrentQueue, Queue);
 
             // The first turn starts only after all delayed unit spawns have finished, see
@@ -336,7 +336,7 @@ namespace Game.Battle
             {
                 Round++;
                 OnRoundEnd?.Invoke(Round);
-                CurrentQueue = Queue.Select(x => x).ToList();
+                CurrentQueue = Queue.ToList();
             }
 
             current = CurrentQueue.FirstOrDefault();

@@ -291,7 +291,7 @@ namespace UI.Menu
             heroDropdown.options = Heroes.Select(x => new TMP_Dropdown.OptionData()
             {
                 image = x.hero.icon,
-                text = x.hero.heroName.ToString()
+                text = x.hero.heroName
             }).ToList();
             heroDropdown.value = 0;
             heroDropdown.RefreshShownValue();

@@ -194,22 +194,19 @@ namespace Prefabs.Spells.Scripts
         public List<BattleUnit> GetTargets(SpellCaster spellCaster, HexNode hex)
         {
             var inRange = GetNodesInRange(hex);
-            var hexes = inRange.Where(x => x.battleUnit != null && CanCastOn(spellCaster, x))
+            return inRange.Where(x => x.battleUnit != null && CanCastOn(spellCaster, x))
                 .Select(x => x.battleUnit).ToList();
-            return hexes;
         }
 
         public List<HexNode> GetTargetNodes(SpellCaster spellCaster, HexNode hex)
         {
             var inRange = GetNodesInRange(hex);
-            var hexes = inRange.Where(x => x.battleUnit != null && CanCastOn(spellCaster, x)).ToList();
-            return hexes;
+            return inRange.Where(x => x.battleUnit != null && CanCastOn(spellCaster, x)).ToList();
         }
 
         public List<HexNode> GetNodesInRange(HexNode hex)
         {
-            var inRange = hex.hexGrid.GetInRange(hex.hexCoordinates, tilesRange);
-            return inRange;
+            return hex.hexGrid.GetInRange(hex.hexCoordinates, tilesRange);
         }
 
         protected virtual void DealDamage(SpellCaster spellCaster, BattleUnit battleUnit, float damageToDeal)

@@ -80,7 +80,7 @@ namespace UI.World.PlayerUnits
             if (!playerUnitsViews.TryGetValue(player.gameObject.GetInstanceID(), out var value))
                 return;
             // Iterates a copy so entries can be removed from the dictionary inside the loop.
-            var unitViews = value.Select(x=>x).ToList();;
+            var unitViews = value.ToList();
             for (int i = unitViews.Count - 1; i >= 0; i--)
             {
                 var item = unitViews[i].Value;
@@ -108,7 +108,7 @@ namespace UI.World.PlayerUnits
             if (player == null) return;
             if (!playerUnitsViews.TryGetValue(player.gameObject.GetInstanceID(), out var value))
                 return;
-            var unitViews = value.Select(x=>x).ToList();
+            var unitViews = value.ToList();
             for (int i = unitViews.Count - 1; i >= 0; i--)
             {
                 var item = unitViews[i].Value;
