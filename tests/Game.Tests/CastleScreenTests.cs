@@ -38,7 +38,7 @@ using static Game.Tests.TestWorld;
 namespace Game.Tests
 {
     /// <summary>
-    /// Map building windows and the castle screen's panels (J24-J37) in the host's World
+    /// Map building windows and the castle screen's panels in the host's World
     /// scene, wired as the scene's inspector would and driven through their buttons.
     /// </summary>
     public class CastleScreenTests : WorldMapSetup

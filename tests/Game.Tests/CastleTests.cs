@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
     /// <summary>
-    /// Castles of the World scene (J22-J28): the Krakow castle of the first player, given the extra
+    /// Castles of the World scene: the Krakow castle of the first player, given the extra
     /// buildings a test names, with both players human so no computer player acts meanwhile.
     /// </summary>
     public class CastleTests : EngineTest
@@ -71,7 +71,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J22_OpenTheCastleScreenAndEntryEffects()
+        public void OpenTheCastleScreenAndEntryEffects()
         {
             var wallModifier = ScriptableObject.CreateInstance<DefenceWallModifier>();
             var lifeSteal = ScriptableObject.CreateInstance<Game.Battle.BattleUnits.Modifiers.Skills.LifeSteal>();
@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_BuildACastleBuildingOncePerDay()
+        public void BuildACastleBuildingOncePerDay()
         {
             var wall = TestWorld.CastleBuilding<WallCastleBuildingData>(CastleBuildingType.Wall, "wallCastleBuildingLevelData", 0,
                 new WallCastleBuildingLevelData { cost = Cost(300) }, new WallCastleBuildingLevelData { cost = Cost(2000) });
@@ -146,7 +146,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J23_AnUpgradeWaitsForTheNextLevelsRequirements()
+        public void AnUpgradeWaitsForTheNextLevelsRequirements()
         {
             var market = TestWorld.CastleBuilding<MarketCastleBuildingData>(CastleBuildingType.Market, "marketCastleBuildingLevelData", 1,
                 new MarketCastleBuildingLevelData { cost = Cost(0) },
@@ -172,7 +172,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J24_RecruitCreaturesInACastleAndWeeklyGrowth()
+        public void RecruitCreaturesInACastleAndWeeklyGrowth()
         {
             Load();
             var footman = _owner.GetUnits(false)[0].creatures[0].creatureData;
@@ -213,7 +213,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J25_RecruitAHeroInACastle()
+        public void RecruitAHeroInACastle()
         {
             Load();
             var known = Object.Instantiate(_owner.GetUnits(false)[0].unitData);
@@ -244,7 +244,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J27_SwapGarrisonAndVisitor()
+        public void SwapGarrisonAndVisitor()
         {
             Load();
             Start(0);
@@ -276,7 +276,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J28_CastleIncomeFromTownHallAndMine()
+        public void CastleIncomeFromTownHallAndMine()
         {
             Load();
             Start(200, TestWorld.CastleBuilding<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 0,
@@ -294,7 +294,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J28_AMineStartingAtLevelTwoPaysAtTheDayEnd()
+        public void AMineStartingAtLevelTwoPaysAtTheDayEnd()
         {
             Load();
             Start(0, TestWorld.CastleBuilding<MineCastleBuildingData>(CastleBuildingType.Mine, "mineLevelData", 2,

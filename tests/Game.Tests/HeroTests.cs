@@ -16,7 +16,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// Heroes and armies (J29-J32): experience and levels, the skill tree, artifacts, and the
+    /// Heroes and armies: experience and levels, the skill tree, artifacts, and the
     /// player's timed modifiers, with one computer player whose turns end the days.
     /// </summary>
     public class HeroTests : EngineTest
@@ -82,7 +82,7 @@ namespace Game.Tests
         private static float Value(Statistics statistics, StatisticsType type) => statistics[type].value;
 
         [Fact]
-        public void J29_HeroGainsExperienceAndLevelsUp()
+        public void HeroGainsExperienceAndLevelsUp()
         {
             var unit = Army();
             var hero = unit.hero;
@@ -106,7 +106,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J30_LearnAndUpgradeSkills()
+        public void LearnAndUpgradeSkills()
         {
             var might = ScriptableObject.CreateInstance<HeroStatisticsUnitSkill>();
             might.id = 1;
@@ -164,7 +164,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J31_EquipAndCarryArtifacts()
+        public void EquipAndCarryArtifacts()
         {
             var unit = Army();
             ArtifactData Ring(int id)
@@ -196,7 +196,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J32_MonthlyCreatureGrowthAndTimedModifiers()
+        public void MonthlyCreatureGrowthAndTimedModifiers()
         {
             var wolf = Kind("Wolf", 2, CreatureTier.Tier2);
             var unit = Army();
