@@ -79,8 +79,8 @@ namespace UI.World.BuildingsViews.CastleViews.Units
                 return;
             }
 
-            var spawnableRectTransforms = heroIcon.rectTransform;
-            spawnableRectTransforms.position += (Vector3)eventData.delta;
+            var iconTransform = heroIcon.rectTransform;
+            iconTransform.position += (Vector3)eventData.delta;
         }
 
         public void OnEndDrag(PointerEventData eventData)
