@@ -20,11 +20,7 @@ public class BuffSpell : Prefabs.Spells.Scripts.Spell
         {
             foreach (var node in GetTargetNodes(spellCaster, hex))
             {
-                // Checked again, so a unit on two hexes in range is buffed once.
-                if (CanCastOn(spellCaster, node))
-                {
-                    CastOnHex(node);
-                }
+                CastOnHex(node);
             }
         }
         else

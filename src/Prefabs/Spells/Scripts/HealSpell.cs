@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Game.Battle;
 using Game.HexGrids;
 using Game.World.GameObjectStatistics;
@@ -28,13 +27,9 @@ namespace Prefabs.Spells.Scripts
             var heal = GetHeal(spellCaster);
             if (hex != null)
             {
-                var healedUnits = new HashSet<GameObject>();
                 foreach (var targetNode in GetTargetNodes(spellCaster, hex))
                 {
-                    if (targetNode.battleUnit == null || healedUnits.Add(targetNode.battleUnit.gameObject))
-                    {
-                        CastOnHex(heal, targetNode);
-                    }
+                    CastOnHex(heal, targetNode);
                 }
             }
             else

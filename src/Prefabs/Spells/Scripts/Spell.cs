@@ -150,11 +150,6 @@ namespace Prefabs.Spells.Scripts
                 // who is hit.
                 foreach (var target in GetTargets(spellCaster, hex))
                 {
-                    if (_castedOn.Contains(target.gameObject.GetInstanceID()))
-                    {
-                        continue;
-                    }
-
                     CastedOn(target.gameObject);
                     DealDamage(spellCaster, target, damage);
                 }
@@ -191,17 +186,24 @@ namespace Prefabs.Spells.Scripts
             }
         }
 
+        /// <summary>
+        /// One entry per unit, so a unit standing on two hexes in range is hit once.
+        /// </summary>
         public List<BattleUnit> GetTargets(SpellCaster spellCaster, HexNode hex)
         {
             var inRange = GetNodesInRange(hex);
             return inRange.Where(x => x.battleUnit != null && CanCastOn(spellCaster, x))
-                .Select(x => x.battleUnit).ToList();
+                .Select(x => x.battleUnit).Distinct().ToList();
         }
 
+        /// <summary>
+        /// The first hex in range of each unit, so a unit standing on two hexes is cast on once.
+        /// </summary>
         public List<HexNode> GetTargetNodes(SpellCaster spellCaster, HexNode hex)
         {
             var inRange = GetNodesInRange(hex);
-            return inRange.Where(x => x.battleUnit != null && CanCastOn(spellCaster, x)).ToList();
+            return inRange.Where(x => x.battleUnit != null && CanCastOn(spellCaster, x))
+                .GroupBy(x => x.battleUnit).Select(x => x.First()).ToList();
         }
 
         public List<HexNode> GetNodesInRange(HexNode hex)
