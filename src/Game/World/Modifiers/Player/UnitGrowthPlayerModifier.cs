@@ -13,21 +13,16 @@ namespace Game.World.Modifiers.Player
     {
         public List<UnitGrowthModifierValue> unitGrowthModifierValues;
 
-        private TurnManager _turnManager;
-
         protected override void Awake()
         {
             base.Awake();
-            _turnManager = MonoBehaviourSingleton<TurnManager>.Instance;
-            _turnManager.OnMonthEnd += OnMonthEnd;
+            MonoBehaviourSingleton<TurnManager>.Instance.OnMonthEnd += OnMonthEnd;
         }
 
-        private void OnDestroy()
+        protected override void Remove()
         {
-            if (_turnManager != null)
-            {
-                _turnManager.OnMonthEnd -= OnMonthEnd;
-            }
+            MonoBehaviourSingleton<TurnManager>.Instance.OnMonthEnd -= OnMonthEnd;
+            base.Remove();
         }
 
         private void OnMonthEnd()
