@@ -80,15 +80,9 @@ namespace Game.GameEvents.DialogEvent
 
         #region SelfDialogEvent
 
-        /// <summary>
-        /// The event is stored before the shared Open call, because that call takes the title from
-        /// it when there is no unit.
-        /// </summary>
         public void Open(SelfDialogEvent selfDialogEvent)
         {
-            if (gameObject.activeSelf) return;
-            _selfDialogEvent = selfDialogEvent;
-            Open(null, selfDialogEvent.selfDialogEventMessages, selfDialogEvent.icon, selfDialogEvent.enableObjectOnClose);
+            Open(null, selfDialogEvent);
         }
 
         public void Open(Unit unit, List<SelfDialogEventMessage> messagesToDisplay, Sprite icon, List<GameObject> enableObjectOnClose = null)
@@ -144,6 +138,10 @@ namespace Game.GameEvents.DialogEvent
             _coroutineHandle = Timing.RunCoroutine(_ShowMessage());
         }
 
+        /// <summary>
+        /// The event is stored before the shared Open call, because that call takes the title from
+        /// it when there is no unit. A dialog already shown keeps its own event.
+        /// </summary>
         public void Open(Unit unit, SelfDialogEvent selfDialogEvent)
         {
             if (gameObject.activeSelf) return;
