@@ -64,7 +64,7 @@ namespace SaveSystem.SaveItems.Buildings
         public override GameObject Spawn(Dictionary<Guid, Unit> units)
         {
             // Takes the first movementBuildings entry with a matching buildingDataId; a missing
-            // prefab is logged and nothing is spawned.
+            // prefab spawns nothing.
             MovementRegenBuilding prefab = MonoBehaviourSingleton<GameObjectManager>.Instance.movementBuildings.FirstOrDefault(x => x.buildingData.id == buildingDataId);
             if (prefab == null)
             {
