@@ -507,10 +507,7 @@ namespace Game.Tests
             // The hero summons 10 footmen of a two-hex kind, and next round bolts them with a range of 1.
             var wide = Object.Instantiate((CreatureData)_a.battleUnitData);
             wide.size = 2;
-            var summon = NewSpell<SpawnSpell>(1, SpellCastTarget.Hex, SpellTeamTarget.Player, 1);
-            TestWorld.Set(summon, "spawnPrefab", wide.prefab.gameObject);
-            TestWorld.Set(summon, "creatureData", wide);
-            TestWorld.Set(summon, "count", 10);
+            var summon = NewSummon(wide, 10);
             var bolt = NewSpell<Spell>(2, SpellCastTarget.Hex, SpellTeamTarget.Player, 1, 10, 1);
             _b.StartAndWaitFirstTurn();
             HexNode hex = Manager.battlefield.attackerNodes.First(x => x.isWalkable);
@@ -545,13 +542,9 @@ namespace Game.Tests
             var effect = TestWorld.Child<SpellEffectOnUnit>(prefabs.transform, "SummonEffect");
             TestWorld.Set(effect, "animationClip", clip);
             effect.gameObject.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController { animationClips = new[] { clip }, defaultState = "Summon" };
-            var summon = NewSpell<SpawnSpell>(1, SpellCastTarget.Hex, SpellTeamTarget.Player, 1);
+            var summon = NewSummon((CreatureData)_a.battleUnitData, 3);
             summon.effectPrefab = effect.gameObject;
             summon.isSpawnedFromAnimation = true;
-            var footman = (CreatureData)_a.battleUnitData;
-            TestWorld.Set(summon, "spawnPrefab", footman.prefab.gameObject);
-            TestWorld.Set(summon, "creatureData", footman);
-            TestWorld.Set(summon, "count", 3);
             _b.StartAndWaitFirstTurn();
             HexNode hex = Manager.battlefield.attackerNodes.First(x => x.isWalkable);
 
@@ -572,6 +565,16 @@ namespace Game.Tests
         {
             Click(_d.transform.position);
             Assert.True(RunUntil(() => _d.health < 240));
+        }
+
+        /// <summary>Spell 1: a hex-target summon of count stacks of the given kind, as the designer fills it.</summary>
+        private static SpawnSpell NewSummon(CreatureData kind, int count)
+        {
+            var summon = NewSpell<SpawnSpell>(1, SpellCastTarget.Hex, SpellTeamTarget.Player, 1);
+            TestWorld.Set(summon, "spawnPrefab", kind.prefab.gameObject);
+            TestWorld.Set(summon, "creatureData", kind);
+            TestWorld.Set(summon, "count", count);
+            return summon;
         }
 
         /// <summary>A modifier asset of kind T with its serialized fields set, as the designer fills it.</summary>

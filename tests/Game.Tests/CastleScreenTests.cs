@@ -55,6 +55,14 @@ namespace Game.Tests
 
         private ResourceContainer InGold(float amount) => TestWorld.Price(Gold, amount);
 
+        /// <summary>A row of the recruit-all view, with its cost template.</summary>
+        private static RecruitUnitView RecruitRow(RecruitUnitViews all)
+        {
+            var row = View<RecruitUnitView>(all.transform, "icon", "unitName", "slider", "unitsCountText", "unitsAvailableText", "totalCostTarget");
+            TestWorld.Set(row, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            return row;
+        }
+
         /// <summary>A recruit panel's cost, statistics and skills, with their item templates.</summary>
         private static void RecruitPanels(Component view)
         {
@@ -362,12 +370,7 @@ namespace Game.Tests
             Start(135, Dwelling(CastleBuildingType.CreatureBarracks1, 0), Dwelling(CastleBuildingType.CreatureBarracks2, 0));
             _castle.GetBuildingByBuildingTypeIgnoreLevel<CreatureBarracksBuilding>(CastleBuildingType.CreatureBarracks1).Build();
             var all = View<RecruitUnitViews>(Screen);
-            var rows = Enumerable.Range(0, 2).Select(_ =>
-            {
-                var row = View<RecruitUnitView>(all.transform, "icon", "unitName", "slider", "unitsCountText", "unitsAvailableText", "totalCostTarget");
-                TestWorld.Set(row, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
-                return row;
-            }).ToList();
+            var rows = Enumerable.Range(0, 2).Select(_ => RecruitRow(all)).ToList();
             TestWorld.Set(all, "recruitUnitViews", rows);
             var info = View<CastleShowUnitsInfoView>(Screen);
             var item = View<CastleShowUnitsInfoViewItem>(info.transform, "buildingImage", "unitImage", "buildingName", "creatureName", "availableText", "growthText");
@@ -402,8 +405,7 @@ namespace Game.Tests
                 new CreatureBarracksBuildingLevelData { creatureData = _footman, unitsPerWeek = 6, cost = InGold(0) },
                 new CreatureBarracksBuildingLevelData { creatureData = knight, unitsPerWeek = 6, cost = InGold(0) }));
             var all = View<RecruitUnitViews>(Screen);
-            var row = View<RecruitUnitView>(all.transform, "icon", "unitName", "slider", "unitsCountText", "unitsAvailableText", "totalCostTarget");
-            TestWorld.Set(row, "unitCostViewPrefab", Prefab<ResourceCostItemView>("bg", "icon", "count"));
+            var row = RecruitRow(all);
             TestWorld.Set(all, "recruitUnitViews", new List<RecruitUnitView> { row });
             _castle.Open(null);
             all.Open();

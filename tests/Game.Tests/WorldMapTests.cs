@@ -527,18 +527,27 @@ namespace Game.Tests
             Assert.Equal("", Errors);
         }
 
+        /// <summary>
+        /// The human hero's data with a gold collector (+100% on pickups, the given chance per
+        /// level) learnt at its top level 1, as an asset would hold it.
+        /// </summary>
+        private void LearnGoldCollector(List<float> chancePercentage)
+        {
+            var collector = ScriptableObject.CreateInstance<ResourceCollectorUnitSkill>();
+            collector.level = collector.maxLevel = 1;
+            collector.resourceTypes = new List<ResourceType> { ResourceType.Gold };
+            collector.pickUpExtraPercentage = new List<float> { 1f };
+            collector.chancePercentage = chancePercentage;
+            var tree = new UnitSkillTree();
+            tree.unitSkillBranches.Add(new UnitSkillBranch { unitSkills = new List<UnitSkill> { collector } });
+            HumanHero.unitData.skillTree = new UnitSkillContainer { unitSkillTrees = new List<UnitSkillTree> { tree } };
+            HumanHero.Init(HumanHero.unitData);
+        }
+
         [Fact]
         public void PickupSkill_RaisesOnlyItsOwnHerosPickups()
         {
-            var collector = ScriptableObject.CreateInstance<ResourceCollectorUnitSkill>();
-            collector.level = 1;
-            collector.resourceTypes = new List<ResourceType> { ResourceType.Gold };
-            collector.pickUpExtraPercentage = new List<float> { 1f };
-            var tree = new UnitSkillTree();
-            tree.unitSkillBranches.Add(new UnitSkillBranch { unitSkills = new List<UnitSkill> { collector } });
-            // The human hero's data with the skill learnt, as an asset would hold it.
-            HumanHero.unitData.skillTree = new UnitSkillContainer { unitSkillTrees = new List<UnitSkillTree> { tree } };
-            HumanHero.Init(HumanHero.unitData);
+            LearnGoldCollector(new List<float>());
             var piles = Object.FindObjectsOfType<Resource>().Where(x => x.resourceValue.resourceData == Gold).ToArray();
             float human = GoldOf(Human), computer = GoldOf(Computer);
 
@@ -553,15 +562,7 @@ namespace Game.Tests
         [Fact]
         public void PickupSkill_AtItsTopLevelWithNoChanceGivesNoBonus()
         {
-            var collector = ScriptableObject.CreateInstance<ResourceCollectorUnitSkill>();
-            collector.level = collector.maxLevel = 1;
-            collector.resourceTypes = new List<ResourceType> { ResourceType.Gold };
-            collector.pickUpExtraPercentage = new List<float> { 1f };
-            collector.chancePercentage = new List<float> { 0f };
-            var tree = new UnitSkillTree();
-            tree.unitSkillBranches.Add(new UnitSkillBranch { unitSkills = new List<UnitSkill> { collector } });
-            HumanHero.unitData.skillTree = new UnitSkillContainer { unitSkillTrees = new List<UnitSkillTree> { tree } };
-            HumanHero.Init(HumanHero.unitData);
+            LearnGoldCollector(new List<float> { 0f });
             float gold = GoldOf(Human);
 
             Click(HumanHero, Object.FindObjectsOfType<Resource>().First(x => x.resourceValue.resourceData == Gold));
