@@ -150,6 +150,12 @@ namespace Game.Tests
             Assert.Equal((Vector2)target, (Vector2)end.transform.position);
             Assert.Equal(end.notWalkableColor, end.GetComponent<SpriteRenderer>().color);
             Assert.Equal(start, hero.transform.position);
+
+            // Clicking the marker walks nothing this turn, and the hero is not left moving.
+            FlowScene.Click(target);
+            EngineLoop.RunFrames(20);
+            Assert.Equal(start, hero.transform.position);
+            Assert.False(hero.turnBasedNavAgent.IsMoving);
             Assert.Equal("", Errors);
         }
 
@@ -359,7 +365,8 @@ namespace Game.Tests
             EngineLoop.RunFrame();
             Unit guard = GameManager.Instance.neutralPlayer.GetUnits().Single();
             Vector3 guarded = guard.transform.position + new Vector3(1, 0, 0);
-            hero.transform.position = guarded + new Vector3(2, -2, 0);
+            // From above, so the cell the hero stops in is not the guard's own.
+            hero.transform.position = guarded + new Vector3(2, 2, 0);
             EngineLoop.RunFrame();
 
             PathEndIndicator end = FlowScene.PlanPath(hero, guarded);
@@ -368,8 +375,9 @@ namespace Game.Tests
 
             var taunt = UI.TauntMessages.TauntMessageStartBattleView.Instance;
             Assert.True(RunUntil(() => taunt.gameObject.activeSelf, 500));
-            // A walk in sight ends within 0.1 of the cell.
+            // A walk in sight ends within 0.1 of the cell, and the stopped hero holds its cell.
             Assert.True(Vector2.Distance(guarded, hero.transform.position) <= 0.1f);
+            Assert.False(global::Pathfinding.PathFinder.Instance.GetClosest(hero.transform.position, x => true).Walkable);
             taunt.StartBattle();
             var battle = Game.Battle.BattleManager.Instance;
             Assert.Same(guard, battle.defender);

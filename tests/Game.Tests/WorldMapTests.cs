@@ -100,12 +100,38 @@ namespace Game.Tests
             // The hero's Brexit spell ends the battle in a draw, which is no win: the mine keeps its owner and garrison.
             var brexit = BattleSetup.NewSpell<Prefabs.Spells.Scripts.BrexitSpell>(1, Game.Battle.BattleUnits.Spells.SpellCastTarget.None, Game.Battle.BattleUnits.Spells.SpellTeamTarget.Player, 0);
             Assert.True(RunUntil(() => Game.Battle.BattleManager.Instance.current == hero));
+            Vector3 before = HumanHero.transform.position;
             hero.SpellCaster.Cast(brexit, () => true);
             Assert.True(RunUntil(() => GameManager.Instance.currentGameState == GameState.World));
             Assert.Same(neutral, mine.owner);
             Assert.Same(garrison, mine.DefendingUnit);
             Assert.Equal(counts, TestWorld.Counts(garrison));
+            // The hero went home to its castle: the cell it left is free, the one it stands on taken.
+            Assert.NotEqual(before, HumanHero.transform.position);
+            Assert.True(Cell(before).Walkable);
+            Assert.False(Cell(HumanHero.transform.position).Walkable);
             Assert.Equal("", Errors);
+        }
+
+        private static global::Pathfinding.GraphNode Cell(Vector3 position) => global::Pathfinding.PathFinder.Instance.GetClosest(position, x => true);
+
+        [Fact]
+        public void Building_ItsGarrisonIsWhollyOneOfItsStartingUnits()
+        {
+            // Two starting units, each with its own prefab: a garrison is made of one entry's prefab and data.
+            var prefab = GameData.Instance.buildingBaseUnitPrefab;
+            var other = Object.Instantiate(prefab, prefab.transform.parent);
+            other.name = "Other";
+            var first = TestWorld.Data<UnitData>("First");
+            first.prefab = prefab;
+            var second = TestWorld.Data<UnitData>("Second");
+            second.prefab = other;
+
+            for (int i = 0; i < 8; i++)
+            {
+                var building = Place<RandomResourceBuilding>(Spot, x => x.startingUnits = new List<UnitData> { first, second });
+                Assert.StartsWith(building.baseDefendingUnit.unitData.prefab.name + "(Clone)", building.baseDefendingUnit.name);
+            }
         }
 
         [Fact]

@@ -231,12 +231,13 @@ namespace Game.World.Buildings
 
             if (baseDefendingUnit == null)
             {
-                // StartingUnit picks randomly on each read, so the prefab and the data passed to
-                // Init can come from different entries of startingUnits.
-                if (StartingUnit != null)
+                // StartingUnit picks randomly on each read, so it is read once and the prefab and
+                // the data passed to Init come from the same entry of startingUnits.
+                UnitData startingUnit = StartingUnit;
+                if (startingUnit != null)
                 {
-                    baseDefendingUnit = Instantiate(StartingUnit.prefab, transform);
-                    baseDefendingUnit.Init(StartingUnit);
+                    baseDefendingUnit = Instantiate(startingUnit.prefab, transform);
+                    baseDefendingUnit.Init(startingUnit);
                 }
                 else if (buildingData != null && buildingData.startingUnit != null)
                 {

@@ -158,6 +158,8 @@ namespace Game.World.Players.Units.PathFinders
             position = TurnBasedPathFinder.Instance.GetClosest(transform.position, position);
 
             transform.position = position;
+            // The old tile is released and the new one blocked.
+            singleNodeBlocker.BlockAtCurrentPosition();
         }
 
         public void MoveTo(Vector3 position)
@@ -232,6 +234,7 @@ namespace Game.World.Players.Units.PathFinders
             // still fires once the step completes.
             if (!moveToCoroutine.HasValue)
             {
+                singleNodeBlocker.BlockAtCurrentPosition();
                 OnMoveEnd?.Invoke();
                 Unit.TurnBasedNavAgentOnMoveEnd();
             }
@@ -259,7 +262,7 @@ namespace Game.World.Players.Units.PathFinders
             yield return Timing.WaitUntilDone(Timing.RunCoroutine(GetPathTo(_targetPosition, path)));
 
             // An empty first segment means no node is affordable with the points left this turn,
-            // so nothing moves and a human player gets the floating text.
+            // so nothing moves, the move ends and a human player gets the floating text.
             if (!path.HasWalkablePath())
             {
                 if (noMovementPointsFloatingText != null && !_unit.Player.playerData.isAi)
@@ -267,6 +270,7 @@ namespace Game.World.Players.Units.PathFinders
                     Instantiate(noMovementPointsFloatingText).Pop(this._unit.transform.position);
                 }
 
+                moveToCoroutine = null;
                 yield break;
             }
 
@@ -312,10 +316,11 @@ namespace Game.World.Players.Units.PathFinders
                 return;
             }
 
-            // Killing the coroutine leaves the blocker unblocked and the unit possibly between
-            // nodes.
+            // Killing the coroutine leaves the unit possibly between nodes, so its tile is blocked
+            // here and again when a running step ends.
             Timing.KillCoroutines(moveToCoroutine.Value);
             moveToCoroutine = null;
+            singleNodeBlocker.BlockAtCurrentPosition();
 
             OnMoveEnd?.Invoke();
             Unit.TurnBasedNavAgentOnMoveEnd();
