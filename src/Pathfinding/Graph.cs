@@ -39,9 +39,9 @@ namespace Pathfinding
                     return null;
                 }
 
-                return nodes[x * gridSize.x + y];
+                return nodes[x * gridSize.y + y];
             }
-            set => nodes[x * gridSize.x + y] = value;
+            set => nodes[x * gridSize.y + y] = value;
         }
 
         public int MaxSize => gridSize.x * gridSize.y;
@@ -61,8 +61,9 @@ namespace Pathfinding
                 worldPosition.y - gridSize.y / 2f * nodeRadius, 0);
 
             nodes = new GraphNode[gridSize.x * gridSize.y];
-            for (int x = 0; x < gridSize.x; x++) {
-                for (int y = 0; y < gridSize.y; y++) {
+            // x counts rows and y columns here, so the cell is stored as this[y, x].
+            for (int x = 0; x < gridSize.y; x++) {
+                for (int y = 0; y < gridSize.x; y++) {
                     Vector3 worldPoint = new Vector3(worldBottomLeft.x + y * nodeSize.x,
                         worldBottomLeft.y + x * nodeSize.y, 0);
                     // OverlapCircleAll returns an empty array when nothing is hit, so Any then

@@ -27,19 +27,20 @@ namespace Game.Tests
         /// <summary>
         /// A 6 x 6 map centred on the origin, built as the World scene does: a ground tile on every
         /// cell, obstacle tiles where given, and the PathFinder's graph created from the tilemaps.
-        /// Cell (x, y) is graph node (x, y) at world position (x - 3, y - 3), moved by offset.
+        /// Cell (x, y) is graph node (x, y) at world position (x - 3, y - 3), moved by offset; a
+        /// wider map is centred the same way.
         /// </summary>
-        private static PathFinder WorldMap(IEnumerable<Vector2Int> obstacles, Vector3 offset = default)
+        private static PathFinder WorldMap(IEnumerable<Vector2Int> obstacles, Vector3 offset = default, int width = MapSize)
         {
             var map = new GameObject("Map");
             var ground = new GameObject("Ground");
             ground.transform.SetParent(map.transform);
-            ground.transform.position = new Vector3(-MapSize / 2, -MapSize / 2, 0) + offset;
+            ground.transform.position = new Vector3(-width / 2, -MapSize / 2, 0) + offset;
             var tilemap = ground.AddComponent<STETilemap>();
             var rock = new Tile();
             rock.paramContainer.SetParam("obsticle", true);
             var blocked = obstacles.ToHashSet();
-            for (var x = 0; x < MapSize; x++)
+            for (var x = 0; x < width; x++)
             {
                 for (var y = 0; y < MapSize; y++)
                 {
@@ -51,7 +52,7 @@ namespace Game.Tests
             go.transform.position = offset;
             var pathFinder = go.AddComponent<PathFinder>();
             var graph = go.AddComponent<Graph>();
-            graph.gridSize = new Vector2Int(MapSize, MapSize);
+            graph.gridSize = new Vector2Int(width, MapSize);
             pathFinder.graphs = new List<Graph> { graph };
             pathFinder.tilemapGroup = map.AddComponent<TilemapGroup>();
             pathFinder.Create();
@@ -85,6 +86,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void WorldRouteCrossesAMapWiderThanItIsTall()
+        {
+            var pathFinder = WorldMap(Column(4, 1, 5), width: 10);
+
+            var path = pathFinder.GetPath(new Vector3(-5, 0, 0), new Vector3(4, 0, 0), null);
+
+            Assert.True(path.IsReady && path.IsValid);
+            Assert.Equal(new Vector2Int(0, 3), path.WayPoints.First().gridPosition);
+            Assert.Equal(new Vector2Int(9, 3), path.WayPoints.Last().gridPosition);
+            Assert.Contains(path.WayPoints, n => n.gridPosition == new Vector2Int(4, 0));
+            // Each cell sits where its column and row put it.
+            Assert.All(path.WayPoints, n => Assert.Equal(new Vector3(n.gridPosition.x - 5, n.gridPosition.y - 3, 0), n.worldPosition));
+        }
+
+        [Fact]
         public void WorldRouteToAWalledOffTargetIsInvalidAndOffTheMapIsNeverReady()
         {
             var pathFinder = WorldMap(Column(2, 0, MapSize - 1));
@@ -106,10 +122,13 @@ namespace Game.Tests
         /// battlefield: hex objects (outline, fill, collider, HexNode) under the HexGrid, which
         /// collects them when it wakes. Rocks are unwalkable hexes.
         /// </summary>
-        private static HexGrid Board(params HexCoordinates[] rocks)
+        private static HexGrid Board(params HexCoordinates[] rocks) => Board(Vector3.zero, rocks);
+
+        private static HexGrid Board(Vector3 position, params HexCoordinates[] rocks)
         {
             var board = new GameObject("Battlefield");
             board.SetActive(false);
+            board.transform.position = position;
             var grid = board.AddComponent<HexGrid>();
             foreach (var coords in HexagonMath.GetInRange(HexCoordinates.Zero, 2).Distinct())
             {
@@ -135,7 +154,8 @@ namespace Game.Tests
         [Fact]
         public void BattleRouteGoesTheShortestWayRoundARock()
         {
-            var grid = Board(HexCoordinates.Zero);
+            // A board away from the origin, as the battlefield lies beside the map.
+            var grid = Board(new Vector3(100, 0, 0), HexCoordinates.Zero);
 
             var path = grid.GetPath(new HexCoordinates(-2, 0), new HexCoordinates(2, 0), Footman())
                 .Select(h => h.hexCoordinates).ToList();

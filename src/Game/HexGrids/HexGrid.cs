@@ -181,9 +181,10 @@ namespace Game.HexGrids
                 if (hex != null)
                 {
                     hex.hexGrid = this;
-                    // Coordinates come from local position, so the hexes must sit as direct
-                    // children of the container; two children on the same hex make Add throw.
-                    var coords = HexCoordinatesFromPosition(child.localPosition);
+                    // Coordinates come from the position in the container's space, so the hexes
+                    // must sit as direct children of the container; two children on the same hex
+                    // make Add throw.
+                    var coords = HexCoordinatesFromPosition(child.position);
 
                     hex.hexCoordinates = coords;
 
