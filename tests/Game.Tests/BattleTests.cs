@@ -503,18 +503,10 @@ namespace Game.Tests
         public void CastSpell_ABoltOverBothHexesOfAWideStackHitsItOnce()
         {
             Hero hero = _b.Attacker.hero;
-            Stat(hero, StatisticsType.Priority, 10);
             // The hero summons 10 footmen of a two-hex kind, and next round bolts them with a range of 1.
-            var wide = Object.Instantiate((CreatureData)_a.battleUnitData);
-            wide.size = 2;
-            var summon = NewSummon(wide, 10);
             var bolt = NewSpell<Spell>(2, SpellCastTarget.Hex, SpellTeamTarget.Player, 1, 10, 1);
-            _b.StartAndWaitFirstTurn();
             HexNode hex = Manager.battlefield.attackerNodes.First(x => x.isWalkable);
-            hero.SpellCaster.Cast(summon, () => true);
-            Click(hex.transform.position);
-            Assert.True(RunUntil(() => hex.battleUnit != null, 100));
-            var big = (Creature)hex.battleUnit;
+            var big = SummonWide(hex);
             Assert.Equal(2, Grid.hexes.Values.Count(x => x.battleUnit == big));
 
             // The footmen and the summoned stack pass; the computer's side acts; in round 2 the bolt hits the wide stack.
@@ -528,6 +520,60 @@ namespace Game.Tests
             hero.SpellCaster.Cast(bolt, () => true);
             Click(hex.transform.position);
             Assert.Equal(health - 10, big.health);
+        }
+
+        [Fact]
+        public void MoveCreature_AWideStackThatTurnedAfterItCameFreesBothHexesItHeld()
+        {
+            // Summoned on the first column, the two-hex stack takes its hex and the one to the right, then turns to face the enemy.
+            HexNode hex = Manager.battlefield.attackerNodes.First(x => x.isWalkable);
+            Creature big = SummonWide(hex);
+            HexNode right = Grid[HexagonMath.GetRightNeighbour(hex.hexCoordinates)];
+            Assert.Same(big, right.battleUnit);
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == _a));
+            Manager.EndTurn();
+            Assert.True(RunUntil(() => Manager.current == big));
+
+            HexNode target = Grid.hexes.Values.Where(x => x.isMarkedAsWalkable).OrderByDescending(x => x.hexCoordinates.GetDistance(hex.hexCoordinates)).First();
+            Click(target.transform.position);
+            Assert.True(RunUntil(() => Manager.current != big));
+
+            // Both hexes it left are free again; it holds the two it stands on.
+            Assert.Same(target, big.HexNode);
+            Assert.Null(hex.battleUnit);
+            Assert.Null(right.battleUnit);
+            Assert.True(right.isWalkable);
+            Assert.Equal(2, Grid.hexes.Values.Count(x => x.battleUnit == big));
+            Assert.Equal("", Errors);
+        }
+
+        [Fact]
+        public void CastSpell_AWideStackSummonedOnTheLastColumnStandsOnItsOneHex()
+        {
+            HexNode edge = Manager.battlefield.defenderNodes.Where(x => x.isWalkable).OrderBy(x => x.transform.position.y).First();
+
+            Creature big = SummonWide(edge);
+
+            // No hex lies beyond the edge, so the stack holds and stands on the one it was summoned to.
+            Assert.Equal(new[] { edge }, Grid.hexes.Values.Where(x => x.battleUnit == big));
+            Assert.Equal(edge.transform.position, big.transform.position);
+            Assert.Equal("", Errors);
+        }
+
+        /// <summary>The attacker's hero, acting first, summons 10 footmen of a two-hex kind on the hex.</summary>
+        private Creature SummonWide(HexNode hex)
+        {
+            Hero hero = _b.Attacker.hero;
+            Stat(hero, StatisticsType.Priority, 10);
+            var wide = Object.Instantiate((CreatureData)_a.battleUnitData);
+            wide.size = 2;
+            var summon = NewSummon(wide, 10);
+            _b.StartAndWaitFirstTurn();
+            hero.SpellCaster.Cast(summon, () => true);
+            Click(hex.transform.position);
+            Assert.True(RunUntil(() => hex.battleUnit != null, 100));
+            return (Creature)hex.battleUnit;
         }
 
         [Fact]

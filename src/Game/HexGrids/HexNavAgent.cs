@@ -47,6 +47,8 @@ namespace Game.HexGrids
         
         private List<HexNode> _pathNodes;
 
+        private HexNode _lockedHexNode2;
+
         
         /// <summary>
         /// Second tile of a wide unit: null for size 1 or less, otherwise the left or right
@@ -345,7 +347,8 @@ namespace Game.HexGrids
             }
 
             Vector3 currentNodePosition = currentNode.transform.position;
-            Vector3 neighbourPosition = HexNode2.transform.position;
+            // At the grid edge there is no second tile, and the unit stands on its one tile.
+            Vector3 neighbourPosition = HexNode2 != null ? HexNode2.transform.position : currentNodePosition;
 
             return new Vector3((currentNodePosition.x + neighbourPosition.x) / 2f, currentNodePosition.y, currentNodePosition.z);
         }
@@ -368,7 +371,8 @@ namespace Game.HexGrids
             else
             {
                 hexNode = currentNode;
-                hexNodes = new List<HexNode>() { currentNode, HexNode2 };
+                _lockedHexNode2 = HexNode2;
+                hexNodes = new List<HexNode>() { currentNode, _lockedHexNode2 };
                 Lock(hexNodes);
             }
 
@@ -418,8 +422,8 @@ namespace Game.HexGrids
 
 
         /// <summary>
-        /// Does nothing before the first placement. The neighbour is recomputed from the current
-        /// facing, so a change of xFaceDir between Lock and Unblock frees a different tile.
+        /// Does nothing before the first placement. A wide unit frees the second tile it locked,
+        /// whatever its facing is now.
         /// </summary>
         public void Unblock()
         {
@@ -433,7 +437,7 @@ namespace Game.HexGrids
                 Unlock(new List<HexNode>() { hexNode });
                 return;
             } 
-            Unlock(new List<HexNode>() { hexNode, GetNeighbour()});
+            Unlock(new List<HexNode>() { hexNode, _lockedHexNode2 });
         }
         
         private void Unlock(List<HexNode> hexNodes)
