@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Game.Battle.BattleUnits.Modifiers;
 using Game.World.Buildings.Castles;
 using Game.World.Buildings.CreatureBarracksBuildings;
 using Game.World.Buildings.ExperienceBuildings;
@@ -29,6 +30,7 @@ namespace SaveSystem
         public List<UnitData> unitData = new List<UnitData>();
         public List<HeroData> heroData = new List<HeroData>();
         public List<CreatureData> creatureData = new List<CreatureData>();
+        public List<BattleUnitModifier> battleUnitModifiers = new List<BattleUnitModifier>();
 
         public List<ArtifactData> artifactData = new List<ArtifactData>();
         public List<Artifact> artifactPrefabs = new List<Artifact>();

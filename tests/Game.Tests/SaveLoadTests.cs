@@ -62,6 +62,11 @@ namespace Game.Tests
             mine.BaseWorldObject.SetOwner(a);
             hero.transform.position = new Vector3(2, 2, 0);
             hero.creatures[0].count = 7;
+            // A castle's lasting bonus, kept by id in the scene's registry as its asset is.
+            var bonus = TestWorld.Data<Game.Battle.BattleUnits.Modifiers.DefenceWallModifier>("Bonus");
+            bonus.id = 3;
+            GameObjectManager.Instance.battleUnitModifiers.Add(bonus);
+            hero.AddBattleUnitModifier(bonus);
             a.ResourceInventory.Set(new ResourceValue(1234, SceneGold));
             byte[] fog = null;
             a.GetComponent<FoW.FogOfWarTeam>().GetTotalFogValues(ref fog);
@@ -89,6 +94,7 @@ namespace Game.Tests
             Assert.Equal(a, loaded.Player);
             Assert.Equal("Anna", loaded.hero.heroData.heroName);
             Assert.Equal(7, loaded.creatures[0].count);
+            Assert.Same(bonus, Assert.Single(loaded.battleUnitModifiers));
             Assert.Equal(1234, a.ResourceInventory[ResourceType.Gold].value);
             Assert.Equal(fog, a.GetComponent<FoW.FogOfWarTeam>().fogValuesTotal);
             Assert.Equal(a, Object.FindObjectOfType<ResourceBuilding>().BaseWorldObject.GetOwner());

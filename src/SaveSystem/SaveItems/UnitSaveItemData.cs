@@ -106,6 +106,12 @@ namespace SaveSystem.SaveItems
             if (unit.skillTree != null)
                 unit.skillTree.skillPoints = skillPoints;
 
+            // Saved modifier ids whose modifier is not in the registry are skipped.
+            if (unitModifiers != null)
+                unit.AddBattleUnitModifier(unitModifiers
+                    .Select(id => MonoBehaviourSingleton<GameObjectManager>.Instance.battleUnitModifiers.FirstOrDefault(x => x != null && x.id == id))
+                    .Where(x => x != null).ToList());
+
             // The hero is loaded after Init and after the skill tree points are set, so saved
             // skill levels land on the skill objects Init created.
             LoadHero(unit);
