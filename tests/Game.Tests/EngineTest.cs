@@ -50,6 +50,9 @@ namespace Game.Tests
         /// <summary>The gold resource, as the World scene's first mine yields it.</summary>
         protected static ResourceData SceneGold => UnityEngine.Object.FindObjectOfType<ResourceBuilding>().resourcesPerTurn[0].resourceData;
 
+        /// <summary>The world map's cell at a position, as a unit's node blocker looks it up.</summary>
+        protected static global::Pathfinding.GraphNode Cell(UnityEngine.Vector3 position) => global::Pathfinding.PathFinder.Instance.GetClosest(position);
+
         /// <summary>SettingsManager drops its cached settings, so the next use reads the file again.</summary>
         protected static void ForgetSettings() =>
             typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

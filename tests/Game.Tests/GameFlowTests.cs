@@ -377,7 +377,7 @@ namespace Game.Tests
             Assert.True(RunUntil(() => taunt.gameObject.activeSelf, 500));
             // A walk in sight ends within 0.1 of the cell, and the stopped hero holds its cell.
             Assert.True(Vector2.Distance(guarded, hero.transform.position) <= 0.1f);
-            Assert.False(global::Pathfinding.PathFinder.Instance.GetClosest(hero.transform.position, x => true).Walkable);
+            Assert.False(Cell(hero.transform.position).Walkable);
             taunt.StartBattle();
             var battle = Game.Battle.BattleManager.Instance;
             Assert.Same(guard, battle.defender);

@@ -113,8 +113,6 @@ namespace Game.Tests
             Assert.Equal("", Errors);
         }
 
-        private static global::Pathfinding.GraphNode Cell(Vector3 position) => global::Pathfinding.PathFinder.Instance.GetClosest(position, x => true);
-
         [Fact]
         public void Building_ItsGarrisonIsWhollyOneOfItsStartingUnits()
         {
